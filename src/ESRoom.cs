@@ -1,0 +1,106 @@
+using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
+using Sfs2X.Entities.Variables;
+
+public class ESRoom
+{
+	public Room room;
+
+	public ESRoomDetail esRoomDetail;
+
+	public ESRoom(Room room)
+	{
+		this.room = room;
+		// Every room must have a "roomDetails" variable, or this line throws.
+		esRoomDetail = new ESRoomDetail((SFSObject)((Variable)room.GetVariable("roomDetails")).GetSFSObjectValue());
+	}
+
+	/// <summary>
+	/// Hidden rooms report their current user count; otherwise solo rooms get 2 and all others 4.
+	/// </summary>
+	public int GetMaxPlayer()
+	{
+		if (room.IsHidden)
+		{
+			return room.UserCount;
+		}
+		if (esRoomDetail.isSolo)
+		{
+			return 2;
+		}
+		return 4;
+	}
+
+	public int CompareTo(ESRoom esRoom)
+	{
+		int num = 0;
+		num = CompareByGiaiDau(esRoom);
+		if (num == 0)
+		{
+			num = CompareByRoomBet(esRoom);
+		}
+		if (num == 0)
+		{
+			num = CompareByRoomId(esRoom);
+		}
+		return num;
+	}
+
+	public int CompareByGiaiDau(ESRoom esRoom)
+	{
+		if (esRoomDetail.isGiaiDau && esRoom.esRoomDetail.isGiaiDau)
+		{
+			return 0;
+		}
+		if (!esRoomDetail.isGiaiDau && !esRoom.esRoomDetail.isGiaiDau)
+		{
+			return 0;
+		}
+		return esRoomDetail.isGiaiDau ? (-1) : 1;
+	}
+
+	/// <summary>
+	/// When this room's roomBet is 0 or less, maxBet values are compared instead; the larger value
+	/// sorts first either way.
+	/// </summary>
+	public int CompareByRoomBet(ESRoom esRoom)
+	{
+		if (esRoomDetail.roomBet <= 0)
+		{
+			if (esRoomDetail.maxBet > esRoom.esRoomDetail.maxBet)
+			{
+				return -1;
+			}
+			if (esRoomDetail.maxBet == esRoom.esRoomDetail.maxBet)
+			{
+				return 0;
+			}
+			return 1;
+		}
+		if (esRoomDetail.roomBet > esRoom.esRoomDetail.roomBet)
+		{
+			return -1;
+		}
+		if (esRoomDetail.roomBet == esRoom.esRoomDetail.roomBet)
+		{
+			return 0;
+		}
+		return 1;
+	}
+
+	/// <summary>
+	/// Ascending by Id breaks ties, so the ordering is stable across refreshes.
+	/// </summary>
+	public int CompareByRoomId(ESRoom esRoom)
+	{
+		if (room.Id > esRoom.room.Id)
+		{
+			return 1;
+		}
+		if (room.Id == esRoom.room.Id)
+		{
+			return 0;
+		}
+		return -1;
+	}
+}

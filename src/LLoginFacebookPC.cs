@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty layer class with no members.
+/// </summary>
+public class LLoginFacebookPC : UILayer{
+
+}

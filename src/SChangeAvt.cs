@@ -1,0 +1,20 @@
+using System;
+using UnityEngine;
+
+public class SChangeAvt : BaseRequest
+{
+    public Texture2D avatar;
+    /// <summary>
+    /// Encodes the texture to JPEG and then Base64; the texture must be readable, and a null avatar
+    /// throws.
+    /// </summary>
+    public override WWWForm GetWWWForm()
+    {
+
+        var form = new WWWForm();
+        byte[] arr = avatar.EncodeToJPG();
+        form.AddField("base64", Convert.ToBase64String(arr));
+        return form;
+    }
+
+}

@@ -1,0 +1,17 @@
+using UnityEngine;
+using s3;
+
+public class SGetGameDataRequest : BaseRequest
+{
+    public int id;
+
+    /// <summary>
+    /// Fetches game data by id.
+    /// </summary>
+    public override WWWForm GetWWWForm()
+    {
+        var form = new WWWForm();
+        form.AddField("id", id);
+        return form;
+    }
+}

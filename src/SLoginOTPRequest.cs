@@ -1,0 +1,21 @@
+using UnityEngine;
+using s3;
+
+
+public class SLoginOTPRequest : BaseRequest
+{
+
+    public string userId;
+    public string code;
+
+    /// <summary>
+    /// The key is lowercase "userid", unlike the member name.
+    /// </summary>
+    public override WWWForm GetWWWForm()
+    {
+        var form = new WWWForm();
+        form.AddField("userid", userId);
+        form.AddField("code", code);
+        return form;
+    }
+}
