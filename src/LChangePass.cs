@@ -1,4 +1,3 @@
-using MiviLix;
 using System;
 using System.Text.RegularExpressions;
 using UnityEngine;

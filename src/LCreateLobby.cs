@@ -1,4 +1,3 @@
-using MiviLix;
 using UnityEngine;
 using UnityEngine.UI;
 

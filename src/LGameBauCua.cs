@@ -980,7 +980,7 @@ public class LGameBauCua : UILayerSmartfox
 
             if (playingPlayer != null)
             {
-                playingPlayer.Bet(chipValues, xdChipItems, betType, gate, transChipMove);
+                playingPlayer.Bet(chipValues, xdChipItems, betType, gate, transChipMove, null, false);
             }
             else
             {

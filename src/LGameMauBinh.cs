@@ -539,7 +539,7 @@ public class LGameMauBinh : UILayerSmartfox
     protected override void OnUserEnterRoomResponse(BaseEvent resData)
     {
         User user = (SFSUser)resData.Params["user"];
-        UserPlayingInfo userInfo = new UserPlayingInfo(user);
+        UserPlayingInfo userInfo = new UserPlayingInfo((SFSUser)user);
         UserPlayer pInfo = new UserPlayer()
         {
             userName = userInfo.userName,
@@ -563,7 +563,7 @@ public class LGameMauBinh : UILayerSmartfox
     protected override void OnUserExitRoomResponse(BaseEvent resData)
     {
         User user = (SFSUser)resData.Params["user"];
-        UserPlayingInfo userInfo = new UserPlayingInfo(user);
+        UserPlayingInfo userInfo = new UserPlayingInfo((SFSUser)user);
         if (user.IsItMe)
         {
             if (!beKicked)
@@ -616,7 +616,7 @@ public class LGameMauBinh : UILayerSmartfox
         }
 
         User user = (SFSUser)resData.Params["user"];
-        UserPlayingInfo userInfo = new UserPlayingInfo(user);
+        UserPlayingInfo userInfo = new UserPlayingInfo((SFSUser)user);
         // Variable updates are merged into a per-user cache. The cache is applied to the seats
         // only in ShowGameOverPopup, so money does not visibly change mid-round.
         if (cacheUpdateInfo.ContainsKey(userInfo.userName))
@@ -1281,7 +1281,7 @@ public class LGameMauBinh : UILayerSmartfox
         {
             chi++;
             uiUser.ShowMauBinhChiResult(chi, false);
-            uiPlayers.ForEach(a => { a.ShowMauBinhChiResult(chi); });
+            uiPlayers.ForEach(a => { a.ShowMauBinhChiResult(chi, true); });
             yield return new WaitForSeconds(3f);
         }
 

@@ -220,9 +220,9 @@ public class LGameSam : UILayerSmartfox
 
         // Each press switches between the two sort modes. Both modes start from a plain
         // ascending-id order.
-        typeSord = typeSord == SortCard.TypeSord.Value ? SortCard.TypeSord.Id : SortCard.TypeSord.Value;
+        typeSord = typeSord == SortCard.TypeSord.Value ? SortCard.TypeSord.Type : SortCard.TypeSord.Value;
         uiUser.cards = uiUser.cards.OrderBy(a => a.id).ToList();
-        if (typeSord == SortCard.TypeSord.Id)
+        if (typeSord == SortCard.TypeSord.Type)
         {
             // Sorting by Id moves every card with id 44 or higher to the front, keeping their
             // ascending order. For example, ids 3, 20, 45, 50 become 45, 50, 3, 20.

@@ -1687,7 +1687,7 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 					});
 					yield return new WaitUntil(() => lPopup != null);
 
-					lPopup.InitFinishFreeSpin(moneyFreeSpin, numFreeSpin, 5);
+					lPopup.InitFinishFreeSpin(moneyFreeSpin, numFreeSpin, 5, null);
 					yield return new WaitForSeconds(5);
 
 					moneyFreeSpin = 0;

@@ -12,7 +12,6 @@ using UnityEngine.UI;
 using Sfs2X.Requests;
 using Sfs2X;
 using System.Linq;
-using Spine;
 using UnityEngine.Rendering;
 
 /// <summary>
@@ -543,33 +542,33 @@ public class LLobby : UILayerSmartfox
         }
         switch (Database.Instance.currentGame)
         {
-            case ESGameCode.SamList:
+            case (int)ESGameCode.SamLoc:
                 {
                     LGameSam Game = (LGameSam)UILayerController.Instance.ShowLayer(UILayerKey.LGameSam);
                     Game.Init(_sfs, roomGame, gameClientData, roomDetail);
                 }
                 break;
-            case ESGameCode.TLMNSolo:
-            case ESGameCode.TLMNDemlang:
+            case (int)ESGameCode.TienLenMienNam:
+            case (int)ESGameCode.TienLen123:
                 {
                     LGameTLMN Game = (LGameTLMN)UILayerController.Instance.ShowLayer(UILayerKey.LGameTLMN);
                     Game.Init(_sfs, roomGame, gameClientData, roomDetail);
                 }
                 break;
-            case ESGameCode.MauBinh:
+            case (int)ESGameCode.Binh:
                 {
                     LGameMauBinh Game = (LGameMauBinh)UILayerController.Instance.ShowLayer(UILayerKey.LGameMauBinh);
                     Game.Init(_sfs, roomGame, gameClientData, roomDetail);
                 }
                 break;
-            case ESGameCode.XocDiaChuong:
+            case (int)ESGameCode.XocDiaChuong:
                 {
 
                     LGameXocDia Game = (LGameXocDia)UILayerController.Instance.ShowLayer(UILayerKey.LGameXocDia);
                     Game.Init(_sfs, roomGame, gameClientData, roomDetail);
                 }
                 break;
-            case ESGameCode.BauCuaCa:
+            case (int)ESGameCode.BauCuaCa:
                 {
 
                     LGameBauCua game = (LGameBauCua)UILayerController.Instance.ShowLayer(UILayerKey.LGameBauCua);
@@ -586,10 +585,10 @@ public class LLobby : UILayerSmartfox
     {
         switch (Database.Instance.currentGame)
         {
-            case ESGameCode.SamList:
-            case ESGameCode.TLMNSolo:
-            case ESGameCode.TLMNDemlang:
-            case ESGameCode.MauBinh:
+            case (int)ESGameCode.SamLoc:
+            case (int)ESGameCode.TienLenMienNam:
+            case (int)ESGameCode.TienLen123:
+            case (int)ESGameCode.Binh:
                 {
                     // Card tables require coins at or above the table minimum. Protected tables go
                     // to the password prompt instead of joining directly.
@@ -613,8 +612,8 @@ public class LLobby : UILayerSmartfox
                     }
                 }
                 break;
-            case ESGameCode.XocDiaChuong:
-            case ESGameCode.BauCuaCa:
+            case (int)ESGameCode.XocDiaChuong:
+            case (int)ESGameCode.BauCuaCa:
                 {
                     // Dice tables check the minimum bet, and roomDetail is copied from the list
                     // row because it is passed to the game layer.

@@ -1,10 +1,8 @@
-using com.ootii.Messages;
 using Facebook.Unity;
 using Sfs2X.Entities;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UniRx;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.UI;
@@ -153,7 +151,7 @@ public class LMainGame : UILayerSmartfox
     public void ButtonMailClickListener()
     {
         UILayerController.Instance.ShowLoading();
-        SendRequest.SendMailPageRequest(1);
+        SendRequest.SendMailPageRequest(1, 30);
     }
 
     public void ButtonPurchaseListener()

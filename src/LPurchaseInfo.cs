@@ -219,7 +219,7 @@ public class LPurchaseInfo : UILayer
                     // isAgentTab.
                     dataAgent = JsonUtility.FromJson<MAgentData>(Common.ConvertJsonDatas(data));
                     if (!isAgentTab)
-                        tabSell.Init(dataAgent);
+                        tabSell.Init(dataAgent, null);
                     else
                         tabAgent.Init(dataAgent);
                     UILayerController.Instance.HideLoading();
@@ -335,7 +335,7 @@ public class LPurchaseInfo : UILayer
                     // After a visit to the Agent tab, Sell opens with dataAgentItem preselected.
                     // The flag then switches back to the Sell view.
                     if (!isAgentTab)
-                        tabSell.Init(dataAgent);
+                        tabSell.Init(dataAgent, null);
                     else
                     {
                         isAgentTab = false;

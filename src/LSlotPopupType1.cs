@@ -1,4 +1,3 @@
-using OCX.iOS;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

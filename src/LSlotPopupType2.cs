@@ -1,4 +1,3 @@
-using MiviLix;
 using System;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,4 +1,3 @@
-using OCX.iOS;
 using System;
 using System.Collections.Generic;
 using System.Linq;

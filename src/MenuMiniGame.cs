@@ -90,7 +90,7 @@ public class MenuMiniGame : MonoBehaviour
             isGetTaiXiuDataSended = false;
             StopAllCoroutines();
         } else {
-            if (Database.Instance.typeLogin != TypeLogin.EMPTY) {
+            if (Database.Instance.typeLogin != Database.LoginType.None) {
                 StartCoroutine(WaitToGetData(0.5f));
             }
         }

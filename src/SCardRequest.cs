@@ -1,5 +1,4 @@
 using UnityEngine;
-using s3;
 using System;
 
 public class SCardRequest : BaseRequest

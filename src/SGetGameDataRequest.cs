@@ -1,5 +1,4 @@
 using UnityEngine;
-using s3;
 
 public class SGetGameDataRequest : BaseRequest
 {

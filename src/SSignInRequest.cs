@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using s3;
 
 public class SSignInRequest : BaseRequest
 {

@@ -1,4 +1,3 @@
-using s3;
 using System;
 using UnityEngine;
 

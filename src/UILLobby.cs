@@ -39,14 +39,14 @@ public class UILLobby : MonoBehaviour
     {
         switch (Database.Instance.currentGame)
         {
-            case ESGameCode.SamList:
-            case ESGameCode.TLMNSolo:
-            case ESGameCode.TLMNDemlang:
-            case ESGameCode.MauBinh:
+            case (int)ESGameCode.SamLoc:
+            case (int)ESGameCode.TienLenMienNam:
+            case (int)ESGameCode.TienLen123:
+            case (int)ESGameCode.Binh:
                 LoadUILobbyGameCard(obj);
                 break;
-            case ESGameCode.XocDiaChuong:
-            case ESGameCode.BauCuaCa:
+            case (int)ESGameCode.XocDiaChuong:
+            case (int)ESGameCode.BauCuaCa:
                 LoadUILobbyGameXocDia(obj);
                 break;
         }

@@ -13,7 +13,7 @@ public class UITabVipButton : MonoBehaviour
 
     public void Init(MVipInfos data)
     {
-        Common.LoadImageFromURL(imgAvt, data.Entities[id].ImageVip, 0.02f);
+        StartCoroutine(Common.LoadImageFromURL(imgAvt, data.Entities[id].ImageVip, 0.02f));
     }
 
     public void ButtonClickListener()

@@ -1,4 +1,3 @@
-using DG.Tweening;
 using Sfs2X.Entities;
 using System.Collections.Generic;
 using System.Linq;
