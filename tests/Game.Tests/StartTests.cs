@@ -7,10 +7,7 @@ namespace Game.Tests
         [Fact]
         public void StartShowsLoginWithItsVersionLine()
         {
-            StartServer();
-            Player.Program.Boot();
-            RunUntil(() => UILayerController.Instance != null && UILayerController.Instance.IsCurrentLayer(UILayerKey.LLogin)
-                && WebServiceController.Instance.apiLinkConfig?.Count > 0, what: "the login layer and CheckAPI");
+            Boot();
 
             string screen = Player.Program.Show();
             Assert.StartsWith("== LLogin", screen);
