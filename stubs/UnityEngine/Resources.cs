@@ -466,7 +466,22 @@ namespace UnityEngine
 
         static Object MakeRef(Type ft, string name, GameObject owner, JsonElement? v, List<Component> path, int depth)
         {
-            if (ft == typeof(GameObject)) return NewChild(owner, name, v);
+            if (ft == typeof(GameObject))
+            {
+                // A GameObject field standing for a prefab gets its classes from the view:
+                // {"itemPrefab": {"$components": ["UILMainGameItem"], ...field values...}}.
+                GameObject child = NewChild(owner, name, v);
+                if (depth < MaxDepth && v.HasValue && v.Value.ValueKind == JsonValueKind.Object
+                    && v.Value.TryGetProperty("$components", out JsonElement extra) && extra.ValueKind == JsonValueKind.Array)
+                {
+                    foreach (JsonElement e in extra.EnumerateArray())
+                    {
+                        Type et = e.ValueKind == JsonValueKind.String ? FindClass(e.GetString(), typeof(Component)) : null;
+                        if (et != null && child.GetComponent(et) == null) BuildComponent(child, et, v, path, depth + 1);
+                    }
+                }
+                return child;
+            }
             if (typeof(Transform).IsAssignableFrom(ft)) return NewChild(owner, name, v).transform;
             if (typeof(Component).IsAssignableFrom(ft))
             {
