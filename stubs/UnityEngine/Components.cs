@@ -111,6 +111,16 @@ namespace UnityEngine
         public AnimationClip[] animationClips { get { return new AnimationClip[0]; } }
     }
 
+    /// <summary>Stand-in only: one timed state of an Animator (see Animator.clips).</summary>
+    [Serializable]
+    public class AnimatorClipStandIn
+    {
+        public string state;
+        public float length;
+        public string next;
+        public string[] events;
+    }
+
     public struct AnimatorStateInfo
     {
         internal string m_Name;
@@ -128,7 +138,7 @@ namespace UnityEngine
     }
 
     /// <summary>Keeps parameters and the last state name asked for (by Play or SetTrigger); states
-    /// take no time, so the state is reached at once.</summary>
+    /// take no time, so the state is reached at once, except the timed states a view gives (clips).</summary>
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> m_Params = new Dictionary<string, object>();
@@ -141,10 +151,39 @@ namespace UnityEngine
 
         public static int StringToHash(string name) { return name.GetHashCode(); }
 
+        /// <summary>Stand-in only, set by a view file ({"clips": [{"state": "spin", "length": 1,
+        /// "next": "idle", "events": ["OnStartSpin", "OnChangeRealIcon:-1"]}]}): a state named here
+        /// lasts length seconds (over speed), then its animation events are sent to the object
+        /// ("Method" or "Method:int") and the animator goes to next.</summary>
+        public AnimatorClipStandIn[] clips { get; set; }
+        int m_Entered;
+
+        void Enter(string name)
+        {
+            m_State = name;
+            int token = ++m_Entered;
+            AnimatorClipStandIn clip = clips == null ? null : Array.Find(clips, c => c != null && c.state == name);
+            if (clip == null) return;
+            float end = Time.time + clip.length / Math.Max(speed, 0.01f);
+            Action tick = null;
+            tick = () =>
+            {
+                if (token != m_Entered || this == null) return;
+                if (Time.time < end) { EngineLoop.NextFrame(tick); return; }
+                foreach (string e in clip.events ?? new string[0])
+                {
+                    string[] parts = e.Split(':');
+                    gameObject.SendMessage(parts[0], parts.Length > 1 ? (object)int.Parse(parts[1]) : null, SendMessageOptions.DontRequireReceiver);
+                }
+                Enter(clip.next ?? "");
+            };
+            EngineLoop.NextFrame(tick);
+        }
+
         public void SetTrigger(string name)
         {
             m_Params[name] = true;
-            m_State = name;
+            Enter(name);
         }
 
         public void ResetTrigger(string name) { m_Params.Remove(name); }
@@ -154,10 +193,10 @@ namespace UnityEngine
         public int GetInteger(string name) { return m_Params.TryGetValue(name, out object v) && v is int i ? i : 0; }
         public void SetFloat(string name, float value) { m_Params[name] = value; }
         public float GetFloat(string name) { return m_Params.TryGetValue(name, out object v) && v is float f ? f : 0f; }
-        public void Play(string stateName) { m_State = stateName; }
-        public void Play(string stateName, int layer) { m_State = stateName; }
-        public void Play(string stateName, int layer, float normalizedTime) { m_State = stateName; }
-        public void CrossFade(string stateName, float normalizedTransitionDuration) { m_State = stateName; }
+        public void Play(string stateName) { Enter(stateName); }
+        public void Play(string stateName, int layer) { Enter(stateName); }
+        public void Play(string stateName, int layer, float normalizedTime) { Enter(stateName); }
+        public void CrossFade(string stateName, float normalizedTransitionDuration) { Enter(stateName); }
         public void Rebind() { m_Params.Clear(); }
         public void Update(float deltaTime) { }
 

@@ -489,6 +489,17 @@ namespace UnityEngine
                 {
                     if (ft.IsInstanceOfType(path[i])) return path[i];
                 }
+                // A component that the view put on this object ("$components") is the one meant;
+                // the field's view values set its properties.
+                Component own = owner.GetComponent(ft);
+                if (own != null)
+                {
+                    if (v.HasValue && v.Value.ValueKind == JsonValueKind.Object)
+                    {
+                        foreach (JsonProperty p in v.Value.EnumerateObject()) SetProperty(own, p.Name, p.Value);
+                    }
+                    return own;
+                }
                 if (depth >= MaxDepth) return null;
                 Type concrete = Concrete(ft);
                 if (concrete == null) return null;
