@@ -1,0 +1,144 @@
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Issue 11: the slots, type 1 (20 lines) and type 2 (25 lines), from their home tiles.</summary>
+    public class SlotJobsTests : GameWorld
+    {
+        /// <summary>Signs in and opens the slot of that game id from its tile; waits for userDidEnter.</summary>
+        static T OpenSlot<T>(int gameId) where T : UILayer
+        {
+            Boot();
+            SignIn("demo");
+            var field = typeof(LMainGame).GetField("uiGameItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            System.Collections.Generic.List<UILMainGameItem> items = null;
+            RunUntil(() => (items = (System.Collections.Generic.List<UILMainGameItem>)field.GetValue(UILayerController.Instance.GetLayer<LMainGame>())) != null
+                && items.Exists(i => i.mGameInfo.Id == gameId), what: "the tiles");
+            int index = items.FindIndex(i => i.mGameInfo.Id == gameId);
+            Do("click LMainGame.uiGameItems." + index + ".ButtonChooseClickListener");
+            RunUntil(() => UILayerController.Instance.GetLayer<T>() != null && !UILayerController.Instance.IsLoading, what: "the slot layer");
+            T layer = UILayerController.Instance.GetLayer<T>();
+            // userDidEnter shows the room's bets (FirstShowData) and enables the spin button.
+            RunUntil(() => Player.Program.Show().Contains("txtLinePicked") && ((XOButton)Field(layer, "btSpin")).XOInteractable, what: "userDidEnter");
+            return layer;
+        }
+
+        static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
+        }
+
+        static double ServerCoin()
+        {
+            var settings = StartServer();
+            using var http = new HttpClient();
+            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", WebServiceController.Instance.token);
+            string body = http.GetStringAsync("http://127.0.0.1:" + settings.http_port + "/api/GetUserMobile").Result;
+            return JsonDocument.Parse(body).RootElement.GetProperty("data").GetProperty("coin").GetDouble();
+        }
+
+        [Fact]
+        public void Type1OpensFromItsTileSpinsAndSettlesOnTheServer()
+        {
+            var slot = OpenSlot<LGameSlot20LineType1>(20);
+            Assert.Equal(new[] { 100, 1000, 10000 }, slot.slotData.bets);
+            double before = ServerCoin();
+
+            Do("click LGameSlot20LineType1.ButtonSpinClickListener");
+            Assert.Equal(before - 2000, slot.slotData.myMoney);
+            RunUntil(() => slot.slotData.gameState == "waiting" && ((XOButton)Field(slot, "btSpin")).XOInteractable
+                || UILayerController.Instance.GetLayer<LSlotPopupType1>() != null, what: "the reels to stop");
+
+            var result = (ESSlotType1Result)Field(slot, "lastResult");
+            Assert.Equal(15, result.slots.Count);
+            // The reels stop on the server's symbols (1-based ids, 0-based icons), cell = row * 5 + reel.
+            Assert.Equal(result.slots[7] - 1, slot.slotMachine.GetItemByIndex(7).iconIndex);
+            Assert.Equal(before - 2000 + result.winCoins + result.jackpot, ServerCoin());
+        }
+
+        [Fact]
+        public void SpinIsRefusedWithoutLinesOrMoney()
+        {
+            var slot = OpenSlot<LGameSlot20LineType1>(20);
+            double before = ServerCoin();
+
+            Do("click LGameSlot20LineType1.ButtonLineClickListener");
+            RunUntil(() => UILayerController.Instance.GetLayer<LSlotSelectLineType1>() != null, what: "the line layer");
+            Do("click LSlotSelectLineType1.ButtonHuyBoClickListener");
+            Do("click LGameSlot20LineType1.ButtonSpinClickListener");
+            Assert.Contains("XIN VUI LÒNG CHỌN DÒNG CƯỢC", Player.Program.Show());
+
+            Do("click LSlotSelectLineType1.ButtonTatCaClickListener");
+            slot.slotData.myMoney = 1999;
+            Do("click LGameSlot20LineType1.ButtonSpinClickListener");
+            Assert.Contains("== LPopup", Player.Program.Show());
+            EngineLoop.Run(1);
+            Assert.Equal(before, ServerCoin());
+        }
+
+        [Fact]
+        public void LinesAreChosenOddEvenAllNoneOrOneByOne()
+        {
+            var slot = OpenSlot<LGameSlot20LineType1>(20);
+            Do("click LGameSlot20LineType1.ButtonLineClickListener");
+            RunUntil(() => UILayerController.Instance.GetLayer<LSlotSelectLineType1>() != null, what: "the line layer");
+            var select = UILayerController.Instance.GetLayer<LSlotSelectLineType1>();
+
+            Do("click LSlotSelectLineType1.ButtonLeClickListener");
+            Assert.Equal(Enumerable.Range(0, 10).Select(i => 2 * i + 1), slot.slotData.lines);
+            Assert.False(select.btTabs[0].XOInteractable);
+            Do("click LSlotSelectLineType1.ButtonChanClickListener");
+            Assert.Equal(Enumerable.Range(1, 10).Select(i => 2 * i), slot.slotData.lines);
+            Do("click LSlotSelectLineType1.ButtonSelectedItem LSlotSelectLineType1.itemLines.0");
+            Assert.Equal(11, slot.slotData.lines.Count);
+            Assert.True(select.btTabs.All(t => t.XOInteractable));
+            Do("click LSlotSelectLineType1.ButtonTatCaClickListener");
+            Assert.Equal(20, slot.slotData.GetNumberLineSelected());
+            Assert.Equal(2000, slot.slotData.GetTotalBet());
+            Do("click LSlotSelectLineType1.ButtonHuyBoClickListener");
+            Assert.Equal(0, slot.slotData.GetTotalBet());
+            Assert.Contains("txtLinePicked: 0", Player.Program.Show());
+        }
+
+        [Fact]
+        public void BetLevelSuperSpeedAndSound()
+        {
+            var slot = OpenSlot<LGameSlot20LineType1>(20);
+            Do("click LGameSlot20LineType1.ButtonBetNextClickListener");
+            Do("click LGameSlot20LineType1.ButtonBetNextClickListener");
+            Assert.Equal(10000, slot.slotData.GetCurrentBet());
+            Assert.False(slot.btBetNext.XOInteractable);
+            Assert.Equal(200000, slot.slotData.GetTotalBet());
+            Do("click LGameSlot20LineType1.ButtonBetBackClickListener");
+            Assert.Equal(1000, slot.slotData.GetCurrentBet());
+
+            bool speed = slot.slotConfig.isSieuToc;
+            Do("click LGameSlot20LineType1.ButtonSieuTocClickListener");
+            Assert.Equal(!speed, Database.Instance.dLocal.GetSlotConfig(20).isSieuToc);
+
+            bool off = Database.Instance.dLocal.dLocalModel.isOffSound;
+            Do("click LGameSlot20LineType1.ButtonSoundClickListener");
+            Assert.Equal(!off, Database.Instance.dLocal.dLocalModel.isOffSound);
+            Assert.Equal(off, slot.audioBackground.enabled);
+        }
+
+        [Fact]
+        public void Type2DemoPlaysTheShippedConfigWithNoServer()
+        {
+            var slot = OpenSlot<LGameSlot25LineType2>(23);
+            double before = ServerCoin();
+
+            Do("click LGameSlot25LineType2.ButtonPlayDemoClickListener");
+            Assert.Contains("txtDemoPlay: CHƠI THẬT", Player.Program.Show());
+            Assert.Equal(1000000, slot.slotData.myMoney);
+            Do("click LGameSlot25LineType2.ButtonSpinClickListener");
+            Assert.Equal(1000000 - 2500, slot.slotData.myMoney);
+            RunUntil(() => Field(slot, "lastResult") != null, what: "the demo spin");
+            Assert.Equal(before, ServerCoin());
+        }
+    }
+}
