@@ -2,7 +2,8 @@
 // (taixiu_bet_seconds), refund (taixiu_refund_seconds: the larger side's excess is handed back in
 // proportion to each bet on it), then result (taixiu_result_seconds: three dice, total above 10 is
 // Tai; a winning bet is paid twice its stake left after the refund). A few house bets each second
-// fill both sides. Answers the Tai Xiu web API calls.
+// fill both sides. Twenty past rounds (random dice, no bets) are there from the start. Answers the
+// Tai Xiu web API calls.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -83,7 +84,20 @@ namespace Server
         public void Start()
         {
             lock (st.Sync)
+            {
+                // The rounds played before this start, with their own dice and no bets: the client
+                // shows a row of past results as soon as it opens.
+                long ms = Util.NowMs();
+                int length = (st.Settings.taixiu_bet_seconds + st.Settings.taixiu_refund_seconds + st.Settings.taixiu_result_seconds) * 1000;
+                for (int i = 0; i < 20; i++)
+                {
+                    var old = new Round { Id = 100001 + i, Start = ms - (20 - i) * length, Phase = 2 };
+                    old.Finish = old.Start + length;
+                    old.Dice = new[] { 1 + Util.Rand.Next(6), 1 + Util.Rand.Next(6), 1 + Util.Rand.Next(6) };
+                    done.Insert(0, old);
+                }
                 NewRound(DateTime.UtcNow);
+            }
             timer = new Timer(_ => { lock (st.Sync) Tick(DateTime.UtcNow); }, null, 1000, 1000);
         }
 

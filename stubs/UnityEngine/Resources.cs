@@ -468,6 +468,8 @@ namespace UnityEngine
         {
             if (ft == typeof(GameObject))
             {
+                // {"gChatGroup": "$owner"}: the field names the object that carries the component.
+                if (v.HasValue && v.Value.ValueKind == JsonValueKind.String && v.Value.GetString() == "$owner") return owner;
                 // A GameObject field standing for a prefab gets its classes from the view:
                 // {"itemPrefab": {"$components": ["UILMainGameItem"], ...field values...}}.
                 GameObject child = NewChild(owner, name, v);
