@@ -62,8 +62,10 @@ public class SpriteController : MonoBehaviour
     public void GetSpriteCardById(int id, ref Text txtValue, ref Text txtTypeRight, ref Text txtTypeUnder, ref Text txtType, ref Image imgIcon, ref Image imgBg)
     {
         int index = Mathf.Clamp(id - 1, 0, 51);
-        string value = CARD_VALUES[index / 4];
-        string type = CARD_TYPES[index % 4];
+        // Id ngoài 1..52 (53 ở Cao Thấp) là mặt sau: không có chữ.
+        bool back = id < 1 || id > 52;
+        string value = back ? string.Empty : CARD_VALUES[index / 4];
+        string type = back ? string.Empty : CARD_TYPES[index % 4];
         Color color = index % 4 >= 2 ? Color.red : Color.black;
 
         txtValue.text = value;

@@ -1,9 +1,10 @@
 // Stand-in for the game's servers: the web mini games and the jackpot lists. Mini Poker (5 cards,
 // poker hand pays a multiple, royal flush takes the pool), Cao Thap (hi-lo: guess the next card,
 // take the pot; three aces take the pool), Dao Mo (5 digs a level, each cell an item with a
-// multiple), Lucky Spin (12 sectors), Da Quy (3x3 gems, 5 lines). Every play settles the balance
+// multiple), Lucky Spin (12 sectors), Da Quy (3x3 gems, 8 lines). Every play settles the balance
 // and writes the game and mini-game histories; ranks are the day's total winnings. Cards are
-// numbered 1..52 as (rank - 2) * 4 + suit + 1, rank 2..14 (ace 14), suit 0..3.
+// numbered 1..52 as (rank - 2) * 4 + suit + 1, rank 2..14 (ace 14), suit 0..3 (Cao Thap's value_a);
+// Mini Poker's item sends them as the table games' ids 0..51 (rank 3 first, 2 last).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -116,6 +117,9 @@ namespace Server
 
         static int Suit(int card) => (card - 1) % 4;
 
+        /// <summary>The table games' card id 0..51 that Mini Poker sends: rank order 3..A, 2 (2 is 48..51).</summary>
+        static int TableId(int card) => (Rank(card) + 10) % 13 * 4 + Suit(card);
+
         static List<int> Deal(int n) => Enumerable.Range(1, 52).OrderBy(_ => Util.Rand.Next()).Take(n).ToList();
 
         static readonly string[] HandNames = { "Trượt", "Đôi J+", "Thú", "Sám cô", "Sảnh", "Thùng", "Cù lũ", "Tứ quý", "Thùng phá sảnh", "Nổ hũ" };
@@ -161,7 +165,7 @@ namespace Server
                 soTienCuoc = bet,
                 userMoney = a.Coin.ToString(),
                 jackpot = st.Jackpot(TypeMiniPoker, bet).ToString(),
-                item = string.Join(",", cards),
+                item = string.Join(",", cards.Select(TableId)),
                 moneyAdd = add,
                 money_jackpot = st.Jackpot(TypeMiniPoker, bet).ToString(),
             });
@@ -316,7 +320,8 @@ namespace Server
             return DaoMoAnswer(a, g, g.Bet, item, DigNames[item - 1] + (add > 0 ? " +" + add.ToString("N0") : ""), add, over, jackpot, add >= 4L * g.Bet);
         }
 
-        // Tenths of the stake paid by each of the 12 sectors; the last one takes the pool.
+        // Tenths of the stake paid by each of the 12 sectors; the last one takes the pool. The answer's
+        // resultIndex is the sector 1..12 (0: no spin, the message says why).
         static readonly int[] SpinPays = { 0, 5, 10, 0, 20, 0, 5, 30, 0, 10, 0, -1 };
 
         object LuckySpin(Req r)
@@ -324,18 +329,18 @@ namespace Server
             var a = r.User;
             int bet = r.Int("roomBet");
             if (!ValidBet(bet) || a.Coin < bet)
-                return WebApi.Err(1, "Bạn không đủ tiền để chơi!");
+                return WebApi.Ok(new { resultIndex = 0, msg = "Bạn không đủ tiền để chơi!" });
             int idx = Util.Rand.Next(100000) == 0 ? 11 : Util.Rand.Next(11);
             st.FeedJackpot(TypeLuckySpin, bet, bet);
             long add = SpinPays[idx] < 0 ? st.WinJackpot(a, TypeLuckySpin, bet, "Vòng Quay May Mắn") : (long)bet * SpinPays[idx] / 10;
             string round = Util.Digits(9);
-            string des = add > 0 ? "Thắng " + add.ToString("N0") : "Chúc may mắn lần sau";
+            string des = add > 0 ? "Thắng" : "Chúc may mắn lần sau";
             st.GameMoney(a, "Vòng Quay", round, add - bet);
-            st.MiniHistory(a, TypeLuckySpin, round, des, bet, add - bet);
+            st.MiniHistory(a, TypeLuckySpin, round, add > 0 ? "Thắng " + add.ToString("N0") : des, bet, add - bet);
             return WebApi.Ok(new
             {
                 numberSpin = 0,
-                resultIndex = idx,
+                resultIndex = idx + 1,
                 msg = des,
                 resultDes = des,
                 timeSpin = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss", CultureInfo.InvariantCulture),
@@ -346,23 +351,30 @@ namespace Server
             });
         }
 
-        static readonly int[][] GemLines = { new[] { 0, 1, 2 }, new[] { 3, 4, 5 }, new[] { 6, 7, 8 }, new[] { 0, 4, 8 }, new[] { 2, 4, 6 } };
-        // Multiple paid by three equal gems on a line, by gem 1..6; nine gems 6 take the pool.
-        static readonly int[] GemPays = { 0, 3, 5, 10, 20, 50, 100 };
+        // The 3x3 cells row by row; lines 1..8: the rows, the columns, the two diagonals.
+        static readonly int[][] GemLines =
+        {
+            new[] { 0, 1, 2 }, new[] { 3, 4, 5 }, new[] { 6, 7, 8 }, new[] { 0, 3, 6 },
+            new[] { 1, 4, 7 }, new[] { 2, 5, 8 }, new[] { 0, 4, 8 }, new[] { 2, 4, 6 },
+        };
+        // Multiple paid by three equal gems on a line, by gem 0..5; nine gems 5 take the pool.
+        static readonly int[] GemPays = { 3, 5, 10, 20, 50, 100 };
 
-        /// <summary>line: the chosen lines "1,3,5", or a number n for lines 1..n; the stake is roomBet per line.</summary>
+        /// <summary>line: the chosen lines "1-3-5"; the stake is roomBet per line. The answer's
+        /// diamond_mobile lists the nine gems column by column (the client lays them out transposed)
+        /// and line the winning lines, both dash-separated; no gems when refused.</summary>
         object DaQuy(Req r)
         {
             var a = r.User;
             int bet = r.Int("roomBet");
-            string lineField = r.Get("line").Trim();
-            var lines = lineField.Contains(',')
-                ? lineField.Split(',').Select(x => int.TryParse(x, out int v) ? v : 0).Where(v => v >= 1 && v <= 5).Distinct().ToList()
-                : Enumerable.Range(1, Math.Clamp(int.TryParse(lineField, out int n) ? n : 5, 1, 5)).ToList();
+            var lines = r.Get("line").Split('-', ',').Select(x => int.TryParse(x, out int v) ? v : 0)
+                .Where(v => v >= 1 && v <= GemLines.Length).Distinct().ToList();
             long stake = (long)bet * lines.Count;
-            if (!ValidBet(bet) || lines.Count == 0 || a.Coin < stake)
-                return WebApi.Err(1, "Bạn không đủ tiền để chơi!");
-            var gems = Enumerable.Range(0, 9).Select(_ => 1 + Util.Rand.Next(6)).ToArray();
+            if (!ValidBet(bet) || lines.Count == 0)
+                return WebApi.Ok(new { result = 0, msg = "Mức cược không hợp lệ!", diamond_mobile = "" });
+            if (a.Coin < stake)
+                return WebApi.Ok(new { result = 0, msg = "Bạn không đủ tiền để chơi!", diamond_mobile = "" });
+            var gems = Enumerable.Range(0, 9).Select(_ => Util.Rand.Next(GemPays.Length)).ToArray();
             st.FeedJackpot(TypeDaQuy, bet, stake);
             long add = 0;
             bool jackpot = false;
@@ -375,7 +387,7 @@ namespace Server
                 won.Add(l);
                 add += (long)bet * GemPays[gems[cells[0]]];
             }
-            if (gems.All(x => x == 6))
+            if (gems.All(x => x == GemPays.Length - 1))
             {
                 add += st.WinJackpot(a, TypeDaQuy, bet, "Đá Quý");
                 jackpot = true;
@@ -386,15 +398,15 @@ namespace Server
             return WebApi.Ok(new
             {
                 result = won.Count,
-                msg = add > 0 ? "Thắng " + add.ToString("N0") : "Chúc may mắn lần sau",
+                msg = add > 0 ? "Thắng" : "Chúc may mắn lần sau",
                 soTienCuoc = stake,
                 userMoney = a.Coin.ToString(),
-                line = string.Join(",", won),
+                line = string.Join("-", won),
                 moneyAdd = (double)add,
                 money_jackpot = st.Jackpot(TypeDaQuy, bet).ToString(),
                 is_jackpot = jackpot,
                 is_bigwin = add >= 20 * stake,
-                diamond_mobile = string.Join(",", gems),
+                diamond_mobile = string.Join("-", Enumerable.Range(0, 9).Select(i => gems[i % 3 * 3 + i / 3])),
             });
         }
     }

@@ -141,10 +141,27 @@ namespace UnityEngine
 
         public static int StringToHash(string name) { return name.GetHashCode(); }
 
+        /// <summary>Stand-in extra, set from a view file: "trigger:Method,...", the animation event of
+        /// the clip that trigger starts. It fires at once, on the nearest object (this one or a parent,
+        /// since a built prefab puts the Animator on a child) with a behaviour that has the method.</summary>
+        public string triggerEvents { get; set; }
+
         public void SetTrigger(string name)
         {
             m_Params[name] = true;
             m_State = name;
+            if (string.IsNullOrEmpty(triggerEvents) || !gameObject.activeInHierarchy) return;
+            foreach (string pair in triggerEvents.Split(','))
+            {
+                string[] kv = pair.Split(':');
+                if (kv.Length != 2 || kv[0].Trim() != name) continue;
+                for (Transform t = transform; t != null; t = t.parent)
+                {
+                    bool received = false;
+                    foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>()) received |= Lifecycle.Send(mb, kv[1].Trim());
+                    if (received) break;
+                }
+            }
         }
 
         public void ResetTrigger(string name) { m_Params.Remove(name); }
