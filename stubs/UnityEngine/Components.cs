@@ -153,8 +153,9 @@ namespace UnityEngine
 
         /// <summary>Stand-in only, set by a view file ({"clips": [{"state": "spin", "length": 1,
         /// "next": "idle", "events": ["OnStartSpin", "OnChangeRealIcon:-1"]}]}): a state named here
-        /// lasts length seconds (over speed), then its animation events are sent to the object
-        /// ("Method" or "Method:int") and the animator goes to next.</summary>
+        /// lasts length seconds (over speed), then its animation events ("Method" or "Method:int") go
+        /// to the nearest object (this one or a parent, since a built prefab puts the Animator on a
+        /// child) with a behaviour that has the method, and the animator goes to next.</summary>
         public AnimatorClipStandIn[] clips { get; set; }
         int m_Entered;
 
@@ -173,7 +174,13 @@ namespace UnityEngine
                 foreach (string e in clip.events ?? new string[0])
                 {
                     string[] parts = e.Split(':');
-                    gameObject.SendMessage(parts[0], parts.Length > 1 ? (object)int.Parse(parts[1]) : null, SendMessageOptions.DontRequireReceiver);
+                    object[] args = parts.Length > 1 ? new object[] { int.Parse(parts[1]) } : null;
+                    for (Transform t = transform; t != null; t = t.parent)
+                    {
+                        bool received = false;
+                        foreach (MonoBehaviour mb in t.GetComponents<MonoBehaviour>()) received |= Lifecycle.Send(mb, parts[0], args);
+                        if (received) break;
+                    }
                 }
                 Enter(clip.next ?? "");
             };
