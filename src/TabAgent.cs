@@ -11,7 +11,7 @@ public class TabAgent : MonoBehaviour
 
     public void Init(MAgentData mData)
     {
-        scroll.Load<MAgentItem>(mData.datas);
+        scroll.Load<MAgentItem>(mData.datas, true);
         gameObject.SetActive(true);
     }
 

@@ -253,13 +253,13 @@ namespace UnityEngine
         public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 
         /// <summary>Calls the method on every behaviour of this object that has it (the overload
-        /// whose parameter takes the value, else a parameterless one).</summary>
+        /// whose parameter takes the value, else a parameterless one), active or not, as the engine does.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
             bool received = false;
             foreach (Component c in m_Components.ToArray())
             {
-                if (c is MonoBehaviour mb && !mb.m_Destroyed && activeInHierarchy)
+                if (c is MonoBehaviour mb && !mb.m_Destroyed)
                 {
                     received |= Lifecycle.Send(mb, methodName, new[] { value });
                 }
