@@ -2,11 +2,10 @@
 // its serial is 10-15 digits and its pin 12-15 digits, each card once; the face value is picked by
 // the pin's last digit), single-use gift codes, bank deposit and withdrawal, card cash-out, agents,
 // GO transfers to agents and players, partner wallets with an exchange rate, and in-app purchase
-// (credited only when the receipt payload says it was paid).
+// (credited only when the receipt payload says it was paid: "paid:<productId>:<orderId>").
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.Json;
 
 namespace Server
 {
@@ -103,7 +102,9 @@ namespace Server
             { "MobileCardOriginalAmount", original.ToString() },
         };
 
-        static List<object> BankList() => Banks.Select(b => (object)new { Text = b.Name, Value = b.Id.ToString(), Selected = false }).ToList();
+        /// <summary>The banks after a first "choose" entry with no value, shown until the player picks one.</summary>
+        static List<object> BankList() => new[] { (object)new { Text = "Chọn ngân hàng", Value = "", Selected = true } }
+            .Concat(Banks.Select(b => (object)new { Text = b.Name, Value = b.Id.ToString(), Selected = false })).ToList();
 
         object GetBankReceiver(Req r)
         {
@@ -141,8 +142,12 @@ namespace Server
                 return Fail("Số tiền rút tối thiểu là 50.000!");
             if (amount > a.Coin)
                 return Fail("Số dư không đủ!");
+            // The bank form has no OTP button: a wrong OTP sends a new one by SMS (printed).
             if (!st.CheckOtp(a, r.Get("StrOTP"), "2"))
-                return Fail("Mã OTP không đúng!");
+            {
+                st.IssueOtp(a, "2");
+                return Fail("Mã OTP không đúng! Mã OTP mới đã được gửi tới số điện thoại của bạn.");
+            }
             a.Coin -= amount;
             a.History("HistoryReward").Insert(0, RewardRow("Rút về " + r.Get("TransactionWithdrawalAccountNumber"), "", "", amount));
             return AccountApi.With(WebApi.Ok("", "Yêu cầu rút tiền thành công."), "userMoney", a.Coin);
@@ -287,24 +292,15 @@ namespace Server
                 "Chuyển quỹ thành công: " + amount.ToString("N0") + " " + State.WalletTypes[from].Name + " → " + got.ToString("N0") + " " + State.WalletTypes[to].Name + ".");
         }
 
-        /// <summary>receiptData is the store receipt's Payload: JSON {"productId","orderId","paid":true}.</summary>
+        /// <summary>receiptData is the store receipt's Payload as the client forwards it:
+        /// "paid:&lt;productId&gt;:&lt;orderId&gt;" for a paid purchase; anything else is unpaid.</summary>
         object AppPurchase(Req r)
         {
             var a = r.User;
-            string productId = null, orderId = null;
-            bool paid = false;
-            try
-            {
-                using var doc = JsonDocument.Parse(r.Get("receiptData"));
-                var root = doc.RootElement;
-                if (root.TryGetProperty("productId", out var p)) productId = p.GetString();
-                if (root.TryGetProperty("orderId", out var o)) orderId = o.GetString();
-                if (root.TryGetProperty("paid", out var pd)) paid = pd.ValueKind == JsonValueKind.True;
-            }
-            catch (Exception)
-            {
-            }
-            if (!paid || productId == null || !Packages.TryGetValue(productId, out long value))
+            string[] parts = r.Get("receiptData").Split(':');
+            bool paid = parts.Length == 3 && parts[0] == "paid";
+            string productId = paid ? parts[1] : null, orderId = paid ? parts[2] : null;
+            if (!paid || !Packages.TryGetValue(productId, out long value))
                 return WebApi.Err(1, "Giao dịch chưa được thanh toán!");
             if (string.IsNullOrEmpty(orderId) || !usedOrders.Add(orderId))
                 return WebApi.Err(1, "Giao dịch đã được xử lý!");
