@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>The money jobs D1-D10 through the typed commands, checked on the screen and on the server.</summary>
+    public class MoneyJobsTests : GameWorld
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        static JsonElement Api(string path, string token, params (string Key, string Value)[] form)
+        {
+            var request = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:" + StartServer().http_port + "/api/" + path);
+            var fields = new List<KeyValuePair<string, string>>();
+            foreach (var (key, value) in form) fields.Add(new KeyValuePair<string, string>(key, value));
+            request.Content = new FormUrlEncodedContent(fields);
+            if (token != null) request.Headers.TryAddWithoutValidation("Authorization", token);
+            return JsonDocument.Parse(http.Send(request).Content.ReadAsStringAsync().Result).RootElement;
+        }
+
+        static string Token(string user)
+        {
+            return user == "demo" ? WebServiceController.Instance.token
+                : Api("SignIn", null, ("UserName", user), ("Password", "123456")).GetProperty("data").GetString();
+        }
+
+        static long Coin(string user)
+        {
+            return (long)Api("GetUserMobile", Token(user)).GetProperty("data").GetProperty("coin").GetDouble();
+        }
+
+        static string Otp(string user, string type)
+        {
+            return Api("_otp?user=" + user, null).GetProperty("data").GetProperty(type).GetString();
+        }
+
+        static string Screen()
+        {
+            return Player.Program.Show();
+        }
+
+        static void See(string text)
+        {
+            RunUntil(() => Screen().Contains(text), what: "\"" + text + "\" on the screen");
+        }
+
+        static LPurchaseInfo Store()
+        {
+            return UILayerController.Instance.GetLayer<LPurchaseInfo>();
+        }
+
+        static void Top(UILayerKey key)
+        {
+            RunUntil(() => UILayerController.Instance.IsCurrentLayer(key) && !UILayerController.Instance.IsLoading, what: key + " on top");
+        }
+
+        /// <summary>The screen's balance is the server's.</summary>
+        static void SameBalance()
+        {
+            Assert.Equal(Coin("demo"), (long)Database.Instance.UserInfo().coin);
+        }
+
+        static void Start(string open, Func<bool> ready)
+        {
+            Boot();
+            SignIn("demo");
+            Do("click LMainGame." + open);
+            RunUntil(() => ready() && !UILayerController.Instance.IsLoading, what: "the money screen");
+        }
+
+        /// <summary>OK on the OTP question, then OK on the "sent" answer.</summary>
+        static void AskOtp(string click)
+        {
+            Do("click " + click);
+            Top(UILayerKey.LPopup);
+            Do("click LPopup.ButtonOkClickListener");
+            See("Mã OTP đã được gửi");
+            Do("click LPopup.ButtonOkClickListener");
+        }
+
+        [Fact]
+        public void D1_PhoneCardTopUpCreditsTheFaceValue()
+        {
+            Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
+            long before = Coin("demo");
+            Do("select LPurchaseInfo.tabPurchase.dMenuTypeCard 1");
+            Do("type LPurchaseInfo.tabPurchase.inputSeri 10000000001");
+            Do("type LPurchaseInfo.tabPurchase.inputCode 100000000003");
+            Do("click LPurchaseInfo.tabPurchase.ButtonNapCardListener");
+
+            See("Nạp thẻ VMS mệnh giá 100,000 thành công.");
+            Assert.Equal(before + 100000, Coin("demo"));
+            SameBalance();
+            Assert.Equal("", Store().tabPurchase.inputCode.text);
+        }
+
+        [Fact]
+        public void D2_GiftCodeCreditsOnce()
+        {
+            Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
+            Do("click LPurchaseInfo.tabPurchase.ButtonSelectListener 5");
+            long before = Coin("demo");
+            Do("type LPurchaseInfo.tabPurchase.inputGiftCode GIFT10K");
+            Do("click LPurchaseInfo.tabPurchase.ButtonNapGiftCodeListener");
+            See("bạn nhận được 10,000 GO");
+            Assert.Equal(before + 10000, Coin("demo"));
+            SameBalance();
+
+            Do("click LPopup.ButtonOkClickListener");
+            Do("type LPurchaseInfo.tabPurchase.inputGiftCode GIFT10K");
+            Do("click LPurchaseInfo.tabPurchase.ButtonNapGiftCodeListener");
+            See("txtNotify: GiftCode không hợp lệ hoặc đã được sử dụng!");
+            Assert.Equal(before + 10000, Coin("demo"));
+        }
+
+        [Fact]
+        public void D3_BankDepositShowsAndCopiesTheReceiverPerBank()
+        {
+            Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
+            Do("click LPurchaseInfo.tabPurchase.ButtonSelectListener 1");
+            RunUntil(() => Store().tabPurchase.gPurchaseBank.activeSelf && !UILayerController.Instance.IsLoading);
+            Do("select LPurchaseInfo.tabPurchase.dMenuBank 3");
+            Do("click LPurchaseInfo.tabPurchase.OnBankDropDownChange");
+            See("txtBankHelp: Chuyển khoản tới số tài khoản 001100000003 với nội dung: NAP demo");
+
+            Do("click LPurchaseInfo.tabPurchase.ButtonCopyBankListener LPurchaseInfo.tabPurchase.txtBankSeri");
+            Assert.Equal("001100000003", GUIUtility.systemCopyBuffer);
+            Do("click LPurchaseInfo.tabPurchase.ButtonSummitBankListener");
+            See("Yêu cầu nạp tiền qua ngân hàng đã được ghi nhận.");
+            var history = Api("HistoryPurchase", Token("demo")).GetProperty("data").GetProperty("Entities")[0];
+            Assert.Equal("Chuyển khoản BIDV (chờ duyệt)", history.GetProperty("MobileCardPartnerName").GetString());
+        }
+
+        [Fact]
+        public void D4_CardCashOutWithOtpShowsAndCopiesTheCard()
+        {
+            Start("ButtonRewardClickListener", () => Store()?.tabReward.gCard.activeSelf == true);
+            long before = Coin("demo");
+            Do("select LPurchaseInfo.tabReward.dMenuMobi 1");
+            Do("click LPurchaseInfo.tabReward.ButtonRewardMobiClickListener");
+            Top(UILayerKey.LPopUpDoiThuong);
+            AskOtp("LPopUpDoiThuong.BtOTPClickListener");
+            Do("type LPopUpDoiThuong.inputOTP " + Otp("demo", "2"));
+            Do("click LPopUpDoiThuong.BtRewardClickListener");
+
+            See("Bạn đã đổi thành công MobiPhone 20,000");
+            Assert.Equal(before - 24000, Coin("demo"));
+            SameBalance();
+            string reward = Api("HistoryReward", Token("demo")).GetProperty("data").GetProperty("Entities")[0].GetProperty("UserProductPriceProductPinCode").GetString();
+            Do("click LPopup.ButtonOkClickListener");
+            Assert.Equal("*100*" + reward + "#", GUIUtility.systemCopyBuffer);
+        }
+
+        [Fact]
+        public void D5_BankCashOutAfterConfirmAndOtp()
+        {
+            Start("ButtonRewardClickListener", () => Store()?.tabReward.gCard.activeSelf == true);
+            Do("click LPurchaseInfo.tabReward.ButtonSelectListener 1");
+            RunUntil(() => Store().tabReward.gBank.activeSelf && !UILayerController.Instance.IsLoading);
+            long before = Coin("demo");
+            Do("select LPurchaseInfo.tabReward.dMenuBank 2");
+            Do("type LPurchaseInfo.tabReward.inputCardNumber 0123456789");
+            Do("type LPurchaseInfo.tabReward.inputCardName NGUYEN VAN A");
+            Do("type LPurchaseInfo.tabReward.inputMoney 100000");
+            Do("type LPurchaseInfo.tabReward.inputOTP 000000");
+            Do("click LPurchaseInfo.tabReward.ButtonSendWithdrawalProcess");
+            See("Bạn có chắc chắn muốn rút");
+            Do("click LPopup.ButtonOkClickListener");
+            See("Mã OTP không đúng! Mã OTP mới đã được gửi");
+            Assert.Equal(before, Coin("demo"));
+
+            Do("click LPopup.ButtonOkClickListener");
+            Do("type LPurchaseInfo.tabReward.inputOTP " + Otp("demo", "2"));
+            Do("click LPurchaseInfo.tabReward.ButtonSendWithdrawalProcess");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => Store().tabReward.inputMoney.text == "0" && !UILayerController.Instance.IsLoading, what: "the form reset");
+            Assert.Equal(before - 100000, Coin("demo"));
+            SameBalance();
+        }
+
+        [Fact]
+        public void D6_TransferToAnAgentMovesTheAmount()
+        {
+            Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
+            Do("click LPurchaseInfo.ButtonChangeTabClickListener 2");
+            RunUntil(() => Store().tabSell.gameObject.activeSelf && !UILayerController.Instance.IsLoading);
+            long mine = Coin("demo"), agent = Coin("daily1");
+            Do("type LPurchaseInfo.tabSell.inputNameAgent daily1");
+            Do("click LPurchaseInfo.tabSell.EndInput");
+            See("levelAgent: Đ.L cấp 1");
+            Do("type LPurchaseInfo.tabSell.inputMoney 50000");
+            Do("type LPurchaseInfo.tabSell.inputContent mua the");
+            AskOtp("LPurchaseInfo.tabSell.ButtonGetOTPClickListener");
+            Do("type LPurchaseInfo.tabSell.inputOTP " + Otp("demo", "6"));
+            Do("click LPurchaseInfo.tabSell.ButtonChuyenClickListener");
+
+            See("Chuyển 50,000 GO cho Đại lý Một thành công.");
+            Assert.Equal(mine - 50000, Coin("demo"));
+            Assert.Equal(agent + 50000, Coin("daily1"));
+            SameBalance();
+        }
+
+        [Fact]
+        public void D7_AgentListRowsOpenTheLinkAndPickForTransfer()
+        {
+            Start("ButtonAgentClickListner", () => Store()?.tabAgent.gameObject.activeSelf == true);
+            See("txtName: daily1");
+            See("txtPhone: 0901111111");
+
+            Do("click LPurchaseInfo.tabAgent.scroll.content.0.UIItemDaiLySmall.ButtonOpenLink");
+            Assert.EndsWith("/game/agent/daily1", EngineLoop.LastOpenedUrl);
+            Do("click LPurchaseInfo.tabAgent.scroll.content.0.UIItemDaiLySmall.ButtonGotoTabSell");
+            RunUntil(() => Store().tabSell.gameObject.activeSelf);
+            Assert.Equal("daily1", Store().tabSell.inputNameAgent.text);
+            Assert.True(Store().tabSell.gCheck.activeSelf);
+            Assert.False(Store().tabAgent.gameObject.activeSelf);
+        }
+
+        [Fact]
+        public void D8_TransferToAPlayerMovesTheAmount()
+        {
+            Start("ButtonUpdateClickListener", () => UILayerController.Instance.IsCurrentLayer(UILayerKey.LTransferGO));
+            long mine = Coin("demo"), other = Coin("demo2");
+            Do("type LTransferGO.inputNameAgent demo2");
+            Do("click LTransferGO.EndInput");
+            RunUntil(() => UILayerController.Instance.GetLayer<LTransferGO>().gCheck.activeSelf, what: "the player found");
+            Do("type LTransferGO.inputMoney 20000");
+            Do("type LTransferGO.inputContent qua tang");
+            AskOtp("LTransferGO.ButtonGetOTPClickListener");
+            Do("type LTransferGO.inputOTP " + Otp("demo", "6"));
+            Do("click LTransferGO.ButtonChuyenClickListener");
+
+            See("Chuyển 20,000 GO cho demo2 thành công.");
+            Assert.Equal(mine - 20000, Coin("demo"));
+            Assert.Equal(other + 20000, Coin("demo2"));
+            SameBalance();
+        }
+
+        [Fact]
+        public void D9_WalletTransferAtTheExchangeRate()
+        {
+            Start("ButtonChuyenQuyListener", () => Store()?.tabTransfer.gameObject.activeSelf == true);
+            long before = Coin("demo");
+            Do("select LPurchaseInfo.tabTransfer.dMenuto 1");
+            Do("click LPurchaseInfo.tabTransfer.DropDownValueToChange 1");
+            See("txtRate1: Tỷ lệ chuyển vào: 1.000 GO = 1");
+            Do("type LPurchaseInfo.tabTransfer.inputAmount 20000");
+            Do("click LPurchaseInfo.tabTransfer.ButtonTransferClickListener");
+
+            See("Chuyển quỹ thành công: 20,000 GO → 20 THỂ THAO.");
+            Assert.False(UILayerController.Instance.IsLayerExisted(UILayerKey.LPurchaseInfo));
+            Assert.Equal(before - 20000, Coin("demo"));
+            SameBalance();
+            foreach (JsonElement wallet in Api("GetUserWalletsNew", Token("demo")).GetProperty("data").EnumerateArray())
+            {
+                if (wallet.GetProperty("UserMoneyWalletTypeID").GetInt32() == 4) Assert.Equal(20, wallet.GetProperty("UserMoneyCurrentMoney").GetDouble());
+            }
+        }
+
+        [Fact]
+        public void D10_InAppPurchaseCreditsOnlyWhenPaid()
+        {
+            Start("ButtonPurchaseIAPListener", () => UILayerController.Instance.IsCurrentLayer(UILayerKey.LInAppPurchase));
+            var controller = typeof(LInAppPurchase).GetField("controller", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            RunUntil(() => controller.GetValue(UILayerController.Instance.GetLayer<LInAppPurchase>()) != null, what: "the store ready");
+            long before = Coin("demo");
+            Do("click LInAppPurchase.OnPurchaseClicked purchase_package_1");
+            EngineLoop.Run(1);
+            Assert.True(UILayerController.Instance.IsCurrentLayer(UILayerKey.LInAppPurchase));
+            Assert.Equal(before, Coin("demo"));
+
+            UnityEngine.Purchasing.UnityPurchasing.TestPayNextPurchase();
+            Do("click LInAppPurchase.OnPurchaseClicked purchase_package_1");
+            See("Mua thành công 20,000 GO.");
+            Assert.Equal(before + 20000, Coin("demo"));
+            SameBalance();
+        }
+    }
+}
