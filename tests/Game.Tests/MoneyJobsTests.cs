@@ -279,5 +279,108 @@ namespace Game.Tests
             Assert.Equal(before + 20000, Coin("demo"));
             SameBalance();
         }
+    
+
+        /// <summary>A mistake the code checks: its own message shows and nothing is sent.</summary>
+        static void Refused(string click, string message)
+        {
+            Do("click " + click);
+            Assert.False(UILayerController.Instance.IsLoading, click + " sent a request");
+            See(message);
+        }
+
+        [Fact]
+        public void TopUpMistakesShowTheCodesMessagesAndCreditNothing()
+        {
+            Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
+            long before = Coin("demo");
+            Do("type LPurchaseInfo.tabPurchase.inputSeri 10000000002");
+            Refused("LPurchaseInfo.tabPurchase.ButtonNapCardListener", "txtNotify: Nhập thiếu thông tin. Xin kiểm tra lại!");
+            Do("type LPurchaseInfo.tabPurchase.inputCode 12345");
+            Do("click LPurchaseInfo.tabPurchase.ButtonNapCardListener");
+            See("txtNotify: Thẻ không hợp lệ, vui lòng kiểm tra lại số seri và mã thẻ!");
+
+            Do("click LPurchaseInfo.tabPurchase.ButtonSelectListener 5");
+            Refused("LPurchaseInfo.tabPurchase.ButtonNapGiftCodeListener", "txtNotify: Bạn chưa nhập GiftCode!");
+
+            Do("click LPurchaseInfo.tabPurchase.ButtonSelectListener 1");
+            RunUntil(() => Store().tabPurchase.gPurchaseBank.activeSelf && !UILayerController.Instance.IsLoading);
+            Assert.Equal("Chọn ngân hàng", Store().tabPurchase.dMenuBank.captionText.text);
+            Refused("LPurchaseInfo.tabPurchase.ButtonSummitBankListener", "txtNotify: Bạn chưa chọn loại Ngân Hàng");
+            Assert.Equal(before, Coin("demo"));
+        }
+
+        [Fact]
+        public void CashOutMistakesShowTheCodesMessagesAndTakeNothing()
+        {
+            Start("ButtonRewardClickListener", () => Store()?.tabReward.gCard.activeSelf == true);
+            long before = Coin("demo");
+            Do("click LPurchaseInfo.tabReward.ButtonRewardVinaClickListener");
+            Top(UILayerKey.LPopUpDoiThuong);
+            Refused("LPopUpDoiThuong.BtRewardClickListener", "Chưa nhập mã OTP");
+            Do("click LPopup.ButtonOkClickListener");
+            Do("click LPopUpDoiThuong.Close");
+
+            Do("click LPurchaseInfo.tabReward.ButtonSelectListener 1");
+            RunUntil(() => Store().tabReward.gBank.activeSelf && !UILayerController.Instance.IsLoading);
+            Refused("LPurchaseInfo.tabReward.ButtonSendWithdrawalProcess", "txtNotify: Bạn chưa chọn 'NGÂN HÀNG NHẬN TIỀN'");
+            Do("select LPurchaseInfo.tabReward.dMenuBank 1");
+            Refused("LPurchaseInfo.tabReward.ButtonSendWithdrawalProcess", "txtNotify: Bạn chưa nhập 'SỐ TÀI KHOẢN'");
+            Do("type LPurchaseInfo.tabReward.inputCardNumber 0123456789");
+            Refused("LPurchaseInfo.tabReward.ButtonSendWithdrawalProcess", "txtNotify: Bạn chưa nhập 'TÊN CHỦ TÀI KHOẢN'");
+            Do("type LPurchaseInfo.tabReward.inputCardName NGUYEN VAN A");
+            Refused("LPurchaseInfo.tabReward.ButtonSendWithdrawalProcess", "txtNotify: Bạn chưa nhập 'OTP'");
+            Do("type LPurchaseInfo.tabReward.inputOTP 123456");
+            Refused("LPurchaseInfo.tabReward.ButtonSendWithdrawalProcess", "txtNotify: Bạn chưa nhập số tiền muốn rút");
+
+            Do("type LPurchaseInfo.tabReward.inputMoney 999999999999");
+            Do("click LPurchaseInfo.tabReward.InputFieldBankMoneyValueChange");
+            Assert.Equal(Common.ConvertStringMoney(before), Store().tabReward.inputMoney.text);
+            Assert.False(UILayerController.Instance.IsCurrentLayer(UILayerKey.LPopup));
+            Assert.Equal(before, Coin("demo"));
+        }
+
+        [Fact]
+        public void TransferMistakesShowTheCodesMessagesAndMoveNothing()
+        {
+            Start("ButtonUpdateClickListener", () => UILayerController.Instance.IsCurrentLayer(UILayerKey.LTransferGO));
+            long before = Coin("demo");
+            Do("type LTransferGO.inputMoney 9000");
+            Refused("LTransferGO.ButtonGetOTPClickListener", "txtNotify: Cần chuyển tối thiểu là 10,000");
+            Do("type LTransferGO.inputNameAgent daily1");
+            Do("click LTransferGO.EndInput");
+            RunUntil(() => UILayerController.Instance.GetLayer<LTransferGO>().gCancel.activeSelf, what: "an agent refused as a player");
+            Refused("LTransferGO.ButtonChuyenClickListener", "txtNotify: Tên người chơi không hợp lệ.");
+
+            Do("type LTransferGO.inputNameAgent demo2");
+            Do("click LTransferGO.EndInput");
+            RunUntil(() => UILayerController.Instance.GetLayer<LTransferGO>().gCheck.activeSelf, what: "the player found");
+            Refused("LTransferGO.ButtonChuyenClickListener", "txtNotify: Chưa nhập OTP!");
+            Do("type LTransferGO.inputOTP 000000");
+            Refused("LTransferGO.ButtonChuyenClickListener", "txtNotify: Chưa nhập nội dung chuyển khoản!");
+            Do("type LTransferGO.inputContent qua");
+            Refused("LTransferGO.ButtonChuyenClickListener", "txtNotify: Cần chuyển tối thiểu là 10,000");
+            Do("type LTransferGO.inputMoney 10000");
+            Do("click LTransferGO.ButtonChuyenClickListener");
+            See("txtNotify: Mã OTP không đúng!");
+            Assert.Equal(before, Coin("demo"));
+        }
+
+        [Fact]
+        public void WalletMistakesShowTheCodesMessagesAndMoveNothing()
+        {
+            Start("ButtonChuyenQuyListener", () => Store()?.tabTransfer.gameObject.activeSelf == true);
+            long before = Coin("demo");
+            Refused("LPurchaseInfo.tabTransfer.ButtonTransferClickListener", "txtNotify: 'Số tiền chuyển' phải lớn hơn 0.");
+            Do("select LPurchaseInfo.tabTransfer.dMenuto 1");
+            Do("click LPurchaseInfo.tabTransfer.DropDownValueToChange 1");
+            Do("type LPurchaseInfo.tabTransfer.inputAmount 1500");
+            Refused("LPurchaseInfo.tabTransfer.ButtonTransferClickListener", "txtNotify: Số tiền cần chuyển phải chia hết cho 1.000.");
+
+            Do("type LPurchaseInfo.tabTransfer.inputAmount 999999999999");
+            Do("click LPurchaseInfo.tabTransfer.InputFieldValueChange");
+            Assert.Equal(Common.ConvertStringMoney(before), Store().tabTransfer.inputAmount.text);
+            Assert.Equal(before, Coin("demo"));
+        }
     }
 }
