@@ -84,9 +84,22 @@ namespace UnityEngine.UI
         public void RefillCells()
         {
             RemoveCells();
-            while (itemTypeEnd < totalCount)
+            // Dòng ẩn không nhận message, nên danh sách đang ẩn được dựng khi nó hiện lên.
+            refillOnEnable = !gameObject.activeInHierarchy;
+            while (!refillOnEnable && itemTypeEnd < totalCount)
             {
                 NewItemAtEnd();
+            }
+        }
+
+        private bool refillOnEnable;
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (refillOnEnable)
+            {
+                RefillCells();
             }
         }
 
