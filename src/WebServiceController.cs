@@ -111,12 +111,13 @@ public class WebServiceController : MonoBehaviour
         {
             status = WebServiceStatus.Status.ERROR;
             baseData = request.downloadHandler.text;
+            ReadEnvelope(baseData, out data, out message, out error);
         }
         else
         {
             baseData = request.downloadHandler.text;
             status = ReadEnvelope(baseData, out data, out message, out error);
-            if (status == WebServiceStatus.Status.OK && error == 0 && !string.IsNullOrEmpty(data)
+            if (status == WebServiceStatus.Status.OK && !string.IsNullOrEmpty(data)
                 && (code == WebServiceCode.Code.SignIn || code == WebServiceCode.Code.TwoFactorSignIn
                     || code == WebServiceCode.Code.FacebookLogin || code == WebServiceCode.Code.SignUp))
             {
