@@ -90,16 +90,6 @@ namespace Game.Tests
             return () => n;
         }
 
-        /// <summary>GameWorld.Boot, gated on the new world's Database so that the last test's
-        /// controllers (static instances) cannot pass for this one's.</summary>
-        static void BootNew()
-        {
-            StartServer();
-            Player.Program.Boot();
-            RunUntil(() => Database.Instance != null && UILayerController.Instance.IsCurrentLayer(UILayerKey.LLogin)
-                && WebServiceController.Instance.apiLinkConfig?.Count > 0, what: "the login layer and CheckAPI");
-        }
-
         /// <summary>Boots with a changed copy of the remote-settings file.</summary>
         static void BootWithRemote(Func<string, string> change, Func<bool> ready)
         {
@@ -158,7 +148,7 @@ namespace Game.Tests
         [Fact]
         public void A1_SignInRunsTheChainToTheHomeLayer()
         {
-            BootNew();
+            Boot();
             SignIn("demo");
 
             string screen = Screen();
@@ -175,7 +165,7 @@ namespace Game.Tests
         public void A1_WrongPasswordsLeadToACaptchaThatTheIssuedCodePasses()
         {
             string name = NewAccount(false).name;
-            BootNew();
+            Boot();
             var signIns = Count(WebServiceCode.Code.SignIn);
             LLogin login = Top<LLogin>();
 
@@ -212,7 +202,7 @@ namespace Game.Tests
         [Fact]
         public void A6_Error999ForcesAPasswordChangeThenANewSignIn()
         {
-            BootNew();
+            Boot();
             Do("type LLogin.inpName demoforce");
             Do("type LLogin.inpPass 123456");
             Do("click LLogin.LoginButton");
@@ -238,7 +228,7 @@ namespace Game.Tests
         [Fact]
         public void A2_TwoFactorAccountSignsInWithTheSentCode()
         {
-            BootNew();
+            Boot();
             LLogin login = Top<LLogin>();
             Do("type LLogin.inpName demo2fa");
             Do("type LLogin.inpPass 123456");
@@ -263,7 +253,7 @@ namespace Game.Tests
         [Fact]
         public void A3_RegisterChecksItsFieldsThenSignsTheNewAccountIn()
         {
-            BootNew();
+            Boot();
             var signUps = Count(WebServiceCode.Code.SignUp);
             Do("click LLogin.gRegister.SetActive true");
             Do("click LLogin.ButtonRegisterMainClickListener");
@@ -301,7 +291,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_FACEBOOK_ACCOUNT", name);
             try
             {
-                BootNew();
+                Boot();
                 Do("click LLogin.ButtonLoginFBClickListener");
                 RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LMainGame), what: "the home layer");
             }
@@ -319,7 +309,7 @@ namespace Game.Tests
         public void A5_ForgotPasswordInTwoStepsSetsTheNewPassword()
         {
             var (name, phone) = NewAccount(true);
-            BootNew();
+            Boot();
             Do("click LLogin.ButtonFogotPasswordClickListener");
             Assert.Contains("txtButton: TIẾP TỤC", Screen());
             Do("type LForgotPassword.inputAccount " + name);
@@ -350,7 +340,7 @@ namespace Game.Tests
         public void A6_ChangePasswordWithTheOtpFromTheProfile()
         {
             string name = NewAccount(true).name;
-            BootNew();
+            Boot();
             SignIn(name);
             Do("click LMainGame.ButtonShowInfoClickListener");
             Do("click LUserInfo.tabInfo.ButtonChangePasswordListener");
@@ -373,7 +363,7 @@ namespace Game.Tests
         [Fact]
         public void PasswordFormsCheckTheirFieldsAndSendNothing()
         {
-            BootNew();
+            Boot();
             SignIn("demo");
             var changes = Count(WebServiceCode.Code.ChangePass);
             Do("click LMainGame.ButtonShowInfoClickListener");
@@ -411,7 +401,7 @@ namespace Game.Tests
         [Fact]
         public void A7_LogOutReturnsToTheLoginLayer()
         {
-            BootNew();
+            Boot();
             SignIn("demo");
             Do("click LMainGame.ButtonSignOutClickListener");
             Assert.Contains("Bạn có muốn đăng xuất không?", Screen());
@@ -429,7 +419,7 @@ namespace Game.Tests
         public void A8_SignInElsewhereSendsThisClientBackToLogin()
         {
             string name = NewAccount(false).name;
-            BootNew();
+            Boot();
             SignIn(name);
             Assert.Equal(0, SignInError(name, "123456"));
 
@@ -444,7 +434,7 @@ namespace Game.Tests
         {
             string name = NewAccount(true).name, nophone = NewAccount(false).name;
             Func<string, int> records = user => Api("_userconfig").EnumerateArray().Count(r => r.GetProperty("username").GetString() == user);
-            BootNew();
+            Boot();
             SignIn(name);
             RunUntil(() => records(name) == 1, what: "the upload");
             JsonElement record = Api("_userconfig").EnumerateArray().First(r => r.GetProperty("username").GetString() == name);
