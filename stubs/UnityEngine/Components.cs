@@ -141,10 +141,27 @@ namespace UnityEngine
 
         public static int StringToHash(string name) { return name.GetHashCode(); }
 
+        /// <summary>Stand-in only: the animation events at the end of the clips a trigger plays, as a
+        /// view file gives them ("Open=OnOpenDone;Close=OnCloseDone"); each is sent to the animator's
+        /// object and its parent on the next frame, as the clip (taking no time) ends.</summary>
+        public string endEvents { get; set; }
+
         public void SetTrigger(string name)
         {
             m_Params[name] = true;
             m_State = name;
+            foreach (string pair in (endEvents ?? "").Split(';'))
+            {
+                string[] kv = pair.Split('=');
+                if (kv.Length != 2 || kv[0].Trim() != name) continue;
+                string method = kv[1].Trim();
+                EngineLoop.NextFrame(() =>
+                {
+                    if (this == null) return;
+                    gameObject.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
+                    if (transform.parent != null) transform.parent.gameObject.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
+                });
+            }
         }
 
         public void ResetTrigger(string name) { m_Params.Remove(name); }

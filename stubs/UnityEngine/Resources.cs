@@ -397,7 +397,9 @@ namespace UnityEngine
                 object cur = f.GetValue(target);
                 if (typeof(Object).IsAssignableFrom(ft))
                 {
-                    if (!(cur is Object o) || o == null) f.SetValue(target, MakeRef(ft, f.Name, owner, has ? v : (JsonElement?)null, path, depth));
+                    // {"field": null}: a reference the prefab leaves unassigned.
+                    if (has && v.ValueKind == JsonValueKind.Null) f.SetValue(target, null);
+                    else if (!(cur is Object o) || o == null) f.SetValue(target, MakeRef(ft, f.Name, owner, has ? v : (JsonElement?)null, path, depth));
                 }
                 else if (Serial.ElementType(ft) != null)
                 {
