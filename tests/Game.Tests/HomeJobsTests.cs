@@ -1,0 +1,202 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Text.Json;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Home and profile jobs (B1-B9, C1-C9), typed as a player types them.</summary>
+    public class HomeJobsTests : GameWorld
+    {
+        static readonly HttpClient http = new HttpClient();
+
+        static string Api(string path, string token = null, Dictionary<string, string> form = null)
+        {
+            var req = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post,
+                "http://127.0.0.1:" + StartServer().http_port + "/api/" + path);
+            if (token != null) req.Headers.TryAddWithoutValidation("Authorization", token);
+            if (form != null) req.Content = new FormUrlEncodedContent(form);
+            return http.Send(req).Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>A fresh account (100,000 coin, one welcome mail), so tests leave the seeded ones
+        /// alone; withPhone: with a verified phone number, which OTPs need.</summary>
+        static string NewUser(bool withPhone = false)
+        {
+            string name = "h" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            string answer = Api("SignUp", null, new Dictionary<string, string> { { "Username", name }, { "Password", "123456" }, { "ConfirmPassword", "123456" } });
+            if (withPhone)
+            {
+                string token = JsonDocument.Parse(answer).RootElement.GetProperty("data").GetString();
+                string phone = "09" + new System.Random().Next(10000000, 99999999);
+                Api("VerifyPhone", token, new Dictionary<string, string> { { "phoneNumber", phone } });
+                Api("UpdatePhone", token, new Dictionary<string, string> { { "securityPhoneNumber", phone }, { "securityOtp", Otp(name, "0") } });
+            }
+            return name;
+        }
+
+        static JsonElement Profile()
+        {
+            return JsonDocument.Parse(Api("GetUserMobile", WebServiceController.Instance.token)).RootElement.GetProperty("data");
+        }
+
+        static string Otp(string user, string type)
+        {
+            return JsonDocument.Parse(Api("_otp?user=" + user)).RootElement.GetProperty("data").GetProperty(type).GetString();
+        }
+
+        static T Layer<T>() where T : UILayer
+        {
+            return UILayerController.Instance.GetLayer<T>();
+        }
+
+        static string Screen()
+        {
+            return Player.Program.Show();
+        }
+
+        static bool Popup(string message)
+        {
+            LPopup p = Layer<LPopup>();
+            return p != null && p.txtMessage.text == message;
+        }
+
+        static List<UILMainGameItem> Tiles()
+        {
+            var all = (List<UILMainGameItem>)typeof(LMainGame).GetField("uiGameItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Layer<LMainGame>());
+            return all ?? new List<UILMainGameItem>();
+        }
+
+        static int Tile(string name)
+        {
+            RunUntil(() => Tiles().Any(t => t.gameObject.activeSelf && t.mGameInfo.Name == name), what: "the tile " + name);
+            return Tiles().FindIndex(t => t.gameObject.activeSelf && t.mGameInfo.Name == name);
+        }
+
+        static void Home(string user)
+        {
+            Boot();
+            SignIn(user);
+            Tile("Tài Xỉu");
+        }
+
+        [Fact]
+        public void B1_B9_TabsTilesBadgesAndNoticesMarquee()
+        {
+            Home("demo");
+            string screen = Screen();
+            Assert.Contains("txtName: GAME BÀI", screen);
+            Assert.Contains("Chúc mừng demo2 nổ hũ Mini Poker 500,000 GO", screen);
+            Assert.Equal("game_status_2", Tiles()[Tile("Tài Xỉu")].imgStatus.sprite.name);
+            RunUntil(() => Screen().Contains("txtValue: 5.000.000"), what: "the slot's jackpot overlay");
+
+            Do("click LMainGame.gObjTabs.1.UILMainGameTab.ButtonTabClickListener");
+            RunUntil(() => Screen().Contains("txtName: Mậu Binh"), what: "the card games tab");
+            Assert.DoesNotContain("txtName: Tài Xỉu", Screen());
+            Assert.Equal(5, Tiles().Count(t => t.gameObject.activeSelf));
+        }
+
+        [Fact]
+        public void B6_ReadMailOnceLowersUnreadCountAndTellsServer()
+        {
+            string user = NewUser();
+            Home(user);
+            Assert.Equal(1, Database.Instance.UserInfo().new_mess);
+            Do("click LMainGame.ButtonMailClickListener");
+            RunUntil(() => Layer<LMail>() != null && Screen().Contains("Chào mừng " + user), what: "the mail list");
+
+            Do("click LMail.scroll.content.0.UILMail.ButtonViewInfoClickListener");
+            Assert.Contains("detail: Chào mừng " + user + " đến với trò chơi!", Screen());
+            Assert.Equal(0, Database.Instance.UserInfo().new_mess);
+            RunUntil(() => Profile().GetProperty("new_mess").GetInt32() == 0, what: "ReadMail on the server");
+            Do("click LMail.scroll.content.0.UILMail.ButtonViewInfoClickListener");
+            Assert.Equal(0, Database.Instance.UserInfo().new_mess);
+        }
+
+        [Fact]
+        public void C1_SettingsAreSavedLocallyAndKeptAcrossRestart()
+        {
+            Home(NewUser());
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            Assert.Contains("txtLevel: Cấp độ:", Screen());
+            Assert.True(Layer<LUserInfo>().tabInfo.toggleMusic.isOn);
+            Do("toggle LUserInfo.tabInfo.toggleMusic off");
+            Do("click LUserInfo.tabInfo.ToggleSound");
+            Do("toggle LUserInfo.tabInfo.toggleQuantity off");
+            Do("click LUserInfo.tabInfo.ToggleHighQuantity");
+            Do("toggle LUserInfo.tabInfo.toggleInvite on");
+            Do("click LUserInfo.tabInfo.ToggleCantInvite");
+            Do("click LUserInfo.tabInfo.ButtonClearCacheClickListener");
+            Do("click LPopup.ButtonOkClickListener");
+            Assert.True(Popup("Xóa Cache thành công!"));
+
+            EngineLoop.Reset();
+            Boot();
+            DLocalModel saved = Database.Instance.dLocal.dLocalModel;
+            Assert.True(saved.isOffSound && saved.isLowQuantity && saved.cantInvite);
+        }
+
+        [Fact]
+        public void C3_RenameRefusesSameNameThenChangesIt()
+        {
+            string user = NewUser();
+            Home(user);
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            Do("click LUserInfo.tabInfo.ButtonUpdateListener 1");
+            Do("type LUserInfo.tabSecurity.inpMail " + user);
+            Do("click LUserInfo.tabSecurity.ButtonUpdateSDTListener");
+            Assert.True(Popup("Tên nhân vật không được trùng với tên tài khoản."));
+            Do("click LPopup.ButtonOkClickListener");
+            Do("type LUserInfo.tabSecurity.inpMail");
+            Do("click LUserInfo.tabSecurity.ButtonUpdateSDTListener");
+            Assert.True(Popup("Không được bỏ trống thông tin."));
+            Do("click LPopup.ButtonOkClickListener");
+
+            Do("type LUserInfo.tabSecurity.inpMail Rong Vang");
+            Do("click LUserInfo.tabSecurity.ButtonUpdateSDTListener");
+            RunUntil(() => Layer<LMainGame>().txtName.text == "Rong Vang", what: "the new name");
+            Assert.Contains("txtUserName: Rong Vang", Screen());
+            Assert.Equal("Rong Vang", Profile().GetProperty("displayName").GetString());
+        }
+
+        [Fact]
+        public void C7_SafeDepositThenWithdrawWithOtp()
+        {
+            string user = NewUser(true);
+            Home(user);
+            Do("click LMainGame.ButtonSaveMoneyClickListener");
+            Do("click LUserInfo.TabSaveMoney.ButtonChuyenClickListener");
+            Assert.True(Popup("Không được bỏ trống thông tin."));
+            Do("click LPopup.ButtonOkClickListener");
+            Do("type LUserInfo.TabSaveMoney.inputMoney 500000");
+            Do("click LUserInfo.TabSaveMoney.InputFieldValueChange");
+            Assert.Equal("100.000", Layer<LUserInfo>().TabSaveMoney.inputMoney.text);
+            Do("type LUserInfo.TabSaveMoney.inputMoney 60000");
+            Do("click LUserInfo.TabSaveMoney.ButtonChuyenClickListener");
+            RunUntil(() => Screen().Contains("txtGoldSave: 60.000"), what: "the deposit");
+            Assert.Contains("txtKetSat: 60.000", Screen());
+            Do("click LPopup.ButtonOkClickListener");
+
+            Do("click LUserInfo.TabSaveMoney.ButtonSelectTab 1");
+            Do("type LUserInfo.TabSaveMoney.inputMoney 70000");
+            Do("click LUserInfo.TabSaveMoney.InputFieldValueChange");
+            Assert.Equal("59.000", Layer<LUserInfo>().TabSaveMoney.inputMoney.text);
+            Do("click LUserInfo.TabSaveMoney.ButtonChuyenClickListener");
+            Assert.True(Popup("Chưa nhập mã OTP."));
+            Do("click LPopup.ButtonOkClickListener");
+            Do("click LUserInfo.TabSaveMoney.ButtonOTPClickListener");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => Api("_otp?user=" + user).Contains("\"1\""), what: "the safe OTP");
+            Do("type LUserInfo.TabSaveMoney.inputOTP " + Otp(user, "1"));
+            Do("click LUserInfo.TabSaveMoney.ButtonChuyenClickListener");
+            RunUntil(() => Screen().Contains("txtGoldSave: 1.000"), what: "the withdrawal");
+            JsonElement p = Profile();
+            Assert.Equal(1000, p.GetProperty("safeAmout").GetDouble());
+            Assert.Equal(99000, p.GetProperty("coin").GetDouble());
+        }
+    }
+}
