@@ -198,5 +198,106 @@ namespace Game.Tests
             Assert.Equal(1000, p.GetProperty("safeAmout").GetDouble());
             Assert.Equal(99000, p.GetProperty("coin").GetDouble());
         }
+
+        static string WebView()
+        {
+            return UniWebView.Shown.Select(v => v.Url).LastOrDefault();
+        }
+
+        [Fact]
+        public void B2_TilesLaunchLobbySlotAndMiniGameComingSoonDoesNothing()
+        {
+            Home("demo");
+            Do("click LMainGame.uiGameItems." + Tile("Đào Mỏ") + ".ButtonChooseClickListener");
+            RunUntil(() => UILayerController.Instance.IsLayerExisted(UILayerKey.LGameDaoMo), what: "the Dao Mo layer");
+
+            Do("click LMainGame.gObjTabs.1.UILMainGameTab.ButtonTabClickListener");
+            Do("click LMainGame.uiGameItems." + Tile("Tiến Lên Miền Nam") + ".ButtonChooseClickListener");
+            Assert.False(UILayerController.Instance.IsLoading);
+            Assert.Null(Layer<LPopup>());
+            Do("click LMainGame.uiGameItems." + Tile("Sâm Lốc") + ".ButtonChooseClickListener");
+            RunUntil(() => Layer<LLobby>() != null, what: "the card game lobby");
+            Assert.Equal(16, Database.Instance.currentGame);
+        }
+
+        [Fact]
+        public void B2_SlotTileRequestsItsSlotLayer()
+        {
+            Home("demo");
+            Do("click LMainGame.gObjTabs.3.UILMainGameTab.ButtonTabClickListener");
+            Do("click LMainGame.uiGameItems." + Tile("Võ Lâm") + ".ButtonChooseClickListener");
+            RunUntil(() => UILayerController.Instance.IsLayerExisted(UILayerKey.LGameSlot20LineType1), what: "the slot layer");
+            Assert.Equal(20, Database.Instance.currentGame);
+        }
+
+        [Fact]
+        public void B3_WebGamesWithEmptyWalletOfferTransferTrialOrPlay()
+        {
+            Home("demo");
+            Do("click LMainGame.gObjTabs.3.UILMainGameTab.ButtonTabClickListener");
+            Do("click LMainGame.uiGameItems." + Tile("Slot Web") + ".ButtonChooseClickListener");
+            RunUntil(() => Popup("Bạn chưa có tiền trong ví Slot. Hãy chuyển quỹ để chơi game!"), what: "the slot wallet popup");
+            Assert.Contains("txtButtonCancel: CHƠI THỬ", Screen());
+            Do("click LPopup.ButtonCancelClickListener");
+            RunUntil(() => WebView() != null, what: "the trial web view");
+            Assert.EndsWith("&gameplay=0", WebView());
+            Assert.Contains("txtTitle: Slot Web", Screen());
+            Do("click LWebView.Close");
+
+            Do("click LMainGame.gObjTabs.4.UILMainGameTab.ButtonTabClickListener");
+            Do("click LMainGame.uiGameItems." + Tile("Thể Thao") + ".ButtonChooseClickListener");
+            RunUntil(() => Popup("Bạn chưa có tiền trong ví Thể Thao. Hãy chuyển quỹ để chơi game!"), what: "the sport wallet popup");
+            Do("click LPopup.ButtonCancelClickListener");
+            RunUntil(() => WebView() != null && WebView().Contains("cateid=4"), what: "the sport web view");
+            Assert.EndsWith(Database.Instance.UserInfo().gameToken, WebView());
+        }
+
+        [Fact]
+        public void B4_B5_SupportNewsAndEventPagesInTheWebView()
+        {
+            Home("demo");
+            RunUntil(() => Layer<LMainGame>().gEfectEvent[0].activeSelf, what: "CheckEvent's banner");
+            Do("click LMainGame.ButtonFullVersionClickListener");
+            Assert.EndsWith("/page/support", WebView());
+            Assert.Contains("txtTitle: Hỗ trợ khách hàng", Screen());
+            Do("click LWebView.Close");
+            Do("click LMainGame.ButtonEventClickListener");
+            Assert.EndsWith("/page/news", WebView());
+            Do("click LWebView.Close");
+            Do("click LMainGame.ButtonGiftCodeClickListener");
+            Assert.EndsWith("/event/news", WebView());
+            Assert.Contains("txtTitle: Sự kiện", Screen());
+        }
+
+        [Fact]
+        public void B7_TopJackpotsOfAllGames()
+        {
+            Home("demo");
+            Do("click MenuTableTopJackpot.ButtonOpenTopJackpot");
+            RunUntil(() => Layer<LTopJackpot>() != null, what: "the top jackpot layer");
+            string screen = Screen();
+            Assert.Contains("txtName: demo2", screen);
+            Assert.Contains("txtGameName: Cao Thấp", screen);
+            Assert.Contains("txtMoney: 5.000.000", screen);
+        }
+
+        [Fact]
+        public void B8_JackpotTickerByBetLevelJumpsToAGame()
+        {
+            Home("demo");
+            RunUntil(() => MenuTopJackpot.Instance.top != null, what: "the first GetTopJackpot");
+            Do("click MenuTopJackpot.ButtonOpenMenu");
+            RunUntil(() => MenuTopJackpot.Instance.isOpen, what: "the ticker's open animation");
+            RunUntil(() => Screen().Contains("txtValue: 500.000"), what: "the 100 level amounts");
+            Do("click MenuTopJackpot.ButtonTabClickListener 2");
+            var expected = MenuTopJackpot.Instance.top.GetDataByBet(10000).Select(j => Common.ConvertStringMoney(j.GetAmount())).ToList();
+            Assert.True(expected.Count > 3);
+            List<UIMenuTopJackpot> rows = null;
+            RunUntil(() => (rows = MenuTopJackpot.Instance.uiItems.Where(u => u.gameObject.activeSelf).ToList())
+                .Select(u => u.txtMoney.txtValue.text).SequenceEqual(expected), what: "the 10,000 level amounts");
+            int poker = rows.FindIndex(u => u.txtName.text == "Mini Poker");
+            Do("click MenuTopJackpot.ButtonGameClickListener " + poker);
+            RunUntil(() => UILayerController.Instance.IsLayerExisted(UILayerKey.LGameMiniPoker), what: "the Mini Poker layer");
+        }
     }
 }
