@@ -299,5 +299,132 @@ namespace Game.Tests
             Do("click MenuTopJackpot.ButtonGameClickListener " + poker);
             RunUntil(() => UILayerController.Instance.IsLayerExisted(UILayerKey.LGameMiniPoker), what: "the Mini Poker layer");
         }
+
+        [Fact]
+        public void C2_ChangeAvatarFromThePickedImage()
+        {
+            string image = System.IO.Path.Combine(dataDir, "me.png");
+            Texture2D tex = new Texture2D(4, 4);
+            System.IO.File.WriteAllBytes(image, tex.EncodeToPNG());
+            Environment.SetEnvironmentVariable("GAME_PICK_IMAGE", image);
+            try
+            {
+                Home(NewUser());
+                string before = Profile().GetProperty("avatar_url").GetString();
+                Do("click LMainGame.ButtonShowInfoClickListener");
+                Do("click LUserInfo.tabInfo.ButtonChangeAvtClickListener");
+                RunUntil(() => Common.avatar != null && Layer<LMainGame>().imgAvatar.sprite == Common.avatar, what: "the new avatar");
+                Assert.Same(Common.avatar, Layer<LUserInfo>().tabInfo.imgAvt.sprite);
+                Assert.NotEqual(before, Profile().GetProperty("avatar_url").GetString());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_PICK_IMAGE", null);
+            }
+        }
+
+        [Fact]
+        public void C4_RegisterAndVerifyPhone()
+        {
+            string user = NewUser();
+            Home(user);
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            Assert.Contains("txtSDT: CHỜ CẬP NHẬT", Screen());
+            Do("click LUserInfo.tabInfo.ButtonUpdateListener 0");
+            Do("click LUserInfo.tabSecurity.ButtonChangeCapchaListener");
+            Assert.True(Popup("Cần nhập số điện thoại."));
+            Do("click LPopup.ButtonOkClickListener");
+            string phone = "03" + new System.Random().Next(10000000, 99999999);
+            Do("type LUserInfo.tabSecurity.inpPhone " + phone);
+            Do("click LUserInfo.tabSecurity.ButtonUpdateSDTListener");
+            Assert.True(Popup("Vui lòng nhập mã OTP."));
+            Do("click LPopup.ButtonOkClickListener");
+            Do("click LUserInfo.tabSecurity.ButtonChangeCapchaListener");
+            RunUntil(() => Popup("Mã OTP đã được gửi tới số điện thoại " + new string('*', 6) + phone.Substring(6) + "."), what: "VerifyPhone");
+            Do("click LPopup.ButtonOkClickListener");
+            Do("type LUserInfo.tabSecurity.inpOTP " + Otp(user, "0"));
+            Do("click LUserInfo.tabSecurity.ButtonUpdateSDTListener");
+            RunUntil(() => Popup("Cập nhật số điện thoại thành công."), what: "UpdatePhone");
+            Assert.Equal(phone, Database.Instance.UserInfo().phone);
+            Assert.Equal(phone, Profile().GetProperty("phone").GetString());
+        }
+
+        [Fact]
+        public void C5_OtpSignInOnThenOff()
+        {
+            string user = NewUser(true);
+            Home(user);
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            Do("click LUserInfo.tabInfo.ButtonUpdateListener 2");
+            Assert.Contains("btNameOTPLogin: ĐĂNG KÝ", Screen());
+            for (int i = 0; i < 2; i++)
+            {
+                Do("click LUserInfo.tabSecurity.ButtonGetOTP");
+                Do("click LPopup.ButtonOkClickListener");
+                RunUntil(() => Api("_otp?user=" + user).Contains("\"11\""), what: "the security OTP");
+                Do("type LUserInfo.tabSecurity.inpOTPLogin " + Otp(user, "11"));
+                Do("click LUserInfo.tabSecurity.ButtonUpdateLoginOTP");
+                RunUntil(() => Profile().GetProperty("twoFactor").GetBoolean() == (i == 0) && Database.Instance.UserInfo().twoFactor == (i == 0), what: "SecurityLogin");
+                Assert.Contains(i == 0 ? "btNameOTPLogin: HỦY ĐĂNG KÝ" : "btNameOTPLogin: ĐĂNG KÝ", Screen());
+                Do("click LPopup.ButtonOkClickListener");
+            }
+        }
+
+        [Fact]
+        public void C6_LockedGameTileRefusesToOpen()
+        {
+            string user = NewUser(true);
+            Home(user);
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            Do("click LUserInfo.tabInfo.ButtonUpdateListener 3");
+            RunUntil(() => Screen().Contains("txtGameName: Đào Mỏ"), what: "the game lock list");
+            TabSecurity security = Layer<LUserInfo>().tabSecurity;
+            int list = security.uiListGames.FindIndex(l => l.uiGameItems.Any(g => g.txtGameName.text == "Đào Mỏ"));
+            int game = security.uiListGames[list].uiGameItems.FindIndex(g => g.txtGameName.text == "Đào Mỏ");
+            Do("toggle LUserInfo.tabSecurity.uiListGames." + list + ".uiGameItems." + game + ".toggle off");
+            Do("click LUserInfo.tabSecurity.ButtonGetOTP");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => Api("_otp?user=" + user).Contains("\"11\""), what: "the security OTP");
+            Do("type LUserInfo.tabSecurity.inpOTPLockGame " + Otp(user, "11"));
+            Do("click LUserInfo.tabSecurity.ButtonUpdateLockGameListener");
+            RunUntil(() => Popup("Cập nhật khóa game thành công."), what: "UpdateGameLock");
+            Do("click LPopup.ButtonOkClickListener");
+            Do("click LUserInfo.Close");
+
+            Do("click LMainGame.gObjTabs.2.UILMainGameTab.ButtonTabClickListener");
+            Do("click LMainGame.uiGameItems." + Tile("Đào Mỏ") + ".ButtonChooseClickListener");
+            Assert.True(Popup("Bạn đã khóa Trò chơi này!"));
+            Assert.False(UILayerController.Instance.IsLoading);
+        }
+
+        [Fact]
+        public void C8_HistoryPagesOfTopUps()
+        {
+            string user = NewUser();
+            string token = JsonDocument.Parse(Api("SignIn", null, new Dictionary<string, string> { { "UserName", user }, { "Password", "123456" } })).RootElement.GetProperty("data").GetString();
+            string seed = new System.Random().Next(100000, 999999).ToString();
+            for (int i = 0; i < 12; i++)
+                Api("Purchase", token, new Dictionary<string, string> { { "MobileCardTelco", "Viettel" }, { "MobileCardSeriCode", seed + "1000" + i.ToString("00") }, { "MobileCardPinCode", seed + "2000000" + i.ToString("00") } });
+            Home(user);
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            Do("click LUserInfo.ButtonChangeTabClickListener 4");
+            RunUntil(() => !UILayerController.Instance.IsLoading, what: "the game history");
+            Do("click LUserInfo.tabHistory.ButtonChangeTabClickListener 1");
+            RunUntil(() => Screen().Contains("txtPage: 1/2"), what: "the top-up history");
+            Assert.Equal(10, Screen().Split('\n').Count(l => l.Contains(": Viettel")));
+            Do("click LUserInfo.tabHistory.xoPageController.ButtonNextClickListener");
+            RunUntil(() => Screen().Contains("txtPage: 2/2") && Screen().Split('\n').Count(l => l.Contains(": Viettel")) == 2, what: "page 2");
+        }
+
+        [Fact]
+        public void C9_VipInfo()
+        {
+            Home("demo");
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            Do("click LUserInfo.ButtonChangeTabClickListener 1");
+            RunUntil(() => Layer<LUserInfo>().tabVip.isLoad, what: "GetVipInfo");
+            Assert.Contains("txtContent: Cấp độ hiện tại: Bạc", Screen());
+            Assert.True(Layer<LUserInfo>().tabVip.slider.value > 2f / 7);
+        }
     }
 }
