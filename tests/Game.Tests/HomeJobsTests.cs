@@ -97,7 +97,9 @@ namespace Game.Tests
             Do("click LMainGame.gObjTabs.1.UILMainGameTab.ButtonTabClickListener");
             RunUntil(() => Screen().Contains("txtName: Mậu Binh"), what: "the card games tab");
             Assert.DoesNotContain("txtName: Tài Xỉu", Screen());
-            Assert.Equal(5, Tiles().Count(t => t.gameObject.activeSelf));
+            Assert.Equal(6, Tiles().Count(t => t.gameObject.activeSelf));
+            Assert.Equal("game_status_3", Tiles()[Tile("Tiến Lên Miền Nam")].imgStatus.sprite.name);
+            Assert.False(Tiles()[Tile("Phỏm")].imgStatus.gameObject.activeSelf);
         }
 
         [Fact]
@@ -115,6 +117,9 @@ namespace Game.Tests
             RunUntil(() => Profile().GetProperty("new_mess").GetInt32() == 0, what: "ReadMail on the server");
             Do("click LMail.scroll.content.0.UILMail.ButtonViewInfoClickListener");
             Assert.Equal(0, Database.Instance.UserInfo().new_mess);
+            Do("click LMail.Close");
+            RunUntil(() => Layer<LMail>() == null, what: "the mail layer to close");
+            Assert.False(Layer<LMainGame>().gNotiMail.activeSelf);
         }
 
         [Fact]
@@ -205,7 +210,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B2_TilesLaunchLobbySlotAndMiniGameComingSoonDoesNothing()
+        public void B2_TilesLaunchLobbyAndMiniGameRefuseMaintenanceIgnoreComingSoon()
         {
             Home("demo");
             Do("click LMainGame.uiGameItems." + Tile("Đào Mỏ") + ".ButtonChooseClickListener");
@@ -215,6 +220,10 @@ namespace Game.Tests
             Do("click LMainGame.uiGameItems." + Tile("Tiến Lên Miền Nam") + ".ButtonChooseClickListener");
             Assert.False(UILayerController.Instance.IsLoading);
             Assert.Null(Layer<LPopup>());
+            Do("click LMainGame.uiGameItems." + Tile("Phỏm") + ".ButtonChooseClickListener");
+            Assert.True(Popup("Game đang được bảo trì! Xin vui lòng quay lại sau!"));
+            Assert.False(UILayerController.Instance.IsLoading);
+            Do("click LPopup.ButtonOkClickListener");
             Do("click LMainGame.uiGameItems." + Tile("Sâm Lốc") + ".ButtonChooseClickListener");
             RunUntil(() => Layer<LLobby>() != null, what: "the card game lobby");
             Assert.Equal(16, Database.Instance.currentGame);
@@ -285,7 +294,7 @@ namespace Game.Tests
         public void B8_JackpotTickerByBetLevelJumpsToAGame()
         {
             Home("demo");
-            RunUntil(() => MenuTopJackpot.Instance.top != null, what: "the first GetTopJackpot");
+            RunUntil(() => MenuTopJackpot.Instance.top.data.Count > 0, what: "the first GetTopJackpot");
             Do("click MenuTopJackpot.ButtonOpenMenu");
             RunUntil(() => MenuTopJackpot.Instance.isOpen, what: "the ticker's open animation");
             RunUntil(() => Screen().Contains("txtValue: 500.000"), what: "the 100 level amounts");
