@@ -242,7 +242,7 @@ namespace Game.Tests
         [Fact]
         public void B3_WebGamesWithEmptyWalletOfferTransferTrialOrPlay()
         {
-            Home("demo");
+            Home(NewUser());
             Do("click LMainGame.gObjTabs.3.UILMainGameTab.ButtonTabClickListener");
             Do("click LMainGame.uiGameItems." + Tile("Slot Web") + ".ButtonChooseClickListener");
             RunUntil(() => Popup("Bạn chưa có tiền trong ví Slot. Hãy chuyển quỹ để chơi game!"), what: "the slot wallet popup");
