@@ -685,9 +685,7 @@ public class LLobby : UILayerSmartfox
     public void FindAndJoinRoom(int id, string pass)
     {
         Room room = _sfs.RoomManager.GetRoomById(id);
-        // ESRoom is built before the null check; the branches below rely on the null room being
-        // caught first.
-        ESRoom eSRoom = new ESRoom(room);
+        ESRoom eSRoom = room == null ? null : new ESRoom(room);
         if (room == null)
         {
             LPopup.OpenPopup("THÔNG BÁO", "Không tìm được phòng " + id + ".", true);
