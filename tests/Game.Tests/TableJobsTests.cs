@@ -12,6 +12,9 @@ namespace Game.Tests
     public class TableJobsTests : GameWorld, IDisposable
     {
         const int Sam = 16;
+        const int XocDia = 13;
+        const int BauCua = 18;
+        const int MauBinh = 6;
 
         /// <summary>Taps a card-game tile on the home layer: the tile's own handler (GetGameData,
         /// connect, login, Lobby) and waits for the lobby's room list.</summary>
@@ -40,6 +43,22 @@ namespace Game.Tests
                 if (content.GetChild(i).GetComponent<UILLobby>().data.room.Id == roomId) return i;
             }
             throw new InvalidOperationException("no row for room " + roomId);
+        }
+
+        /// <summary>The player's coin on the server (GetUserMobile with the session token).</summary>
+        static double ServerCoin()
+        {
+            using var http = new System.Net.Http.HttpClient();
+            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", WebServiceController.Instance.token);
+            string body = http.GetStringAsync(WebServiceController.urlApi + "GetUserMobile").Result;
+            var m = System.Text.RegularExpressions.Regex.Match(body, "\"coin\":([0-9.]+)");
+            return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        static void JoinRow(LLobby lobby, long bet)
+        {
+            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == bet).room.Id;
+            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
         }
 
         // The engine world is dropped after each test; its game-server connections are closed too,
@@ -176,6 +195,82 @@ namespace Game.Tests
             var ids = game.uiUser.cards.Select(c => c.id).ToList();
             Assert.Equal(10, ids.Distinct().Count());
             Assert.Equal(ids.OrderBy(id => id), ids);
+        }
+    
+        [Fact]
+        public void XocDiaBetOnAGateWithinTheTableLimitAndTheBankerThreshold()
+        {
+            Boot();
+            SignIn("demo2");
+            JoinRow(OpenLobby(XocDia), 1000);
+            LGameXocDia game = WaitLayer<LGameXocDia>(UILayerKey.LGameXocDia);
+            Assert.Contains("Mức cược: 1K - 100K", Player.Program.Show());
+
+            // Banker needs maxBet x 20 = 2,000,000; demo2 holds 1,000,000.
+            Do("click LGameXocDia.ButtonLamChuongClickListener");
+            Assert.Contains("Cần tồi thiểu 2.000.000 để làm cái.", Player.Program.Show());
+            Do("click LPopup.ButtonOkClickListener");
+
+            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            double before = ServerCoin();
+            Do("click LGameXocDia.ButtonChipClickListener 4");
+            Do("click LGameXocDia.ButtonGateClickListener 1");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 100000, what: "the bet on the gate");
+            Assert.Equal(before - 100000, ServerCoin());
+            Assert.Contains("txtCoin: 900.000", Player.Program.Show());
+
+            // The round's total may not pass maxBet: neither one more chip nor doubling is sent.
+            Do("click LGameXocDia.ButtonChipClickListener 0");
+            Do("click LGameXocDia.ButtonGateClickListener 0");
+            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
+            Do("click LPopup.ButtonOkClickListener");
+            Do("click LGameXocDia.ButtonDatGapDoiClickListener");
+            RunUntil(() => true);
+            Assert.Equal(before - 100000, ServerCoin());
+        }
+    
+        [Fact]
+        public void BauCuaBetThenCancelGivesTheStakesBack()
+        {
+            Boot();
+            SignIn("demo");
+            JoinRow(OpenLobby(BauCua), 1000);
+            LGameBauCua game = WaitLayer<LGameBauCua>(UILayerKey.LGameBauCua);
+
+            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            double before = ServerCoin();
+            Do("click LGameBauCua.ButtonChipClickListener 1");
+            Do("click LGameBauCua.ButtonGateClickListener 5");
+            Do("click LGameBauCua.ButtonGateClickListener 2");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 10000, what: "two bets");
+            Assert.Equal(before - 10000, ServerCoin());
+
+            Do("click LGameBauCua.ButtonHuyCuocClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 0, what: "the bets cancelled");
+            Assert.Equal(before, ServerCoin());
+        }
+    
+        [Fact]
+        public void MauBinhHandSubmittedEndsInGameOverWithTheServersMoney()
+        {
+            Boot();
+            SignIn("demo");
+            JoinRow(OpenLobby(MauBinh), 1000);
+            LGameMauBinh game = WaitLayer<LGameMauBinh>(UILayerKey.LGameMauBinh);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+
+            Do("click LGameMauBinh.ButtonStartGame");
+            RunUntil(() => game.uiUser.cards.Count == 13, what: "the deal");
+            Do("click LGameMauBinh.ButtonSortClickListener");
+            Do("click LGameMauBinh.ButtonFinishClickListener");
+            RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over");
+
+            string screen = Player.Program.Show();
+            Assert.StartsWith("== LGameOver", screen);
+            Assert.Matches("txtName: demo <color=#[0-9A-F]+>\\([+-]?[0-9]+ chi\\)</color>", screen);
+            double after = ServerCoin();
+            RunUntil(() => Database.Instance.UserInfo().coin == after, what: "the balance");
+            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(after), Player.Program.Show());
         }
     }
 }
