@@ -15,6 +15,7 @@ namespace Game.Tests
         const int XocDia = 13;
         const int BauCua = 18;
         const int MauBinh = 6;
+        const int TienLen = 3;
 
         /// <summary>Taps a card-game tile on the home layer: the tile's own handler (GetGameData,
         /// connect, login, Lobby) and waits for the lobby's room list.</summary>
@@ -178,25 +179,32 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void SamHandIsDealtAndSortedAfterTheMasterStarts()
+        public void SamDealSortDeclareSamAndPlayTheLowestCard()
         {
             Boot();
             SignIn("demo");
-            LLobby lobby = OpenLobby(Sam);
-            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 10000).room.Id;
-            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
+            JoinRow(OpenLobby(Sam), 10000);
             LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
             RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
 
             Do("click LGameSam.ButtonStartGame");
-            RunUntil(() => game.uiUser.cards.Count == 10 && game.uiUser.CanSortCard(), what: "the deal");
-            Do("click LGameSam.ButtonSortClickListener");
+            RunUntil(() => game.uiUser.cards.Count == 10 && game.gButtonBaoSam.activeSelf, what: "the deal");
             // The first press sorts by value: plain ascending ids.
+            Do("click LGameSam.ButtonSortClickListener");
             var ids = game.uiUser.cards.Select(c => c.id).ToList();
             Assert.Equal(10, ids.Distinct().Count());
             Assert.Equal(ids.OrderBy(id => id), ids);
+
+            // Declaring Sam gives the declarer the lead.
+            Do("click LGameSam.ButtonSamClickListener 1");
+            var myTurn = typeof(LGameSam).GetField("isMyTurn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            RunUntil(() => (bool)myTurn.GetValue(game) && Player.Program.Show().Contains("txtSamStatus: Báo sâm"), what: "the Sam declared and my lead");
+            Do("click LGameSam.uiUser.cards.0.ButtonCardClickListener");
+            Do("click LGameSam.ButtonFinishClickListener");
+            RunUntil(() => game.uiUser.cards.Count == 9, what: "the card played");
+            Assert.DoesNotContain(ids[0], game.uiUser.cards.Select(c => c.id));
         }
-    
+
         [Fact]
         public void XocDiaBetOnAGateWithinTheTableLimitAndTheBankerThreshold()
         {
@@ -271,6 +279,23 @@ namespace Game.Tests
             double after = ServerCoin();
             RunUntil(() => Database.Instance.UserInfo().coin == after, what: "the balance");
             Assert.Contains("txtCoin: " + Common.ConvertStringMoney(after), Player.Program.Show());
+        }
+    
+        [Fact]
+        public void TienLenDealsThirteenCardsWithoutSam()
+        {
+            Boot();
+            SignIn("daily1");
+            JoinRow(OpenLobby(TienLen), 1000);
+            LGameTLMN game = WaitLayer<LGameTLMN>(UILayerKey.LGameTLMN);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+
+            Do("click LGameTLMN.ButtonStartGame");
+            RunUntil(() => game.uiUser.cards.Count == 13, what: "the deal");
+            // Tien Len: 13 cards a seat and no Sam to declare.
+            RunUntil(() => game.uiPlayers.Any(p => p.txtCount.text == "13"), what: "the seats' card counts");
+            Assert.False(game.gButtonBaoSam.activeSelf);
+            Assert.False(game.gButtonHuySam.activeSelf);
         }
     }
 }
