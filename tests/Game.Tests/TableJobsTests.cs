@@ -297,5 +297,58 @@ namespace Game.Tests
             Assert.False(game.gButtonBaoSam.activeSelf);
             Assert.False(game.gButtonHuySam.activeSelf);
         }
+    
+        [Fact]
+        public void FilterByBetListsOnlyThatBetAndClearingListsAllAgain()
+        {
+            Boot();
+            SignIn("demo2");
+            LLobby lobby = OpenLobby(Sam);
+            int all = lobby.esRoomList.rooms.Count;
+
+            Do("click LLobby.ButtonFillterClickListener");
+            LFillterLobby filter = WaitLayer<LFillterLobby>(UILayerKey.LFillterLobby);
+            // The prefab wires the add-filter menu to its handler.
+            filter.dMenu.onValueChanged.AddListener(_ => filter.OnDropdownMenuChange(filter.dMenu));
+            Assert.True(filter.gNone.activeSelf);
+            Do("select LFillterLobby.dMenu 0");
+            Assert.True(filter.dBet.gameObject.activeSelf);
+            Do("select LFillterLobby.dBet 3");
+            Assert.Equal("5.000", filter.dBet.captionText.text);
+            lobby.esRoomList = null;
+            Do("click LFillterLobby.ButtonFillterClickListener");
+            RunUntil(() => lobby.esRoomList != null, what: "the filtered list");
+            Assert.NotEmpty(lobby.esRoomList.rooms);
+            Assert.All(lobby.esRoomList.rooms, r => Assert.Equal(5000, r.esRoomDetail.roomBet));
+            Assert.Equal(5000, Database.Instance.dLocal.GetLobbyFillter(Sam).roomBet);
+
+            Do("click LLobby.ButtonFillterClickListener");
+            WaitLayer<LFillterLobby>(UILayerKey.LFillterLobby);
+            Do("click LFillterLobby.ButtonClearFillterClickListener");
+            RunUntil(() => lobby.esRoomList.rooms.Count == all, what: "the whole list");
+        }
+    
+        [Fact]
+        public void HostLocksTheRoomAndKicksTheBotFromItsSeat()
+        {
+            Boot();
+            SignIn("demo");
+            JoinRow(OpenLobby(Sam), 50000);
+            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+            Assert.True(game.uiUser.isCaptain);
+
+            Do("click LGameSam.ButtonLockClickListener");
+            var room = (Sfs2X.Entities.Room)typeof(LGameSam).GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+            RunUntil(() => room.GetVariable("roomDetails").GetSFSObjectValue().GetBool("isLock"), what: "the room locked");
+
+            int seat = game.uiPlayers.FindIndex(p => p.gameObject.activeSelf);
+            Do("click LGameSam.uiPlayers." + seat + ".ButtonInfoClickListener");
+            Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonKickClickListener");
+            Assert.Contains("ra khỏi phòng chơi không?", Player.Program.Show());
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => !game.uiPlayers[seat].gameObject.activeSelf, what: "the seat emptied");
+            Assert.Equal(1, room.UserCount);
+        }
     }
 }
