@@ -329,7 +329,7 @@ namespace Game.Tests
         }
     
         [Fact]
-        public void HostLocksTheRoomAndKicksTheBotFromItsSeat()
+        public void HostLocksTheRoomViewsAPlayerAndKicksTheBot()
         {
             Boot();
             SignIn("demo");
@@ -344,11 +344,48 @@ namespace Game.Tests
 
             int seat = game.uiPlayers.FindIndex(p => p.gameObject.activeSelf);
             Do("click LGameSam.uiPlayers." + seat + ".ButtonInfoClickListener");
+            // E7: the player's profile from the seat.
+            Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonInfoClickListener");
+            string profile = Player.Program.Show();
+            Assert.StartsWith("== LUserPlayingInfo", profile);
+            Assert.Contains("txtName: Tên: " + game.uiPlayers[seat].userInfo.displayName, profile);
+            Assert.Contains("txtMoney: Tiền GO: 10.000.000", profile);
+            Do("click LUserPlayingInfo.Close");
             Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonKickClickListener");
             Assert.Contains("ra khỏi phòng chơi không?", Player.Program.Show());
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => !game.uiPlayers[seat].gameObject.activeSelf, what: "the seat emptied");
             Assert.Equal(1, room.UserCount);
+        }
+    
+        /// <summary>Card id = rank * 4 + suit, rank 0 = 3 ... 11 = A, 12 = 2.</summary>
+        static System.Collections.Generic.List<CardItem> Hit(params int[] ids)
+        {
+            return ids.Select(id => { var c = new GameObject("card").AddComponent<CardItem>(); c.id = id; return c; }).ToList();
+        }
+
+        [Fact]
+        public void SamPlaysAreCheckedByKindSizeAndTopRank()
+        {
+            var table = new System.Collections.Generic.List<int> { 9 };       // a single 5
+            Assert.True(Common.CheckSamLogic(table, Hit(12), TypeCards.Coc, false));   // 6 beats 5
+            Assert.False(Common.CheckSamLogic(table, Hit(4), TypeCards.Coc, false));   // 4 does not
+            Assert.False(Common.CheckSamLogic(table, Hit(12, 13), TypeCards.Coc, false)); // a pair on a single
+            Assert.False(Common.CheckSamLogic(table, Hit(), TypeCards.Coc, true));     // nothing chosen
+            Assert.True(Common.CheckSamLogic(table, Hit(12, 13), TypeCards.Coc, true)); // any play leads
+
+            Assert.Equal(TypeCards.None, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 0, 4 }));
+            Assert.Equal(TypeCards.Sanh, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 48, 0, 4 }));      // 2-3-4
+            Assert.Equal(TypeCards.Sanh, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 44, 48, 0 }));     // A-2-3
+            Assert.Equal(TypeCards.None, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 36, 40, 44, 48 })); // Q-K-A-2
+            Assert.Equal(TypeCards.BaDoiThong, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 0, 1, 4, 5, 8, 9 }));
+
+            // A straight is ranked by its top card, with a low 2 under the 3: 2-3-4 loses to 3-4-5.
+            var low = new System.Collections.Generic.List<int> { 48, 0, 4 };
+            Assert.True(Common.CheckSamLogic(low, Hit(1, 5, 9), TypeCards.Sanh, false));
+            // Four of a kind beats a single 2, and only a 2.
+            Assert.True(Common.CheckSamLogic(new System.Collections.Generic.List<int> { 50 }, Hit(0, 1, 2, 3), TypeCards.Coc, false));
+            Assert.False(Common.CheckSamLogic(new System.Collections.Generic.List<int> { 47 }, Hit(0, 1, 2, 3), TypeCards.Coc, false));
         }
     }
 }
