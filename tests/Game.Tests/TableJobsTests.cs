@@ -1,5 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
 using UnityEngine;
 using Xunit;
 
@@ -52,7 +59,7 @@ namespace Game.Tests
             using var http = new System.Net.Http.HttpClient();
             http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", WebServiceController.Instance.token);
             string body = http.GetStringAsync(WebServiceController.urlApi + "GetUserMobile").Result;
-            var m = System.Text.RegularExpressions.Regex.Match(body, "\"coin\":([0-9.]+)");
+            var m = Regex.Match(body, "\"coin\":([0-9.]+)");
             return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
@@ -62,11 +69,38 @@ namespace Game.Tests
             Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
         }
 
+        /// <summary>Another player on his own game-server connection (signed in over HTTP), in the
+        /// zone's Lobby; its events are handed out by Pump.</summary>
+        static SmartFox SecondPlayer(string user, string zone)
+        {
+            var settings = StartServer();
+            using var http = new System.Net.Http.HttpClient();
+            var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+                { { "UserName", user }, { "Password", "123456" }, { "Captcha", "" } });
+            string body = http.PostAsync(settings.BaseUrl + "api/SignIn", form).Result.Content.ReadAsStringAsync().Result;
+            string token = Regex.Match(body, "\"data\":\"([^\"]+)\"").Groups[1].Value;
+            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token);
+            string info = http.GetStringAsync(settings.BaseUrl + "api/GetUserMobile").Result;
+            string uid = Regex.Match(info, "\"uid\":\"([^\"]+)\"").Groups[1].Value;
+            string session = Regex.Match(info, "\"session_id\":\"([^\"]+)\"").Groups[1].Value;
+
+            var sfs = new SmartFox();
+            sfs.AddEventListener(SFSEvent.CONNECTION, e => sfs.Send(new LoginRequest(uid, session, zone)));
+            sfs.Connect(new Sfs2X.Util.ConfigData { Host = settings.host, Port = settings.sfs_port, Zone = zone });
+            RunUntil(() => { sfs.ProcessEvents(); return sfs.LastJoinedRoom?.Name == "Lobby"; }, what: user + " in the Lobby");
+            second = sfs;
+            return sfs;
+        }
+
+        static SmartFox second;
+
         // The engine world is dropped after each test; its game-server connections are closed too,
         // so the server does not keep the user seated.
         void IDisposable.Dispose()
         {
             foreach (UILayerSmartfox layer in UnityEngine.Object.FindObjectsOfType<UILayerSmartfox>()) layer.SFSDisconnect();
+            second?.Disconnect();
+            second = null;
             Dispose();
         }
 
@@ -233,7 +267,8 @@ namespace Game.Tests
             Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
             Do("click LPopup.ButtonOkClickListener");
             Do("click LGameXocDia.ButtonDatGapDoiClickListener");
-            RunUntil(() => true);
+            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
+            EngineLoop.Run(0.5f);
             Assert.Equal(before - 100000, ServerCoin());
         }
     
@@ -339,7 +374,7 @@ namespace Game.Tests
             Assert.True(game.uiUser.isCaptain);
 
             Do("click LGameSam.ButtonLockClickListener");
-            var room = (Sfs2X.Entities.Room)typeof(LGameSam).GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+            var room = (Room)typeof(LGameSam).GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
             RunUntil(() => room.GetVariable("roomDetails").GetSFSObjectValue().GetBool("isLock"), what: "the room locked");
 
             int seat = game.uiPlayers.FindIndex(p => p.gameObject.activeSelf);
@@ -359,7 +394,7 @@ namespace Game.Tests
         }
     
         /// <summary>Card id = rank * 4 + suit, rank 0 = 3 ... 11 = A, 12 = 2.</summary>
-        static System.Collections.Generic.List<CardItem> Hit(params int[] ids)
+        static List<CardItem> Hit(params int[] ids)
         {
             return ids.Select(id => { var c = new GameObject("card").AddComponent<CardItem>(); c.id = id; return c; }).ToList();
         }
@@ -367,25 +402,83 @@ namespace Game.Tests
         [Fact]
         public void SamPlaysAreCheckedByKindSizeAndTopRank()
         {
-            var table = new System.Collections.Generic.List<int> { 9 };       // a single 5
+            var table = new List<int> { 9 };       // a single 5
             Assert.True(Common.CheckSamLogic(table, Hit(12), TypeCards.Coc, false));   // 6 beats 5
             Assert.False(Common.CheckSamLogic(table, Hit(4), TypeCards.Coc, false));   // 4 does not
             Assert.False(Common.CheckSamLogic(table, Hit(12, 13), TypeCards.Coc, false)); // a pair on a single
             Assert.False(Common.CheckSamLogic(table, Hit(), TypeCards.Coc, true));     // nothing chosen
             Assert.True(Common.CheckSamLogic(table, Hit(12, 13), TypeCards.Coc, true)); // any play leads
 
-            Assert.Equal(TypeCards.None, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 0, 4 }));
-            Assert.Equal(TypeCards.Sanh, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 48, 0, 4 }));      // 2-3-4
-            Assert.Equal(TypeCards.Sanh, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 44, 48, 0 }));     // A-2-3
-            Assert.Equal(TypeCards.None, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 36, 40, 44, 48 })); // Q-K-A-2
-            Assert.Equal(TypeCards.BaDoiThong, Common.GetTypeCardsLogic(new System.Collections.Generic.List<int> { 0, 1, 4, 5, 8, 9 }));
+            Assert.Equal(TypeCards.None, Common.GetTypeCardsLogic(new List<int> { 0, 4 }));
+            Assert.Equal(TypeCards.Sanh, Common.GetTypeCardsLogic(new List<int> { 48, 0, 4 }));      // 2-3-4
+            Assert.Equal(TypeCards.Sanh, Common.GetTypeCardsLogic(new List<int> { 44, 48, 0 }));     // A-2-3
+            Assert.Equal(TypeCards.None, Common.GetTypeCardsLogic(new List<int> { 36, 40, 44, 48 })); // Q-K-A-2
+            Assert.Equal(TypeCards.BaDoiThong, Common.GetTypeCardsLogic(new List<int> { 0, 1, 4, 5, 8, 9 }));
 
             // A straight is ranked by its top card, with a low 2 under the 3: 2-3-4 loses to 3-4-5.
-            var low = new System.Collections.Generic.List<int> { 48, 0, 4 };
+            var low = new List<int> { 48, 0, 4 };
             Assert.True(Common.CheckSamLogic(low, Hit(1, 5, 9), TypeCards.Sanh, false));
             // Four of a kind beats a single 2, and only a 2.
-            Assert.True(Common.CheckSamLogic(new System.Collections.Generic.List<int> { 50 }, Hit(0, 1, 2, 3), TypeCards.Coc, false));
-            Assert.False(Common.CheckSamLogic(new System.Collections.Generic.List<int> { 47 }, Hit(0, 1, 2, 3), TypeCards.Coc, false));
+            Assert.True(Common.CheckSamLogic(new List<int> { 50 }, Hit(0, 1, 2, 3), TypeCards.Coc, false));
+            Assert.False(Common.CheckSamLogic(new List<int> { 47 }, Hit(0, 1, 2, 3), TypeCards.Coc, false));
+        }
+    
+        [Fact]
+        public void HostInvitesAPlayerOfTheLobby()
+        {
+            Boot();
+            SignIn("demo");
+            JoinRow(OpenLobby(Sam), 2000);
+            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            RunUntil(() => game.uiUser.isCaptain, what: "the room master");
+            var guest = SecondPlayer("demo2", "sam_1");
+            Sfs2X.Entities.Invitation.Invitation invitation = null;
+            guest.AddEventListener(SFSEvent.INVITATION, e => invitation = (Sfs2X.Entities.Invitation.Invitation)e.Params["invitation"]);
+
+            Do("click LGameSam.ButtonInviteClickListener");
+            LInviteGame invite = WaitLayer<LInviteGame>(UILayerKey.LInviteGame);
+            Assert.Contains("txtName: demo2", Player.Program.Show());
+            Do("click LInviteGame.scroll.content.0.gameObject.UILInviteGame.ButtonInviteClickListener");
+            Do("click LInviteGame.ButtonInviteClickListener");
+            RunUntil(() => { guest.ProcessEvents(); return invitation != null; }, what: "the invitation");
+            Assert.Equal(game.uiUser.userInfo.userName, invitation.Params.GetUtfString("userName"));
+            Assert.Equal(game.txtSoPhong.text, "Số phòng: " + invitation.Params.GetInt("roomId"));
+        }
+    
+        [Fact]
+        public void InvitationInTheLobbyTakesThePlayerToTheTable()
+        {
+            Boot();
+            SignIn("demo");
+            LLobby lobby = OpenLobby(Sam);
+            var guest = SecondPlayer("demo2", "sam_1");
+            User me = guest.LastJoinedRoom.UserList.First(u => u.Name == Database.Instance.UserInfo().uid);
+            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 2000).room.Id;
+            guest.Send(new JoinRoomRequest(roomId, "", guest.LastJoinedRoom.Id));
+            RunUntil(() => { guest.ProcessEvents(); return guest.LastJoinedRoom.Id == roomId; }, what: "the guest at the table");
+
+            var data = new SFSObject();
+            data.PutUtfString("avatar", "");
+            data.PutUtfString("userName", guest.MySelf.Name);
+            data.PutUtfString("displayName", "demo2");
+            data.PutUtfString("roomBet", "2000");
+            data.PutInt("roomId", roomId);
+            data.PutUtfString("roomName", "sam_1_sam_2");
+            data.PutUtfString("message", "Làm ván giải trí nào!");
+            data.PutUtfString("roomPass", "");
+            data.PutUtfString("gameType", "Hiện bài");
+            data.PutInt("minMoneyJoin", 20000);
+            guest.Send(new Sfs2X.Requests.Game.InviteUsersRequest(new List<object> { me }, 20, data));
+
+            LInviteLobby invite = WaitLayer<LInviteLobby>(UILayerKey.LInviteLobby);
+            string screen = Player.Program.Show();
+            Assert.Contains("txtRoomId: Số phòng: " + roomId, screen);
+            Assert.Contains("txtRoomMess: Tin nhắn: Làm ván giải trí nào!", screen);
+            Do("click LInviteLobby.ButtonJoinRoomClickListener");
+            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf && p.player.userName == guest.MySelf.Name), what: "the inviter's seat");
+            Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
+            Assert.False(game.uiUser.isCaptain);
         }
     }
 }
