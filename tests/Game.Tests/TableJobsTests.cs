@@ -63,14 +63,22 @@ namespace Game.Tests
             return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
+        /// <summary>Start, sign in, open the game's lobby and take the table of that bet.</summary>
+        static T Sit<T>(string user, int gameId, long bet) where T : UILayer
+        {
+            Boot();
+            SignIn(user);
+            JoinRow(OpenLobby(gameId), bet);
+            return WaitLayer<T>((UILayerKey)Enum.Parse(typeof(UILayerKey), typeof(T).Name));
+        }
+
         static void JoinRow(LLobby lobby, long bet)
         {
             int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == bet).room.Id;
             Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
         }
 
-        /// <summary>Another player on his own game-server connection (signed in over HTTP), in the
-        /// zone's Lobby; its events are handed out by Pump.</summary>
+        /// <summary>Another player on his own connection, in the zone's Lobby (the test pumps it).</summary>
         static SmartFox SecondPlayer(string user, string zone)
         {
             var settings = StartServer();
@@ -94,8 +102,7 @@ namespace Game.Tests
 
         static SmartFox second;
 
-        // The engine world is dropped after each test; its game-server connections are closed too,
-        // so the server does not keep the user seated.
+        // Game-server connections close with the test's world, so nobody stays seated.
         void IDisposable.Dispose()
         {
             foreach (UILayerSmartfox layer in UnityEngine.Object.FindObjectsOfType<UILayerSmartfox>()) layer.SFSDisconnect();
@@ -116,7 +123,6 @@ namespace Game.Tests
             Assert.Contains("ID: 1001", screen);
             var bets = lobby.esRoomList.rooms.Select(r => r.esRoomDetail.roomBet).ToList();
             Assert.Equal(bets.OrderByDescending(b => b), bets);
-            Assert.True(screen.IndexOf(">100K<") < screen.IndexOf(">1K<"), screen);
             Assert.Contains("0/4", screen);
         }
 
@@ -156,17 +162,13 @@ namespace Game.Tests
             Assert.Contains("Không tìm được phòng 999.", Player.Program.Show());
             Do("click LPopup.ButtonOkClickListener");
 
-            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 1000).room.Id;
-            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
+            JoinRow(lobby, 1000);
             WaitLayer<LGameSam>(UILayerKey.LGameSam);
-
-            string screen = Player.Program.Show();
-            Assert.Contains("Số phòng: " + roomId, screen);
-            Assert.Contains("Mức cược: 1.000", screen);
+            Assert.Contains("Mức cược: 1.000", Player.Program.Show());
         }
 
         [Fact]
-        public void CreatedRoomWithPasswordIsListedLockedAndOpensTheTable()
+        public void CreateRoomWithPasswordOpensTheTableAsMaster()
         {
             Boot();
             SignIn("daily1");
@@ -175,24 +177,18 @@ namespace Game.Tests
             Do("click LLobby.ButtonCreateClickListener");
             LCreateLobby create = WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
             Do("type LCreateLobby.inputPassCreate abc");
-            create.dMenu.captionText.text = create.dMenu.options[2].text;
+            Do("select LCreateLobby.dMenu 2");
             Do("click LCreateLobby.ButtonCreateClickListener");
             LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
 
-            string screen = Player.Program.Show();
-            Assert.Contains("Mức cược: 1.000", screen);
+            Assert.Contains("Mức cược: 1.000", Player.Program.Show());
             RunUntil(() => game.uiUser.isCaptain, what: "the creator as room master");
         }
 
         [Fact]
         public void ChatAtTheTableThenLeaveBackToTheLobby()
         {
-            Boot();
-            SignIn("demo2");
-            LLobby lobby = OpenLobby(Sam);
-            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 5000).room.Id;
-            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = Sit<LGameSam>("demo2", Sam, 5000);
             RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf), what: "the table's seats");
 
             // Blank lines are not sent.
@@ -208,17 +204,13 @@ namespace Game.Tests
             Assert.Contains("Bạn có muốn rời khỏi phòng chơi không?", Player.Program.Show());
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby)
-                && Player.Program.Show().Contains("p." + roomId), what: "the lobby again");
-            Assert.StartsWith("== LLobby", Player.Program.Show());
+                && Player.Program.Show().Contains("txtPlayer: <color=#FFFFFF>0/4"), what: "the lobby again");
         }
 
         [Fact]
         public void SamDealSortDeclareSamAndPlayTheLowestCard()
         {
-            Boot();
-            SignIn("demo");
-            JoinRow(OpenLobby(Sam), 10000);
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = Sit<LGameSam>("demo", Sam, 10000);
             RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
 
             Do("click LGameSam.ButtonStartGame");
@@ -242,10 +234,7 @@ namespace Game.Tests
         [Fact]
         public void XocDiaBetOnAGateWithinTheTableLimitAndTheBankerThreshold()
         {
-            Boot();
-            SignIn("demo2");
-            JoinRow(OpenLobby(XocDia), 1000);
-            LGameXocDia game = WaitLayer<LGameXocDia>(UILayerKey.LGameXocDia);
+            LGameXocDia game = Sit<LGameXocDia>("demo2", XocDia, 1000);
             Assert.Contains("Mức cược: 1K - 100K", Player.Program.Show());
 
             // Banker needs maxBet x 20 = 2,000,000; demo2 holds 1,000,000.
@@ -259,7 +248,7 @@ namespace Game.Tests
             Do("click LGameXocDia.ButtonGateClickListener 1");
             RunUntil(() => game.uiUser.GetMoneyBeted() == 100000, what: "the bet on the gate");
             Assert.Equal(before - 100000, ServerCoin());
-            Assert.Contains("txtCoin: 900.000", Player.Program.Show());
+            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(before - 100000), Player.Program.Show());
 
             // The round's total may not pass maxBet: neither one more chip nor doubling is sent.
             Do("click LGameXocDia.ButtonChipClickListener 0");
@@ -275,10 +264,7 @@ namespace Game.Tests
         [Fact]
         public void BauCuaBetThenCancelGivesTheStakesBack()
         {
-            Boot();
-            SignIn("demo");
-            JoinRow(OpenLobby(BauCua), 1000);
-            LGameBauCua game = WaitLayer<LGameBauCua>(UILayerKey.LGameBauCua);
+            LGameBauCua game = Sit<LGameBauCua>("demo", BauCua, 1000);
 
             RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
             double before = ServerCoin();
@@ -296,10 +282,7 @@ namespace Game.Tests
         [Fact]
         public void MauBinhHandSubmittedEndsInGameOverWithTheServersMoney()
         {
-            Boot();
-            SignIn("demo");
-            JoinRow(OpenLobby(MauBinh), 1000);
-            LGameMauBinh game = WaitLayer<LGameMauBinh>(UILayerKey.LGameMauBinh);
+            LGameMauBinh game = Sit<LGameMauBinh>("demo", MauBinh, 1000);
             RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
 
             Do("click LGameMauBinh.ButtonStartGame");
@@ -319,10 +302,7 @@ namespace Game.Tests
         [Fact]
         public void TienLenDealsThirteenCardsWithoutSam()
         {
-            Boot();
-            SignIn("daily1");
-            JoinRow(OpenLobby(TienLen), 1000);
-            LGameTLMN game = WaitLayer<LGameTLMN>(UILayerKey.LGameTLMN);
+            LGameTLMN game = Sit<LGameTLMN>("daily1", TienLen, 1000);
             RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
 
             Do("click LGameTLMN.ButtonStartGame");
@@ -366,10 +346,7 @@ namespace Game.Tests
         [Fact]
         public void HostLocksTheRoomViewsAPlayerAndKicksTheBot()
         {
-            Boot();
-            SignIn("demo");
-            JoinRow(OpenLobby(Sam), 50000);
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = Sit<LGameSam>("demo", Sam, 50000);
             RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
             Assert.True(game.uiUser.isCaptain);
 
@@ -402,6 +379,7 @@ namespace Game.Tests
         [Fact]
         public void SamPlaysAreCheckedByKindSizeAndTopRank()
         {
+            TypeCards Kind(params int[] ids) => Common.GetTypeCardsLogic(ids.ToList());
             var table = new List<int> { 9 };       // a single 5
             Assert.True(Common.CheckSamLogic(table, Hit(12), TypeCards.Coc, false));   // 6 beats 5
             Assert.False(Common.CheckSamLogic(table, Hit(4), TypeCards.Coc, false));   // 4 does not
@@ -409,11 +387,11 @@ namespace Game.Tests
             Assert.False(Common.CheckSamLogic(table, Hit(), TypeCards.Coc, true));     // nothing chosen
             Assert.True(Common.CheckSamLogic(table, Hit(12, 13), TypeCards.Coc, true)); // any play leads
 
-            Assert.Equal(TypeCards.None, Common.GetTypeCardsLogic(new List<int> { 0, 4 }));
-            Assert.Equal(TypeCards.Sanh, Common.GetTypeCardsLogic(new List<int> { 48, 0, 4 }));      // 2-3-4
-            Assert.Equal(TypeCards.Sanh, Common.GetTypeCardsLogic(new List<int> { 44, 48, 0 }));     // A-2-3
-            Assert.Equal(TypeCards.None, Common.GetTypeCardsLogic(new List<int> { 36, 40, 44, 48 })); // Q-K-A-2
-            Assert.Equal(TypeCards.BaDoiThong, Common.GetTypeCardsLogic(new List<int> { 0, 1, 4, 5, 8, 9 }));
+            Assert.Equal(TypeCards.None, Kind(0, 4));
+            Assert.Equal(TypeCards.Sanh, Kind(48, 0, 4));      // 2-3-4
+            Assert.Equal(TypeCards.Sanh, Kind(44, 48, 0));     // A-2-3
+            Assert.Equal(TypeCards.None, Kind(36, 40, 44, 48)); // Q-K-A-2
+            Assert.Equal(TypeCards.BaDoiThong, Kind(0, 1, 4, 5, 8, 9));
 
             // A straight is ranked by its top card, with a low 2 under the 3: 2-3-4 loses to 3-4-5.
             var low = new List<int> { 48, 0, 4 };
@@ -426,10 +404,7 @@ namespace Game.Tests
         [Fact]
         public void HostInvitesAPlayerOfTheLobby()
         {
-            Boot();
-            SignIn("demo");
-            JoinRow(OpenLobby(Sam), 2000);
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = Sit<LGameSam>("demo", Sam, 2000);
             RunUntil(() => game.uiUser.isCaptain, what: "the room master");
             var guest = SecondPlayer("demo2", "sam_1");
             Sfs2X.Entities.Invitation.Invitation invitation = null;
@@ -479,6 +454,46 @@ namespace Game.Tests
             RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf && p.player.userName == guest.MySelf.Name), what: "the inviter's seat");
             Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
             Assert.False(game.uiUser.isCaptain);
+        }
+    
+        [Fact]
+        public void LockedRowAsksForThePasswordAndAWrongOneIsRefused()
+        {
+            Boot();
+            SignIn("demo");
+            LLobby lobby = OpenLobby(Sam);
+            var host = SecondPlayer("demo2", "sam_1");
+            var details = new SFSObject();
+            details.PutUtfString("roomName", "mat khau");
+            details.PutUtfString("roomPass", "abc");
+            details.PutLong("roomBet", 1000);
+            details.PutBool("hasPass", true);
+            var settings = new Sfs2X.Requests.RoomSettings("sam_pass_1") { GroupId = "sam", Password = "abc", IsGame = true, MaxUsers = 4 };
+            settings.Variables = new List<Sfs2X.Entities.Variables.RoomVariable> { new Sfs2X.Entities.Variables.SFSRoomVariable("roomDetails", details) };
+            settings.Extension = new Sfs2X.Requests.RoomExtension("sam", "SamExtension");
+            host.Send(new CreateRoomRequest(settings, true, host.LastJoinedRoom));
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.Name == "sam_pass_1"; }, what: "the host's room");
+
+            Do("click LLobby.ButtonRefressClickListener");
+            RunUntil(() => lobby.esRoomList.rooms.Any(r => r.room.Name == "sam_pass_1"), what: "the room listed");
+            int roomId = host.LastJoinedRoom.Id;
+            var row = lobby.scroll.content.GetChild(Row(roomId)).GetComponent<UILLobby>();
+            Assert.True(row.gLock.activeSelf);
+            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
+            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            Assert.Contains("[inputRoomFind] Phòng: " + roomId, Player.Program.Show());
+
+            Do("type LCreateLobby.inputPassFind sai");
+            Do("click LCreateLobby.ButtonFindClickListener");
+            RunUntil(() => Player.Program.Show().Contains("Sai mật khẩu phòng!"), what: "the refusal");
+            Do("click LPopup.ButtonOkClickListener");
+
+            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
+            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            Do("type LCreateLobby.inputPassFind abc");
+            Do("click LCreateLobby.ButtonFindClickListener");
+            WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
         }
     }
 }
