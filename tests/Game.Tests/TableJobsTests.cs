@@ -1,0 +1,498 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Sfs2X;
+using Sfs2X.Core;
+using Sfs2X.Entities;
+using Sfs2X.Entities.Data;
+using Sfs2X.Requests;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// Lobby and table games over the SmartFox stand-in (issue 10): tile -> lobby, room list, quick
+    /// play, join, create, find by number, chat and leave, and the card tables' rounds.
+    /// </summary>
+    public class TableJobsTests : GameWorld, IDisposable
+    {
+        const int Sam = 16;
+        const int XocDia = 13;
+        const int BauCua = 18;
+        const int MauBinh = 6;
+        const int TienLen = 3;
+
+        /// <summary>Taps a card-game tile on the home layer: the tile's own handler (GetGameData,
+        /// connect, login, Lobby) and waits for the lobby's room list.</summary>
+        static LLobby OpenLobby(int gameId)
+        {
+            var tile = new GameObject("tile").AddComponent<UILMainGameItem>();
+            tile.mGameInfo = new MGameInfo { Id = gameId, CateId = (int)ESCategory.MiniGames, Status = 2, Name = "tile" };
+            tile.ButtonChooseClickListener();
+            RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby)
+                && UILayerController.Instance.GetLayer<LLobby>().esRoomList?.rooms.Count > 0, what: "the lobby's room list");
+            return UILayerController.Instance.GetLayer<LLobby>();
+        }
+
+        static T WaitLayer<T>(UILayerKey key) where T : UILayer
+        {
+            RunUntil(() => UILayerController.Instance.IsCurrentLayer(key), what: key.ToString());
+            return UILayerController.Instance.GetLayer<T>();
+        }
+
+        /// <summary>The row of the lobby list showing room "p.id".</summary>
+        static int Row(int roomId)
+        {
+            var content = UILayerController.Instance.GetLayer<LLobby>().scroll.content;
+            for (int i = 0; i < content.childCount; i++)
+            {
+                if (content.GetChild(i).GetComponent<UILLobby>().data.room.Id == roomId) return i;
+            }
+            throw new InvalidOperationException("no row for room " + roomId);
+        }
+
+        /// <summary>The player's coin on the server (GetUserMobile with the session token).</summary>
+        static double ServerCoin()
+        {
+            using var http = new System.Net.Http.HttpClient();
+            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", WebServiceController.Instance.token);
+            string body = http.GetStringAsync(WebServiceController.urlApi + "GetUserMobile").Result;
+            var m = Regex.Match(body, "\"coin\":([0-9.]+)");
+            return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>Start, sign in, open the game's lobby and take the table of that bet.</summary>
+        static T Sit<T>(string user, int gameId, long bet) where T : UILayer
+        {
+            Boot();
+            SignIn(user);
+            JoinRow(OpenLobby(gameId), bet);
+            return WaitLayer<T>((UILayerKey)Enum.Parse(typeof(UILayerKey), typeof(T).Name));
+        }
+
+        static void JoinRow(LLobby lobby, long bet)
+        {
+            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == bet).room.Id;
+            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
+        }
+
+        /// <summary>Another player on his own connection, in the zone's Lobby (the test pumps it).</summary>
+        static SmartFox SecondPlayer(string user, string zone)
+        {
+            var settings = StartServer();
+            using var http = new System.Net.Http.HttpClient();
+            var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+                { { "UserName", user }, { "Password", "123456" }, { "Captcha", "" } });
+            string body = http.PostAsync(settings.BaseUrl + "api/SignIn", form).Result.Content.ReadAsStringAsync().Result;
+            string token = Regex.Match(body, "\"data\":\"([^\"]+)\"").Groups[1].Value;
+            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token);
+            string info = http.GetStringAsync(settings.BaseUrl + "api/GetUserMobile").Result;
+            string uid = Regex.Match(info, "\"uid\":\"([^\"]+)\"").Groups[1].Value;
+            string session = Regex.Match(info, "\"session_id\":\"([^\"]+)\"").Groups[1].Value;
+
+            var sfs = new SmartFox();
+            sfs.AddEventListener(SFSEvent.CONNECTION, e => sfs.Send(new LoginRequest(uid, session, zone)));
+            sfs.Connect(new Sfs2X.Util.ConfigData { Host = settings.host, Port = settings.sfs_port, Zone = zone });
+            RunUntil(() => { sfs.ProcessEvents(); return sfs.LastJoinedRoom?.Name == "Lobby"; }, what: user + " in the Lobby");
+            second = sfs;
+            return sfs;
+        }
+
+        static SmartFox second;
+
+        // The second player's connection closes with the test too.
+        void IDisposable.Dispose()
+        {
+            second?.Disconnect();
+            second = null;
+            Dispose();
+        }
+
+        [Fact]
+        public void TileOpensLobbyListingTheDefaultTablesHighestBetFirst()
+        {
+            Boot();
+            SignIn("demo");
+            LLobby lobby = OpenLobby(Sam);
+
+            string screen = Player.Program.Show();
+            Assert.StartsWith("== LLobby", screen);
+            Assert.Contains("ID: 1001", screen);
+            var bets = lobby.esRoomList.rooms.Select(r => r.esRoomDetail.roomBet).ToList();
+            Assert.Equal(bets.OrderByDescending(b => b), bets);
+            Assert.Contains("0/4", screen);
+        }
+
+        [Fact]
+        public void QuickPlaySeatsThePlayerAtAFreeTableWithABot()
+        {
+            Boot();
+            SignIn("demo2");
+            OpenLobby(Sam);
+
+            Do("click LLobby.FastPlayClickListener");
+            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf), what: "the bot's seat");
+
+            string screen = Player.Program.Show();
+            Assert.StartsWith("== LGameSam", screen);
+            Assert.Contains("Số phòng: ", screen);
+            Assert.Contains("txtUserName: demo2", screen);
+        }
+
+        [Fact]
+        public void FindByNumberChecksTheNumberThenJoinFromTheListOpensTheTable()
+        {
+            Boot();
+            SignIn("demo");
+            LLobby lobby = OpenLobby(Sam);
+
+            // Empty room number: the code's own notice, nothing sent.
+            Do("click LLobby.ButtonFindClickListener");
+            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            Do("click LCreateLobby.ButtonFindClickListener");
+            Assert.Contains("Vui lòng không được để trống 'Số phòng'!", Player.Program.Show());
+
+            // A room the lobby does not know.
+            Do("type LCreateLobby.inputRoomFind 999");
+            Do("click LCreateLobby.ButtonFindClickListener");
+            Assert.Contains("Không tìm được phòng 999.", Player.Program.Show());
+            Do("click LPopup.ButtonOkClickListener");
+
+            JoinRow(lobby, 1000);
+            WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            Assert.Contains("Mức cược: 1.000", Player.Program.Show());
+        }
+
+        [Fact]
+        public void CreateRoomWithPasswordOpensTheTableAsMaster()
+        {
+            Boot();
+            SignIn("daily1");
+            OpenLobby(Sam);
+
+            Do("click LLobby.ButtonCreateClickListener");
+            LCreateLobby create = WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            Do("type LCreateLobby.inputPassCreate abc");
+            Do("select LCreateLobby.dMenu 2");
+            Do("click LCreateLobby.ButtonCreateClickListener");
+            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+
+            Assert.Contains("Mức cược: 1.000", Player.Program.Show());
+            RunUntil(() => game.uiUser.isCaptain, what: "the creator as room master");
+        }
+
+        [Fact]
+        public void ChatAtTheTableThenLeaveBackToTheLobby()
+        {
+            LGameSam game = Sit<LGameSam>("demo2", Sam, 5000);
+            RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf), what: "the table's seats");
+
+            // Blank lines are not sent.
+            Do("click LGameSam.ButtonChatClickListener");
+            Do("type LGameSam.uiGameChatController.inputChat    ");
+            Do("click LGameSam.uiGameChatController.ButtonSendClickListener");
+            Do("type LGameSam.uiGameChatController.inputChat xin chao ca ban");
+            Do("click LGameSam.uiGameChatController.ButtonSendClickListener");
+            RunUntil(() => game.uiGameChatController.txtChatContent.text.Contains("xin chao ca ban"), what: "the chat line");
+            Assert.Equal(1, game.uiGameChatController.txtChatContent.text.Split('\n').Length);
+
+            Do("click LGameSam.ButtonCloseClickListener");
+            Assert.Contains("Bạn có muốn rời khỏi phòng chơi không?", Player.Program.Show());
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby)
+                && Player.Program.Show().Contains("txtPlayer: <color=#FFFFFF>0/4"), what: "the lobby again");
+        }
+
+        [Fact]
+        public void SamDealSortDeclareSamAndPlayTheLowestCard()
+        {
+            LGameSam game = Sit<LGameSam>("demo", Sam, 10000);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+
+            Do("click LGameSam.ButtonStartGame");
+            RunUntil(() => game.uiUser.cards.Count == 10 && game.gButtonBaoSam.activeSelf, what: "the deal");
+            // The first press sorts by value: plain ascending ids.
+            Do("click LGameSam.ButtonSortClickListener");
+            var ids = game.uiUser.cards.Select(c => c.id).ToList();
+            Assert.Equal(10, ids.Distinct().Count());
+            Assert.Equal(ids.OrderBy(id => id), ids);
+
+            // Declaring Sam gives the declarer the lead.
+            Do("click LGameSam.ButtonSamClickListener 1");
+            var myTurn = typeof(LGameSam).GetField("isMyTurn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            RunUntil(() => (bool)myTurn.GetValue(game) && Player.Program.Show().Contains("txtSamStatus: Báo sâm"), what: "the Sam declared and my lead");
+            Do("click LGameSam.uiUser.cards.0.ButtonCardClickListener");
+            Do("click LGameSam.ButtonFinishClickListener");
+            RunUntil(() => game.uiUser.cards.Count == 9, what: "the card played");
+            Assert.DoesNotContain(ids[0], game.uiUser.cards.Select(c => c.id));
+        }
+
+        [Fact]
+        public void XocDiaBetOnAGateWithinTheTableLimitAndTheBankerThreshold()
+        {
+            LGameXocDia game = Sit<LGameXocDia>("demo2", XocDia, 1000);
+            Assert.Contains("Mức cược: 1K - 100K", Player.Program.Show());
+
+            // Banker needs maxBet x 20 = 2,000,000; demo2 holds 1,000,000.
+            Do("click LGameXocDia.ButtonLamChuongClickListener");
+            Assert.Contains("Cần tồi thiểu 2.000.000 để làm cái.", Player.Program.Show());
+            Do("click LPopup.ButtonOkClickListener");
+
+            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            double before = ServerCoin();
+            Do("click LGameXocDia.ButtonChipClickListener 4");
+            Do("click LGameXocDia.ButtonGateClickListener 1");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 100000, what: "the bet on the gate");
+            Assert.Equal(before - 100000, ServerCoin());
+            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(before - 100000), Player.Program.Show());
+
+            // The round's total may not pass maxBet: neither one more chip nor doubling is sent.
+            Do("click LGameXocDia.ButtonChipClickListener 0");
+            Do("click LGameXocDia.ButtonGateClickListener 0");
+            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
+            Do("click LPopup.ButtonOkClickListener");
+            Do("click LGameXocDia.ButtonDatGapDoiClickListener");
+            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
+            EngineLoop.Run(0.5f);
+            Assert.Equal(before - 100000, ServerCoin());
+        }
+    
+        [Fact]
+        public void BauCuaBetThenCancelGivesTheStakesBack()
+        {
+            LGameBauCua game = Sit<LGameBauCua>("demo", BauCua, 1000);
+
+            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            double before = ServerCoin();
+            Do("click LGameBauCua.ButtonChipClickListener 1");
+            Do("click LGameBauCua.ButtonGateClickListener 5");
+            Do("click LGameBauCua.ButtonGateClickListener 2");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 10000, what: "two bets");
+            Assert.Equal(before - 10000, ServerCoin());
+
+            Do("click LGameBauCua.ButtonHuyCuocClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 0, what: "the bets cancelled");
+            Assert.Equal(before, ServerCoin());
+        }
+    
+        [Fact]
+        public void MauBinhHandSubmittedEndsInGameOverWithTheServersMoney()
+        {
+            LGameMauBinh game = Sit<LGameMauBinh>("demo", MauBinh, 1000);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+
+            Do("click LGameMauBinh.ButtonStartGame");
+            RunUntil(() => game.uiUser.cards.Count == 13, what: "the deal");
+            Do("click LGameMauBinh.ButtonSortClickListener");
+            Do("click LGameMauBinh.ButtonFinishClickListener");
+            RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over");
+
+            string screen = Player.Program.Show();
+            Assert.StartsWith("== LGameOver", screen);
+            Assert.Matches("txtName: demo <color=#[0-9A-F]+>\\([+-]?[0-9]+ chi\\)</color>", screen);
+            double after = ServerCoin();
+            RunUntil(() => Database.Instance.UserInfo().coin == after, what: "the balance");
+            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(after), Player.Program.Show());
+        }
+    
+        [Fact]
+        public void TienLenDealsThirteenCardsWithoutSam()
+        {
+            LGameTLMN game = Sit<LGameTLMN>("daily1", TienLen, 1000);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+
+            Do("click LGameTLMN.ButtonStartGame");
+            RunUntil(() => game.uiUser.cards.Count == 13, what: "the deal");
+            // Tien Len: 13 cards a seat and no Sam to declare.
+            RunUntil(() => game.uiPlayers.Any(p => p.txtCount.text == "13"), what: "the seats' card counts");
+            Assert.False(game.gButtonBaoSam.activeSelf);
+            Assert.False(game.gButtonHuySam.activeSelf);
+        }
+    
+        [Fact]
+        public void FilterByBetListsOnlyThatBetAndClearingListsAllAgain()
+        {
+            Boot();
+            SignIn("demo2");
+            LLobby lobby = OpenLobby(Sam);
+            int all = lobby.esRoomList.rooms.Count;
+
+            Do("click LLobby.ButtonFillterClickListener");
+            LFillterLobby filter = WaitLayer<LFillterLobby>(UILayerKey.LFillterLobby);
+            // The prefab wires the add-filter menu to its handler.
+            filter.dMenu.onValueChanged.AddListener(_ => filter.OnDropdownMenuChange(filter.dMenu));
+            Assert.True(filter.gNone.activeSelf);
+            Do("select LFillterLobby.dMenu 0");
+            Assert.True(filter.dBet.gameObject.activeSelf);
+            Do("select LFillterLobby.dBet 3");
+            Assert.Equal("5.000", filter.dBet.captionText.text);
+            lobby.esRoomList = null;
+            Do("click LFillterLobby.ButtonFillterClickListener");
+            RunUntil(() => lobby.esRoomList != null, what: "the filtered list");
+            Assert.NotEmpty(lobby.esRoomList.rooms);
+            Assert.All(lobby.esRoomList.rooms, r => Assert.Equal(5000, r.esRoomDetail.roomBet));
+            Assert.Equal(5000, Database.Instance.dLocal.GetLobbyFillter(Sam).roomBet);
+
+            Do("click LLobby.ButtonFillterClickListener");
+            WaitLayer<LFillterLobby>(UILayerKey.LFillterLobby);
+            Do("click LFillterLobby.ButtonClearFillterClickListener");
+            RunUntil(() => lobby.esRoomList.rooms.Count == all, what: "the whole list");
+        }
+    
+        [Fact]
+        public void HostLocksTheRoomViewsAPlayerAndKicksTheBot()
+        {
+            LGameSam game = Sit<LGameSam>("demo", Sam, 50000);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+            Assert.True(game.uiUser.isCaptain);
+
+            Do("click LGameSam.ButtonLockClickListener");
+            var room = (Room)typeof(LGameSam).GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+            RunUntil(() => room.GetVariable("roomDetails").GetSFSObjectValue().GetBool("isLock"), what: "the room locked");
+
+            int seat = game.uiPlayers.FindIndex(p => p.gameObject.activeSelf);
+            Do("click LGameSam.uiPlayers." + seat + ".ButtonInfoClickListener");
+            // E7: the player's profile from the seat.
+            Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonInfoClickListener");
+            string profile = Player.Program.Show();
+            Assert.StartsWith("== LUserPlayingInfo", profile);
+            Assert.Contains("txtName: Tên: " + game.uiPlayers[seat].userInfo.displayName, profile);
+            Assert.Contains("txtMoney: Tiền GO: 10.000.000", profile);
+            Do("click LUserPlayingInfo.Close");
+            Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonKickClickListener");
+            Assert.Contains("ra khỏi phòng chơi không?", Player.Program.Show());
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => !game.uiPlayers[seat].gameObject.activeSelf, what: "the seat emptied");
+            Assert.Equal(1, room.UserCount);
+        }
+    
+        /// <summary>Card id = rank * 4 + suit, rank 0 = 3 ... 11 = A, 12 = 2.</summary>
+        static List<CardItem> Hit(params int[] ids)
+        {
+            return ids.Select(id => { var c = new GameObject("card").AddComponent<CardItem>(); c.id = id; return c; }).ToList();
+        }
+
+        [Fact]
+        public void SamPlaysAreCheckedByKindSizeAndTopRank()
+        {
+            TypeCards Kind(params int[] ids) => Common.GetTypeCardsLogic(ids.ToList());
+            var table = new List<int> { 9 };       // a single 5
+            Assert.True(Common.CheckSamLogic(table, Hit(12), TypeCards.Coc, false));   // 6 beats 5
+            Assert.False(Common.CheckSamLogic(table, Hit(4), TypeCards.Coc, false));   // 4 does not
+            Assert.False(Common.CheckSamLogic(table, Hit(12, 13), TypeCards.Coc, false)); // a pair on a single
+            Assert.False(Common.CheckSamLogic(table, Hit(), TypeCards.Coc, true));     // nothing chosen
+            Assert.True(Common.CheckSamLogic(table, Hit(12, 13), TypeCards.Coc, true)); // any play leads
+
+            Assert.Equal(TypeCards.None, Kind(0, 4));
+            Assert.Equal(TypeCards.Sanh, Kind(48, 0, 4));      // 2-3-4
+            Assert.Equal(TypeCards.Sanh, Kind(44, 48, 0));     // A-2-3
+            Assert.Equal(TypeCards.None, Kind(36, 40, 44, 48)); // Q-K-A-2
+            Assert.Equal(TypeCards.BaDoiThong, Kind(0, 1, 4, 5, 8, 9));
+
+            // A straight is ranked by its top card, with a low 2 under the 3: 2-3-4 loses to 3-4-5.
+            var low = new List<int> { 48, 0, 4 };
+            Assert.True(Common.CheckSamLogic(low, Hit(1, 5, 9), TypeCards.Sanh, false));
+            // Four of a kind beats a single 2, and only a 2.
+            Assert.True(Common.CheckSamLogic(new List<int> { 50 }, Hit(0, 1, 2, 3), TypeCards.Coc, false));
+            Assert.False(Common.CheckSamLogic(new List<int> { 47 }, Hit(0, 1, 2, 3), TypeCards.Coc, false));
+        }
+    
+        [Fact]
+        public void HostInvitesAPlayerOfTheLobby()
+        {
+            LGameSam game = Sit<LGameSam>("demo", Sam, 2000);
+            RunUntil(() => game.uiUser.isCaptain, what: "the room master");
+            var guest = SecondPlayer("demo2", "sam_1");
+            Sfs2X.Entities.Invitation.Invitation invitation = null;
+            guest.AddEventListener(SFSEvent.INVITATION, e => invitation = (Sfs2X.Entities.Invitation.Invitation)e.Params["invitation"]);
+
+            Do("click LGameSam.ButtonInviteClickListener");
+            LInviteGame invite = WaitLayer<LInviteGame>(UILayerKey.LInviteGame);
+            Assert.Contains("txtName: demo2", Player.Program.Show());
+            Do("click LInviteGame.scroll.content.0.gameObject.UILInviteGame.ButtonInviteClickListener");
+            Do("click LInviteGame.ButtonInviteClickListener");
+            RunUntil(() => { guest.ProcessEvents(); return invitation != null; }, what: "the invitation");
+            Assert.Equal(game.uiUser.userInfo.userName, invitation.Params.GetUtfString("userName"));
+            Assert.Equal(game.txtSoPhong.text, "Số phòng: " + invitation.Params.GetInt("roomId"));
+        }
+    
+        [Fact]
+        public void InvitationInTheLobbyTakesThePlayerToTheTable()
+        {
+            Boot();
+            SignIn("demo");
+            LLobby lobby = OpenLobby(Sam);
+            var guest = SecondPlayer("demo2", "sam_1");
+            User me = guest.LastJoinedRoom.UserList.First(u => u.Name == Database.Instance.UserInfo().uid);
+            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 2000).room.Id;
+            guest.Send(new JoinRoomRequest(roomId, "", guest.LastJoinedRoom.Id));
+            RunUntil(() => { guest.ProcessEvents(); return guest.LastJoinedRoom.Id == roomId; }, what: "the guest at the table");
+
+            var data = new SFSObject();
+            data.PutUtfString("avatar", "");
+            data.PutUtfString("userName", guest.MySelf.Name);
+            data.PutUtfString("displayName", "demo2");
+            data.PutUtfString("roomBet", "2000");
+            data.PutInt("roomId", roomId);
+            data.PutUtfString("roomName", "sam_1_sam_2");
+            data.PutUtfString("message", "Làm ván giải trí nào!");
+            data.PutUtfString("roomPass", "");
+            data.PutUtfString("gameType", "Hiện bài");
+            data.PutInt("minMoneyJoin", 20000);
+            guest.Send(new Sfs2X.Requests.Game.InviteUsersRequest(new List<object> { me }, 20, data));
+
+            LInviteLobby invite = WaitLayer<LInviteLobby>(UILayerKey.LInviteLobby);
+            string screen = Player.Program.Show();
+            Assert.Contains("txtRoomId: Số phòng: " + roomId, screen);
+            Assert.Contains("txtRoomMess: Tin nhắn: Làm ván giải trí nào!", screen);
+            Do("click LInviteLobby.ButtonJoinRoomClickListener");
+            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf && p.player.userName == guest.MySelf.Name), what: "the inviter's seat");
+            Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
+            Assert.False(game.uiUser.isCaptain);
+        }
+    
+        [Fact]
+        public void LockedRowAsksForThePasswordAndAWrongOneIsRefused()
+        {
+            Boot();
+            SignIn("demo");
+            LLobby lobby = OpenLobby(Sam);
+            var host = SecondPlayer("demo2", "sam_1");
+            var details = new SFSObject();
+            details.PutUtfString("roomName", "mat khau");
+            details.PutUtfString("roomPass", "abc");
+            details.PutLong("roomBet", 1000);
+            details.PutBool("hasPass", true);
+            var settings = new Sfs2X.Requests.RoomSettings("sam_pass_1") { GroupId = "sam", Password = "abc", IsGame = true, MaxUsers = 4 };
+            settings.Variables = new List<Sfs2X.Entities.Variables.RoomVariable> { new Sfs2X.Entities.Variables.SFSRoomVariable("roomDetails", details) };
+            settings.Extension = new Sfs2X.Requests.RoomExtension("sam", "SamExtension");
+            host.Send(new CreateRoomRequest(settings, true, host.LastJoinedRoom));
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.Name == "sam_pass_1"; }, what: "the host's room");
+
+            Do("click LLobby.ButtonRefressClickListener");
+            RunUntil(() => lobby.esRoomList.rooms.Any(r => r.room.Name == "sam_pass_1"), what: "the room listed");
+            int roomId = host.LastJoinedRoom.Id;
+            var row = lobby.scroll.content.GetChild(Row(roomId)).GetComponent<UILLobby>();
+            Assert.True(row.gLock.activeSelf);
+            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
+            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            Assert.Contains("[inputRoomFind] Phòng: " + roomId, Player.Program.Show());
+
+            Do("type LCreateLobby.inputPassFind sai");
+            Do("click LCreateLobby.ButtonFindClickListener");
+            RunUntil(() => Player.Program.Show().Contains("Sai mật khẩu phòng!"), what: "the refusal");
+            Do("click LPopup.ButtonOkClickListener");
+
+            Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
+            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            Do("type LCreateLobby.inputPassFind abc");
+            Do("click LCreateLobby.ButtonFindClickListener");
+            WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
+        }
+    }
+}
