@@ -60,6 +60,27 @@ namespace Server
                 web.Route("GetHistory" + kv.Key, true, r => WebApi.Ok(WebApi.Page(r.User.History("mini" + type), r.Int("pageNum", 1), r.Int("pageSize", 30), "list", "totalCount")));
                 web.Route("GetRank" + kv.Key, true, r => WebApi.Ok(Rank(type, r.Get("date"))));
             }
+            // The slots (SmartFox side) write each spin and dig to the history GetLogSlot pages, and
+            // their jackpots to the list GetTopJackpotSlot pages.
+            Server.Sfs.SfsSlotGame.Played = (uid, gameId, stake, betPerLine, win, jackpot) =>
+            {
+                lock (st.Sync)
+                {
+                    var a = st.FindById(uid);
+                    if (a == null)
+                        return;
+                    var log = a.History("slot" + gameId);
+                    log.Insert(0, new Dictionary<string, object>
+                    {
+                        { "vanid", "slot_" + (log.Count + 1) },
+                        { "datetime", Util.JsonDate(Util.NowMs()) },
+                        { "roombet", betPerLine.ToString(CultureInfo.InvariantCulture) },
+                        { "addmoney", (win + jackpot).ToString(CultureInfo.InvariantCulture) },
+                    });
+                    if (jackpot > 0)
+                        st.JackpotWins.Insert(0, (3000 + gameId, GameNames.TryGetValue(3000 + gameId, out string name) ? name : "Slot", a.UserName, DateTime.Now, jackpot));
+                }
+            };
             web.Route("MiniPokerGame", true, MiniPoker);
             web.Route("GameCaoThap", true, CaoThap);
             web.Route("DaoMoGame", true, DaoMo);

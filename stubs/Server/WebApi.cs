@@ -2,7 +2,7 @@
 // serves the web API under /api/<name> (the answer envelope {error,message,status,data}, or a bare
 // array where the client reads one), the test hooks /api/_otp, /api/_captcha and /api/_userconfig,
 // the user_config link /api/userconfig, and plain files the client downloads: game icons and
-// avatars (blank PNGs), asset bundles (/bundles/<name>: some bytes), partner-game and event pages
+// avatars (blank PNGs), asset bundles (/bundles/<name>: {"name":"<name>"}, read by the engine stand-in), partner-game and event pages
 // (tiny HTML). Every request runs under the state lock, one at a time.
 using System;
 using System.Collections.Generic;
@@ -114,7 +114,7 @@ namespace Server
                 else if (path.StartsWith("/icons/") || path.StartsWith("/avatars/"))
                     Send(ctx, 200, "image/png", Png.Blank(64, 64));
                 else if (path.StartsWith("/bundles/"))
-                    Send(ctx, 200, "application/octet-stream", Encoding.UTF8.GetBytes("BUNDLE " + path.Substring(9)));
+                    Send(ctx, 200, "application/octet-stream", Encoding.UTF8.GetBytes("{\"name\":\"" + path.Substring(9).Trim('/') + "\"}"));
                 else if (path.StartsWith("/game/") || path.StartsWith("/event"))
                     Send(ctx, 200, "text/html; charset=utf-8", Encoding.UTF8.GetBytes(
                         "<html><body><h1>" + WebUtility.HtmlEncode(path) + "</h1><p>" + WebUtility.HtmlEncode(ctx.Request.Url.Query) + "</p></body></html>"));

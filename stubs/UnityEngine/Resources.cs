@@ -2,7 +2,8 @@
 // clone. Prefabs are not stored: a GameObject asset is BUILT from the MonoBehaviour class named like
 // the asset, its serialized reference fields filled with new child objects (recursively, with a
 // cycle guard), plain values and array lengths taken from an optional view file
-// <output>/Resources/Views/<ClassName>.json.
+// <output>/Resources/Views/<ClassName>.json, and for an asset of a bundle the values of
+// <output>/Resources/Views/<BundleName>/<ClassName>.json over them.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -217,7 +218,16 @@ namespace UnityEngine
             if (m_Destroyed) return null;
             string key = type.FullName + "|" + AssetKey(name);
             if (m_Assets.TryGetValue(key, out Object a) && a != null) return a;
-            a = Resources.Find(AssetKey(name), type);
+            string outer = Prefabs.s_Bundle;
+            Prefabs.s_Bundle = this.name;
+            try
+            {
+                a = Resources.Find(AssetKey(name), type);
+            }
+            finally
+            {
+                Prefabs.s_Bundle = outer;
+            }
             if (a != null) m_Assets[key] = a;
             return a;
         }
@@ -321,19 +331,32 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>The name of the bundle whose asset is being built (null for Resources.Load):
+        /// its view files Views/&lt;bundle&gt;/&lt;Class&gt;.json override the class's own values.</summary>
+        internal static string s_Bundle;
+
+        static JsonDocument ViewFile(string relative)
+        {
+            if (!s_Views.TryGetValue(relative, out JsonDocument doc))
+            {
+                string file = Path.Combine(Resources.Root, "Views", relative);
+                doc = File.Exists(file) ? JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }) : null;
+                s_Views[relative] = doc;
+            }
+            return doc;
+        }
+
         static Dictionary<string, JsonElement> View(Type type, JsonElement? nested)
         {
             Dictionary<string, JsonElement> view = new Dictionary<string, JsonElement>();
-            JsonDocument doc = null;
-            if (type != null && !s_Views.TryGetValue(type.Name, out doc))
+            if (type != null)
             {
-                string file = Path.Combine(Resources.Root, "Views", type.Name + ".json");
-                doc = File.Exists(file) ? JsonDocument.Parse(File.ReadAllText(file), new JsonDocumentOptions { CommentHandling = JsonCommentHandling.Skip, AllowTrailingCommas = true }) : null;
-                s_Views[type.Name] = doc;
-            }
-            if (doc != null && doc.RootElement.ValueKind == JsonValueKind.Object)
-            {
-                foreach (JsonProperty p in doc.RootElement.EnumerateObject()) view[p.Name] = p.Value;
+                JsonDocument[] docs = { ViewFile(type.Name + ".json"), string.IsNullOrEmpty(s_Bundle) ? null : ViewFile(s_Bundle + "/" + type.Name + ".json") };
+                foreach (JsonDocument doc in docs)
+                {
+                    if (doc == null || doc.RootElement.ValueKind != JsonValueKind.Object) continue;
+                    foreach (JsonProperty p in doc.RootElement.EnumerateObject()) view[p.Name] = p.Value;
+                }
             }
             if (nested.HasValue && nested.Value.ValueKind == JsonValueKind.Object)
             {
@@ -367,7 +390,8 @@ namespace UnityEngine
 
         /// <summary>A view key naming no field sets a public property of the component or of its
         /// RectTransform ({"text": "..."} on a Text, {"sizeDelta": {"x":..,"y":..}}); "active" sets the
-        /// object's active flag; "$components": ["EventTrigger", ...] adds more components to the
+        /// object's active flag; an asset property (AudioSource.clip) named by a string gets a blank
+        /// asset of that name; "$components": ["EventTrigger", ...] adds more components to the
         /// object (built the same way).</summary>
         static void SetProperty(Component c, string key, JsonElement v)
         {
@@ -380,7 +404,14 @@ namespace UnityEngine
             foreach (object target in new object[] { c, c.transform })
             {
                 PropertyInfo p = target.GetType().GetProperty(key, BindingFlags.Instance | BindingFlags.Public);
-                if (p == null || !p.CanWrite || typeof(Object).IsAssignableFrom(p.PropertyType)) continue;
+                if (p == null || !p.CanWrite) continue;
+                if (typeof(Object).IsAssignableFrom(p.PropertyType))
+                {
+                    // An asset property named in the view ({"clip": "jackpot"}) gets a blank asset.
+                    if (v.ValueKind != JsonValueKind.String || typeof(Component).IsAssignableFrom(p.PropertyType) || p.PropertyType == typeof(GameObject)) continue;
+                    p.SetValue(target, MakeRef(p.PropertyType, v.GetString(), c.gameObject, null, new List<Component>(), MaxDepth));
+                    return;
+                }
                 p.SetValue(target, Serial.Read(v, p.PropertyType, p.CanRead ? p.GetValue(target) : null, 0));
                 return;
             }

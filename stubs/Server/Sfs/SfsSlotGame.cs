@@ -8,7 +8,8 @@
 // each prize paying value x multiplier x bet per line; (type 2) 1..3 bags of 2..3 pieces worth
 // 1..4 x bet per line each. Jackpot per bet level: 1% of every stake feeds the pot of its level
 // (seed 5000 x the bet), won by five 5s on a selected line. Big wins (10 x the stake or more) and
-// jackpots go to the win list of the zone.
+// jackpots go to the win list of the zone. A test spin ("sprin" with "sudo") is a spin whose draw
+// is forced: sudo 1 the digging bonus, 2 the free spins (type 1), 3 the jackpot on the first line.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -124,7 +125,7 @@ namespace Server.Sfs
             switch (cmd)
             {
                 case "sprin":
-                    Spin(room, user, data.GetInt("money"), data.GetIntArray("line") ?? new int[0]);
+                    Spin(room, user, data.GetInt("money"), data.GetIntArray("line") ?? new int[0], data.ContainsKey("sudo") ? data.GetInt("sudo") : 0);
                     break;
                 case "digging":
                 case "diggingMulti":
@@ -151,7 +152,7 @@ namespace Server.Sfs
             SfsServer.SendExtension(user, data, room);
         }
 
-        private void Spin(SfsRoom room, SfsUser user, int betPerLine, int[] lines)
+        private void Spin(SfsRoom room, SfsUser user, int betPerLine, int[] lines, int sudo)
         {
             Player player = State(user);
             long total = (long)betPerLine * lines.Length;
@@ -171,7 +172,7 @@ namespace Server.Sfs
             }
             player.Bet = betPerLine;
             player.Lines = lines;
-            Roll(room, user, level, total);
+            Roll(room, user, level, total, sudo);
             Continue(room, user);
         }
 
@@ -185,7 +186,7 @@ namespace Server.Sfs
             {
                 player.Free--;
                 Send(room, user, "freeTurn", "gameState", "freeTurn");
-                Roll(room, user, Array.IndexOf(bets, player.Bet.ToString(CultureInfo.InvariantCulture)), 0);
+                Roll(room, user, Array.IndexOf(bets, player.Bet.ToString(CultureInfo.InvariantCulture)), 0, 0);
             }
             Send(room, user, player.Digs > 0 ? "digging" : "sprin", "gameState", player.Digs > 0 ? "digging" : "spinning");
             SfsServer.RefreshUserInfo(user);
@@ -193,9 +194,9 @@ namespace Server.Sfs
 
         /// <summary>
         /// One spin at the player's bet: draws, scores and pays it, sends gameOver (after jackPot when
-        /// won). total is the stake taken (0 for a free spin).
+        /// won). total is the stake taken (0 for a free spin); sudo forces a draw (see the top).
         /// </summary>
-        private void Roll(SfsRoom room, SfsUser user, int level, long total)
+        private void Roll(SfsRoom room, SfsUser user, int level, long total, int sudo)
         {
             Player player = State(user);
             bool type2 = IsType2(room);
@@ -203,6 +204,17 @@ namespace Server.Sfs
             for (int i = 0; i < cells.Length; i++)
             {
                 cells[i] = random.Next(1, Symbols + 1);
+            }
+            for (int reel = 0; reel < 5; reel++)
+            {
+                if (sudo == 1 && reel % 2 == 0 || sudo == 2 && reel % 4 != 0)
+                {
+                    cells[5 + reel] = sudo == 1 ? 7 : 6;
+                }
+                else if (sudo == 3)
+                {
+                    cells[Lines[player.Lines[0] - 1][reel] * 5 + reel] = 5;
+                }
             }
             long win = 0;
             bool jackpot = false;
