@@ -16,8 +16,10 @@ namespace Game.Tests
             SignIn("demo");
             var field = typeof(LMainGame).GetField("uiGameItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
             System.Collections.Generic.List<UILMainGameItem> items = null;
+            RunUntil(() => field.GetValue(UILayerController.Instance.GetLayer<LMainGame>()) != null, what: "the tiles");
+            Do("click LMainGame.gObjTabs.3.UILMainGameTab.ButtonTabClickListener");
             RunUntil(() => (items = (System.Collections.Generic.List<UILMainGameItem>)field.GetValue(UILayerController.Instance.GetLayer<LMainGame>())) != null
-                && items.Exists(i => i.mGameInfo.Id == gameId), what: "the tiles");
+                && items.Exists(i => i.mGameInfo.Id == gameId), what: "the slot tiles");
             int index = items.FindIndex(i => i.mGameInfo.Id == gameId);
             Do("click LMainGame.uiGameItems." + index + ".ButtonChooseClickListener");
             RunUntil(() => UILayerController.Instance.GetLayer<T>() != null && !UILayerController.Instance.IsLoading, what: "the slot layer");
@@ -138,6 +140,128 @@ namespace Game.Tests
             Do("click LGameSlot25LineType2.ButtonSpinClickListener");
             Assert.Equal(1000000 - 2500, slot.slotData.myMoney);
             RunUntil(() => Field(slot, "lastResult") != null, what: "the demo spin");
+            Assert.Equal(before, ServerCoin());
+        }
+
+        static bool Shown<T>() where T : UILayer
+        {
+            return UILayerController.Instance.GetLayer<T>() != null;
+        }
+
+        [Fact]
+        public void EachSlotBundlePlaysInItsOwnZoneAndType2HasTwentyFiveLines()
+        {
+            var slot = OpenSlot<LGameSlot25LineType2>(24);
+            Assert.Equal("slotthuyhu_1", Field(slot, "zoneName"));
+            Assert.Equal("slotthuyhu", slot._BundleName);
+            Do("click LGameSlot25LineType2.ButtonLineClickListener");
+            RunUntil(() => Shown<LSlotSelectLineType1>(), what: "the line layer");
+            Assert.Equal(25, UILayerController.Instance.GetLayer<LSlotSelectLineType1>().itemLines.Count);
+            Do("click LSlotSelectLineType1.ButtonChanClickListener");
+            Assert.Equal(Enumerable.Range(1, 12).Select(i => 2 * i), slot.slotData.lines);
+        }
+
+        [Fact]
+        public void Type1GoldDiggingBonusPaysAllDigsAtOnce()
+        {
+            var slot = OpenSlot<LGameSlot20LineType1>(21);
+            double before = ServerCoin();
+            // The test spin (sudo 1) reaches the server, which answers it as a spin with the bonus drawn.
+            Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 1");
+            RunUntil(() => Shown<LSlotPopupType1>() && Player.Program.Show().Contains("lượt đào vàng"), what: "the bonus popup");
+            Do("click LSlotPopupType1.ButtonActionClickListener 3");
+            RunUntil(() => slot.slotData.digging <= 0, what: "the digs answered");
+            var result = (ESSlotType1Result)Field(slot, "lastResult");
+            Assert.Equal(1, result.digging);
+            // The server paid the finds of the dig on top of the spin.
+            Assert.True(ServerCoin() >= before - 2000 + result.winCoins);
+        }
+
+        [Fact]
+        public void Type2BonusBagsAreOpenedAndTheWinShown()
+        {
+            var slot = OpenSlot<LGameSlot25LineType2>(23);
+            Do("click LGameSlot25LineType2.ButtonSpinTestClickListener 1");
+            RunUntil(() => slot._bonusGame.gameObject.activeSelf, what: "the bonus items");
+            Do("click LGameSlot25LineType2._bonusGame.ButtonItemClick LGameSlot25LineType2._bonusGame.uiItems.0");
+            RunUntil(() => Shown<LSlotPopupType2>(), what: "the bonus popup");
+            var dig = (ESSlotType2DiggingBean)Field(slot, "diggingResult");
+            Do("click LSlotPopupType2.ButtonActionClickListener 0");
+            RunUntil(() => Shown<LSlotDaoVangType2>(), what: "the bags");
+            Do("click LSlotDaoVangType2.ButtonItemClickListener LSlotDaoVangType2.uiItems.0");
+            RunUntil(() => Shown<LSlotPopupType2>() && UILayerController.Instance.GetLayer<LSlotPopupType2>().gFinish.activeSelf, seconds: 30, what: "the win");
+            Assert.Contains("txtFinishMoney: " + Common.ConvertStringMoney(dig.total * 100), Player.Program.Show());
+        }
+
+        [Fact]
+        public void TestSpinGivesFreeSpinsPlayedByTheServer()
+        {
+            var slot = OpenSlot<LGameSlot20LineType1>(25);
+            Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 2");
+            RunUntil(() => Field(slot, "lastResult") != null, what: "the test spin");
+            // The paid spin and its 5 free spins are in my history, newest first.
+            Do("click LGameSlot20LineType1.ButtonHistoryClickListener");
+            RunUntil(() => Shown<LSlotInfoType1>() && Player.Program.Show().Contains("Ván ID"), what: "my history");
+            // (A free spin may win 5 more.)
+            Assert.Matches("txtTime: ([6-9]|\\d\\d)\n  txtGate: 100", Player.Program.Show());
+        }
+
+        [Fact]
+        public void InfoShowsHelpMyHistoryTopJackpotAndBigWins()
+        {
+            var slot = OpenSlot<LGameSlot20LineType1>(21);
+            Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 3");
+            RunUntil(() => Field(slot, "lastResult") != null && ((ESSlotType1Result)Field(slot, "lastResult")).jackpot > 0, what: "the jackpot");
+            Do("click LGameSlot20LineType1.ButtonInfoClickListener");
+            RunUntil(() => Shown<LSlotInfoType1>(), what: "the help");
+            Assert.True(UILayerController.Instance.GetLayer<LSlotInfoType1>().gHelpContent.activeSelf);
+            Do("click LSlotInfoType1.Close");
+            Do("click LGameSlot20LineType1.ButtonHistoryClickListener");
+            RunUntil(() => Shown<LSlotInfoType1>() && Player.Program.Show().Contains("Ván ID"), what: "my history");
+            Assert.Matches("txtTime: \\d+\\n  txtGate: \\d", Player.Program.Show());
+            Do("click LSlotInfoType1.Close");
+            Do("click LGameSlot20LineType1.ButtonRankClickListener");
+            RunUntil(() => Shown<LSlotInfoType1>() && Player.Program.Show().Contains("Trúng hũ"), what: "the top jackpot");
+            Assert.Contains("txtName: demo", Player.Program.Show());
+            Assert.Contains((string[])Field(slot, "winList"), w => w.Contains("demo thắng"));
+        }
+
+        [Fact]
+        public void ChatInTheSlotSendsTrimmedTextOnly()
+        {
+            OpenSlot<LGameSlot20LineType1>(20);
+            Do("click LGameSlot20LineType1.ButtonChatClickListener");
+            Do("type LGameSlot20LineType1.inputChat    ");
+            Do("click LGameSlot20LineType1.ButtonSendClickListener");
+            Do("type LGameSlot20LineType1.inputChat  xin chao ");
+            Do("click LGameSlot20LineType1.ButtonSendClickListener");
+            RunUntil(() => Player.Program.Show().Contains("demo: </color>xin chao"), what: "the chat line");
+            Assert.DoesNotContain("demo: </color>\n", Player.Program.Show());
+        }
+
+        [Fact]
+        public void RunInBackgroundStopsAtTheMoneyLimitOnTheHomeTile()
+        {
+            OpenSlot<LGameSlot20LineType1>(22);
+            double stop = ServerCoin() - 4000;
+            Do("click LGameSlot20LineType1.ButtonRunInBackgroundClickListener");
+            Do("type LSlotRunBackground.inputMoney " + stop);
+            Do("click LSlotRunBackground.BtOkClickListener");
+            RunUntil(() => Player.Program.Show().Contains("Tự động dừng"), seconds: 30, what: "the stop on the home tile");
+            Assert.True(ServerCoin() <= stop + 2000 * 20);
+            Assert.True(RunSlotBackground.Instance.IsHaveRunBackground(22));
+        }
+
+        [Fact]
+        public void BuyingCoinsInASlotIsUnpaid()
+        {
+            OpenSlot<LGameSlot20LineType1>(20);
+            double before = ServerCoin();
+            Do("click LGameSlot20LineType1.ButtonPurchaseClickListener");
+            RunUntil(() => Shown<LInAppPurchase>() && Field(UILayerController.Instance.GetLayer<LInAppPurchase>(), "controller") != null, what: "the store");
+            Do("click LInAppPurchase.OnPurchaseClicked purchase_package_1");
+            EngineLoop.Run(1);
+            Assert.DoesNotContain("== LPopup", Player.Program.Show());
             Assert.Equal(before, ServerCoin());
         }
     }

@@ -9,7 +9,8 @@
 // 1..4 x bet per line each. Jackpot per bet level: 1% of every stake feeds the pot of its level
 // (seed 5000 x the bet), won by five 5s on a selected line. Big wins (10 x the stake or more) and
 // jackpots go to the win list of the zone. A test spin ("sprin" with "sudo") is a spin whose draw
-// is forced: sudo 1 the digging bonus, 2 the free spins (type 1), 3 the jackpot on the first line.
+// is forced: sudo 1 the digging bonus (one dig), 2 the free spins (type 1), 3 the jackpot on the first
+// line; its other cells show symbols 1..4 only.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -102,11 +103,8 @@ namespace Server.Sfs
             state.PutUtfString("freeTurn", player.Free.ToString(CultureInfo.InvariantCulture));
             state.PutUtfString("diggTurn", player.Digs.ToString(CultureInfo.InvariantCulture));
             state.PutUtfString("gameState", player.Digs > 0 ? "digging" : "spinning");
-            if (player.Lines == null)
-            {
-                state.PutNull("lastBet");
-            }
-            else
+            // No lastBet before the first spin (the background runner reads it without a null check).
+            if (player.Lines != null)
             {
                 SFSObject lastBet = new SFSObject();
                 lastBet.PutUtfString("money", player.Bet.ToString(CultureInfo.InvariantCulture));
@@ -203,7 +201,7 @@ namespace Server.Sfs
             int[] cells = new int[15];
             for (int i = 0; i < cells.Length; i++)
             {
-                cells[i] = random.Next(1, Symbols + 1);
+                cells[i] = random.Next(1, sudo > 0 ? 5 : Symbols + 1);
             }
             for (int reel = 0; reel < 5; reel++)
             {
@@ -279,11 +277,12 @@ namespace Server.Sfs
                 Played(user.Name, GameId(room), total, player.Bet, win, jackpotWon);
             }
             string coins = SfsServer.Accounts.GetMoney(user.Name).ToString("0.##", CultureInfo.InvariantCulture);
-            // One JSON for both result classes of the client (unknown fields are ignored there).
+            // One JSON for both result classes of the client (unknown fields are ignored there). Type 2
+            // plays its bonus only after a win shown, so its bonus cells count on the special line.
             string result = "{\"coins\":" + coins + ",\"winCoins\":" + win + ",\"jackpot\":" + jackpotWon + ",\"freeSpins\":" + free + ",\"digging\":" + digs + ","
                 + "\"isWinSpecial\":" + (type2 ? special.Count > 2 : win >= stake * 20).ToString().ToLowerInvariant() + ",\"isWinJackPot\":" + (jackpotWon > 0).ToString().ToLowerInvariant()
                 + ",\"isFreeTurn\":" + (total == 0).ToString().ToLowerInvariant() + ",\"slots\":[" + string.Join(",", cells) + "],"
-                + "\"payLines\":[" + payLines + "],\"matchDigging\":[" + (digs > 0 ? string.Join(",", sevens) : "") + "],\"specialLine\":{\"matched\":[" + string.Join(",", special.Distinct()) + "]}}";
+                + "\"payLines\":[" + payLines + "],\"matchDigging\":[" + (digs > 0 ? string.Join(",", sevens) : "") + "],\"specialLine\":{\"matched\":[" + string.Join(",", special.Concat(type2 && digs > 0 ? sevens : new int[0]).Distinct()) + "]}}";
             Send(room, user, "gameOver", "result", result);
         }
 
