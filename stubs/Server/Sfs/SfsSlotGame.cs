@@ -8,7 +8,9 @@
 // each prize paying value x multiplier x bet per line; (type 2) 1..3 bags of 2..3 pieces worth
 // 1..4 x bet per line each. Jackpot per bet level: 1% of every stake feeds the pot of its level
 // (seed 5000 x the bet), won by five 5s on a selected line. Big wins (10 x the stake or more) and
-// jackpots go to the win list of the zone.
+// jackpots go to the win list of the zone. A test spin ("sprin" with "sudo") is a spin whose draw
+// is forced: sudo 1 the digging bonus (one dig), 2 the free spins (type 1), 3 the jackpot on the first
+// line; its other cells show symbols 1..4 only.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -101,11 +103,8 @@ namespace Server.Sfs
             state.PutUtfString("freeTurn", player.Free.ToString(CultureInfo.InvariantCulture));
             state.PutUtfString("diggTurn", player.Digs.ToString(CultureInfo.InvariantCulture));
             state.PutUtfString("gameState", player.Digs > 0 ? "digging" : "spinning");
-            if (player.Lines == null)
-            {
-                state.PutNull("lastBet");
-            }
-            else
+            // No lastBet before the first spin (the background runner reads it without a null check).
+            if (player.Lines != null)
             {
                 SFSObject lastBet = new SFSObject();
                 lastBet.PutUtfString("money", player.Bet.ToString(CultureInfo.InvariantCulture));
@@ -124,7 +123,7 @@ namespace Server.Sfs
             switch (cmd)
             {
                 case "sprin":
-                    Spin(room, user, data.GetInt("money"), data.GetIntArray("line") ?? new int[0]);
+                    Spin(room, user, data.GetInt("money"), data.GetIntArray("line") ?? new int[0], data.ContainsKey("sudo") ? data.GetInt("sudo") : 0);
                     break;
                 case "digging":
                 case "diggingMulti":
@@ -151,7 +150,7 @@ namespace Server.Sfs
             SfsServer.SendExtension(user, data, room);
         }
 
-        private void Spin(SfsRoom room, SfsUser user, int betPerLine, int[] lines)
+        private void Spin(SfsRoom room, SfsUser user, int betPerLine, int[] lines, int sudo)
         {
             Player player = State(user);
             long total = (long)betPerLine * lines.Length;
@@ -171,7 +170,7 @@ namespace Server.Sfs
             }
             player.Bet = betPerLine;
             player.Lines = lines;
-            Roll(room, user, level, total);
+            Roll(room, user, level, total, sudo);
             Continue(room, user);
         }
 
@@ -185,7 +184,7 @@ namespace Server.Sfs
             {
                 player.Free--;
                 Send(room, user, "freeTurn", "gameState", "freeTurn");
-                Roll(room, user, Array.IndexOf(bets, player.Bet.ToString(CultureInfo.InvariantCulture)), 0);
+                Roll(room, user, Array.IndexOf(bets, player.Bet.ToString(CultureInfo.InvariantCulture)), 0, 0);
             }
             Send(room, user, player.Digs > 0 ? "digging" : "sprin", "gameState", player.Digs > 0 ? "digging" : "spinning");
             SfsServer.RefreshUserInfo(user);
@@ -193,16 +192,27 @@ namespace Server.Sfs
 
         /// <summary>
         /// One spin at the player's bet: draws, scores and pays it, sends gameOver (after jackPot when
-        /// won). total is the stake taken (0 for a free spin).
+        /// won). total is the stake taken (0 for a free spin); sudo forces a draw (see the top).
         /// </summary>
-        private void Roll(SfsRoom room, SfsUser user, int level, long total)
+        private void Roll(SfsRoom room, SfsUser user, int level, long total, int sudo)
         {
             Player player = State(user);
             bool type2 = IsType2(room);
             int[] cells = new int[15];
             for (int i = 0; i < cells.Length; i++)
             {
-                cells[i] = random.Next(1, Symbols + 1);
+                cells[i] = random.Next(1, sudo > 0 ? 5 : Symbols + 1);
+            }
+            for (int reel = 0; reel < 5; reel++)
+            {
+                if (sudo == 1 && reel % 2 == 0 || sudo == 2 && reel % 4 != 0)
+                {
+                    cells[5 + reel] = sudo == 1 ? 7 : 6;
+                }
+                else if (sudo == 3)
+                {
+                    cells[Lines[player.Lines[0] - 1][reel] * 5 + reel] = 5;
+                }
             }
             long win = 0;
             bool jackpot = false;
@@ -267,11 +277,12 @@ namespace Server.Sfs
                 Played(user.Name, GameId(room), total, player.Bet, win, jackpotWon);
             }
             string coins = SfsServer.Accounts.GetMoney(user.Name).ToString("0.##", CultureInfo.InvariantCulture);
-            // One JSON for both result classes of the client (unknown fields are ignored there).
+            // One JSON for both result classes of the client (unknown fields are ignored there). Type 2
+            // plays its bonus only after a win shown, so its bonus cells count on the special line.
             string result = "{\"coins\":" + coins + ",\"winCoins\":" + win + ",\"jackpot\":" + jackpotWon + ",\"freeSpins\":" + free + ",\"digging\":" + digs + ","
                 + "\"isWinSpecial\":" + (type2 ? special.Count > 2 : win >= stake * 20).ToString().ToLowerInvariant() + ",\"isWinJackPot\":" + (jackpotWon > 0).ToString().ToLowerInvariant()
                 + ",\"isFreeTurn\":" + (total == 0).ToString().ToLowerInvariant() + ",\"slots\":[" + string.Join(",", cells) + "],"
-                + "\"payLines\":[" + payLines + "],\"matchDigging\":[" + (digs > 0 ? string.Join(",", sevens) : "") + "],\"specialLine\":{\"matched\":[" + string.Join(",", special.Distinct()) + "]}}";
+                + "\"payLines\":[" + payLines + "],\"matchDigging\":[" + (digs > 0 ? string.Join(",", sevens) : "") + "],\"specialLine\":{\"matched\":[" + string.Join(",", special.Concat(type2 && digs > 0 ? sevens : new int[0]).Distinct()) + "]}}";
             Send(room, user, "gameOver", "result", result);
         }
 
