@@ -1,4 +1,3 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -10,17 +9,9 @@ using UnityEngine.UI;
 /// on the chosen lines; the answer's nine gems are laid out, the winning lines lit, then the
 /// message, balance and jackpot are shown.
 /// </summary>
-public class LGameDaQuy : UILayer
+public class LGameDaQuy : LGameMiniSpin
 {
-    [Space(20)]
-    public XOTextValueChange txtHu;
-    public Text txtStatus;
-    public GameObject gStatus;
     public Transform transJackpot;
-    public Button btPlay;
-    public List<Button> imgButtonBet;
-    public List<Text> txtButtonBet;
-    public Sprite[] sprButton;
 
     /// <summary>
     /// Chín ô, đọc theo hàng như MGameDaQuyItem.GetItems trả về.
@@ -37,57 +28,34 @@ public class LGameDaQuy : UILayer
     public List<GameObject> gLines;
     public int numberLine = 8;
 
-    private int idxBet;
-    private int idxLastBet;
-    private List<int> bet = new List<int>();
-
-    private MGameMiniData mGameData;
     private MGameDaQuyItem mData;
-    private DateTime lastUpdateMoney;
-    private bool spinning;
     private Jackpot jackPot;
 
-    public override void ShowLayer()
+    protected override ESGameCode GameCode
     {
-        base.ShowLayer();
-        WebServiceController.Instance.OnWebServiceResponse += OnWebServiceResponse;
+        get { return ESGameCode.DaQuy; }
+    }
+
+    protected override WebServiceCode.Code PlayCode
+    {
+        get { return WebServiceCode.Code.DaQuyGame; }
+    }
+
+    protected override WebServiceCode.Code RankCode
+    {
+        get { return WebServiceCode.Code.GetRankDaQuy; }
     }
 
     public override void HideLayer()
     {
         base.HideLayer();
-        WebServiceController.Instance.OnWebServiceResponse -= OnWebServiceResponse;
-        if (jackPot != null)
-        {
-            Destroy(jackPot.gameObject);
-            jackPot = null;
-        }
+        ClearJackpot();
     }
 
-    public void Init(MGameMiniData mData)
+    public override void Init(MGameMiniData mData)
     {
-        mGameData = mData;
-        if (bet.Count <= 0)
-        {
-            for (int i = 0; i < mData.datas.Count; i++)
-            {
-                bet.Add(mData.datas[i].money_bet);
-            }
-            for (int i = 0; i < txtButtonBet.Count; i++)
-            {
-                imgButtonBet[i].gameObject.SetActive(i < bet.Count);
-                if (i < bet.Count)
-                {
-                    txtButtonBet[i].text = Common.ConvertSubMoneyString(bet[i], 3, false);
-                }
-            }
-            // Bắt đầu ở mức cược giữa.
-            idxBet = bet.Count / 2;
-        }
-        btPlay.interactable = true;
-        gStatus.SetActive(false);
+        base.Init(mData);
         gLines.ForEach(a => a.SetActive(false));
-        SelectButton();
     }
 
     /// <summary>
@@ -95,11 +63,7 @@ public class LGameDaQuy : UILayer
     /// </summary>
     public void ButtonPlayClickListener()
     {
-        if (jackPot != null)
-        {
-            Destroy(jackPot.gameObject);
-            jackPot = null;
-        }
+        ClearJackpot();
         btPlay.interactable = false;
         gStatus.SetActive(false);
         gLines.ForEach(a => a.SetActive(false));
@@ -107,65 +71,17 @@ public class LGameDaQuy : UILayer
         SendRequest.SendDiamonRequest(bet[idxBet], string.Join("-", Enumerable.Range(1, numberLine)));
     }
 
-    public void ButtonBetClickListener(int idx)
+    protected override void OnPlayResponse(string data)
     {
-        if (spinning)
+        MGameDaQuyItem res = JsonUtility.FromJson<MGameDaQuyItem>(data);
+        // Without gems no round was played; only the message is shown.
+        if (string.IsNullOrEmpty(res.diamond_mobile))
         {
+            ShowRefused(res.msg);
             return;
         }
-        idxBet = idx;
-        SelectButton();
-    }
-
-    public void ButtonRankClickListener()
-    {
-        UILayerController.Instance.ShowLoading();
-        SendRequest.SendRankMiniGame(ESGameCode.DaQuy, WebServiceCode.Code.GetRankDaQuy);
-    }
-
-    public void ButtonHistoryClickListener()
-    {
-        UILayerController.Instance.ShowLoading();
-        ((LHistoryLuckySpin)UILayerController.Instance.ShowLayer(UILayerKey.LHistoryLuckySpin)).Init(ESGameCode.DaQuy);
-    }
-
-    public void ButtonCloseClickListener()
-    {
-        if (spinning)
-        {
-            LPopup.OpenPopupTop("THÔNG BÁO", "Vui lòng đợi lượt quay kết thúc!");
-            return;
-        }
-        Close();
-    }
-
-    private void OnWebServiceResponse(WebServiceCode.Code code, WebServiceStatus.Status status, string data, string baseData)
-    {
-        if (code != WebServiceCode.Code.DaQuyGame)
-        {
-            return;
-        }
-
-        if (status == WebServiceStatus.Status.OK)
-        {
-            MGameDaQuyItem res = JsonUtility.FromJson<MGameDaQuyItem>(data);
-            // Without gems no round was played; only the message is shown.
-            if (string.IsNullOrEmpty(res.diamond_mobile))
-            {
-                ShowStatus(res.msg);
-                btPlay.interactable = true;
-                return;
-            }
-            mData = res;
-            lastUpdateMoney = DateTime.Now;
-            // Trừ tiền cược ngay; số dư của server thay vào sau khi quay xong.
-            Database.Instance.UpdateUserCoin(Database.Instance.UserInfo().coin - mData.soTienCuoc, true);
-            StartCoroutine(ShowResult());
-        }
-        else
-        {
-            btPlay.interactable = true;
-        }
+        mData = res;
+        StartRound(mData.soTienCuoc, ShowResult());
     }
 
     private IEnumerator ShowResult()
@@ -205,35 +121,15 @@ public class LGameDaQuy : UILayer
             ShowStatus(msg);
         }
 
-        if (Database.Instance.CanUpdateMoney(lastUpdateMoney))
+        EndRound(mData.GetUserMoney, mData.GetJackPostMoney);
+    }
+
+    private void ClearJackpot()
+    {
+        if (jackPot != null)
         {
-            Database.Instance.UpdateUserCoin(mData.GetUserMoney());
+            Destroy(jackPot.gameObject);
+            jackPot = null;
         }
-        mGameData.datas[idxLastBet].jackpot = mData.GetJackPostMoney();
-        UpdateJackpot();
-
-        spinning = false;
-        btPlay.interactable = true;
-    }
-
-    private void SelectButton()
-    {
-        for (int i = 0; i < imgButtonBet.Count; i++)
-        {
-            imgButtonBet[i].image.sprite = sprButton[i == idxBet ? 1 : 0];
-            txtButtonBet[i].color = i == idxBet ? Color.white : Color.black;
-        }
-        UpdateJackpot();
-    }
-
-    private void UpdateJackpot()
-    {
-        txtHu.UpdateNumber(mGameData.datas[idxBet].jackpot);
-    }
-
-    private void ShowStatus(string msg)
-    {
-        txtStatus.text = msg;
-        gStatus.SetActive(true);
     }
 }

@@ -1,24 +1,13 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Vòng quay may mắn: one spin request per press at the chosen stake; the wheel turns to the slot
 /// the server picked, then shows the message and the new balance and jackpot.
 /// </summary>
-public class LGameLuckySpin : UILayer
+public class LGameLuckySpin : LGameMiniSpin
 {
-    [Space(20)]
-    public XOTextValueChange txtHu;
-    public Text txtStatus;
-    public GameObject gStatus;
     public Transform transWheel;
-    public Button btPlay;
-    public List<Button> imgButtonBet;
-    public List<Text> txtButtonBet;
-    public Sprite[] sprButton;
 
     /// <summary>
     /// Số ô trên vòng quay; MLuckySpinData.GetResultIdx gives 0-9.
@@ -26,53 +15,21 @@ public class LGameLuckySpin : UILayer
     public int numberSlot = 10;
     public float timeSpin = 3f;
 
-    private int idxBet;
-    /// <summary>
-    /// The stake the pending spin was sent with, so its jackpot row is the one updated.
-    /// </summary>
-    private int idxLastBet;
-    private List<int> bet = new List<int>();
-
-    private MGameMiniData mGameData;
     private MLuckySpinData mData;
-    private DateTime lastUpdateMoney;
-    private bool spinning;
 
-    public override void ShowLayer()
+    protected override ESGameCode GameCode
     {
-        base.ShowLayer();
-        WebServiceController.Instance.OnWebServiceResponse += OnWebServiceResponse;
+        get { return ESGameCode.LuckySpin; }
     }
 
-    public override void HideLayer()
+    protected override WebServiceCode.Code PlayCode
     {
-        base.HideLayer();
-        WebServiceController.Instance.OnWebServiceResponse -= OnWebServiceResponse;
+        get { return WebServiceCode.Code.LuckySpin; }
     }
 
-    public void Init(MGameMiniData mData)
+    protected override WebServiceCode.Code RankCode
     {
-        mGameData = mData;
-        if (bet.Count <= 0)
-        {
-            for (int i = 0; i < mData.datas.Count; i++)
-            {
-                bet.Add(mData.datas[i].money_bet);
-            }
-            for (int i = 0; i < txtButtonBet.Count; i++)
-            {
-                imgButtonBet[i].gameObject.SetActive(i < bet.Count);
-                if (i < bet.Count)
-                {
-                    txtButtonBet[i].text = Common.ConvertSubMoneyString(bet[i], 3, false);
-                }
-            }
-            // Bắt đầu ở mức cược giữa.
-            idxBet = bet.Count / 2;
-        }
-        btPlay.interactable = true;
-        gStatus.SetActive(false);
-        SelectButton();
+        get { return WebServiceCode.Code.GetRankVQMM; }
     }
 
     public void ButtonPlayClickListener()
@@ -83,65 +40,17 @@ public class LGameLuckySpin : UILayer
         SendRequest.SendLuckySpinRequest(bet[idxBet]);
     }
 
-    public void ButtonBetClickListener(int idx)
+    protected override void OnPlayResponse(string data)
     {
-        if (spinning)
+        MLuckySpinData res = JsonUtility.FromJson<MLuckySpinData>(data);
+        // Without a wheel slot no spin happened; only the message is shown.
+        if (res.GetResultIdx() < 0)
         {
+            ShowRefused(res.msg);
             return;
         }
-        idxBet = idx;
-        SelectButton();
-    }
-
-    public void ButtonRankClickListener()
-    {
-        UILayerController.Instance.ShowLoading();
-        SendRequest.SendRankMiniGame(ESGameCode.LuckySpin, WebServiceCode.Code.GetRankVQMM);
-    }
-
-    public void ButtonHistoryClickListener()
-    {
-        UILayerController.Instance.ShowLoading();
-        ((LHistoryLuckySpin)UILayerController.Instance.ShowLayer(UILayerKey.LHistoryLuckySpin)).Init(ESGameCode.LuckySpin);
-    }
-
-    public void ButtonCloseClickListener()
-    {
-        if (spinning)
-        {
-            LPopup.OpenPopupTop("THÔNG BÁO", "Vui lòng đợi lượt quay kết thúc!");
-            return;
-        }
-        Close();
-    }
-
-    private void OnWebServiceResponse(WebServiceCode.Code code, WebServiceStatus.Status status, string data, string baseData)
-    {
-        if (code != WebServiceCode.Code.LuckySpin)
-        {
-            return;
-        }
-
-        if (status == WebServiceStatus.Status.OK)
-        {
-            MLuckySpinData res = JsonUtility.FromJson<MLuckySpinData>(data);
-            // Without a wheel slot no spin happened; only the message is shown.
-            if (res.GetResultIdx() < 0)
-            {
-                ShowStatus(res.msg);
-                btPlay.interactable = true;
-                return;
-            }
-            mData = res;
-            lastUpdateMoney = DateTime.Now;
-            // Trừ tiền cược ngay; số dư của server thay vào sau khi quay xong.
-            Database.Instance.UpdateUserCoin(Database.Instance.UserInfo().coin - mData.soTienCuoc, true);
-            StartCoroutine(Spin(mData.GetResultIdx()));
-        }
-        else
-        {
-            btPlay.interactable = true;
-        }
+        mData = res;
+        StartRound(mData.soTienCuoc, Spin(mData.GetResultIdx()));
     }
 
     private IEnumerator Spin(int slot)
@@ -168,35 +77,6 @@ public class LGameLuckySpin : UILayer
         }
         ShowStatus(msg);
 
-        if (Database.Instance.CanUpdateMoney(lastUpdateMoney))
-        {
-            Database.Instance.UpdateUserCoin(mData.GetUserMoney());
-        }
-        mGameData.datas[idxLastBet].jackpot = mData.GetJackpot();
-        UpdateJackpot();
-
-        spinning = false;
-        btPlay.interactable = true;
-    }
-
-    private void SelectButton()
-    {
-        for (int i = 0; i < imgButtonBet.Count; i++)
-        {
-            imgButtonBet[i].image.sprite = sprButton[i == idxBet ? 1 : 0];
-            txtButtonBet[i].color = i == idxBet ? Color.white : Color.black;
-        }
-        UpdateJackpot();
-    }
-
-    private void UpdateJackpot()
-    {
-        txtHu.UpdateNumber(mGameData.datas[idxBet].jackpot);
-    }
-
-    private void ShowStatus(string msg)
-    {
-        txtStatus.text = msg;
-        gStatus.SetActive(true);
+        EndRound(mData.GetUserMoney, mData.GetJackpot);
     }
 }
