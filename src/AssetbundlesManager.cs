@@ -26,14 +26,7 @@ public class AssetbundlesManager : MonoBehaviour
     /// </summary>
     public void DownloadBundle(int gid, Action<AssetBundle> callback)
     {
-        AssetBundleSettingItem item = Database.Instance.serverSetting.GetAssetItemByGameId(gid);
-        if (item == null)
-        {
-            XODebug.LogWarning("Không có asset bundle cho game " + gid);
-            callback(null);
-            return;
-        }
-        StartCoroutine(LoadBundle(item, callback));
+        StartDownload(Database.Instance.serverSetting.GetAssetItemByGameId(gid), "cho game " + gid, callback);
     }
 
     /// <summary>
@@ -41,10 +34,17 @@ public class AssetbundlesManager : MonoBehaviour
     /// </summary>
     public void DownloadBundle(string bundleName, Action<AssetBundle> callback)
     {
-        AssetBundleSettingItem item = Database.Instance.serverSetting.GetAssetItemByName(bundleName);
+        StartDownload(Database.Instance.serverSetting.GetAssetItemByName(bundleName), bundleName, callback);
+    }
+
+    /// <summary>
+    /// An item the server setting does not list (null) gives null, with a warning naming what was asked.
+    /// </summary>
+    private void StartDownload(AssetBundleSettingItem item, string what, Action<AssetBundle> callback)
+    {
         if (item == null)
         {
-            XODebug.LogWarning("Không có asset bundle " + bundleName);
+            XODebug.LogWarning("Không có asset bundle " + what);
             callback(null);
             return;
         }

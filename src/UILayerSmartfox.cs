@@ -97,24 +97,7 @@ public class UILayerSmartfox : UILayer
         RemoveHandlers();
         listenedSfs = _sfs;
 
-        _sfs.AddEventListener(SFSEvent.CONNECTION, OnConnectionResponse);
-        _sfs.AddEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLostResponse);
-        _sfs.AddEventListener(SFSEvent.LOGIN, OnLoginResponse);
-        _sfs.AddEventListener(SFSEvent.LOGIN_ERROR, OnLoginErrorResponse);
-        _sfs.AddEventListener(SFSEvent.ROOM_JOIN, OnJoinRoomResponse);
-        _sfs.AddEventListener(SFSEvent.ROOM_JOIN_ERROR, OnJoinRoomErrorResponse);
-        _sfs.AddEventListener(SFSEvent.ROOM_FIND_RESULT, OnRoomFindResponse);
-        _sfs.AddEventListener(SFSEvent.USER_FIND_RESULT, OnUserFindResult);
-        _sfs.AddEventListener(SFSEvent.USER_ENTER_ROOM, OnUserEnterRoomResponse);
-        _sfs.AddEventListener(SFSEvent.USER_EXIT_ROOM, OnUserExitRoomResponse);
-        _sfs.AddEventListener(SFSEvent.USER_VARIABLES_UPDATE, OnUserVariablesUpdateEvent);
-        _sfs.AddEventListener(SFSEvent.ROOM_VARIABLES_UPDATE, OnRoomVariablesUpdateEvent);
-        _sfs.AddEventListener(SFSEvent.PUBLIC_MESSAGE, OnPublicMessageEvent);
-        _sfs.AddEventListener(SFSEvent.PRIVATE_MESSAGE, OnPrivateMessageEvent);
-        _sfs.AddEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
-        _sfs.AddEventListener(SFSEvent.INVITATION, OnInvitationReceived);
-        _sfs.AddEventListener(SFSEvent.INVITATION_REPLY_ERROR, OnInvitationReplyError);
-        _sfs.AddEventListener(SFSEvent.ROOM_CREATION_ERROR, OnRoomCreationErrorResponse);
+        ForEachHandler(_sfs.AddEventListener);
     }
 
     protected virtual void RemoveListener()
@@ -131,24 +114,32 @@ public class UILayerSmartfox : UILayer
         SmartFox sfs = listenedSfs;
         listenedSfs = null;
 
-        sfs.RemoveEventListener(SFSEvent.CONNECTION, OnConnectionResponse);
-        sfs.RemoveEventListener(SFSEvent.CONNECTION_LOST, OnConnectionLostResponse);
-        sfs.RemoveEventListener(SFSEvent.LOGIN, OnLoginResponse);
-        sfs.RemoveEventListener(SFSEvent.LOGIN_ERROR, OnLoginErrorResponse);
-        sfs.RemoveEventListener(SFSEvent.ROOM_JOIN, OnJoinRoomResponse);
-        sfs.RemoveEventListener(SFSEvent.ROOM_JOIN_ERROR, OnJoinRoomErrorResponse);
-        sfs.RemoveEventListener(SFSEvent.ROOM_FIND_RESULT, OnRoomFindResponse);
-        sfs.RemoveEventListener(SFSEvent.USER_FIND_RESULT, OnUserFindResult);
-        sfs.RemoveEventListener(SFSEvent.USER_ENTER_ROOM, OnUserEnterRoomResponse);
-        sfs.RemoveEventListener(SFSEvent.USER_EXIT_ROOM, OnUserExitRoomResponse);
-        sfs.RemoveEventListener(SFSEvent.USER_VARIABLES_UPDATE, OnUserVariablesUpdateEvent);
-        sfs.RemoveEventListener(SFSEvent.ROOM_VARIABLES_UPDATE, OnRoomVariablesUpdateEvent);
-        sfs.RemoveEventListener(SFSEvent.PUBLIC_MESSAGE, OnPublicMessageEvent);
-        sfs.RemoveEventListener(SFSEvent.PRIVATE_MESSAGE, OnPrivateMessageEvent);
-        sfs.RemoveEventListener(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
-        sfs.RemoveEventListener(SFSEvent.INVITATION, OnInvitationReceived);
-        sfs.RemoveEventListener(SFSEvent.INVITATION_REPLY_ERROR, OnInvitationReplyError);
-        sfs.RemoveEventListener(SFSEvent.ROOM_CREATION_ERROR, OnRoomCreationErrorResponse);
+        ForEachHandler(sfs.RemoveEventListener);
+    }
+
+    /// <summary>
+    /// The events a layer listens to, each with its handler: attached and removed as one list.
+    /// </summary>
+    private void ForEachHandler(Action<string, EventListenerDelegate> listen)
+    {
+        listen(SFSEvent.CONNECTION, OnConnectionResponse);
+        listen(SFSEvent.CONNECTION_LOST, OnConnectionLostResponse);
+        listen(SFSEvent.LOGIN, OnLoginResponse);
+        listen(SFSEvent.LOGIN_ERROR, OnLoginErrorResponse);
+        listen(SFSEvent.ROOM_JOIN, OnJoinRoomResponse);
+        listen(SFSEvent.ROOM_JOIN_ERROR, OnJoinRoomErrorResponse);
+        listen(SFSEvent.ROOM_FIND_RESULT, OnRoomFindResponse);
+        listen(SFSEvent.USER_FIND_RESULT, OnUserFindResult);
+        listen(SFSEvent.USER_ENTER_ROOM, OnUserEnterRoomResponse);
+        listen(SFSEvent.USER_EXIT_ROOM, OnUserExitRoomResponse);
+        listen(SFSEvent.USER_VARIABLES_UPDATE, OnUserVariablesUpdateEvent);
+        listen(SFSEvent.ROOM_VARIABLES_UPDATE, OnRoomVariablesUpdateEvent);
+        listen(SFSEvent.PUBLIC_MESSAGE, OnPublicMessageEvent);
+        listen(SFSEvent.PRIVATE_MESSAGE, OnPrivateMessageEvent);
+        listen(SFSEvent.EXTENSION_RESPONSE, OnExtensionResponse);
+        listen(SFSEvent.INVITATION, OnInvitationReceived);
+        listen(SFSEvent.INVITATION_REPLY_ERROR, OnInvitationReplyError);
+        listen(SFSEvent.ROOM_CREATION_ERROR, OnRoomCreationErrorResponse);
     }
 
     /// <summary>

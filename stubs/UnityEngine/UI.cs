@@ -988,40 +988,46 @@ namespace UnityEngine.UI
         /// <summary>A LayoutElement's preferred height when set, else the rect's height.</summary>
         public static float GetPreferredHeight(RectTransform rect)
         {
-            LayoutElement e = rect.GetComponent<LayoutElement>();
-            if (e != null && e.isActiveAndEnabled && !e.ignoreLayout && e.preferredHeight >= 0f) return e.preferredHeight;
-            return rect.rect.height;
+            return Preferred(rect, e => e.preferredHeight, rect.rect.height);
         }
 
         public static float GetPreferredWidth(RectTransform rect)
         {
-            LayoutElement e = rect.GetComponent<LayoutElement>();
-            if (e != null && e.isActiveAndEnabled && !e.ignoreLayout && e.preferredWidth >= 0f) return e.preferredWidth;
-            return rect.rect.width;
+            return Preferred(rect, e => e.preferredWidth, rect.rect.width);
         }
 
         public static float GetMinHeight(RectTransform rect)
         {
-            LayoutElement e = rect.GetComponent<LayoutElement>();
-            return e != null && e.minHeight >= 0f ? e.minHeight : 0f;
+            return ElementValue(rect, e => e.minHeight);
         }
 
         public static float GetMinWidth(RectTransform rect)
         {
-            LayoutElement e = rect.GetComponent<LayoutElement>();
-            return e != null && e.minWidth >= 0f ? e.minWidth : 0f;
+            return ElementValue(rect, e => e.minWidth);
         }
 
         public static float GetFlexibleHeight(RectTransform rect)
         {
-            LayoutElement e = rect.GetComponent<LayoutElement>();
-            return e != null && e.flexibleHeight >= 0f ? e.flexibleHeight : 0f;
+            return ElementValue(rect, e => e.flexibleHeight);
         }
 
         public static float GetFlexibleWidth(RectTransform rect)
         {
+            return ElementValue(rect, e => e.flexibleWidth);
+        }
+
+        static float Preferred(RectTransform rect, Func<LayoutElement, float> value, float size)
+        {
             LayoutElement e = rect.GetComponent<LayoutElement>();
-            return e != null && e.flexibleWidth >= 0f ? e.flexibleWidth : 0f;
+            if (e != null && e.isActiveAndEnabled && !e.ignoreLayout && value(e) >= 0f) return value(e);
+            return size;
+        }
+
+        /// <summary>The rect's LayoutElement's value when it sets one (not negative), else 0.</summary>
+        static float ElementValue(RectTransform rect, Func<LayoutElement, float> value)
+        {
+            LayoutElement e = rect.GetComponent<LayoutElement>();
+            return e != null && value(e) >= 0f ? value(e) : 0f;
         }
 
         public static float GetPreferredSize(RectTransform rect, int axis)

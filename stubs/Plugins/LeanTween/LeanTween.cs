@@ -186,9 +186,14 @@ public class LeanTween
         }
     }
 
-    static Vector3 Lerp(Vector3 from, Vector3 to, float ratio)
+    // Tweens a Vector3 from the value get gives when the tween starts to `to`.
+    static LTDescr AddVector3(GameObject target, float time, Func<Vector3> get, Action<Vector3> set, Vector3 to)
     {
-        return from + (to - from) * ratio;
+        return Add(target, time, () =>
+        {
+            Vector3 from = get();
+            return r => set(from + (to - from) * r);
+        });
     }
 
     public static void cancel(GameObject gameObject)
@@ -216,31 +221,19 @@ public class LeanTween
     public static LTDescr move(GameObject gameObject, Vector3 to, float time)
     {
         Transform trans = gameObject.transform;
-        return Add(gameObject, time, () =>
-        {
-            Vector3 from = trans.position;
-            return r => trans.position = Lerp(from, to, r);
-        });
+        return AddVector3(gameObject, time, () => trans.position, v => trans.position = v, to);
     }
 
     // A RectTransform moves by its anchored position, as in the plug-in.
     public static LTDescr move(RectTransform rectTrans, Vector3 to, float time)
     {
-        return Add(rectTrans.gameObject, time, () =>
-        {
-            Vector3 from = rectTrans.anchoredPosition3D;
-            return r => rectTrans.anchoredPosition3D = Lerp(from, to, r);
-        });
+        return AddVector3(rectTrans.gameObject, time, () => rectTrans.anchoredPosition3D, v => rectTrans.anchoredPosition3D = v, to);
     }
 
     public static LTDescr moveLocal(GameObject gameObject, Vector3 to, float time)
     {
         Transform trans = gameObject.transform;
-        return Add(gameObject, time, () =>
-        {
-            Vector3 from = trans.localPosition;
-            return r => trans.localPosition = Lerp(from, to, r);
-        });
+        return AddVector3(gameObject, time, () => trans.localPosition, v => trans.localPosition = v, to);
     }
 
     public static LTDescr moveLocalX(GameObject gameObject, float to, float time)
@@ -305,11 +298,7 @@ public class LeanTween
 
     public static LTDescr scale(RectTransform rectTrans, Vector3 to, float time)
     {
-        return Add(rectTrans.gameObject, time, () =>
-        {
-            Vector3 from = rectTrans.localScale;
-            return r => rectTrans.localScale = Lerp(from, to, r);
-        });
+        return AddVector3(rectTrans.gameObject, time, () => rectTrans.localScale, v => rectTrans.localScale = v, to);
     }
 
     // Fades the UI graphic (Image, Text ...) on the RectTransform.
