@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using System;
 using UnityEngine.Purchasing;
-using UnityEngine.Purchasing.Extension;
 
 [Serializable]
 public class UnitIAPModel

@@ -12,7 +12,6 @@ using UnityEngine.UI;
 using Sfs2X.Requests;
 using Sfs2X;
 using System.Linq;
-using UnityEngine.Rendering;
 
 /// <summary>
 /// Lobby layer for the current game: shows profile, balance, safe and mail count, refreshes the

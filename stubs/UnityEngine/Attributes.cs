@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine's inspector and component attributes (SerializeField marks a
 // serialized field, as JsonUtility, the prefab builder and Instantiate read it; the others only
-// describe the editor), and for the UnityEngine.Rendering / UnityEngine.Animations namespaces that
-// the scripts import.
+// describe the editor).
 using System;
 
 namespace UnityEngine
@@ -129,15 +128,4 @@ namespace UnityEngine
         public string fileName { get; set; }
         public int order { get; set; }
     }
-}
-
-namespace UnityEngine.Rendering
-{
-    public enum ShadowCastingMode { Off = 0, On = 1, TwoSided = 2, ShadowsOnly = 3 }
-}
-
-namespace UnityEngine.Animations
-{
-    [Flags]
-    public enum Axis { None = 0, X = 1, Y = 2, Z = 4 }
 }
