@@ -50,7 +50,7 @@ namespace Server
             web.Start();
             taiXiu.Start();
             chat.Start(settings);
-            Server.Sfs.SfsServer.Start(settings.sfs_port, new SfsAccounts(state));
+            Server.Sfs.SfsServer.Start(settings, new SfsAccounts(state));
             return () =>
             {
                 Server.Sfs.SfsServer.Stop();

@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the settings of this stand-in (address, ports, Tai Xiu round
-// lengths), read from settings.json beside the program or from the file named by the environment
+// lengths, the table games' phase lengths), read from settings.json beside the program or from the file named by the environment
 // variable GAME_SERVER_SETTINGS.
 using System;
 using System.IO;
@@ -16,6 +16,15 @@ namespace Server
         public int taixiu_bet_seconds { get; set; } = 50;
         public int taixiu_refund_seconds { get; set; } = 5;
         public int taixiu_result_seconds { get; set; } = 20;
+        // Xoc Dia / Bau Cua: betting, refund, and the pause after the result before the next round.
+        public double xocdia_bet_seconds { get; set; } = 15;
+        public double xocdia_refund_seconds { get; set; } = 3;
+        public double xocdia_next_round_seconds { get; set; } = 6;
+        // Sam / Tien Len: a bot's turn and a human's turn before the server moves for him;
+        // Mau Binh: the time to arrange the hand after the deal.
+        public double card_bot_turn_seconds { get; set; } = 1.2;
+        public double card_turn_seconds { get; set; } = 20;
+        public double maubinh_arrange_seconds { get; set; } = 65;
 
         public string BaseUrl => "http://" + host + ":" + http_port + "/";
 

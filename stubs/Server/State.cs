@@ -195,7 +195,7 @@ namespace Server
             G(CateCardGames, 6, "Mậu Binh", 4, WalletGo, 2);
             G(CateCardGames, 13, "Xóc Đĩa", 2, WalletGo, 2);
             G(CateCardGames, 18, "Bầu Cua", 4, WalletGo, 2);
-            G(CateCardGames, 3, "Tiến Lên Miền Nam", 3, WalletGo, 2);
+            G(CateCardGames, 3, "Tiến Lên Miền Nam", 4, WalletGo, 2);
             G(CateCardGames, 5, "Phỏm", 1, WalletGo, 2);
             G(CateSlots, 20, "Võ Lâm", 2, WalletGo, 3);
             G(CateSlots, 21, "Hoa Quả", 4, WalletGo, 3);

@@ -98,8 +98,9 @@ namespace Game.Tests
             RunUntil(() => Screen().Contains("txtName: Mậu Binh"), what: "the card games tab");
             Assert.DoesNotContain("txtName: Tài Xỉu", Screen());
             Assert.Equal(6, Tiles().Count(t => t.gameObject.activeSelf));
-            Assert.Equal("game_status_3", Tiles()[Tile("Tiến Lên Miền Nam")].imgStatus.sprite.name);
             Assert.False(Tiles()[Tile("Phỏm")].imgStatus.gameObject.activeSelf);
+            Do("click LMainGame.gObjTabs.2.UILMainGameTab.ButtonTabClickListener");
+            Assert.Equal("game_status_3", Tiles()[Tile("Vòng Quay May Mắn")].imgStatus.sprite.name);
         }
 
         [Fact]
@@ -216,10 +217,11 @@ namespace Game.Tests
             Do("click LMainGame.uiGameItems." + Tile("Đào Mỏ") + ".ButtonChooseClickListener");
             RunUntil(() => UILayerController.Instance.IsLayerExisted(UILayerKey.LGameDaoMo), what: "the Dao Mo layer");
 
-            Do("click LMainGame.gObjTabs.1.UILMainGameTab.ButtonTabClickListener");
-            Do("click LMainGame.uiGameItems." + Tile("Tiến Lên Miền Nam") + ".ButtonChooseClickListener");
+            Do("click LMainGame.gObjTabs.2.UILMainGameTab.ButtonTabClickListener");
+            Do("click LMainGame.uiGameItems." + Tile("Vòng Quay May Mắn") + ".ButtonChooseClickListener");
             Assert.False(UILayerController.Instance.IsLoading);
             Assert.Null(Layer<LPopup>());
+            Do("click LMainGame.gObjTabs.1.UILMainGameTab.ButtonTabClickListener");
             Do("click LMainGame.uiGameItems." + Tile("Phỏm") + ".ButtonChooseClickListener");
             Assert.True(Popup("Game đang được bảo trì! Xin vui lòng quay lại sau!"));
             Assert.False(UILayerController.Instance.IsLoading);

@@ -102,6 +102,23 @@ namespace Game.Tests
 
         static SmartFox second;
 
+        /// <summary>Frames of 0.25 s game time (the clients' own timers run out fast) until the condition.</summary>
+        static void RunFast(Func<bool> condition, string what)
+        {
+            DateTime end = DateTime.UtcNow.AddSeconds(30);
+            while (!condition())
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException("timed out waiting for " + what);
+                EngineLoop.Step(0.25f);
+                System.Threading.Thread.Sleep(2);
+            }
+        }
+
+        static SmartFox Sfs(UILayer layer)
+        {
+            return (SmartFox)typeof(UILayerSmartfox).GetField("_sfs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(layer);
+        }
+
         // The second player's connection closes with the test too.
         void IDisposable.Dispose()
         {
@@ -228,6 +245,35 @@ namespace Game.Tests
             Do("click LGameSam.ButtonFinishClickListener");
             RunUntil(() => game.uiUser.cards.Count == 9, what: "the card played");
             Assert.DoesNotContain(ids[0], game.uiUser.cards.Select(c => c.id));
+        }
+
+        /// <summary>E8/E9: the player's own turn timer plays for him (the lowest card when leading, else
+        /// a pass) against the bot until the game over; his row's money is the server's change.</summary>
+        static void PlayOutTheHand<T>(string user, int gameId) where T : LGameSam
+        {
+            T game = Sit<T>(user, gameId, 1000);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+            double before = ServerCoin();
+            Do("click " + typeof(T).Name + ".ButtonStartGame");
+            RunFast(() => UILayerController.Instance.GetLayer<LGameOver>() != null, "the game over");
+
+            string screen = Player.Program.Show();
+            Assert.StartsWith("== LGameOver", screen);
+            MGameOverData mine = UILayerController.Instance.GetLayer<LGameOver>().datas.Single(d => d.name == game.uiUser.player.displayName);
+            Assert.NotEqual(0, mine.num);
+            Assert.Equal(before + mine.num, ServerCoin());
+        }
+
+        [Fact]
+        public void SamHandPlayedOutByTheTurnTimerEndsInGameOver()
+        {
+            PlayOutTheHand<LGameSam>("demo2", Sam);
+        }
+
+        [Fact]
+        public void TienLenHandPlayedOutByTheTurnTimerEndsInGameOver()
+        {
+            PlayOutTheHand<LGameTLMN>("daily1", TienLen);
         }
 
         [Fact]

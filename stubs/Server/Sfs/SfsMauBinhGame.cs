@@ -1,6 +1,6 @@
 // Stands in for the SmartFoxServer 2X game server: the Mau Binh room extension. 13 cards each; a
 // player submits them in slot order (sortFinish: cards 0-4 chi 1, 5-9 chi 2, 10-12 chi 3). When all
-// have submitted (or 65 s after the deal) every pair of players compares chi by chi: +1 / -1 / 0
+// have submitted (or 65 s after the deal: the server's settings) every pair of players compares chi by chi: +1 / -1 / 0
 // each, a hand with chi 1 < chi 2 or chi 2 < chi 3 is binh lủng and loses all three to a sound one;
 // the pair's chi sum x roomBet moves from loser to winner. Ranking (2 lowest, A highest): 9 straight
 // flush, 8 four of a kind, 7 full house, 6 flush, 5 straight, 4 three of a kind, 3 two pairs,
@@ -56,7 +56,7 @@ namespace Server.Sfs
                 }
                 if (!players.All(p => submitted.Contains(p.Name)))
                 {
-                    Schedule(61, () => GameOver(room));
+                    Schedule(Math.Max(1, SfsServer.Settings.maubinh_arrange_seconds - 4), () => GameOver(room));
                 }
             });
         }

@@ -127,8 +127,9 @@ namespace Server.Sfs
             SFSObject current = Command("updateCurrentTurn");
             current.PutUtfString("currentTurn", user.Name);
             SfsServer.SendExtensionToRoom(room, current);
-            // A human's client plays or passes by itself after 16 s; the server steps in at 20 s.
-            Schedule(SfsBots.IsBot(user) ? 1.2 : 20, () => AutoMove(room, user));
+            // A human's client plays or passes by itself after 16 s; the server steps in at 20 s (the
+            // server's settings give both turn lengths).
+            Schedule(SfsBots.IsBot(user) ? SfsServer.Settings.card_bot_turn_seconds : SfsServer.Settings.card_turn_seconds, () => AutoMove(room, user));
         }
 
         private void AutoMove(SfsRoom room, SfsUser user)

@@ -76,10 +76,16 @@ namespace Server.Sfs
 
         public static ISfsAccounts Accounts { get; private set; }
 
-        public static void Start(int port, ISfsAccounts accounts)
+        /// <summary>
+        /// The server's settings: the port and the games' phase lengths.
+        /// </summary>
+        public static Settings Settings { get; private set; } = new Settings();
+
+        public static void Start(Settings settings, ISfsAccounts accounts)
         {
             Accounts = accounts;
-            listener = new TcpListener(IPAddress.Loopback, port);
+            Settings = settings;
+            listener = new TcpListener(IPAddress.Loopback, settings.sfs_port);
             listener.Start();
             Thread thread = new Thread(AcceptLoop);
             thread.IsBackground = true;

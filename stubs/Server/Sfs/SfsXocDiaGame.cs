@@ -1,6 +1,7 @@
 // Stands in for the SmartFoxServer 2X game server: the Xoc Dia and Bau Cua room extension. Rounds run
 // on their own while a human sits in the room: coinsThrowingState -> bettingState (15 s) ->
-// refundState (3 s) -> resultsState + gameResult -> 6 s -> next round. Stakes are taken from the
+// refundState (3 s) -> resultsState + gameResult -> 6 s -> next round (the lengths from the server's
+// settings). Stakes are taken from the
 // balance when placed; the winnings are paid at the result and pushed as userInfo updates.
 //   Xoc Dia: four coins, each white or red. Gates: 0 even whites (chẵn), 1 odd (lẻ), 2 four red,
 //     3 four white, 4 three red one white, 5 three white one red; they pay 1, 1, 12, 12, 3, 3 to 1.
@@ -18,8 +19,6 @@ namespace Server.Sfs
 {
     public class SfsXocDiaGame : SfsTimedGame
     {
-        private const int BetMs = 15000;
-        private const int RefundMs = 3000;
         private static readonly int[] XocDiaPays = { 1, 1, 12, 12, 3, 3 };
 
         private class Stake
@@ -221,19 +220,20 @@ namespace Server.Sfs
             phase = "coinsThrowing";
             SetGameInfo(room);
             SfsServer.SendExtensionToRoom(room, Command("coinsThrowingState"));
+            Settings settings = SfsServer.Settings;
             Schedule(3, () =>
             {
                 phase = "betting";
                 SFSObject betting = Command("bettingState");
-                betting.PutInt("leaveSecond", BetMs);
+                betting.PutInt("leaveSecond", (int)(settings.xocdia_bet_seconds * 1000));
                 SfsServer.SendExtensionToRoom(room, betting);
-                Schedule(BetMs / 1000.0, () =>
+                Schedule(settings.xocdia_bet_seconds, () =>
                 {
                     phase = "refund";
                     SFSObject refund = Command("refundState");
-                    refund.PutInt("leaveSecond", RefundMs);
+                    refund.PutInt("leaveSecond", (int)(settings.xocdia_refund_seconds * 1000));
                     SfsServer.SendExtensionToRoom(room, refund);
-                    Schedule(RefundMs / 1000.0, () => Result(room));
+                    Schedule(settings.xocdia_refund_seconds, () => Result(room));
                 });
             });
         }
@@ -348,7 +348,7 @@ namespace Server.Sfs
                 }
             }
             stakes.Clear();
-            Schedule(6, () => NewRound(room));
+            Schedule(SfsServer.Settings.xocdia_next_round_seconds, () => NewRound(room));
         }
 
         private void Jackpot(SfsRoom room, long staked, int white)
