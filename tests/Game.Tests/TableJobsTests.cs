@@ -54,10 +54,10 @@ namespace Game.Tests
         }
 
         /// <summary>The player's coin on the server (GetUserMobile with the session token).</summary>
-        static double ServerCoin()
+        static double ServerCoin(string token = null)
         {
             using var http = new System.Net.Http.HttpClient();
-            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", WebServiceController.Instance.token);
+            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token ?? WebServiceController.Instance.token);
             string body = http.GetStringAsync(WebServiceController.urlApi + "GetUserMobile").Result;
             var m = Regex.Match(body, "\"coin\":([0-9.]+)");
             return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
@@ -86,7 +86,7 @@ namespace Game.Tests
             var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
                 { { "UserName", user }, { "Password", "123456" }, { "Captcha", "" } });
             string body = http.PostAsync(settings.BaseUrl + "api/SignIn", form).Result.Content.ReadAsStringAsync().Result;
-            string token = Regex.Match(body, "\"data\":\"([^\"]+)\"").Groups[1].Value;
+            string token = secondToken = Regex.Match(body, "\"data\":\"([^\"]+)\"").Groups[1].Value;
             http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token);
             string info = http.GetStringAsync(settings.BaseUrl + "api/GetUserMobile").Result;
             string uid = Regex.Match(info, "\"uid\":\"([^\"]+)\"").Groups[1].Value;
@@ -101,6 +101,27 @@ namespace Game.Tests
         }
 
         static SmartFox second;
+        static string secondToken;
+        static int[] results;
+
+        /// <summary>Keeps the gates (Xoc Dia) or dice (Bau Cua) of each round's resultsState pushed to the layer's connection.</summary>
+        static void WatchResults(UILayer game)
+        {
+            results = null;
+            Sfs(game).AddEventListener(SFSEvent.EXTENSION_RESPONSE, e =>
+            {
+                var data = (ISFSObject)e.Params["params"];
+                if (data.GetUtfString("command") == "resultsState") results = data.GetSFSObject("gameInfo").GetIntArray("resultIndex");
+            });
+        }
+
+        static SFSObject Bet(int gate, int value)
+        {
+            var bet = new SFSObject();
+            bet.PutInt("betType", gate);
+            bet.PutInt("betValue", value);
+            return bet;
+        }
 
         /// <summary>Frames of 0.25 s game time (the clients' own timers run out fast) until the condition.</summary>
         static void RunFast(Func<bool> condition, string what)
@@ -307,6 +328,83 @@ namespace Game.Tests
         }
     
         [Fact]
+        public void XocDiaBankerRefundsAGateAndSettlesTheRoundWithAPlayer()
+        {
+            LGameXocDia game = Sit<LGameXocDia>("demo", XocDia, 1000);
+            WatchResults(game);
+            var guest = SecondPlayer("demo2", Sfs(game).CurrentZone);
+            bool betting = false;
+            guest.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e =>
+            {
+                string cmd = ((ISFSObject)e.Params["params"]).GetUtfString("command");
+                if (cmd == "bettingState" || cmd == "refundState") betting = cmd == "bettingState";
+            });
+            guest.Send(new JoinRoomRequest(Sfs(game).LastJoinedRoom.Id, "", guest.LastJoinedRoom.Id));
+
+            // The bank passes to me from the next round; the guest stakes on even and odd.
+            Do("click LGameXocDia.ButtonLamChuongClickListener");
+            RunUntil(() => { guest.ProcessEvents(); return game.uiNhaCai.gameObject.activeSelf && betting; }, 20, "my bank and its betting");
+            double before = ServerCoin(), guestBefore = ServerCoin(secondToken);
+            guest.Send(new ExtensionRequest("bet", Bet(0, 1000), guest.LastJoinedRoom));
+            guest.Send(new ExtensionRequest("bet", Bet(1, 1000), guest.LastJoinedRoom));
+            RunUntil(() => { guest.ProcessEvents(); return game.btRefundChan.gameObject.activeSelf; }, what: "the refund buttons");
+            Do("click LGameXocDia.ButtonRefundClickListener 0");
+            RunUntil(() => { guest.ProcessEvents(); return results != null; }, what: "the result");
+
+            // Even was refunded: only the odd stake is settled, between the guest and me.
+            double change = results.Contains(1) ? -1000 : 1000;
+            Assert.Equal(before + change, ServerCoin());
+            Assert.Equal(guestBefore - change, ServerCoin(secondToken));
+            RunUntil(() => Player.Program.Show().Contains("txtCoin: " + Common.ConvertStringMoney(before + change)), what: "my balance shown");
+        }
+
+        [Fact]
+        public void BauCuaRoundPaysAStakeOncePerMatchingDie()
+        {
+            LGameBauCua game = Sit<LGameBauCua>("demo2", BauCua, 1000);
+            WatchResults(game);
+            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            double before = ServerCoin();
+            Do("click LGameBauCua.ButtonChipClickListener 0");
+            Do("click LGameBauCua.ButtonGateClickListener 3");
+            RunUntil(() => results != null, what: "the dice");
+
+            int matches = results.Count(d => d == 3);
+            double after = before - 1000 + (matches > 0 ? 1000 * (matches + 1) : 0);
+            Assert.Equal(after, ServerCoin());
+            RunUntil(() => Player.Program.Show().Contains("txtCoin: " + Common.ConvertStringMoney(after)), what: "the balance shown");
+        }
+
+        [Fact]
+        public void KickedByTheHostBackToTheLobbyThenALostConnectionBackToLogin()
+        {
+            Boot();
+            SignIn("demo");
+            LLobby lobby = OpenLobby(Sam);
+            var host = SecondPlayer("demo2", Sfs(lobby).CurrentZone);
+            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 2000).room.Id;
+            host.Send(new JoinRoomRequest(roomId, "", host.LastJoinedRoom.Id));
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.Id == roomId; }, what: "the host at the table");
+            JoinRow(lobby, 2000);
+            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.UserCount == 2 && game.uiPlayers.Any(p => p.gameObject.activeSelf); }, what: "both seated");
+
+            var kick = new SFSObject();
+            kick.PutUtfString("userName", game.uiUser.player.userName);
+            host.Send(new ExtensionRequest("kickUser", kick, host.LastJoinedRoom));
+            RunUntil(() => Player.Program.Show().StartsWith("== LPopup\n  txtTitle: THÔNG BÁO\n  txtMessage: Bạn bị chủ phòng mời ra khỏi bàn"), what: "the kick");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.UserCount == 1 && UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby); }, what: "back in the lobby");
+
+            JoinRow(lobby, 1000);
+            game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            Sfs(game).Disconnect();
+            RunUntil(() => Player.Program.Show().Contains("Mất kết nối đến máy chủ! Xin vui lòng đăng nhập lại!"), what: "the lost connection");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLogin), what: "the login layer");
+        }
+
+        [Fact]
         public void BauCuaBetThenCancelGivesTheStakesBack()
         {
             LGameBauCua game = Sit<LGameBauCua>("demo", BauCua, 1000);
@@ -331,8 +429,13 @@ namespace Game.Tests
             RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
 
             Do("click LGameMauBinh.ButtonStartGame");
-            RunUntil(() => game.uiUser.cards.Count == 13, what: "the deal");
+            RunUntil(() => game.gGroupCardSort.activeSelf, what: "the deal");
             Do("click LGameMauBinh.ButtonSortClickListener");
+            Do("click LGameMauBinh.ButtonFinishClickListener");
+            RunUntil(() => game.gButtonXepLai.activeSelf, what: "the hand submitted");
+            // Re-arranging reopens the hand; finishing again submits the same arrangement.
+            Do("click LGameMauBinh.ButtonXepLaiClickListener");
+            RunUntil(() => game.gButtonFinish.activeSelf, what: "the hand reopened");
             Do("click LGameMauBinh.ButtonFinishClickListener");
             RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over");
 
