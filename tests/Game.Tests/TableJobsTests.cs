@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Sfs2X;
 using Sfs2X.Core;
@@ -36,11 +37,14 @@ namespace Game.Tests
             return UILayerController.Instance.GetLayer<LLobby>();
         }
 
-        static T WaitLayer<T>(UILayerKey key) where T : UILayer
+        static T WaitLayer<T>() where T : UILayer
         {
+            var key = (UILayerKey)Enum.Parse(typeof(UILayerKey), typeof(T).Name);
             RunUntil(() => UILayerController.Instance.IsCurrentLayer(key), what: key.ToString());
             return UILayerController.Instance.GetLayer<T>();
         }
+
+        static string Screen() => Player.Program.Show();
 
         /// <summary>The row of the lobby list showing room "p.id".</summary>
         static int Row(int roomId)
@@ -69,7 +73,7 @@ namespace Game.Tests
             Boot();
             SignIn(user);
             JoinRow(OpenLobby(gameId), bet);
-            return WaitLayer<T>((UILayerKey)Enum.Parse(typeof(UILayerKey), typeof(T).Name));
+            return WaitLayer<T>();
         }
 
         static void JoinRow(LLobby lobby, long bet)
@@ -101,6 +105,7 @@ namespace Game.Tests
         }
 
         static SmartFox second;
+        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
         static string secondToken;
         static int[] results;
 
@@ -115,30 +120,7 @@ namespace Game.Tests
             });
         }
 
-        static SFSObject Bet(int gate, int value)
-        {
-            var bet = new SFSObject();
-            bet.PutInt("betType", gate);
-            bet.PutInt("betValue", value);
-            return bet;
-        }
-
-        /// <summary>Frames of 0.25 s game time (the clients' own timers run out fast) until the condition.</summary>
-        static void RunFast(Func<bool> condition, string what)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(30);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end) throw new TimeoutException("timed out waiting for " + what);
-                EngineLoop.Step(0.25f);
-                System.Threading.Thread.Sleep(2);
-            }
-        }
-
-        static SmartFox Sfs(UILayer layer)
-        {
-            return (SmartFox)typeof(UILayerSmartfox).GetField("_sfs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(layer);
-        }
+        static SmartFox Sfs(UILayer layer) => (SmartFox)typeof(UILayerSmartfox).GetField("_sfs", Hidden).GetValue(layer);
 
         // The second player's connection closes with the test too.
         void IDisposable.Dispose()
@@ -155,7 +137,7 @@ namespace Game.Tests
             SignIn("demo");
             LLobby lobby = OpenLobby(Sam);
 
-            string screen = Player.Program.Show();
+            string screen = Screen();
             Assert.StartsWith("== LLobby", screen);
             Assert.Contains("ID: 1001", screen);
             var bets = lobby.esRoomList.rooms.Select(r => r.esRoomDetail.roomBet).ToList();
@@ -171,10 +153,10 @@ namespace Game.Tests
             OpenLobby(Sam);
 
             Do("click LLobby.FastPlayClickListener");
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = WaitLayer<LGameSam>();
             RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf), what: "the bot's seat");
 
-            string screen = Player.Program.Show();
+            string screen = Screen();
             Assert.StartsWith("== LGameSam", screen);
             Assert.Contains("Số phòng: ", screen);
             Assert.Contains("txtUserName: demo2", screen);
@@ -189,19 +171,19 @@ namespace Game.Tests
 
             // Empty room number: the code's own notice, nothing sent.
             Do("click LLobby.ButtonFindClickListener");
-            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            WaitLayer<LCreateLobby>();
             Do("click LCreateLobby.ButtonFindClickListener");
-            Assert.Contains("Vui lòng không được để trống 'Số phòng'!", Player.Program.Show());
+            Assert.Contains("Vui lòng không được để trống 'Số phòng'!", Screen());
 
             // A room the lobby does not know.
             Do("type LCreateLobby.inputRoomFind 999");
             Do("click LCreateLobby.ButtonFindClickListener");
-            Assert.Contains("Không tìm được phòng 999.", Player.Program.Show());
+            Assert.Contains("Không tìm được phòng 999.", Screen());
             Do("click LPopup.ButtonOkClickListener");
 
             JoinRow(lobby, 1000);
-            WaitLayer<LGameSam>(UILayerKey.LGameSam);
-            Assert.Contains("Mức cược: 1.000", Player.Program.Show());
+            WaitLayer<LGameSam>();
+            Assert.Contains("Mức cược: 1.000", Screen());
         }
 
         [Fact]
@@ -212,13 +194,13 @@ namespace Game.Tests
             OpenLobby(Sam);
 
             Do("click LLobby.ButtonCreateClickListener");
-            LCreateLobby create = WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            LCreateLobby create = WaitLayer<LCreateLobby>();
             Do("type LCreateLobby.inputPassCreate abc");
             Do("select LCreateLobby.dMenu 2");
             Do("click LCreateLobby.ButtonCreateClickListener");
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = WaitLayer<LGameSam>();
 
-            Assert.Contains("Mức cược: 1.000", Player.Program.Show());
+            Assert.Contains("Mức cược: 1.000", Screen());
             RunUntil(() => game.uiUser.isCaptain, what: "the creator as room master");
         }
 
@@ -238,10 +220,10 @@ namespace Game.Tests
             Assert.Equal(1, game.uiGameChatController.txtChatContent.text.Split('\n').Length);
 
             Do("click LGameSam.ButtonCloseClickListener");
-            Assert.Contains("Bạn có muốn rời khỏi phòng chơi không?", Player.Program.Show());
+            Assert.Contains("Bạn có muốn rời khỏi phòng chơi không?", Screen());
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby)
-                && Player.Program.Show().Contains("txtPlayer: <color=#FFFFFF>0/4"), what: "the lobby again");
+                && Screen().Contains("txtPlayer: <color=#FFFFFF>0/4"), what: "the lobby again");
         }
 
         [Fact]
@@ -260,8 +242,8 @@ namespace Game.Tests
 
             // Declaring Sam gives the declarer the lead.
             Do("click LGameSam.ButtonSamClickListener 1");
-            var myTurn = typeof(LGameSam).GetField("isMyTurn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            RunUntil(() => (bool)myTurn.GetValue(game) && Player.Program.Show().Contains("txtSamStatus: Báo sâm"), what: "the Sam declared and my lead");
+            var myTurn = typeof(LGameSam).GetField("isMyTurn", Hidden);
+            RunUntil(() => (bool)myTurn.GetValue(game) && Screen().Contains("txtSamStatus: Báo sâm"), what: "the Sam declared and my lead");
             Do("click LGameSam.uiUser.cards.0.ButtonCardClickListener");
             Do("click LGameSam.ButtonFinishClickListener");
             RunUntil(() => game.uiUser.cards.Count == 9, what: "the card played");
@@ -276,9 +258,14 @@ namespace Game.Tests
             RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
             double before = ServerCoin();
             Do("click " + typeof(T).Name + ".ButtonStartGame");
-            RunFast(() => UILayerController.Instance.GetLayer<LGameOver>() != null, "the game over");
+            // Sam deals 10 cards a seat and offers to declare Sam; Tien Len 13, without.
+            int size = game is LGameTLMN ? 13 : 10;
+            RunUntil(() => game.uiUser.cards.Count == size && game.uiPlayers.Any(p => p.txtCount.text == size.ToString()), what: "the deal");
+            Assert.Equal(size == 10, game.gButtonBaoSam.activeSelf);
+            // Frames of 0.25 s game time: the turn timers run out fast.
+            RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over", 0.25f);
 
-            string screen = Player.Program.Show();
+            string screen = Screen();
             Assert.StartsWith("== LGameOver", screen);
             MGameOverData mine = UILayerController.Instance.GetLayer<LGameOver>().datas.Single(d => d.name == game.uiUser.player.displayName);
             Assert.NotEqual(0, mine.num);
@@ -301,28 +288,28 @@ namespace Game.Tests
         public void XocDiaBetOnAGateWithinTheTableLimitAndTheBankerThreshold()
         {
             LGameXocDia game = Sit<LGameXocDia>("demo2", XocDia, 1000);
-            Assert.Contains("Mức cược: 1K - 100K", Player.Program.Show());
+            Assert.Contains("Mức cược: 1K - 100K", Screen());
 
             // Banker needs maxBet x 20 = 2,000,000; demo2 holds 1,000,000.
             Do("click LGameXocDia.ButtonLamChuongClickListener");
-            Assert.Contains("Cần tồi thiểu 2.000.000 để làm cái.", Player.Program.Show());
+            Assert.Contains("Cần tồi thiểu 2.000.000 để làm cái.", Screen());
             Do("click LPopup.ButtonOkClickListener");
 
-            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            RunUntil(() => Screen().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
             double before = ServerCoin();
             Do("click LGameXocDia.ButtonChipClickListener 4");
             Do("click LGameXocDia.ButtonGateClickListener 1");
             RunUntil(() => game.uiUser.GetMoneyBeted() == 100000, what: "the bet on the gate");
             Assert.Equal(before - 100000, ServerCoin());
-            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(before - 100000), Player.Program.Show());
+            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(before - 100000), Screen());
 
             // The round's total may not pass maxBet: neither one more chip nor doubling is sent.
             Do("click LGameXocDia.ButtonChipClickListener 0");
             Do("click LGameXocDia.ButtonGateClickListener 0");
-            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
+            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Screen());
             Do("click LPopup.ButtonOkClickListener");
             Do("click LGameXocDia.ButtonDatGapDoiClickListener");
-            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
+            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Screen());
             EngineLoop.Run(0.5f);
             Assert.Equal(before - 100000, ServerCoin());
         }
@@ -345,8 +332,13 @@ namespace Game.Tests
             Do("click LGameXocDia.ButtonLamChuongClickListener");
             RunUntil(() => { guest.ProcessEvents(); return game.uiNhaCai.gameObject.activeSelf && betting; }, 20, "my bank and its betting");
             double before = ServerCoin(), guestBefore = ServerCoin(secondToken);
-            guest.Send(new ExtensionRequest("bet", Bet(0, 1000), guest.LastJoinedRoom));
-            guest.Send(new ExtensionRequest("bet", Bet(1, 1000), guest.LastJoinedRoom));
+            foreach (int gate in new[] { 0, 1 })
+            {
+                var bet = new SFSObject();
+                bet.PutInt("betType", gate);
+                bet.PutInt("betValue", 1000);
+                guest.Send(new ExtensionRequest("bet", bet, guest.LastJoinedRoom));
+            }
             RunUntil(() => { guest.ProcessEvents(); return game.btRefundChan.gameObject.activeSelf; }, what: "the refund buttons");
             Do("click LGameXocDia.ButtonRefundClickListener 0");
             RunUntil(() => { guest.ProcessEvents(); return results != null; }, what: "the result");
@@ -355,24 +347,32 @@ namespace Game.Tests
             double change = results.Contains(1) ? -1000 : 1000;
             Assert.Equal(before + change, ServerCoin());
             Assert.Equal(guestBefore - change, ServerCoin(secondToken));
-            RunUntil(() => Player.Program.Show().Contains("txtCoin: " + Common.ConvertStringMoney(before + change)), what: "my balance shown");
+            RunUntil(() => Screen().Contains("txtCoin: " + Common.ConvertStringMoney(before + change)), what: "my balance shown");
         }
 
         [Fact]
-        public void BauCuaRoundPaysAStakeOncePerMatchingDie()
+        public void BauCuaCancelGivesTheStakesBackAndTheRoundPaysOncePerMatchingDie()
         {
-            LGameBauCua game = Sit<LGameBauCua>("demo2", BauCua, 1000);
+            LGameBauCua game = Sit<LGameBauCua>("demo", BauCua, 1000);
             WatchResults(game);
-            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            RunUntil(() => Screen().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
             double before = ServerCoin();
+            Do("click LGameBauCua.ButtonChipClickListener 1");
+            Do("click LGameBauCua.ButtonGateClickListener 5");
+            Do("click LGameBauCua.ButtonGateClickListener 2");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 10000, what: "two bets");
+            Assert.Equal(before - 10000, ServerCoin());
+            Do("click LGameBauCua.ButtonHuyCuocClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 0, what: "the bets cancelled");
+            Assert.Equal(before, ServerCoin());
+
             Do("click LGameBauCua.ButtonChipClickListener 0");
             Do("click LGameBauCua.ButtonGateClickListener 3");
             RunUntil(() => results != null, what: "the dice");
-
             int matches = results.Count(d => d == 3);
             double after = before - 1000 + (matches > 0 ? 1000 * (matches + 1) : 0);
             Assert.Equal(after, ServerCoin());
-            RunUntil(() => Player.Program.Show().Contains("txtCoin: " + Common.ConvertStringMoney(after)), what: "the balance shown");
+            RunUntil(() => Screen().Contains("txtCoin: " + Common.ConvertStringMoney(after)), what: "the balance shown");
         }
 
         [Fact]
@@ -386,42 +386,24 @@ namespace Game.Tests
             host.Send(new JoinRoomRequest(roomId, "", host.LastJoinedRoom.Id));
             RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.Id == roomId; }, what: "the host at the table");
             JoinRow(lobby, 2000);
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = WaitLayer<LGameSam>();
             RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.UserCount == 2 && game.uiPlayers.Any(p => p.gameObject.activeSelf); }, what: "both seated");
 
             var kick = new SFSObject();
             kick.PutUtfString("userName", game.uiUser.player.userName);
             host.Send(new ExtensionRequest("kickUser", kick, host.LastJoinedRoom));
-            RunUntil(() => Player.Program.Show().StartsWith("== LPopup\n  txtTitle: THÔNG BÁO\n  txtMessage: Bạn bị chủ phòng mời ra khỏi bàn"), what: "the kick");
+            RunUntil(() => Screen().StartsWith("== LPopup\n  txtTitle: THÔNG BÁO\n  txtMessage: Bạn bị chủ phòng mời ra khỏi bàn"), what: "the kick");
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.UserCount == 1 && UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby); }, what: "back in the lobby");
 
             JoinRow(lobby, 1000);
-            game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            game = WaitLayer<LGameSam>();
             Sfs(game).Disconnect();
-            RunUntil(() => Player.Program.Show().Contains("Mất kết nối đến máy chủ! Xin vui lòng đăng nhập lại!"), what: "the lost connection");
+            RunUntil(() => Screen().Contains("Mất kết nối đến máy chủ! Xin vui lòng đăng nhập lại!"), what: "the lost connection");
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLogin), what: "the login layer");
         }
 
-        [Fact]
-        public void BauCuaBetThenCancelGivesTheStakesBack()
-        {
-            LGameBauCua game = Sit<LGameBauCua>("demo", BauCua, 1000);
-
-            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
-            double before = ServerCoin();
-            Do("click LGameBauCua.ButtonChipClickListener 1");
-            Do("click LGameBauCua.ButtonGateClickListener 5");
-            Do("click LGameBauCua.ButtonGateClickListener 2");
-            RunUntil(() => game.uiUser.GetMoneyBeted() == 10000, what: "two bets");
-            Assert.Equal(before - 10000, ServerCoin());
-
-            Do("click LGameBauCua.ButtonHuyCuocClickListener");
-            RunUntil(() => game.uiUser.GetMoneyBeted() == 0, what: "the bets cancelled");
-            Assert.Equal(before, ServerCoin());
-        }
-    
         [Fact]
         public void MauBinhHandSubmittedEndsInGameOverWithTheServersMoney()
         {
@@ -439,26 +421,12 @@ namespace Game.Tests
             Do("click LGameMauBinh.ButtonFinishClickListener");
             RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over");
 
-            string screen = Player.Program.Show();
+            string screen = Screen();
             Assert.StartsWith("== LGameOver", screen);
             Assert.Matches("txtName: demo <color=#[0-9A-F]+>\\([+-]?[0-9]+ chi\\)</color>", screen);
             double after = ServerCoin();
             RunUntil(() => Database.Instance.UserInfo().coin == after, what: "the balance");
-            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(after), Player.Program.Show());
-        }
-    
-        [Fact]
-        public void TienLenDealsThirteenCardsWithoutSam()
-        {
-            LGameTLMN game = Sit<LGameTLMN>("daily1", TienLen, 1000);
-            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
-
-            Do("click LGameTLMN.ButtonStartGame");
-            RunUntil(() => game.uiUser.cards.Count == 13, what: "the deal");
-            // Tien Len: 13 cards a seat and no Sam to declare.
-            RunUntil(() => game.uiPlayers.Any(p => p.txtCount.text == "13"), what: "the seats' card counts");
-            Assert.False(game.gButtonBaoSam.activeSelf);
-            Assert.False(game.gButtonHuySam.activeSelf);
+            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(after), Screen());
         }
     
         [Fact]
@@ -470,7 +438,7 @@ namespace Game.Tests
             int all = lobby.esRoomList.rooms.Count;
 
             Do("click LLobby.ButtonFillterClickListener");
-            LFillterLobby filter = WaitLayer<LFillterLobby>(UILayerKey.LFillterLobby);
+            LFillterLobby filter = WaitLayer<LFillterLobby>();
             // The prefab wires the add-filter menu to its handler.
             filter.dMenu.onValueChanged.AddListener(_ => filter.OnDropdownMenuChange(filter.dMenu));
             Assert.True(filter.gNone.activeSelf);
@@ -486,7 +454,7 @@ namespace Game.Tests
             Assert.Equal(5000, Database.Instance.dLocal.GetLobbyFillter(Sam).roomBet);
 
             Do("click LLobby.ButtonFillterClickListener");
-            WaitLayer<LFillterLobby>(UILayerKey.LFillterLobby);
+            WaitLayer<LFillterLobby>();
             Do("click LFillterLobby.ButtonClearFillterClickListener");
             RunUntil(() => lobby.esRoomList.rooms.Count == all, what: "the whole list");
         }
@@ -499,20 +467,20 @@ namespace Game.Tests
             Assert.True(game.uiUser.isCaptain);
 
             Do("click LGameSam.ButtonLockClickListener");
-            var room = (Room)typeof(LGameSam).GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+            Room room = Sfs(game).LastJoinedRoom;
             RunUntil(() => room.GetVariable("roomDetails").GetSFSObjectValue().GetBool("isLock"), what: "the room locked");
 
             int seat = game.uiPlayers.FindIndex(p => p.gameObject.activeSelf);
             Do("click LGameSam.uiPlayers." + seat + ".ButtonInfoClickListener");
             // E7: the player's profile from the seat.
             Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonInfoClickListener");
-            string profile = Player.Program.Show();
+            string profile = Screen();
             Assert.StartsWith("== LUserPlayingInfo", profile);
             Assert.Contains("txtName: Tên: " + game.uiPlayers[seat].userInfo.displayName, profile);
             Assert.Contains("txtMoney: Tiền GO: 10.000.000", profile);
             Do("click LUserPlayingInfo.Close");
             Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonKickClickListener");
-            Assert.Contains("ra khỏi phòng chơi không?", Player.Program.Show());
+            Assert.Contains("ra khỏi phòng chơi không?", Screen());
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => !game.uiPlayers[seat].gameObject.activeSelf, what: "the seat emptied");
             Assert.Equal(1, room.UserCount);
@@ -559,8 +527,8 @@ namespace Game.Tests
             guest.AddEventListener(SFSEvent.INVITATION, e => invitation = (Sfs2X.Entities.Invitation.Invitation)e.Params["invitation"]);
 
             Do("click LGameSam.ButtonInviteClickListener");
-            LInviteGame invite = WaitLayer<LInviteGame>(UILayerKey.LInviteGame);
-            Assert.Contains("txtName: demo2", Player.Program.Show());
+            LInviteGame invite = WaitLayer<LInviteGame>();
+            Assert.Contains("txtName: demo2", Screen());
             Do("click LInviteGame.scroll.content.0.gameObject.UILInviteGame.ButtonInviteClickListener");
             Do("click LInviteGame.ButtonInviteClickListener");
             RunUntil(() => { guest.ProcessEvents(); return invitation != null; }, what: "the invitation");
@@ -593,14 +561,14 @@ namespace Game.Tests
             data.PutInt("minMoneyJoin", 20000);
             guest.Send(new Sfs2X.Requests.Game.InviteUsersRequest(new List<object> { me }, 20, data));
 
-            LInviteLobby invite = WaitLayer<LInviteLobby>(UILayerKey.LInviteLobby);
-            string screen = Player.Program.Show();
+            LInviteLobby invite = WaitLayer<LInviteLobby>();
+            string screen = Screen();
             Assert.Contains("txtRoomId: Số phòng: " + roomId, screen);
             Assert.Contains("txtRoomMess: Tin nhắn: Làm ván giải trí nào!", screen);
             Do("click LInviteLobby.ButtonJoinRoomClickListener");
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = WaitLayer<LGameSam>();
             RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf && p.player.userName == guest.MySelf.Name), what: "the inviter's seat");
-            Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
+            Assert.Contains("Số phòng: " + roomId, Screen());
             Assert.False(game.uiUser.isCaptain);
         }
     
@@ -628,20 +596,20 @@ namespace Game.Tests
             var row = lobby.scroll.content.GetChild(Row(roomId)).GetComponent<UILLobby>();
             Assert.True(row.gLock.activeSelf);
             Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
-            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
-            Assert.Contains("[inputRoomFind] Phòng: " + roomId, Player.Program.Show());
+            WaitLayer<LCreateLobby>();
+            Assert.Contains("[inputRoomFind] Phòng: " + roomId, Screen());
 
             Do("type LCreateLobby.inputPassFind sai");
             Do("click LCreateLobby.ButtonFindClickListener");
-            RunUntil(() => Player.Program.Show().Contains("Sai mật khẩu phòng!"), what: "the refusal");
+            RunUntil(() => Screen().Contains("Sai mật khẩu phòng!"), what: "the refusal");
             Do("click LPopup.ButtonOkClickListener");
 
             Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
-            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            WaitLayer<LCreateLobby>();
             Do("type LCreateLobby.inputPassFind abc");
             Do("click LCreateLobby.ButtonFindClickListener");
-            WaitLayer<LGameSam>(UILayerKey.LGameSam);
-            Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
+            WaitLayer<LGameSam>();
+            Assert.Contains("Số phòng: " + roomId, Screen());
         }
     }
 }

@@ -175,32 +175,42 @@ namespace Server.Sfs
         /// </summary>
         public static SFSObject PlayingInfo(SfsRoom room)
         {
+            return PlayingInfo(room, "waiting", room.Users.Count > 0 ? room.Users[0].Name : "", false,
+                (player, i) => Seat(player, i, 0, player.Account != null ? player.Account.DisplayName : player.Name, false, false));
+        }
+
+        public static SFSObject PlayingInfo(SfsRoom room, string gameState, string master, bool locked, Func<SfsUser, int, SFSObject> seat)
+        {
             SFSObject info = new SFSObject();
             info.PutUtfString("command", "getPlayingInfo");
-            info.PutUtfString("gameState", "waiting");
+            info.PutUtfString("gameState", gameState);
             info.PutUtfString("jackPot", "0");
-            info.PutUtfString("roomMaster", room.Users.Count > 0 ? room.Users[0].Name : "");
+            info.PutUtfString("roomMaster", master);
             info.PutUtfString("currentTurn", "");
             info.PutIntArray("currentCardGroup", new int[0]);
-            info.PutBool("lockState", false);
+            info.PutBool("lockState", locked);
             info.PutInt("winnerIndex", -1);
             SFSArray players = new SFSArray();
             for (int i = 0; i < room.Users.Count; i++)
             {
-                SfsUser player = room.Users[i];
-                SFSObject seat = new SFSObject();
-                seat.PutInt("numCard", 0);
-                seat.PutUtfString("userName", player.Name);
-                seat.PutUtfString("displayName", player.Account != null ? player.Account.DisplayName : player.Name);
-                seat.PutBool("isViewer", false);
-                seat.PutBool("isCurrentWinner", false);
-                seat.PutInt("position", i);
-                seat.PutBool("turnOff", false);
-                seat.PutBool("ready", false);
-                players.AddSFSObject(seat);
+                players.AddSFSObject(seat(room.Users[i], i));
             }
             info.PutSFSArray("playerList", players);
             return info;
+        }
+
+        public static SFSObject Seat(SfsUser player, int position, int numCard, string displayName, bool isViewer, bool ready)
+        {
+            SFSObject seat = new SFSObject();
+            seat.PutInt("numCard", numCard);
+            seat.PutUtfString("userName", player.Name);
+            seat.PutUtfString("displayName", displayName);
+            seat.PutBool("isViewer", isViewer);
+            seat.PutBool("isCurrentWinner", false);
+            seat.PutInt("position", position);
+            seat.PutBool("turnOff", false);
+            seat.PutBool("ready", ready);
+            return seat;
         }
     }
 }

@@ -169,13 +169,7 @@ namespace Server.Sfs
             over.PutSFSArray("result", result);
             SfsServer.SendExtensionToRoom(room, over);
             EndHand(room, 15);
-            foreach (SfsUser player in players)
-            {
-                if (room.Users.Contains(player))
-                {
-                    SfsBots.Refresh(player, room);
-                }
-            }
+            RefreshBalances(room, players);
         }
 
         private static SFSObject Compare(string other, int[] chi)

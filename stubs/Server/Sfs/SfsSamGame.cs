@@ -290,13 +290,7 @@ namespace Server.Sfs
             lastWinner = winner != null ? winner.Name : null;
             turn = null;
             EndHand(room, 5);
-            foreach (SfsUser player in players)
-            {
-                if (room.Users.Contains(player))
-                {
-                    SfsBots.Refresh(player, room);
-                }
-            }
+            RefreshBalances(room, players);
         }
 
         /// <summary>

@@ -297,7 +297,7 @@ namespace Server.Sfs
             user.Account = account;
             user.Zone = zone;
             user.Session = session;
-            user.Variables["userInfo"] = new SfsVariable { Name = "userInfo", Value = new SFSDataWrapper(SFSDataType.SFS_OBJECT, UserInfo(user)) };
+            SetUserInfo(user, UserInfo(user));
             session.User = user;
             zone.Users.Add(user);
 
@@ -570,7 +570,10 @@ namespace Server.Sfs
             }
         }
 
-        private static void SendUserCount(SfsRoom room)
+        /// <summary>
+        /// The room's user count to the zone's users outside it.
+        /// </summary>
+        public static void SendUserCount(SfsRoom room)
         {
             SFSObject count = new SFSObject();
             count.PutInt("r", room.Id);
@@ -667,10 +670,8 @@ namespace Server.Sfs
         /// </summary>
         public static void RefreshUserInfo(SfsUser user)
         {
-            user.Variables["userInfo"] = new SfsVariable { Name = "userInfo", Value = new SFSDataWrapper(SFSDataType.SFS_OBJECT, UserInfo(user)) };
-            SFSObject update = new SFSObject();
-            update.PutSFSObject("user", user.ToObject());
-            update.PutUtfStringArray("changed", new[] { "userInfo" });
+            SetUserInfo(user, UserInfo(user));
+            SFSObject update = UserInfoUpdate(user);
             List<SfsUser> targets = new List<SfsUser> { user };
             foreach (SfsRoom room in user.Rooms)
             {
@@ -694,20 +695,44 @@ namespace Server.Sfs
         public static SFSObject UserInfo(SfsUser user)
         {
             SfsAccount account = user.Account ?? new SfsAccount();
-            string money = Accounts.GetMoney(user.Name).ToString("0.##", CultureInfo.InvariantCulture);
+            return UserInfo(user.Name, string.IsNullOrEmpty(account.DisplayName) ? (account.UserName ?? user.Name) : account.DisplayName, account.Avatar ?? "",
+                Accounts.GetMoney(user.Name).ToString("0.##", CultureInfo.InvariantCulture), account.VipPoint.ToString(CultureInfo.InvariantCulture), account.VipIndex);
+        }
+
+        /// <summary>
+        /// The userInfo variable of a human or a bot; money goes to money, coin and cash.
+        /// </summary>
+        public static SFSObject UserInfo(string userName, string displayName, string avatar, string money, string vipPoint, int vipIndex)
+        {
             SFSObject info = new SFSObject();
-            info.PutUtfString("userName", user.Name);
-            info.PutUtfString("displayName", string.IsNullOrEmpty(account.DisplayName) ? (account.UserName ?? user.Name) : account.DisplayName);
-            info.PutUtfString("avatar", account.Avatar ?? "");
+            info.PutUtfString("userName", userName);
+            info.PutUtfString("displayName", displayName);
+            info.PutUtfString("avatar", avatar);
             info.PutUtfString("money", money);
             info.PutUtfString("coin", money);
             info.PutUtfString("cash", money);
             info.PutUtfString("sex", "1");
-            info.PutUtfString("vipPoint", account.VipPoint.ToString(CultureInfo.InvariantCulture));
-            info.PutInt("vipIndex", account.VipIndex);
+            info.PutUtfString("vipPoint", vipPoint);
+            info.PutInt("vipIndex", vipIndex);
             info.PutInt("device", 0);
             info.PutUtfString("level", "1");
             return info;
+        }
+
+        public static void SetUserInfo(SfsUser user, SFSObject info)
+        {
+            user.Variables["userInfo"] = new SfsVariable { Name = "userInfo", Value = new SFSDataWrapper(SFSDataType.SFS_OBJECT, info) };
+        }
+
+        /// <summary>
+        /// USER_VARIABLES_UPDATE of the user's userInfo.
+        /// </summary>
+        public static SFSObject UserInfoUpdate(SfsUser user)
+        {
+            SFSObject update = new SFSObject();
+            update.PutSFSObject("user", user.ToObject());
+            update.PutUtfStringArray("changed", new[] { "userInfo" });
+            return update;
         }
         #endregion
 

@@ -70,10 +70,7 @@ namespace Server.Sfs
                 return;
             }
             SetInfo(user);
-            SFSObject update = new SFSObject();
-            update.PutSFSObject("user", user.ToObject());
-            update.PutUtfStringArray("changed", new[] { "userInfo" });
-            Send(room, "userVars", update);
+            Send(room, "userVars", SfsServer.UserInfoUpdate(user));
         }
 
         /// <summary>
@@ -94,7 +91,7 @@ namespace Server.Sfs
             entered.PutInt("r", room.Id);
             entered.PutSFSObject("user", bot.ToObject());
             Send(room, "userEnter", entered);
-            SendCount(room);
+            SfsServer.SendUserCount(room);
             return bot;
         }
 
@@ -107,25 +104,12 @@ namespace Server.Sfs
             room.Users.Remove(bot);
             bot.Rooms.Remove(room);
             purses.Remove(bot.Name);
-            SendCount(room);
+            SfsServer.SendUserCount(room);
         }
 
         private static void SetInfo(SfsUser bot)
         {
-            string money = Money(bot).ToString(CultureInfo.InvariantCulture);
-            SFSObject info = new SFSObject();
-            info.PutUtfString("userName", bot.Name);
-            info.PutUtfString("displayName", Names[bot.Id % Names.Length]);
-            info.PutUtfString("avatar", "");
-            info.PutUtfString("money", money);
-            info.PutUtfString("coin", money);
-            info.PutUtfString("cash", money);
-            info.PutUtfString("sex", "1");
-            info.PutUtfString("vipPoint", "0");
-            info.PutInt("vipIndex", 0);
-            info.PutInt("device", 0);
-            info.PutUtfString("level", "1");
-            bot.Variables["userInfo"] = new SfsVariable { Name = "userInfo", Value = new SFSDataWrapper(SFSDataType.SFS_OBJECT, info) };
+            SfsServer.SetUserInfo(bot, SfsServer.UserInfo(bot.Name, Names[bot.Id % Names.Length], "", Money(bot).ToString(CultureInfo.InvariantCulture), "0", 0));
         }
 
         private static void Send(SfsRoom room, string command, SFSObject payload)
@@ -133,21 +117,6 @@ namespace Server.Sfs
             foreach (SfsUser user in room.Users)
             {
                 user.Session.Send(command, payload);
-            }
-        }
-
-        private static void SendCount(SfsRoom room)
-        {
-            SFSObject count = new SFSObject();
-            count.PutInt("r", room.Id);
-            count.PutInt("u", room.Users.Count);
-            count.PutInt("s", 0);
-            foreach (SfsUser other in room.Zone.Users)
-            {
-                if (!room.Users.Contains(other))
-                {
-                    other.Session.Send("userCount", count);
-                }
             }
         }
 
@@ -226,6 +195,20 @@ namespace Server.Sfs
             {
                 timer.Dispose();
                 timer = null;
+            }
+        }
+
+        /// <summary>
+        /// userInfo updates (the balance) of those who are still in the room.
+        /// </summary>
+        protected static void RefreshBalances(SfsRoom room, IEnumerable<SfsUser> users)
+        {
+            foreach (SfsUser user in users)
+            {
+                if (room.Users.Contains(user))
+                {
+                    SfsBots.Refresh(user, room);
+                }
             }
         }
 
@@ -465,31 +448,8 @@ namespace Server.Sfs
         /// </summary>
         private SFSObject TableInfo(SfsRoom room)
         {
-            SFSObject info = Command("getPlayingInfo");
-            info.PutUtfString("gameState", Playing ? "playing" : "waiting");
-            info.PutUtfString("jackPot", "0");
-            info.PutUtfString("roomMaster", Master);
-            info.PutUtfString("currentTurn", "");
-            info.PutIntArray("currentCardGroup", new int[0]);
-            info.PutBool("lockState", locked);
-            info.PutInt("winnerIndex", -1);
-            SFSArray players = new SFSArray();
-            for (int i = 0; i < room.Users.Count; i++)
-            {
-                SfsUser player = room.Users[i];
-                SFSObject seat = new SFSObject();
-                seat.PutInt("numCard", CardCount(player));
-                seat.PutUtfString("userName", player.Name);
-                seat.PutUtfString("displayName", DisplayName(player));
-                seat.PutBool("isViewer", Playing && CardCount(player) == 0);
-                seat.PutBool("isCurrentWinner", false);
-                seat.PutInt("position", i);
-                seat.PutBool("turnOff", false);
-                seat.PutBool("ready", Ready.Contains(player.Name));
-                players.AddSFSObject(seat);
-            }
-            info.PutSFSArray("playerList", players);
-            return info;
+            return PlayingInfo(room, Playing ? "playing" : "waiting", Master, locked,
+                (player, i) => Seat(player, i, CardCount(player), DisplayName(player), Playing && CardCount(player) == 0, Ready.Contains(player.Name)));
         }
     }
 }

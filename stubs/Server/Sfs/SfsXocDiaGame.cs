@@ -340,13 +340,7 @@ namespace Server.Sfs
             SFSObject result = Command("gameResult");
             result.PutSFSArray("playerResult", playerResult);
             SfsServer.SendExtensionToRoom(room, result);
-            foreach (SfsUser user in entries.Keys)
-            {
-                if (room.Users.Contains(user))
-                {
-                    SfsBots.Refresh(user, room);
-                }
-            }
+            RefreshBalances(room, entries.Keys);
             stakes.Clear();
             Schedule(SfsServer.Settings.xocdia_next_round_seconds, () => NewRound(room));
         }
