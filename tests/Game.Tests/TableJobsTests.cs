@@ -391,10 +391,11 @@ namespace Game.Tests
 
             var kick = new SFSObject();
             kick.PutUtfString("userName", game.uiUser.player.userName);
+            lobby.esRoomList = null;
             host.Send(new ExtensionRequest("kickUser", kick, host.LastJoinedRoom));
             RunUntil(() => Screen().StartsWith("== LPopup\n  txtTitle: THÔNG BÁO\n  txtMessage: Bạn bị chủ phòng mời ra khỏi bàn"), what: "the kick");
             Do("click LPopup.ButtonOkClickListener");
-            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.UserCount == 1 && UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby); }, what: "back in the lobby");
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.UserCount == 1 && lobby.esRoomList != null && UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby); }, what: "back in the lobby's list");
 
             JoinRow(lobby, 1000);
             game = WaitLayer<LGameSam>();
