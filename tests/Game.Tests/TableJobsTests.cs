@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using Sfs2X;
 using Sfs2X.Core;
@@ -36,11 +37,14 @@ namespace Game.Tests
             return UILayerController.Instance.GetLayer<LLobby>();
         }
 
-        static T WaitLayer<T>(UILayerKey key) where T : UILayer
+        static T WaitLayer<T>() where T : UILayer
         {
+            var key = (UILayerKey)Enum.Parse(typeof(UILayerKey), typeof(T).Name);
             RunUntil(() => UILayerController.Instance.IsCurrentLayer(key), what: key.ToString());
             return UILayerController.Instance.GetLayer<T>();
         }
+
+        static string Screen() => Player.Program.Show();
 
         /// <summary>The row of the lobby list showing room "p.id".</summary>
         static int Row(int roomId)
@@ -54,10 +58,10 @@ namespace Game.Tests
         }
 
         /// <summary>The player's coin on the server (GetUserMobile with the session token).</summary>
-        static double ServerCoin()
+        static double ServerCoin(string token = null)
         {
             using var http = new System.Net.Http.HttpClient();
-            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", WebServiceController.Instance.token);
+            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token ?? WebServiceController.Instance.token);
             string body = http.GetStringAsync(WebServiceController.urlApi + "GetUserMobile").Result;
             var m = Regex.Match(body, "\"coin\":([0-9.]+)");
             return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
@@ -69,7 +73,7 @@ namespace Game.Tests
             Boot();
             SignIn(user);
             JoinRow(OpenLobby(gameId), bet);
-            return WaitLayer<T>((UILayerKey)Enum.Parse(typeof(UILayerKey), typeof(T).Name));
+            return WaitLayer<T>();
         }
 
         static void JoinRow(LLobby lobby, long bet)
@@ -86,7 +90,7 @@ namespace Game.Tests
             var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
                 { { "UserName", user }, { "Password", "123456" }, { "Captcha", "" } });
             string body = http.PostAsync(settings.BaseUrl + "api/SignIn", form).Result.Content.ReadAsStringAsync().Result;
-            string token = Regex.Match(body, "\"data\":\"([^\"]+)\"").Groups[1].Value;
+            string token = secondToken = Regex.Match(body, "\"data\":\"([^\"]+)\"").Groups[1].Value;
             http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token);
             string info = http.GetStringAsync(settings.BaseUrl + "api/GetUserMobile").Result;
             string uid = Regex.Match(info, "\"uid\":\"([^\"]+)\"").Groups[1].Value;
@@ -101,6 +105,22 @@ namespace Game.Tests
         }
 
         static SmartFox second;
+        const BindingFlags Hidden = BindingFlags.NonPublic | BindingFlags.Instance;
+        static string secondToken;
+        static int[] results;
+
+        /// <summary>Keeps the gates (Xoc Dia) or dice (Bau Cua) of each round's resultsState pushed to the layer's connection.</summary>
+        static void WatchResults(UILayer game)
+        {
+            results = null;
+            Sfs(game).AddEventListener(SFSEvent.EXTENSION_RESPONSE, e =>
+            {
+                var data = (ISFSObject)e.Params["params"];
+                if (data.GetUtfString("command") == "resultsState") results = data.GetSFSObject("gameInfo").GetIntArray("resultIndex");
+            });
+        }
+
+        static SmartFox Sfs(UILayer layer) => (SmartFox)typeof(UILayerSmartfox).GetField("_sfs", Hidden).GetValue(layer);
 
         // The second player's connection closes with the test too.
         void IDisposable.Dispose()
@@ -117,7 +137,7 @@ namespace Game.Tests
             SignIn("demo");
             LLobby lobby = OpenLobby(Sam);
 
-            string screen = Player.Program.Show();
+            string screen = Screen();
             Assert.StartsWith("== LLobby", screen);
             Assert.Contains("ID: 1001", screen);
             var bets = lobby.esRoomList.rooms.Select(r => r.esRoomDetail.roomBet).ToList();
@@ -133,10 +153,10 @@ namespace Game.Tests
             OpenLobby(Sam);
 
             Do("click LLobby.FastPlayClickListener");
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = WaitLayer<LGameSam>();
             RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf), what: "the bot's seat");
 
-            string screen = Player.Program.Show();
+            string screen = Screen();
             Assert.StartsWith("== LGameSam", screen);
             Assert.Contains("Số phòng: ", screen);
             Assert.Contains("txtUserName: demo2", screen);
@@ -151,19 +171,19 @@ namespace Game.Tests
 
             // Empty room number: the code's own notice, nothing sent.
             Do("click LLobby.ButtonFindClickListener");
-            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            WaitLayer<LCreateLobby>();
             Do("click LCreateLobby.ButtonFindClickListener");
-            Assert.Contains("Vui lòng không được để trống 'Số phòng'!", Player.Program.Show());
+            Assert.Contains("Vui lòng không được để trống 'Số phòng'!", Screen());
 
             // A room the lobby does not know.
             Do("type LCreateLobby.inputRoomFind 999");
             Do("click LCreateLobby.ButtonFindClickListener");
-            Assert.Contains("Không tìm được phòng 999.", Player.Program.Show());
+            Assert.Contains("Không tìm được phòng 999.", Screen());
             Do("click LPopup.ButtonOkClickListener");
 
             JoinRow(lobby, 1000);
-            WaitLayer<LGameSam>(UILayerKey.LGameSam);
-            Assert.Contains("Mức cược: 1.000", Player.Program.Show());
+            WaitLayer<LGameSam>();
+            Assert.Contains("Mức cược: 1.000", Screen());
         }
 
         [Fact]
@@ -174,13 +194,13 @@ namespace Game.Tests
             OpenLobby(Sam);
 
             Do("click LLobby.ButtonCreateClickListener");
-            LCreateLobby create = WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            LCreateLobby create = WaitLayer<LCreateLobby>();
             Do("type LCreateLobby.inputPassCreate abc");
             Do("select LCreateLobby.dMenu 2");
             Do("click LCreateLobby.ButtonCreateClickListener");
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = WaitLayer<LGameSam>();
 
-            Assert.Contains("Mức cược: 1.000", Player.Program.Show());
+            Assert.Contains("Mức cược: 1.000", Screen());
             RunUntil(() => game.uiUser.isCaptain, what: "the creator as room master");
         }
 
@@ -200,10 +220,10 @@ namespace Game.Tests
             Assert.Equal(1, game.uiGameChatController.txtChatContent.text.Split('\n').Length);
 
             Do("click LGameSam.ButtonCloseClickListener");
-            Assert.Contains("Bạn có muốn rời khỏi phòng chơi không?", Player.Program.Show());
+            Assert.Contains("Bạn có muốn rời khỏi phòng chơi không?", Screen());
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby)
-                && Player.Program.Show().Contains("txtPlayer: <color=#FFFFFF>0/4"), what: "the lobby again");
+                && Screen().Contains("txtPlayer: <color=#FFFFFF>0/4"), what: "the lobby again");
         }
 
         [Fact]
@@ -222,62 +242,169 @@ namespace Game.Tests
 
             // Declaring Sam gives the declarer the lead.
             Do("click LGameSam.ButtonSamClickListener 1");
-            var myTurn = typeof(LGameSam).GetField("isMyTurn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            RunUntil(() => (bool)myTurn.GetValue(game) && Player.Program.Show().Contains("txtSamStatus: Báo sâm"), what: "the Sam declared and my lead");
+            var myTurn = typeof(LGameSam).GetField("isMyTurn", Hidden);
+            RunUntil(() => (bool)myTurn.GetValue(game) && Screen().Contains("txtSamStatus: Báo sâm"), what: "the Sam declared and my lead");
             Do("click LGameSam.uiUser.cards.0.ButtonCardClickListener");
             Do("click LGameSam.ButtonFinishClickListener");
             RunUntil(() => game.uiUser.cards.Count == 9, what: "the card played");
             Assert.DoesNotContain(ids[0], game.uiUser.cards.Select(c => c.id));
         }
 
+        /// <summary>E8/E9: the player's own turn timer plays for him (the lowest card when leading, else
+        /// a pass) against the bot until the game over; his row's money is the server's change.</summary>
+        static void PlayOutTheHand<T>(string user, int gameId) where T : LGameSam
+        {
+            T game = Sit<T>(user, gameId, 1000);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+            double before = ServerCoin();
+            Do("click " + typeof(T).Name + ".ButtonStartGame");
+            // Sam deals 10 cards a seat and offers to declare Sam; Tien Len 13, without.
+            int size = game is LGameTLMN ? 13 : 10;
+            RunUntil(() => game.uiUser.cards.Count == size && game.uiPlayers.Any(p => p.txtCount.text == size.ToString()), what: "the deal");
+            Assert.Equal(size == 10, game.gButtonBaoSam.activeSelf);
+            // Frames of 0.25 s game time: the turn timers run out fast.
+            RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over", 0.25f);
+
+            string screen = Screen();
+            Assert.StartsWith("== LGameOver", screen);
+            MGameOverData mine = UILayerController.Instance.GetLayer<LGameOver>().datas.Single(d => d.name == game.uiUser.player.displayName);
+            Assert.NotEqual(0, mine.num);
+            Assert.Equal(before + mine.num, ServerCoin());
+        }
+
+        [Fact]
+        public void SamHandPlayedOutByTheTurnTimerEndsInGameOver()
+        {
+            PlayOutTheHand<LGameSam>("demo2", Sam);
+        }
+
+        [Fact]
+        public void TienLenHandPlayedOutByTheTurnTimerEndsInGameOver()
+        {
+            PlayOutTheHand<LGameTLMN>("daily1", TienLen);
+        }
+
         [Fact]
         public void XocDiaBetOnAGateWithinTheTableLimitAndTheBankerThreshold()
         {
             LGameXocDia game = Sit<LGameXocDia>("demo2", XocDia, 1000);
-            Assert.Contains("Mức cược: 1K - 100K", Player.Program.Show());
+            Assert.Contains("Mức cược: 1K - 100K", Screen());
 
             // Banker needs maxBet x 20 = 2,000,000; demo2 holds 1,000,000.
             Do("click LGameXocDia.ButtonLamChuongClickListener");
-            Assert.Contains("Cần tồi thiểu 2.000.000 để làm cái.", Player.Program.Show());
+            Assert.Contains("Cần tồi thiểu 2.000.000 để làm cái.", Screen());
             Do("click LPopup.ButtonOkClickListener");
 
-            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            RunUntil(() => Screen().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
             double before = ServerCoin();
             Do("click LGameXocDia.ButtonChipClickListener 4");
             Do("click LGameXocDia.ButtonGateClickListener 1");
             RunUntil(() => game.uiUser.GetMoneyBeted() == 100000, what: "the bet on the gate");
             Assert.Equal(before - 100000, ServerCoin());
-            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(before - 100000), Player.Program.Show());
+            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(before - 100000), Screen());
 
             // The round's total may not pass maxBet: neither one more chip nor doubling is sent.
             Do("click LGameXocDia.ButtonChipClickListener 0");
             Do("click LGameXocDia.ButtonGateClickListener 0");
-            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
+            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Screen());
             Do("click LPopup.ButtonOkClickListener");
             Do("click LGameXocDia.ButtonDatGapDoiClickListener");
-            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Player.Program.Show());
+            Assert.Contains("Bạn không được đặt cược quá mức cược cho phép!", Screen());
             EngineLoop.Run(0.5f);
             Assert.Equal(before - 100000, ServerCoin());
         }
     
         [Fact]
-        public void BauCuaBetThenCancelGivesTheStakesBack()
+        public void XocDiaBankerRefundsAGateAndSettlesTheRoundWithAPlayer()
+        {
+            LGameXocDia game = Sit<LGameXocDia>("demo", XocDia, 1000);
+            WatchResults(game);
+            var guest = SecondPlayer("demo2", Sfs(game).CurrentZone);
+            bool betting = false;
+            guest.AddEventListener(SFSEvent.EXTENSION_RESPONSE, e =>
+            {
+                string cmd = ((ISFSObject)e.Params["params"]).GetUtfString("command");
+                if (cmd == "bettingState" || cmd == "refundState") betting = cmd == "bettingState";
+            });
+            guest.Send(new JoinRoomRequest(Sfs(game).LastJoinedRoom.Id, "", guest.LastJoinedRoom.Id));
+
+            // The bank passes to me from the next round; the guest stakes on even and odd.
+            Do("click LGameXocDia.ButtonLamChuongClickListener");
+            RunUntil(() => { guest.ProcessEvents(); return game.uiNhaCai.gameObject.activeSelf && betting; }, 20, "my bank and its betting");
+            double before = ServerCoin(), guestBefore = ServerCoin(secondToken);
+            foreach (int gate in new[] { 0, 1 })
+            {
+                var bet = new SFSObject();
+                bet.PutInt("betType", gate);
+                bet.PutInt("betValue", 1000);
+                guest.Send(new ExtensionRequest("bet", bet, guest.LastJoinedRoom));
+            }
+            RunUntil(() => { guest.ProcessEvents(); return game.btRefundChan.gameObject.activeSelf; }, what: "the refund buttons");
+            Do("click LGameXocDia.ButtonRefundClickListener 0");
+            RunUntil(() => { guest.ProcessEvents(); return results != null; }, what: "the result");
+
+            // Even was refunded: only the odd stake is settled, between the guest and me.
+            double change = results.Contains(1) ? -1000 : 1000;
+            Assert.Equal(before + change, ServerCoin());
+            Assert.Equal(guestBefore - change, ServerCoin(secondToken));
+            RunUntil(() => Screen().Contains("txtCoin: " + Common.ConvertStringMoney(before + change)), what: "my balance shown");
+        }
+
+        [Fact]
+        public void BauCuaCancelGivesTheStakesBackAndTheRoundPaysOncePerMatchingDie()
         {
             LGameBauCua game = Sit<LGameBauCua>("demo", BauCua, 1000);
-
-            RunUntil(() => Player.Program.Show().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
+            WatchResults(game);
+            RunUntil(() => Screen().Contains("Hãy chọn cửa để đặt"), 30, "the betting state");
             double before = ServerCoin();
             Do("click LGameBauCua.ButtonChipClickListener 1");
             Do("click LGameBauCua.ButtonGateClickListener 5");
             Do("click LGameBauCua.ButtonGateClickListener 2");
             RunUntil(() => game.uiUser.GetMoneyBeted() == 10000, what: "two bets");
             Assert.Equal(before - 10000, ServerCoin());
-
             Do("click LGameBauCua.ButtonHuyCuocClickListener");
             RunUntil(() => game.uiUser.GetMoneyBeted() == 0, what: "the bets cancelled");
             Assert.Equal(before, ServerCoin());
+
+            Do("click LGameBauCua.ButtonChipClickListener 0");
+            Do("click LGameBauCua.ButtonGateClickListener 3");
+            RunUntil(() => results != null, what: "the dice");
+            int matches = results.Count(d => d == 3);
+            double after = before - 1000 + (matches > 0 ? 1000 * (matches + 1) : 0);
+            Assert.Equal(after, ServerCoin());
+            RunUntil(() => Screen().Contains("txtCoin: " + Common.ConvertStringMoney(after)), what: "the balance shown");
         }
-    
+
+        [Fact]
+        public void KickedByTheHostBackToTheLobbyThenALostConnectionBackToLogin()
+        {
+            Boot();
+            SignIn("demo");
+            LLobby lobby = OpenLobby(Sam);
+            var host = SecondPlayer("demo2", Sfs(lobby).CurrentZone);
+            int roomId = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 2000).room.Id;
+            host.Send(new JoinRoomRequest(roomId, "", host.LastJoinedRoom.Id));
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.Id == roomId; }, what: "the host at the table");
+            JoinRow(lobby, 2000);
+            LGameSam game = WaitLayer<LGameSam>();
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.UserCount == 2 && game.uiPlayers.Any(p => p.gameObject.activeSelf); }, what: "both seated");
+
+            var kick = new SFSObject();
+            kick.PutUtfString("userName", game.uiUser.player.userName);
+            lobby.esRoomList = null;
+            host.Send(new ExtensionRequest("kickUser", kick, host.LastJoinedRoom));
+            RunUntil(() => Screen().StartsWith("== LPopup\n  txtTitle: THÔNG BÁO\n  txtMessage: Bạn bị chủ phòng mời ra khỏi bàn"), what: "the kick");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.UserCount == 1 && lobby.esRoomList != null && UILayerController.Instance.IsCurrentLayer(UILayerKey.LLobby); }, what: "back in the lobby's list");
+
+            JoinRow(lobby, 1000);
+            game = WaitLayer<LGameSam>();
+            Sfs(game).Disconnect();
+            RunUntil(() => Screen().Contains("Mất kết nối đến máy chủ! Xin vui lòng đăng nhập lại!"), what: "the lost connection");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLogin), what: "the login layer");
+        }
+
         [Fact]
         public void MauBinhHandSubmittedEndsInGameOverWithTheServersMoney()
         {
@@ -285,31 +412,22 @@ namespace Game.Tests
             RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
 
             Do("click LGameMauBinh.ButtonStartGame");
-            RunUntil(() => game.uiUser.cards.Count == 13, what: "the deal");
+            RunUntil(() => game.gGroupCardSort.activeSelf, what: "the deal");
             Do("click LGameMauBinh.ButtonSortClickListener");
+            Do("click LGameMauBinh.ButtonFinishClickListener");
+            RunUntil(() => game.gButtonXepLai.activeSelf, what: "the hand submitted");
+            // Re-arranging reopens the hand; finishing again submits the same arrangement.
+            Do("click LGameMauBinh.ButtonXepLaiClickListener");
+            RunUntil(() => game.gButtonFinish.activeSelf, what: "the hand reopened");
             Do("click LGameMauBinh.ButtonFinishClickListener");
             RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over");
 
-            string screen = Player.Program.Show();
+            string screen = Screen();
             Assert.StartsWith("== LGameOver", screen);
             Assert.Matches("txtName: demo <color=#[0-9A-F]+>\\([+-]?[0-9]+ chi\\)</color>", screen);
             double after = ServerCoin();
             RunUntil(() => Database.Instance.UserInfo().coin == after, what: "the balance");
-            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(after), Player.Program.Show());
-        }
-    
-        [Fact]
-        public void TienLenDealsThirteenCardsWithoutSam()
-        {
-            LGameTLMN game = Sit<LGameTLMN>("daily1", TienLen, 1000);
-            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
-
-            Do("click LGameTLMN.ButtonStartGame");
-            RunUntil(() => game.uiUser.cards.Count == 13, what: "the deal");
-            // Tien Len: 13 cards a seat and no Sam to declare.
-            RunUntil(() => game.uiPlayers.Any(p => p.txtCount.text == "13"), what: "the seats' card counts");
-            Assert.False(game.gButtonBaoSam.activeSelf);
-            Assert.False(game.gButtonHuySam.activeSelf);
+            Assert.Contains("txtCoin: " + Common.ConvertStringMoney(after), Screen());
         }
     
         [Fact]
@@ -321,7 +439,7 @@ namespace Game.Tests
             int all = lobby.esRoomList.rooms.Count;
 
             Do("click LLobby.ButtonFillterClickListener");
-            LFillterLobby filter = WaitLayer<LFillterLobby>(UILayerKey.LFillterLobby);
+            LFillterLobby filter = WaitLayer<LFillterLobby>();
             // The prefab wires the add-filter menu to its handler.
             filter.dMenu.onValueChanged.AddListener(_ => filter.OnDropdownMenuChange(filter.dMenu));
             Assert.True(filter.gNone.activeSelf);
@@ -337,7 +455,7 @@ namespace Game.Tests
             Assert.Equal(5000, Database.Instance.dLocal.GetLobbyFillter(Sam).roomBet);
 
             Do("click LLobby.ButtonFillterClickListener");
-            WaitLayer<LFillterLobby>(UILayerKey.LFillterLobby);
+            WaitLayer<LFillterLobby>();
             Do("click LFillterLobby.ButtonClearFillterClickListener");
             RunUntil(() => lobby.esRoomList.rooms.Count == all, what: "the whole list");
         }
@@ -350,20 +468,20 @@ namespace Game.Tests
             Assert.True(game.uiUser.isCaptain);
 
             Do("click LGameSam.ButtonLockClickListener");
-            var room = (Room)typeof(LGameSam).GetField("room", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(game);
+            Room room = Sfs(game).LastJoinedRoom;
             RunUntil(() => room.GetVariable("roomDetails").GetSFSObjectValue().GetBool("isLock"), what: "the room locked");
 
             int seat = game.uiPlayers.FindIndex(p => p.gameObject.activeSelf);
             Do("click LGameSam.uiPlayers." + seat + ".ButtonInfoClickListener");
             // E7: the player's profile from the seat.
             Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonInfoClickListener");
-            string profile = Player.Program.Show();
+            string profile = Screen();
             Assert.StartsWith("== LUserPlayingInfo", profile);
             Assert.Contains("txtName: Tên: " + game.uiPlayers[seat].userInfo.displayName, profile);
             Assert.Contains("txtMoney: Tiền GO: 10.000.000", profile);
             Do("click LUserPlayingInfo.Close");
             Do("click LGameSam.uiPlayers." + seat + ".uiUserInfo.ButtonKickClickListener");
-            Assert.Contains("ra khỏi phòng chơi không?", Player.Program.Show());
+            Assert.Contains("ra khỏi phòng chơi không?", Screen());
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => !game.uiPlayers[seat].gameObject.activeSelf, what: "the seat emptied");
             Assert.Equal(1, room.UserCount);
@@ -410,8 +528,8 @@ namespace Game.Tests
             guest.AddEventListener(SFSEvent.INVITATION, e => invitation = (Sfs2X.Entities.Invitation.Invitation)e.Params["invitation"]);
 
             Do("click LGameSam.ButtonInviteClickListener");
-            LInviteGame invite = WaitLayer<LInviteGame>(UILayerKey.LInviteGame);
-            Assert.Contains("txtName: demo2", Player.Program.Show());
+            LInviteGame invite = WaitLayer<LInviteGame>();
+            Assert.Contains("txtName: demo2", Screen());
             Do("click LInviteGame.scroll.content.0.gameObject.UILInviteGame.ButtonInviteClickListener");
             Do("click LInviteGame.ButtonInviteClickListener");
             RunUntil(() => { guest.ProcessEvents(); return invitation != null; }, what: "the invitation");
@@ -444,14 +562,14 @@ namespace Game.Tests
             data.PutInt("minMoneyJoin", 20000);
             guest.Send(new Sfs2X.Requests.Game.InviteUsersRequest(new List<object> { me }, 20, data));
 
-            LInviteLobby invite = WaitLayer<LInviteLobby>(UILayerKey.LInviteLobby);
-            string screen = Player.Program.Show();
+            LInviteLobby invite = WaitLayer<LInviteLobby>();
+            string screen = Screen();
             Assert.Contains("txtRoomId: Số phòng: " + roomId, screen);
             Assert.Contains("txtRoomMess: Tin nhắn: Làm ván giải trí nào!", screen);
             Do("click LInviteLobby.ButtonJoinRoomClickListener");
-            LGameSam game = WaitLayer<LGameSam>(UILayerKey.LGameSam);
+            LGameSam game = WaitLayer<LGameSam>();
             RunUntil(() => game.uiPlayers.Any(p => p.gameObject.activeSelf && p.player.userName == guest.MySelf.Name), what: "the inviter's seat");
-            Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
+            Assert.Contains("Số phòng: " + roomId, Screen());
             Assert.False(game.uiUser.isCaptain);
         }
     
@@ -479,20 +597,20 @@ namespace Game.Tests
             var row = lobby.scroll.content.GetChild(Row(roomId)).GetComponent<UILLobby>();
             Assert.True(row.gLock.activeSelf);
             Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
-            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
-            Assert.Contains("[inputRoomFind] Phòng: " + roomId, Player.Program.Show());
+            WaitLayer<LCreateLobby>();
+            Assert.Contains("[inputRoomFind] Phòng: " + roomId, Screen());
 
             Do("type LCreateLobby.inputPassFind sai");
             Do("click LCreateLobby.ButtonFindClickListener");
-            RunUntil(() => Player.Program.Show().Contains("Sai mật khẩu phòng!"), what: "the refusal");
+            RunUntil(() => Screen().Contains("Sai mật khẩu phòng!"), what: "the refusal");
             Do("click LPopup.ButtonOkClickListener");
 
             Do("click LLobby.scroll.content." + Row(roomId) + ".gameObject.UILLobby.ButtonJoinRoomClickListener");
-            WaitLayer<LCreateLobby>(UILayerKey.LCreateLobby);
+            WaitLayer<LCreateLobby>();
             Do("type LCreateLobby.inputPassFind abc");
             Do("click LCreateLobby.ButtonFindClickListener");
-            WaitLayer<LGameSam>(UILayerKey.LGameSam);
-            Assert.Contains("Số phòng: " + roomId, Player.Program.Show());
+            WaitLayer<LGameSam>();
+            Assert.Contains("Số phòng: " + roomId, Screen());
         }
     }
 }
