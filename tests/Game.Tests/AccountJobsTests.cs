@@ -1,8 +1,6 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
@@ -13,51 +11,9 @@ namespace Game.Tests
     /// password, log out, session expiry and the user_config upload.</summary>
     public class AccountJobsTests : GameWorld
     {
-        static readonly HttpClient http = new HttpClient();
-        static readonly System.Random rnd = new System.Random();
-
-        // ---- helpers: the web API over HTTP, as a second device or the test's own eyes ----
-
-        static JsonElement Api(string name, Dictionary<string, string> form = null, string token = null)
-        {
-            var request = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post,
-                "http://127.0.0.1:" + StartServer().http_port + "/api/" + name);
-            if (form != null) request.Content = new FormUrlEncodedContent(form);
-            if (token != null) request.Headers.TryAddWithoutValidation("Authorization", token);
-            string body = http.Send(request).Content.ReadAsStringAsync().Result;
-            return JsonDocument.Parse(body).RootElement.Clone();
-        }
-
-        static Dictionary<string, string> Form(params string[] kv)
-        {
-            var d = new Dictionary<string, string>();
-            for (int i = 0; i + 1 < kv.Length; i += 2) d[kv[i]] = kv[i + 1];
-            return d;
-        }
-
-        static string Otp(string user, string type)
-        {
-            return Api("_otp?user=" + user).GetProperty("data").GetProperty(type).GetString();
-        }
-
         static int SignInError(string user, string password)
         {
-            return Api("SignIn", Form("UserName", user, "Password", password, "Captcha", "")).GetProperty("error").GetInt32();
-        }
-
-        /// <summary>A fresh account with password 123456 (so no test changes a seeded one), and its
-        /// phone when asked for one.</summary>
-        static (string name, string phone) NewAccount(bool withPhone)
-        {
-            string name = "acc" + rnd.Next(10000000, 99999999), phone = "";
-            string token = Api("SignUp", Form("Username", name, "Password", "123456", "ConfirmPassword", "123456")).GetProperty("data").GetString();
-            if (withPhone)
-            {
-                phone = "09" + rnd.Next(10000000, 99999999);
-                Api("VerifyPhone", Form("phoneNumber", phone), token);
-                Api("UpdatePhone", Form("securityOtp", Otp(name, "0"), "securityPhoneNumber", phone), token);
-            }
-            return (name, phone);
+            return Api("SignIn", null, ("UserName", user), ("Password", password), ("Captcha", "")).GetProperty("error").GetInt32();
         }
 
         static void SignOut()
@@ -67,27 +23,9 @@ namespace Game.Tests
             RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLogin), what: "the login layer");
         }
 
-        static string Screen()
-        {
-            return Player.Program.Show();
-        }
-
-        static T Top<T>() where T : UILayer
-        {
-            return (T)UILayerController.Instance.ShowingLayers.Last(l => l is T);
-        }
-
         static void WaitNotice(string text)
         {
-            RunUntil(() => Screen().Contains("txtNotify: " + text), what: "the notice " + text);
-        }
-
-        /// <summary>Counts the answers of one web API, to show what was (not) sent.</summary>
-        static Func<int> Count(WebServiceCode.Code code)
-        {
-            int n = 0;
-            WebServiceController.Instance.OnWebServiceResponse += (c, s, d, b) => { if (c == code) n++; };
-            return () => n;
+            See("txtNotify: " + text);
         }
 
         /// <summary>Boots with a changed copy of the remote-settings file.</summary>
@@ -155,7 +93,7 @@ namespace Game.Tests
             Assert.StartsWith("== LMainGame", screen);
             Assert.Contains("txtName: demo", screen);
             Assert.Contains("Chào mừng bạn đến với cổng game!", screen);
-            var user = Api("GetUserMobile", Form("platform", "android"), WebServiceController.Instance.token).GetProperty("data");
+            var user = Api("GetUserMobile", WebServiceController.Instance.token, ("platform", "android")).GetProperty("data");
             Assert.Equal("demo", user.GetProperty("username").GetString());
             Assert.Equal("demo", Database.Instance.dLocal.dLocalModel.userName);
             Assert.Equal("", Database.Instance.dLocal.dLocalModel.passWord);
@@ -164,10 +102,10 @@ namespace Game.Tests
         [Fact]
         public void A1_WrongPasswordsLeadToACaptchaThatTheIssuedCodePasses()
         {
-            string name = NewAccount(false).name;
+            string name = NewAccount().Name;
             Boot();
             var signIns = Count(WebServiceCode.Code.SignIn);
-            LLogin login = Top<LLogin>();
+            LLogin login = Layer<LLogin>();
 
             Do("click LLogin.LoginButton");
             WaitNotice("'Tên đăng nhập' không được để trống!");
@@ -210,7 +148,7 @@ namespace Game.Tests
             Assert.Contains("Bạn cần đổi mật khẩu để tiếp tục chơi.", Screen());
 
             Do("click LPopup.ButtonOkClickListener");
-            Assert.True(Top<LChangePass>().isForceChangePass);
+            Assert.True(Layer<LChangePass>().isForceChangePass);
             Do("type LChangePass.inputPass 123456");
             Do("type LChangePass.inputPassNew forced12");
             Do("type LChangePass.inputPassRe forced12");
@@ -229,7 +167,7 @@ namespace Game.Tests
         public void A2_TwoFactorAccountSignsInWithTheSentCode()
         {
             Boot();
-            LLogin login = Top<LLogin>();
+            LLogin login = Layer<LLogin>();
             Do("type LLogin.inpName demo2fa");
             Do("type LLogin.inpPass 123456");
             Do("click LLogin.LoginButton");
@@ -258,7 +196,7 @@ namespace Game.Tests
             Do("click LLogin.gRegister.SetActive true");
             Do("click LLogin.ButtonRegisterMainClickListener");
             WaitNotice("'Tên đăng nhập' không được để trống!");
-            string name = "new" + rnd.Next(1000000, 9999999);
+            string name = "new" + Guid.NewGuid().ToString("N").Substring(0, 7);
             Do("type LLogin.inputName " + name);
             Do("type LLogin.inputPass " + name);
             Do("click LLogin.ButtonRegisterMainClickListener");
@@ -287,7 +225,7 @@ namespace Game.Tests
         [Fact]
         public void A4_FacebookSignInOpensTheHomeLayerOfThatAccount()
         {
-            string name = "fb" + rnd.Next(1000000, 9999999);
+            string name = "fb" + Guid.NewGuid().ToString("N").Substring(0, 7);
             Environment.SetEnvironmentVariable("GAME_FACEBOOK_ACCOUNT", name);
             try
             {
@@ -339,7 +277,7 @@ namespace Game.Tests
         [Fact]
         public void A6_ChangePasswordWithTheOtpFromTheProfile()
         {
-            string name = NewAccount(true).name;
+            string name = NewAccount(true).Name;
             Boot();
             SignIn(name);
             Do("click LMainGame.ButtonShowInfoClickListener");
@@ -418,7 +356,7 @@ namespace Game.Tests
         [Fact]
         public void A8_SignInElsewhereSendsThisClientBackToLogin()
         {
-            string name = NewAccount(false).name;
+            string name = NewAccount().Name;
             Boot();
             SignIn(name);
             Assert.Equal(0, SignInError(name, "123456"));
@@ -432,7 +370,7 @@ namespace Game.Tests
         [Fact]
         public void A9_ProfileGoesOnceToTheUserConfigLink()
         {
-            string name = NewAccount(true).name, nophone = NewAccount(false).name;
+            string name = NewAccount(true).Name, nophone = NewAccount().Name;
             Func<string, int> records = user => Api("_userconfig").EnumerateArray().Count(r => r.GetProperty("username").GetString() == user);
             Boot();
             SignIn(name);

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Reflection;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
@@ -12,63 +10,15 @@ namespace Game.Tests
     /// <summary>Home and profile jobs (B1-B9, C1-C9), typed as a player types them.</summary>
     public class HomeJobsTests : GameWorld
     {
-        static readonly HttpClient http = new HttpClient();
-
-        static string Api(string path, string token = null, Dictionary<string, string> form = null)
-        {
-            var req = new HttpRequestMessage(form == null ? HttpMethod.Get : HttpMethod.Post,
-                "http://127.0.0.1:" + StartServer().http_port + "/api/" + path);
-            if (token != null) req.Headers.TryAddWithoutValidation("Authorization", token);
-            if (form != null) req.Content = new FormUrlEncodedContent(form);
-            return http.Send(req).Content.ReadAsStringAsync().Result;
-        }
-
-        /// <summary>A fresh account (100,000 coin, one welcome mail), so tests leave the seeded ones
-        /// alone; withPhone: with a verified phone number, which OTPs need.</summary>
-        static string NewUser(bool withPhone = false)
-        {
-            string name = "h" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            string answer = Api("SignUp", null, new Dictionary<string, string> { { "Username", name }, { "Password", "123456" }, { "ConfirmPassword", "123456" } });
-            if (withPhone)
-            {
-                string token = JsonDocument.Parse(answer).RootElement.GetProperty("data").GetString();
-                string phone = "09" + new System.Random().Next(10000000, 99999999);
-                Api("VerifyPhone", token, new Dictionary<string, string> { { "phoneNumber", phone } });
-                Api("UpdatePhone", token, new Dictionary<string, string> { { "securityPhoneNumber", phone }, { "securityOtp", Otp(name, "0") } });
-            }
-            return name;
-        }
-
         static JsonElement Profile()
         {
-            return JsonDocument.Parse(Api("GetUserMobile", WebServiceController.Instance.token)).RootElement.GetProperty("data");
-        }
-
-        static string Otp(string user, string type)
-        {
-            return JsonDocument.Parse(Api("_otp?user=" + user)).RootElement.GetProperty("data").GetProperty(type).GetString();
-        }
-
-        static T Layer<T>() where T : UILayer
-        {
-            return UILayerController.Instance.GetLayer<T>();
-        }
-
-        static string Screen()
-        {
-            return Player.Program.Show();
+            return Api("GetUserMobile", WebServiceController.Instance.token).GetProperty("data");
         }
 
         static bool Popup(string message)
         {
             LPopup p = Layer<LPopup>();
             return p != null && p.txtMessage.text == message;
-        }
-
-        static List<UILMainGameItem> Tiles()
-        {
-            var all = (List<UILMainGameItem>)typeof(LMainGame).GetField("uiGameItems", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Layer<LMainGame>());
-            return all ?? new List<UILMainGameItem>();
         }
 
         static int Tile(string name)
@@ -105,7 +55,7 @@ namespace Game.Tests
         [Fact]
         public void B6_ReadMailOnceLowersUnreadCountAndTellsServer()
         {
-            string user = NewUser();
+            string user = NewAccount().Name;
             Home(user);
             Assert.Equal(1, Database.Instance.UserInfo().new_mess);
             Do("click LMainGame.ButtonMailClickListener");
@@ -125,7 +75,7 @@ namespace Game.Tests
         [Fact]
         public void C1_SettingsAreSavedLocallyAndKeptAcrossRestart()
         {
-            Home(NewUser());
+            Home(NewAccount().Name);
             Do("click LMainGame.ButtonShowInfoClickListener");
             Assert.Contains("txtLevel: Cấp độ:", Screen());
             Assert.True(Layer<LUserInfo>().tabInfo.toggleMusic.isOn);
@@ -148,7 +98,7 @@ namespace Game.Tests
         [Fact]
         public void C3_RenameRefusesSameNameThenChangesIt()
         {
-            string user = NewUser();
+            string user = NewAccount().Name;
             Home(user);
             Do("click LMainGame.ButtonShowInfoClickListener");
             Do("click LUserInfo.tabInfo.ButtonUpdateListener 1");
@@ -171,7 +121,7 @@ namespace Game.Tests
         [Fact]
         public void C7_SafeDepositThenWithdrawWithOtp()
         {
-            string user = NewUser(true);
+            string user = NewAccount(true).Name;
             Home(user);
             Do("click LMainGame.ButtonSaveMoneyClickListener");
             Do("click LUserInfo.TabSaveMoney.ButtonChuyenClickListener");
@@ -195,7 +145,7 @@ namespace Game.Tests
             Do("click LPopup.ButtonOkClickListener");
             Do("click LUserInfo.TabSaveMoney.ButtonOTPClickListener");
             Do("click LPopup.ButtonOkClickListener");
-            RunUntil(() => Api("_otp?user=" + user).Contains("\"1\""), what: "the safe OTP");
+            RunUntil(() => Otp(user, "1") != null, what: "the safe OTP");
             Do("type LUserInfo.TabSaveMoney.inputOTP " + Otp(user, "1"));
             Do("click LUserInfo.TabSaveMoney.ButtonChuyenClickListener");
             RunUntil(() => Screen().Contains("txtGoldSave: 1.000"), what: "the withdrawal");
@@ -242,7 +192,7 @@ namespace Game.Tests
         [Fact]
         public void B3_WebGamesWithEmptyWalletOfferTransferTrialOrPlay()
         {
-            Home(NewUser());
+            Home(NewAccount().Name);
             Do("click LMainGame.gObjTabs.3.UILMainGameTab.ButtonTabClickListener");
             Do("click LMainGame.uiGameItems." + Tile("Slot Web") + ".ButtonChooseClickListener");
             RunUntil(() => Popup("Bạn chưa có tiền trong ví Slot. Hãy chuyển quỹ để chơi game!"), what: "the slot wallet popup");
@@ -318,7 +268,7 @@ namespace Game.Tests
             Environment.SetEnvironmentVariable("GAME_PICK_IMAGE", image);
             try
             {
-                Home(NewUser());
+                Home(NewAccount().Name);
                 string before = Profile().GetProperty("avatar_url").GetString();
                 Do("click LMainGame.ButtonShowInfoClickListener");
                 Do("click LUserInfo.tabInfo.ButtonChangeAvtClickListener");
@@ -335,7 +285,7 @@ namespace Game.Tests
         [Fact]
         public void C4_RegisterAndVerifyPhone()
         {
-            string user = NewUser();
+            string user = NewAccount().Name;
             Home(user);
             Do("click LMainGame.ButtonShowInfoClickListener");
             Assert.Contains("txtSDT: CHỜ CẬP NHẬT", Screen());
@@ -361,7 +311,7 @@ namespace Game.Tests
         [Fact]
         public void C5_OtpSignInOnThenOff()
         {
-            string user = NewUser(true);
+            string user = NewAccount(true).Name;
             Home(user);
             Do("click LMainGame.ButtonShowInfoClickListener");
             Do("click LUserInfo.tabInfo.ButtonUpdateListener 2");
@@ -370,7 +320,7 @@ namespace Game.Tests
             {
                 Do("click LUserInfo.tabSecurity.ButtonGetOTP");
                 Do("click LPopup.ButtonOkClickListener");
-                RunUntil(() => Api("_otp?user=" + user).Contains("\"11\""), what: "the security OTP");
+                RunUntil(() => Otp(user, "11") != null, what: "the security OTP");
                 Do("type LUserInfo.tabSecurity.inpOTPLogin " + Otp(user, "11"));
                 Do("click LUserInfo.tabSecurity.ButtonUpdateLoginOTP");
                 RunUntil(() => Profile().GetProperty("twoFactor").GetBoolean() == (i == 0) && Database.Instance.UserInfo().twoFactor == (i == 0), what: "SecurityLogin");
@@ -382,7 +332,7 @@ namespace Game.Tests
         [Fact]
         public void C6_LockedGameTileRefusesToOpen()
         {
-            string user = NewUser(true);
+            string user = NewAccount(true).Name;
             Home(user);
             Do("click LMainGame.ButtonShowInfoClickListener");
             Do("click LUserInfo.tabInfo.ButtonUpdateListener 3");
@@ -393,7 +343,7 @@ namespace Game.Tests
             Do("toggle LUserInfo.tabSecurity.uiListGames." + list + ".uiGameItems." + game + ".toggle off");
             Do("click LUserInfo.tabSecurity.ButtonGetOTP");
             Do("click LPopup.ButtonOkClickListener");
-            RunUntil(() => Api("_otp?user=" + user).Contains("\"11\""), what: "the security OTP");
+            RunUntil(() => Otp(user, "11") != null, what: "the security OTP");
             Do("type LUserInfo.tabSecurity.inpOTPLockGame " + Otp(user, "11"));
             Do("click LUserInfo.tabSecurity.ButtonUpdateLockGameListener");
             RunUntil(() => Popup("Cập nhật khóa game thành công."), what: "UpdateGameLock");
@@ -409,11 +359,11 @@ namespace Game.Tests
         [Fact]
         public void C8_HistoryPagesOfTopUps()
         {
-            string user = NewUser();
-            string token = JsonDocument.Parse(Api("SignIn", null, new Dictionary<string, string> { { "UserName", user }, { "Password", "123456" } })).RootElement.GetProperty("data").GetString();
+            string user = NewAccount().Name;
+            string token = Api("SignIn", null, ("UserName", user), ("Password", "123456")).GetProperty("data").GetString();
             string seed = new System.Random().Next(100000, 999999).ToString();
             for (int i = 0; i < 12; i++)
-                Api("Purchase", token, new Dictionary<string, string> { { "MobileCardTelco", "Viettel" }, { "MobileCardSeriCode", seed + "1000" + i.ToString("00") }, { "MobileCardPinCode", seed + "2000000" + i.ToString("00") } });
+                Api("Purchase", token, ("MobileCardTelco", "Viettel"), ("MobileCardSeriCode", seed + "1000" + i.ToString("00")), ("MobileCardPinCode", seed + "2000000" + i.ToString("00")));
             Home(user);
             Do("click LMainGame.ButtonShowInfoClickListener");
             Do("click LUserInfo.ButtonChangeTabClickListener 4");

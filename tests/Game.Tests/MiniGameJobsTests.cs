@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
 using System.Net.WebSockets;
-using System.Reflection;
 using System.Text;
-using System.Text.Json;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -16,67 +13,38 @@ namespace Game.Tests
     /// Spin, Da Quy, their histories and ranks, played from the floating menu.</summary>
     public class MiniGameJobsTests : GameWorld
     {
-        static T Get<T>(object target, string field)
-        {
-            for (Type t = target.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null) return (T)f.GetValue(target);
-            }
-            throw new ArgumentException(field);
-        }
-
-        static T Shown<T>() where T : UILayer
-        {
-            return UILayerController.Instance.ShowingLayers.OfType<T>().LastOrDefault();
-        }
-
         static double ClientCoin => Database.Instance.UserInfo().coin;
 
-        /// <summary>The signed-in player's balance on the server (GetUserMobile with the session token).</summary>
-        static double ServerCoin()
+        /// <summary>Opens Tai Xiu from the floating menu of the signed-in player.</summary>
+        static LGameTaiXiu OpenTaiXiu()
         {
-            using var http = new HttpClient();
-            var request = new HttpRequestMessage(HttpMethod.Post, WebServiceController.urlApi + "GetUserMobile")
-            {
-                Content = new FormUrlEncodedContent(new Dictionary<string, string> { { "platform", "android" } }),
-            };
-            request.Headers.TryAddWithoutValidation("Authorization", WebServiceController.Instance.token);
-            string body = http.Send(request).Content.ReadAsStringAsync().Result;
-            return JsonDocument.Parse(body).RootElement.GetProperty("data").GetProperty("coin").GetDouble();
-        }
-
-        static LGameTaiXiu OpenTaiXiu(string user)
-        {
-            Boot();
-            SignIn(user);
             // The bubble's first countdown poll tells it the player is signed in.
-            RunUntil(() => Get<ESTaiXiu>(MenuMiniGame.Instance, "esTaiXiu").isLogin, what: "the first Tai Xiu poll");
+            RunUntil(() => Field<ESTaiXiu>(MenuMiniGame.Instance, "esTaiXiu").isLogin, what: "the first Tai Xiu poll");
             Do("click MenuMiniGame.ButtonGameTaiXiu");
-            RunUntil(() => Shown<LGameTaiXiu>() != null, what: "the Tai Xiu layer");
-            return Shown<LGameTaiXiu>();
+            RunUntil(() => Layer<LGameTaiXiu>() != null, what: "the Tai Xiu layer");
+            return Layer<LGameTaiXiu>();
         }
 
         static T OpenMini<T>(string button) where T : UILayer
         {
-            Boot();
-            SignIn("demo2");
+            BootNewAccount();
             Do("click MenuMiniGame." + button);
-            RunUntil(() => Shown<T>() != null, what: typeof(T).Name);
-            return Shown<T>();
+            RunUntil(() => Layer<T>() != null, what: typeof(T).Name);
+            return Layer<T>();
         }
 
         [Fact]
         public void TaiXiuBetOnTaiIsSettledWhenTheRoundEnds()
         {
-            LGameTaiXiu tx = OpenTaiXiu("demo2");
-            ESTaiXiu es = Get<ESTaiXiu>(tx, "esTaiXiu");
+            BootNewAccount();
+            LGameTaiXiu tx = OpenTaiXiu();
+            ESTaiXiu es = Field<ESTaiXiu>(tx, "esTaiXiu");
             Assert.Equal(20, es.histories.Count);
             RunUntil(() => es.gameState == "betting" && es.GetCountDown() > 2.5f, 30, "a betting phase");
             string round = es.vanId;
-            Assert.Contains("txtId: #" + round, Player.Program.Show());
+            Assert.Contains("txtId: #" + round, Screen());
             double before = ServerCoin();
-            var earlier = Get<ESTaiXiuWebResult>(tx, "esResult");
+            var earlier = Field<ESTaiXiuWebResult>(tx, "esResult");
 
             Do("click LGameTaiXiu.ButtonGateClickListener 1");
             Do("click LGameTaiXiu.xoKeyboard.ButtonMoneyClickListener 10000");
@@ -86,8 +54,8 @@ namespace Game.Tests
             Assert.Equal(before - 10000, ServerCoin());
             Assert.Equal(before - 10000, ClientCoin);
 
-            RunUntil(() => es.gameState == "gameOver" && Get<ESTaiXiuWebResult>(tx, "esResult") != earlier, 20, "the result");
-            var result = Get<ESTaiXiuWebResult>(tx, "esResult");
+            RunUntil(() => es.gameState == "gameOver" && Field<ESTaiXiuWebResult>(tx, "esResult") != earlier, 20, "the result");
+            var result = Field<ESTaiXiuWebResult>(tx, "esResult");
             Assert.Equal(round, es.histories[0].id);
             Assert.Equal(20, es.histories.Count);
             Assert.InRange(result.refundBido, 0, 10000);
@@ -98,8 +66,9 @@ namespace Game.Tests
         [Fact]
         public void TaiXiuBetRefusedOutOfPhaseOrShortOfCoins()
         {
-            LGameTaiXiu tx = OpenTaiXiu("demo");
-            ESTaiXiu es = Get<ESTaiXiu>(tx, "esTaiXiu");
+            BootNewAccount();
+            LGameTaiXiu tx = OpenTaiXiu();
+            ESTaiXiu es = Field<ESTaiXiu>(tx, "esTaiXiu");
             RunUntil(() => es.gameState == "refun" || es.gameState == "gameOver", 30, "the end of betting");
             double before = ServerCoin();
             Do("click LGameTaiXiu.xoKeyboard.ButtonMoneyClickListener 1000");
@@ -117,9 +86,11 @@ namespace Game.Tests
         [Fact]
         public void TaiXiuChatRelaysToEveryOpenChatAndIgnoresEmptyText()
         {
-            LGameTaiXiu tx = OpenTaiXiu("demo");
+            Boot();
+            SignIn("demo");
+            LGameTaiXiu tx = OpenTaiXiu();
             Do("click LGameTaiXiu.ButtonChatClickListener");
-            RunUntil(() => Get<bool>(tx.uiChat, "isLoadHistory"), what: "the chat history");
+            RunUntil(() => Field<bool>(tx.uiChat, "isLoadHistory"), what: "the chat history");
 
             using var other = new ClientWebSocket();
             other.ConnectAsync(new Uri(Database.Instance.serverSetting.all_link.chattaixiu), CancellationToken.None).Wait();
@@ -132,7 +103,7 @@ namespace Game.Tests
             Do("click LGameTaiXiu.uiChat.OnButtonSendClickListener");
             Assert.Equal("", tx.uiChat.inputChat.text);
 
-            RunUntil(() => Player.Program.Show().Contains("[demo]: </color>chao ca nha"), what: "the message back in the chat");
+            RunUntil(() => Screen().Contains("[demo]: </color>chao ca nha"), what: "the message back in the chat");
             Assert.True(received.Wait(5000));
             string frame = Encoding.UTF8.GetString(buffer, 0, received.Result.Count);
             Assert.Equal("42[\"updatechat\",\"demo\",\"" + Database.Instance.UserInfo().vipIndex + "chao ca nha\"", frame.Substring(0, frame.LastIndexOf(',')));
@@ -145,12 +116,12 @@ namespace Game.Tests
             Do("click LGameMiniPoker.ButtonBetClickListener 1");
             double before = ServerCoin();
             Do("click LGameMiniPoker.ButtonPlayClickListener");
-            RunUntil(() => Get<bool>(mp, "spinning"), what: "the deal");
+            RunUntil(() => Field<bool>(mp, "spinning"), what: "the deal");
             Do("click LGameMiniPoker.ButtonCloseClickListener");
-            Assert.Contains("Vui lòng đợi lượt quay kết thúc!", Player.Program.Show());
-            RunUntil(() => !Get<bool>(mp, "spinning"), what: "the reveal");
+            Assert.Contains("Vui lòng đợi lượt quay kết thúc!", Screen());
+            RunUntil(() => !Field<bool>(mp, "spinning"), what: "the reveal");
 
-            var data = Get<MMiniPokerData>(mp, "mData");
+            var data = Field<MMiniPokerData>(mp, "mData");
             List<int> ids = data.GetListItem();
             Assert.Equal(5, ids.Distinct().Count());
             Assert.Equal(Common.GetStringCardIdCaoThap(ids), string.Join(" ", mp.cards.Select(c => c.card.txtId.text + c.card.txtType.text)));
@@ -159,7 +130,7 @@ namespace Game.Tests
             Assert.Equal(ServerCoin(), ClientCoin);
 
             Do("click LGameMiniPoker.ButtonHistoryClickListener");
-            RunUntil(() => Player.Program.Show().Contains("txtDes: " + data.msg), what: "the history row");
+            RunUntil(() => Screen().Contains("txtDes: " + data.msg), what: "the history row");
         }
 
         [Fact]
@@ -167,22 +138,22 @@ namespace Game.Tests
         {
             LGameCaoThap ct = OpenMini<LGameCaoThap>("ButtonGame777");
             Do("click LGameCaoThap.ButtonUpClickListener");
-            Assert.Equal(LGameCaoThap.StatusGame.GAMEOVER, Get<LGameCaoThap.StatusGame>(ct, "status"));
+            Assert.Equal(LGameCaoThap.StatusGame.GAMEOVER, Field<LGameCaoThap.StatusGame>(ct, "status"));
             double before = ServerCoin();
             Do("click LGameCaoThap.ButtonPlayClickListener");
-            RunUntil(() => Get<LGameCaoThap.StatusGame>(ct, "status") == LGameCaoThap.StatusGame.PLAYING, what: "the first card");
+            RunUntil(() => Field<LGameCaoThap.StatusGame>(ct, "status") == LGameCaoThap.StatusGame.PLAYING, what: "the first card");
             Assert.Equal(before - 1000, ClientCoin);
 
-            var first = Get<MGameCaoThapItem>(ct, "mData");
+            var first = Field<MGameCaoThapItem>(ct, "mData");
             Do("click LGameCaoThap." + (first.value_a <= 24 ? "ButtonUpClickListener" : "ButtonDownClickListener"));
-            RunUntil(() => Get<MGameCaoThapItem>(ct, "mData") != first, what: "the guess");
-            if (Get<LGameCaoThap.StatusGame>(ct, "status") == LGameCaoThap.StatusGame.PLAYING)
+            RunUntil(() => Field<MGameCaoThapItem>(ct, "mData") != first, what: "the guess");
+            if (Field<LGameCaoThap.StatusGame>(ct, "status") == LGameCaoThap.StatusGame.PLAYING)
             {
-                string card = Common.GetStringCardIdCaoThap(new List<int> { Get<MGameCaoThapItem>(ct, "mData").value_a });
+                string card = Common.GetStringCardIdCaoThap(new List<int> { Field<MGameCaoThapItem>(ct, "mData").value_a });
                 RunUntil(() => ct.txtHistory.text == card, what: "the card in the history line");
                 Do("click LGameCaoThap.ButtonAnNonClickListener");
-                RunUntil(() => Get<LGameCaoThap.StatusGame>(ct, "status") == LGameCaoThap.StatusGame.GAMEOVER, what: "the take");
-                Assert.Equal(2, Get<MGameCaoThapItem>(ct, "mData").resultIndex);
+                RunUntil(() => Field<LGameCaoThap.StatusGame>(ct, "status") == LGameCaoThap.StatusGame.GAMEOVER, what: "the take");
+                Assert.Equal(2, Field<MGameCaoThapItem>(ct, "mData").resultIndex);
             }
             Assert.Equal(ServerCoin(), ClientCoin);
             Assert.Equal("0", ct.txtBet.text);
@@ -197,7 +168,7 @@ namespace Game.Tests
             RunUntil(() => dm.gameState == LGameDaoMo.GameState.IN_HOLE, what: "entering the hole");
             Assert.Equal(before - 1000, ServerCoin());
             Do("click LGameDaoMo.ButtonCloseClickListener");
-            Assert.Contains("Vui lòng ra hang trước khi đóng!", Player.Program.Show());
+            Assert.Contains("Vui lòng ra hang trước khi đóng!", Screen());
 
             for (int i = 0; i < 5; i++)
             {
@@ -209,7 +180,7 @@ namespace Game.Tests
             Assert.All(dm.btItems, b => Assert.True(b.isOpen));
             Assert.Equal(ServerCoin(), ClientCoin);
             Do("click LGameDaoMo.ButtonCloseClickListener");
-            RunUntil(() => Shown<LGameDaoMo>() == null, what: "the close");
+            RunUntil(() => Layer<LGameDaoMo>() == null, what: "the close");
         }
 
         [Fact]
@@ -219,25 +190,25 @@ namespace Game.Tests
             double before = ServerCoin();
             Do("click LGameLuckySpin.ButtonPlayClickListener");
             RunUntil(() => ls.gStatus.activeSelf && ls.btPlay.interactable, what: "the spin");
-            var spin = Get<MLuckySpinData>(ls, "mData");
+            var spin = Field<MLuckySpinData>(ls, "mData");
             Assert.InRange(spin.GetResultIdx(), 0, 9);
             Assert.Equal(before - 1000 + double.Parse(spin.moneyAdd), ServerCoin());
             Assert.Equal(ServerCoin(), ClientCoin);
             Do("click LGameLuckySpin.ButtonCloseClickListener");
 
             Do("click MenuMiniGame.ButtonGameDaQuy");
-            RunUntil(() => Shown<LGameDaQuy>() != null, what: "Da Quy");
-            LGameDaQuy dq = Shown<LGameDaQuy>();
+            RunUntil(() => Layer<LGameDaQuy>() != null, what: "Da Quy");
+            LGameDaQuy dq = Layer<LGameDaQuy>();
             before = ServerCoin();
             Do("click LGameDaQuy.ButtonPlayClickListener");
             RunUntil(() => dq.gStatus.activeSelf && dq.btPlay.interactable, what: "the gems");
-            var gems = Get<MGameDaQuyItem>(dq, "mData");
+            var gems = Field<MGameDaQuyItem>(dq, "mData");
             Assert.Equal(9, gems.diamond_mobile.Split('-').Length);
             Assert.Equal(gems.GetLines().Count, dq.gLines.Count(g => g.activeSelf));
             Assert.Equal(before - 8000 + gems.moneyAdd, ServerCoin());
 
             Do("click LGameDaQuy.ButtonHistoryClickListener");
-            RunUntil(() => Player.Program.Show().Contains("txtMoneyBet: 8.000"), what: "the history row");
+            RunUntil(() => Screen().Contains("txtMoneyBet: 8.000"), what: "the history row");
         }
 
         [Fact]

@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Net.Http;
 using System.Text.Json;
 using UnityEngine;
 using Xunit;
@@ -10,47 +8,19 @@ namespace Game.Tests
     /// <summary>The money jobs D1-D10 through the typed commands, checked on the screen and on the server.</summary>
     public class MoneyJobsTests : GameWorld
     {
-        static readonly HttpClient http = new HttpClient();
-
-        static JsonElement Api(string path, string token, params (string Key, string Value)[] form)
-        {
-            var request = new HttpRequestMessage(HttpMethod.Post, "http://127.0.0.1:" + StartServer().http_port + "/api/" + path);
-            var fields = new List<KeyValuePair<string, string>>();
-            foreach (var (key, value) in form) fields.Add(new KeyValuePair<string, string>(key, value));
-            request.Content = new FormUrlEncodedContent(fields);
-            if (token != null) request.Headers.TryAddWithoutValidation("Authorization", token);
-            return JsonDocument.Parse(http.Send(request).Content.ReadAsStringAsync().Result).RootElement;
-        }
-
-        static string Token(string user)
-        {
-            return user == "demo" ? WebServiceController.Instance.token
-                : Api("SignIn", null, ("UserName", user), ("Password", "123456")).GetProperty("data").GetString();
-        }
+        /// <summary>The test's own fresh account (with a phone), signed in by Start.</summary>
+        static string me;
 
         static long Coin(string user)
         {
-            return (long)Api("GetUserMobile", Token(user)).GetProperty("data").GetProperty("coin").GetDouble();
-        }
-
-        static string Otp(string user, string type)
-        {
-            return Api("_otp?user=" + user, null).GetProperty("data").GetProperty(type).GetString();
-        }
-
-        static string Screen()
-        {
-            return Player.Program.Show();
-        }
-
-        static void See(string text)
-        {
-            RunUntil(() => Screen().Contains(text), what: "\"" + text + "\" on the screen");
+            string token = user == me ? WebServiceController.Instance.token
+                : Api("SignIn", null, ("UserName", user), ("Password", "123456")).GetProperty("data").GetString();
+            return (long)Api("GetUserMobile", token).GetProperty("data").GetProperty("coin").GetDouble();
         }
 
         static LPurchaseInfo Store()
         {
-            return UILayerController.Instance.GetLayer<LPurchaseInfo>();
+            return Layer<LPurchaseInfo>();
         }
 
         static void Top(UILayerKey key)
@@ -61,13 +31,12 @@ namespace Game.Tests
         /// <summary>The screen's balance is the server's.</summary>
         static void SameBalance()
         {
-            Assert.Equal(Coin("demo"), (long)Database.Instance.UserInfo().coin);
+            Assert.Equal(Coin(me), (long)Database.Instance.UserInfo().coin);
         }
 
         static void Start(string open, Func<bool> ready)
         {
-            Boot();
-            SignIn("demo");
+            me = BootNewAccount(true);
             Do("click LMainGame." + open);
             RunUntil(() => ready() && !UILayerController.Instance.IsLoading, what: "the money screen");
         }
@@ -86,14 +55,14 @@ namespace Game.Tests
         public void D1_PhoneCardTopUpCreditsTheFaceValue()
         {
             Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
-            long before = Coin("demo");
+            long before = Coin(me);
             Do("select LPurchaseInfo.tabPurchase.dMenuTypeCard 1");
             Do("type LPurchaseInfo.tabPurchase.inputSeri 10000000001");
             Do("type LPurchaseInfo.tabPurchase.inputCode 100000000003");
             Do("click LPurchaseInfo.tabPurchase.ButtonNapCardListener");
 
             See("Nạp thẻ VMS mệnh giá 100,000 thành công.");
-            Assert.Equal(before + 100000, Coin("demo"));
+            Assert.Equal(before + 100000, Coin(me));
             SameBalance();
             Assert.Equal("", Store().tabPurchase.inputCode.text);
         }
@@ -103,18 +72,18 @@ namespace Game.Tests
         {
             Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
             Do("click LPurchaseInfo.tabPurchase.ButtonSelectListener 5");
-            long before = Coin("demo");
+            long before = Coin(me);
             Do("type LPurchaseInfo.tabPurchase.inputGiftCode GIFT10K");
             Do("click LPurchaseInfo.tabPurchase.ButtonNapGiftCodeListener");
             See("bạn nhận được 10,000 GO");
-            Assert.Equal(before + 10000, Coin("demo"));
+            Assert.Equal(before + 10000, Coin(me));
             SameBalance();
 
             Do("click LPopup.ButtonOkClickListener");
             Do("type LPurchaseInfo.tabPurchase.inputGiftCode GIFT10K");
             Do("click LPurchaseInfo.tabPurchase.ButtonNapGiftCodeListener");
             See("txtNotify: GiftCode không hợp lệ hoặc đã được sử dụng!");
-            Assert.Equal(before + 10000, Coin("demo"));
+            Assert.Equal(before + 10000, Coin(me));
         }
 
         [Fact]
@@ -125,13 +94,13 @@ namespace Game.Tests
             RunUntil(() => Store().tabPurchase.gPurchaseBank.activeSelf && !UILayerController.Instance.IsLoading);
             Do("select LPurchaseInfo.tabPurchase.dMenuBank 3");
             Do("click LPurchaseInfo.tabPurchase.OnBankDropDownChange");
-            See("txtBankHelp: Chuyển khoản tới số tài khoản 001100000003 với nội dung: NAP demo");
+            See("txtBankHelp: Chuyển khoản tới số tài khoản 001100000003 với nội dung: NAP " + me);
 
             Do("click LPurchaseInfo.tabPurchase.ButtonCopyBankListener LPurchaseInfo.tabPurchase.txtBankSeri");
             Assert.Equal("001100000003", GUIUtility.systemCopyBuffer);
             Do("click LPurchaseInfo.tabPurchase.ButtonSummitBankListener");
             See("Yêu cầu nạp tiền qua ngân hàng đã được ghi nhận.");
-            var history = Api("HistoryPurchase", Token("demo")).GetProperty("data").GetProperty("Entities")[0];
+            var history = Api("HistoryPurchase", WebServiceController.Instance.token).GetProperty("data").GetProperty("Entities")[0];
             Assert.Equal("Chuyển khoản BIDV (chờ duyệt)", history.GetProperty("MobileCardPartnerName").GetString());
         }
 
@@ -139,18 +108,18 @@ namespace Game.Tests
         public void D4_CardCashOutWithOtpShowsAndCopiesTheCard()
         {
             Start("ButtonRewardClickListener", () => Store()?.tabReward.gCard.activeSelf == true);
-            long before = Coin("demo");
+            long before = Coin(me);
             Do("select LPurchaseInfo.tabReward.dMenuMobi 1");
             Do("click LPurchaseInfo.tabReward.ButtonRewardMobiClickListener");
             Top(UILayerKey.LPopUpDoiThuong);
             AskOtp("LPopUpDoiThuong.BtOTPClickListener");
-            Do("type LPopUpDoiThuong.inputOTP " + Otp("demo", "2"));
+            Do("type LPopUpDoiThuong.inputOTP " + Otp(me, "2"));
             Do("click LPopUpDoiThuong.BtRewardClickListener");
 
             See("Bạn đã đổi thành công MobiPhone 20,000");
-            Assert.Equal(before - 24000, Coin("demo"));
+            Assert.Equal(before - 24000, Coin(me));
             SameBalance();
-            string reward = Api("HistoryReward", Token("demo")).GetProperty("data").GetProperty("Entities")[0].GetProperty("UserProductPriceProductPinCode").GetString();
+            string reward = Api("HistoryReward", WebServiceController.Instance.token).GetProperty("data").GetProperty("Entities")[0].GetProperty("UserProductPriceProductPinCode").GetString();
             Do("click LPopup.ButtonOkClickListener");
             Assert.Equal("*100*" + reward + "#", GUIUtility.systemCopyBuffer);
         }
@@ -161,7 +130,7 @@ namespace Game.Tests
             Start("ButtonRewardClickListener", () => Store()?.tabReward.gCard.activeSelf == true);
             Do("click LPurchaseInfo.tabReward.ButtonSelectListener 1");
             RunUntil(() => Store().tabReward.gBank.activeSelf && !UILayerController.Instance.IsLoading);
-            long before = Coin("demo");
+            long before = Coin(me);
             Do("select LPurchaseInfo.tabReward.dMenuBank 2");
             Do("type LPurchaseInfo.tabReward.inputCardNumber 0123456789");
             Do("type LPurchaseInfo.tabReward.inputCardName NGUYEN VAN A");
@@ -171,14 +140,14 @@ namespace Game.Tests
             See("Bạn có chắc chắn muốn rút");
             Do("click LPopup.ButtonOkClickListener");
             See("Mã OTP không đúng! Mã OTP mới đã được gửi");
-            Assert.Equal(before, Coin("demo"));
+            Assert.Equal(before, Coin(me));
 
             Do("click LPopup.ButtonOkClickListener");
-            Do("type LPurchaseInfo.tabReward.inputOTP " + Otp("demo", "2"));
+            Do("type LPurchaseInfo.tabReward.inputOTP " + Otp(me, "2"));
             Do("click LPurchaseInfo.tabReward.ButtonSendWithdrawalProcess");
             Do("click LPopup.ButtonOkClickListener");
             RunUntil(() => Store().tabReward.inputMoney.text == "0" && !UILayerController.Instance.IsLoading, what: "the form reset");
-            Assert.Equal(before - 100000, Coin("demo"));
+            Assert.Equal(before - 100000, Coin(me));
             SameBalance();
         }
 
@@ -188,18 +157,18 @@ namespace Game.Tests
             Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
             Do("click LPurchaseInfo.ButtonChangeTabClickListener 2");
             RunUntil(() => Store().tabSell.gameObject.activeSelf && !UILayerController.Instance.IsLoading);
-            long mine = Coin("demo"), agent = Coin("daily1");
+            long mine = Coin(me), agent = Coin("daily1");
             Do("type LPurchaseInfo.tabSell.inputNameAgent daily1");
             Do("click LPurchaseInfo.tabSell.EndInput");
             See("levelAgent: Đ.L cấp 1");
             Do("type LPurchaseInfo.tabSell.inputMoney 50000");
             Do("type LPurchaseInfo.tabSell.inputContent mua the");
             AskOtp("LPurchaseInfo.tabSell.ButtonGetOTPClickListener");
-            Do("type LPurchaseInfo.tabSell.inputOTP " + Otp("demo", "6"));
+            Do("type LPurchaseInfo.tabSell.inputOTP " + Otp(me, "6"));
             Do("click LPurchaseInfo.tabSell.ButtonChuyenClickListener");
 
             See("Chuyển 50,000 GO cho Đại lý Một thành công.");
-            Assert.Equal(mine - 50000, Coin("demo"));
+            Assert.Equal(mine - 50000, Coin(me));
             Assert.Equal(agent + 50000, Coin("daily1"));
             SameBalance();
         }
@@ -224,19 +193,20 @@ namespace Game.Tests
         public void D8_TransferToAPlayerMovesTheAmount()
         {
             Start("ButtonUpdateClickListener", () => UILayerController.Instance.IsCurrentLayer(UILayerKey.LTransferGO));
-            long mine = Coin("demo"), other = Coin("demo2");
-            Do("type LTransferGO.inputNameAgent demo2");
+            string other = NewAccount().Name;
+            long mine = Coin(me), theirs = Coin(other);
+            Do("type LTransferGO.inputNameAgent " + other);
             Do("click LTransferGO.EndInput");
-            RunUntil(() => UILayerController.Instance.GetLayer<LTransferGO>().gCheck.activeSelf, what: "the player found");
+            RunUntil(() => Layer<LTransferGO>().gCheck.activeSelf, what: "the player found");
             Do("type LTransferGO.inputMoney 20000");
             Do("type LTransferGO.inputContent qua tang");
             AskOtp("LTransferGO.ButtonGetOTPClickListener");
-            Do("type LTransferGO.inputOTP " + Otp("demo", "6"));
+            Do("type LTransferGO.inputOTP " + Otp(me, "6"));
             Do("click LTransferGO.ButtonChuyenClickListener");
 
-            See("Chuyển 20,000 GO cho demo2 thành công.");
-            Assert.Equal(mine - 20000, Coin("demo"));
-            Assert.Equal(other + 20000, Coin("demo2"));
+            See("Chuyển 20,000 GO cho " + other + " thành công.");
+            Assert.Equal(mine - 20000, Coin(me));
+            Assert.Equal(theirs + 20000, Coin(other));
             SameBalance();
         }
 
@@ -244,7 +214,7 @@ namespace Game.Tests
         public void D9_WalletTransferAtTheExchangeRate()
         {
             Start("ButtonChuyenQuyListener", () => Store()?.tabTransfer.gameObject.activeSelf == true);
-            long before = Coin("demo");
+            long before = Coin(me);
             Do("select LPurchaseInfo.tabTransfer.dMenuto 1");
             Do("click LPurchaseInfo.tabTransfer.DropDownValueToChange 1");
             See("txtRate1: Tỷ lệ chuyển vào: 1.000 GO = 1");
@@ -253,9 +223,9 @@ namespace Game.Tests
 
             See("Chuyển quỹ thành công: 20,000 GO → 20 THỂ THAO.");
             Assert.False(UILayerController.Instance.IsLayerExisted(UILayerKey.LPurchaseInfo));
-            Assert.Equal(before - 20000, Coin("demo"));
+            Assert.Equal(before - 20000, Coin(me));
             SameBalance();
-            foreach (JsonElement wallet in Api("GetUserWalletsNew", Token("demo")).GetProperty("data").EnumerateArray())
+            foreach (JsonElement wallet in Api("GetUserWalletsNew", WebServiceController.Instance.token).GetProperty("data").EnumerateArray())
             {
                 if (wallet.GetProperty("UserMoneyWalletTypeID").GetInt32() == 4) Assert.Equal(20, wallet.GetProperty("UserMoneyCurrentMoney").GetDouble());
             }
@@ -265,21 +235,19 @@ namespace Game.Tests
         public void D10_InAppPurchaseCreditsOnlyWhenPaid()
         {
             Start("ButtonPurchaseIAPListener", () => UILayerController.Instance.IsCurrentLayer(UILayerKey.LInAppPurchase));
-            var controller = typeof(LInAppPurchase).GetField("controller", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-            RunUntil(() => controller.GetValue(UILayerController.Instance.GetLayer<LInAppPurchase>()) != null, what: "the store ready");
-            long before = Coin("demo");
+            RunUntil(() => Field<object>(Layer<LInAppPurchase>(), "controller") != null, what: "the store ready");
+            long before = Coin(me);
             Do("click LInAppPurchase.OnPurchaseClicked purchase_package_1");
             EngineLoop.Run(1);
             Assert.True(UILayerController.Instance.IsCurrentLayer(UILayerKey.LInAppPurchase));
-            Assert.Equal(before, Coin("demo"));
+            Assert.Equal(before, Coin(me));
 
             UnityEngine.Purchasing.UnityPurchasing.TestPayNextPurchase();
             Do("click LInAppPurchase.OnPurchaseClicked purchase_package_1");
             See("Mua thành công 20,000 GO.");
-            Assert.Equal(before + 20000, Coin("demo"));
+            Assert.Equal(before + 20000, Coin(me));
             SameBalance();
         }
-    
 
         /// <summary>A mistake the code checks: its own message shows and nothing is sent.</summary>
         static void Refused(string click, string message)
@@ -293,7 +261,7 @@ namespace Game.Tests
         public void TopUpMistakesShowTheCodesMessagesAndCreditNothing()
         {
             Start("ButtonPurchaseListener", () => Store()?.tabPurchase.gPurchaseCard.activeSelf == true);
-            long before = Coin("demo");
+            long before = Coin(me);
             Do("type LPurchaseInfo.tabPurchase.inputSeri 10000000002");
             Refused("LPurchaseInfo.tabPurchase.ButtonNapCardListener", "txtNotify: Nhập thiếu thông tin. Xin kiểm tra lại!");
             Do("type LPurchaseInfo.tabPurchase.inputCode 12345");
@@ -307,14 +275,14 @@ namespace Game.Tests
             RunUntil(() => Store().tabPurchase.gPurchaseBank.activeSelf && !UILayerController.Instance.IsLoading);
             Assert.Equal("Chọn ngân hàng", Store().tabPurchase.dMenuBank.captionText.text);
             Refused("LPurchaseInfo.tabPurchase.ButtonSummitBankListener", "txtNotify: Bạn chưa chọn loại Ngân Hàng");
-            Assert.Equal(before, Coin("demo"));
+            Assert.Equal(before, Coin(me));
         }
 
         [Fact]
         public void CashOutMistakesShowTheCodesMessagesAndTakeNothing()
         {
             Start("ButtonRewardClickListener", () => Store()?.tabReward.gCard.activeSelf == true);
-            long before = Coin("demo");
+            long before = Coin(me);
             Do("click LPurchaseInfo.tabReward.ButtonRewardVinaClickListener");
             Top(UILayerKey.LPopUpDoiThuong);
             Refused("LPopUpDoiThuong.BtRewardClickListener", "Chưa nhập mã OTP");
@@ -337,24 +305,24 @@ namespace Game.Tests
             Do("click LPurchaseInfo.tabReward.InputFieldBankMoneyValueChange");
             Assert.Equal(Common.ConvertStringMoney(before), Store().tabReward.inputMoney.text);
             Assert.False(UILayerController.Instance.IsCurrentLayer(UILayerKey.LPopup));
-            Assert.Equal(before, Coin("demo"));
+            Assert.Equal(before, Coin(me));
         }
 
         [Fact]
         public void TransferMistakesShowTheCodesMessagesAndMoveNothing()
         {
             Start("ButtonUpdateClickListener", () => UILayerController.Instance.IsCurrentLayer(UILayerKey.LTransferGO));
-            long before = Coin("demo");
+            long before = Coin(me);
             Do("type LTransferGO.inputMoney 9000");
             Refused("LTransferGO.ButtonGetOTPClickListener", "txtNotify: Cần chuyển tối thiểu là 10,000");
             Do("type LTransferGO.inputNameAgent daily1");
             Do("click LTransferGO.EndInput");
-            RunUntil(() => UILayerController.Instance.GetLayer<LTransferGO>().gCancel.activeSelf, what: "an agent refused as a player");
+            RunUntil(() => Layer<LTransferGO>().gCancel.activeSelf, what: "an agent refused as a player");
             Refused("LTransferGO.ButtonChuyenClickListener", "txtNotify: Tên người chơi không hợp lệ.");
 
             Do("type LTransferGO.inputNameAgent demo2");
             Do("click LTransferGO.EndInput");
-            RunUntil(() => UILayerController.Instance.GetLayer<LTransferGO>().gCheck.activeSelf, what: "the player found");
+            RunUntil(() => Layer<LTransferGO>().gCheck.activeSelf, what: "the player found");
             Refused("LTransferGO.ButtonChuyenClickListener", "txtNotify: Chưa nhập OTP!");
             Do("type LTransferGO.inputOTP 000000");
             Refused("LTransferGO.ButtonChuyenClickListener", "txtNotify: Chưa nhập nội dung chuyển khoản!");
@@ -363,14 +331,14 @@ namespace Game.Tests
             Do("type LTransferGO.inputMoney 10000");
             Do("click LTransferGO.ButtonChuyenClickListener");
             See("txtNotify: Mã OTP không đúng!");
-            Assert.Equal(before, Coin("demo"));
+            Assert.Equal(before, Coin(me));
         }
 
         [Fact]
         public void WalletMistakesShowTheCodesMessagesAndMoveNothing()
         {
             Start("ButtonChuyenQuyListener", () => Store()?.tabTransfer.gameObject.activeSelf == true);
-            long before = Coin("demo");
+            long before = Coin(me);
             Refused("LPurchaseInfo.tabTransfer.ButtonTransferClickListener", "txtNotify: 'Số tiền chuyển' phải lớn hơn 0.");
             Do("select LPurchaseInfo.tabTransfer.dMenuto 1");
             Do("click LPurchaseInfo.tabTransfer.DropDownValueToChange 1");
@@ -380,7 +348,7 @@ namespace Game.Tests
             Do("type LPurchaseInfo.tabTransfer.inputAmount 999999999999");
             Do("click LPurchaseInfo.tabTransfer.InputFieldValueChange");
             Assert.Equal(Common.ConvertStringMoney(before), Store().tabTransfer.inputAmount.text);
-            Assert.Equal(before, Coin("demo"));
+            Assert.Equal(before, Coin(me));
         }
     }
 }

@@ -1,6 +1,5 @@
+using System.Collections.Generic;
 using System.Linq;
-using System.Net.Http;
-using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
@@ -9,38 +8,23 @@ namespace Game.Tests
     /// <summary>Issue 11: the slots, type 1 (20 lines) and type 2 (25 lines), from their home tiles.</summary>
     public class SlotJobsTests : GameWorld
     {
-        /// <summary>Signs in and opens the slot of that game id from its tile; waits for userDidEnter.</summary>
+        /// <summary>The test's own fresh account, signed in by OpenSlot.</summary>
+        static string me;
+
+        /// <summary>Signs a fresh account in and opens the slot of that game id from its tile; waits
+        /// for userDidEnter.</summary>
         static T OpenSlot<T>(int gameId) where T : UILayer
         {
-            Boot();
-            SignIn("demo");
-            var field = typeof(LMainGame).GetField("uiGameItems", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            System.Collections.Generic.List<UILMainGameItem> items = null;
-            RunUntil(() => field.GetValue(UILayerController.Instance.GetLayer<LMainGame>()) != null, what: "the tiles");
+            me = BootNewAccount();
+            RunUntil(() => Tiles().Count > 0, what: "the tiles");
             Do("click LMainGame.gObjTabs.3.UILMainGameTab.ButtonTabClickListener");
-            RunUntil(() => (items = (System.Collections.Generic.List<UILMainGameItem>)field.GetValue(UILayerController.Instance.GetLayer<LMainGame>())) != null
-                && items.Exists(i => i.mGameInfo.Id == gameId), what: "the slot tiles");
-            int index = items.FindIndex(i => i.mGameInfo.Id == gameId);
-            Do("click LMainGame.uiGameItems." + index + ".ButtonChooseClickListener");
-            RunUntil(() => UILayerController.Instance.GetLayer<T>() != null && !UILayerController.Instance.IsLoading, what: "the slot layer");
-            T layer = UILayerController.Instance.GetLayer<T>();
+            RunUntil(() => Tiles().Exists(i => i.mGameInfo.Id == gameId), what: "the slot tiles");
+            Do("click LMainGame.uiGameItems." + Tiles().FindIndex(i => i.mGameInfo.Id == gameId) + ".ButtonChooseClickListener");
+            RunUntil(() => Layer<T>() != null && !UILayerController.Instance.IsLoading, what: "the slot layer");
+            T layer = Layer<T>();
             // userDidEnter shows the room's bets (FirstShowData) and enables the spin button.
-            RunUntil(() => Player.Program.Show().Contains("txtLinePicked") && ((XOButton)Field(layer, "btSpin")).XOInteractable, what: "userDidEnter");
+            RunUntil(() => Screen().Contains("txtLinePicked") && Field<XOButton>(layer, "btSpin").XOInteractable, what: "userDidEnter");
             return layer;
-        }
-
-        static object Field(object target, string name)
-        {
-            return target.GetType().GetField(name, System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(target);
-        }
-
-        static double ServerCoin()
-        {
-            var settings = StartServer();
-            using var http = new HttpClient();
-            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", WebServiceController.Instance.token);
-            string body = http.GetStringAsync("http://127.0.0.1:" + settings.http_port + "/api/GetUserMobile").Result;
-            return JsonDocument.Parse(body).RootElement.GetProperty("data").GetProperty("coin").GetDouble();
         }
 
         [Fact]
@@ -52,14 +36,19 @@ namespace Game.Tests
 
             Do("click LGameSlot20LineType1.ButtonSpinClickListener");
             Assert.Equal(before - 2000, slot.slotData.myMoney);
-            RunUntil(() => slot.slotData.gameState == "waiting" && ((XOButton)Field(slot, "btSpin")).XOInteractable
-                || UILayerController.Instance.GetLayer<LSlotPopupType1>() != null, what: "the reels to stop");
+            RunUntil(() => slot.slotData.gameState == "waiting" && Field<XOButton>(slot, "btSpin").XOInteractable
+                || Layer<LSlotPopupType1>() != null, what: "the reels to stop");
 
-            var result = (ESSlotType1Result)Field(slot, "lastResult");
+            var result = Field<ESSlotType1Result>(slot, "lastResult");
             Assert.Equal(15, result.slots.Count);
             // The reels stop on the server's symbols (1-based ids, 0-based icons), cell = row * 5 + reel.
             Assert.Equal(result.slots[7] - 1, slot.slotMachine.GetItemByIndex(7).iconIndex);
-            Assert.Equal(before - 2000 + result.winCoins + result.jackpot, ServerCoin());
+            // Free spins won are played by the server at once; their results wait in the client's
+            // queue (none without a bonus). Digs wait for the player.
+            var results = Field<List<ESSlotType1Result>>(slot, "resultCaches").Prepend(result).ToList();
+            Assert.Equal(result.freeSpins > 0 && result.digging == 0, results.Count > 1);
+            Assert.Equal(before - 2000 + results.Sum(r => r.winCoins + r.jackpot), ServerCoin());
+            Assert.Equal(results.Last().coins, ServerCoin());
         }
 
         [Fact]
@@ -69,15 +58,15 @@ namespace Game.Tests
             double before = ServerCoin();
 
             Do("click LGameSlot20LineType1.ButtonLineClickListener");
-            RunUntil(() => UILayerController.Instance.GetLayer<LSlotSelectLineType1>() != null, what: "the line layer");
+            RunUntil(() => Layer<LSlotSelectLineType1>() != null, what: "the line layer");
             Do("click LSlotSelectLineType1.ButtonHuyBoClickListener");
             Do("click LGameSlot20LineType1.ButtonSpinClickListener");
-            Assert.Contains("XIN VUI LÒNG CHỌN DÒNG CƯỢC", Player.Program.Show());
+            Assert.Contains("XIN VUI LÒNG CHỌN DÒNG CƯỢC", Screen());
 
             Do("click LSlotSelectLineType1.ButtonTatCaClickListener");
             slot.slotData.myMoney = 1999;
             Do("click LGameSlot20LineType1.ButtonSpinClickListener");
-            Assert.Contains("== LPopup", Player.Program.Show());
+            Assert.Contains("== LPopup", Screen());
             EngineLoop.Run(1);
             Assert.Equal(before, ServerCoin());
         }
@@ -87,8 +76,8 @@ namespace Game.Tests
         {
             var slot = OpenSlot<LGameSlot20LineType1>(20);
             Do("click LGameSlot20LineType1.ButtonLineClickListener");
-            RunUntil(() => UILayerController.Instance.GetLayer<LSlotSelectLineType1>() != null, what: "the line layer");
-            var select = UILayerController.Instance.GetLayer<LSlotSelectLineType1>();
+            RunUntil(() => Layer<LSlotSelectLineType1>() != null, what: "the line layer");
+            var select = Layer<LSlotSelectLineType1>();
 
             Do("click LSlotSelectLineType1.ButtonLeClickListener");
             Assert.Equal(Enumerable.Range(0, 10).Select(i => 2 * i + 1), slot.slotData.lines);
@@ -103,7 +92,7 @@ namespace Game.Tests
             Assert.Equal(2000, slot.slotData.GetTotalBet());
             Do("click LSlotSelectLineType1.ButtonHuyBoClickListener");
             Assert.Equal(0, slot.slotData.GetTotalBet());
-            Assert.Contains("txtLinePicked: 0", Player.Program.Show());
+            Assert.Contains("txtLinePicked: 0", Screen());
         }
 
         [Fact]
@@ -135,28 +124,23 @@ namespace Game.Tests
             double before = ServerCoin();
 
             Do("click LGameSlot25LineType2.ButtonPlayDemoClickListener");
-            Assert.Contains("txtDemoPlay: CHƠI THẬT", Player.Program.Show());
+            Assert.Contains("txtDemoPlay: CHƠI THẬT", Screen());
             Assert.Equal(1000000, slot.slotData.myMoney);
             Do("click LGameSlot25LineType2.ButtonSpinClickListener");
             Assert.Equal(1000000 - 2500, slot.slotData.myMoney);
-            RunUntil(() => Field(slot, "lastResult") != null, what: "the demo spin");
+            RunUntil(() => Field<object>(slot, "lastResult") != null, what: "the demo spin");
             Assert.Equal(before, ServerCoin());
-        }
-
-        static bool Shown<T>() where T : UILayer
-        {
-            return UILayerController.Instance.GetLayer<T>() != null;
         }
 
         [Fact]
         public void EachSlotBundlePlaysInItsOwnZoneAndType2HasTwentyFiveLines()
         {
             var slot = OpenSlot<LGameSlot25LineType2>(24);
-            Assert.Equal("slotthuyhu_1", Field(slot, "zoneName"));
+            Assert.Equal("slotthuyhu_1", Field<string>(slot, "zoneName"));
             Assert.Equal("slotthuyhu", slot._BundleName);
             Do("click LGameSlot25LineType2.ButtonLineClickListener");
-            RunUntil(() => Shown<LSlotSelectLineType1>(), what: "the line layer");
-            Assert.Equal(25, UILayerController.Instance.GetLayer<LSlotSelectLineType1>().itemLines.Count);
+            RunUntil(() => Layer<LSlotSelectLineType1>() != null, what: "the line layer");
+            Assert.Equal(25, Layer<LSlotSelectLineType1>().itemLines.Count);
             Do("click LSlotSelectLineType1.ButtonChanClickListener");
             Assert.Equal(Enumerable.Range(1, 12).Select(i => 2 * i), slot.slotData.lines);
         }
@@ -168,10 +152,10 @@ namespace Game.Tests
             double before = ServerCoin();
             // The test spin (sudo 1) reaches the server, which answers it as a spin with the bonus drawn.
             Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 1");
-            RunUntil(() => Shown<LSlotPopupType1>() && Player.Program.Show().Contains("lượt đào vàng"), what: "the bonus popup");
+            RunUntil(() => Layer<LSlotPopupType1>() != null && Screen().Contains("lượt đào vàng"), what: "the bonus popup");
             Do("click LSlotPopupType1.ButtonActionClickListener 3");
             RunUntil(() => slot.slotData.digging <= 0, what: "the digs answered");
-            var result = (ESSlotType1Result)Field(slot, "lastResult");
+            var result = Field<ESSlotType1Result>(slot, "lastResult");
             Assert.Equal(1, result.digging);
             // The server paid the finds of the dig on top of the spin.
             Assert.True(ServerCoin() >= before - 2000 + result.winCoins);
@@ -184,13 +168,13 @@ namespace Game.Tests
             Do("click LGameSlot25LineType2.ButtonSpinTestClickListener 1");
             RunUntil(() => slot._bonusGame.gameObject.activeSelf, what: "the bonus items");
             Do("click LGameSlot25LineType2._bonusGame.ButtonItemClick LGameSlot25LineType2._bonusGame.uiItems.0");
-            RunUntil(() => Shown<LSlotPopupType2>(), what: "the bonus popup");
-            var dig = (ESSlotType2DiggingBean)Field(slot, "diggingResult");
+            RunUntil(() => Layer<LSlotPopupType2>() != null, what: "the bonus popup");
+            var dig = Field<ESSlotType2DiggingBean>(slot, "diggingResult");
             Do("click LSlotPopupType2.ButtonActionClickListener 0");
-            RunUntil(() => Shown<LSlotDaoVangType2>(), what: "the bags");
+            RunUntil(() => Layer<LSlotDaoVangType2>() != null, what: "the bags");
             Do("click LSlotDaoVangType2.ButtonItemClickListener LSlotDaoVangType2.uiItems.0");
-            RunUntil(() => Shown<LSlotPopupType2>() && UILayerController.Instance.GetLayer<LSlotPopupType2>().gFinish.activeSelf, seconds: 30, what: "the win");
-            Assert.Contains("txtFinishMoney: " + Common.ConvertStringMoney(dig.total * 100), Player.Program.Show());
+            RunUntil(() => Layer<LSlotPopupType2>() != null && Layer<LSlotPopupType2>().gFinish.activeSelf, seconds: 30, what: "the win");
+            Assert.Contains("txtFinishMoney: " + Common.ConvertStringMoney(dig.total * 100), Screen());
         }
 
         [Fact]
@@ -198,12 +182,12 @@ namespace Game.Tests
         {
             var slot = OpenSlot<LGameSlot20LineType1>(25);
             Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 2");
-            RunUntil(() => Field(slot, "lastResult") != null, what: "the test spin");
+            RunUntil(() => Field<object>(slot, "lastResult") != null, what: "the test spin");
             // The paid spin and its 5 free spins are in my history, newest first.
             Do("click LGameSlot20LineType1.ButtonHistoryClickListener");
-            RunUntil(() => Shown<LSlotInfoType1>() && Player.Program.Show().Contains("Ván ID"), what: "my history");
+            RunUntil(() => Layer<LSlotInfoType1>() != null && Screen().Contains("Ván ID"), what: "my history");
             // (A free spin may win 5 more.)
-            Assert.Matches("txtTime: ([6-9]|\\d\\d)\n  txtGate: 100", Player.Program.Show());
+            Assert.Matches("txtTime: ([6-9]|\\d\\d)\n  txtGate: 100", Screen());
         }
 
         [Fact]
@@ -211,19 +195,19 @@ namespace Game.Tests
         {
             var slot = OpenSlot<LGameSlot20LineType1>(21);
             Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 3");
-            RunUntil(() => Field(slot, "lastResult") != null && ((ESSlotType1Result)Field(slot, "lastResult")).jackpot > 0, what: "the jackpot");
+            RunUntil(() => Field<object>(slot, "lastResult") != null && Field<ESSlotType1Result>(slot, "lastResult").jackpot > 0, what: "the jackpot");
             Do("click LGameSlot20LineType1.ButtonInfoClickListener");
-            RunUntil(() => Shown<LSlotInfoType1>(), what: "the help");
-            Assert.True(UILayerController.Instance.GetLayer<LSlotInfoType1>().gHelpContent.activeSelf);
+            RunUntil(() => Layer<LSlotInfoType1>() != null, what: "the help");
+            Assert.True(Layer<LSlotInfoType1>().gHelpContent.activeSelf);
             Do("click LSlotInfoType1.Close");
             Do("click LGameSlot20LineType1.ButtonHistoryClickListener");
-            RunUntil(() => Shown<LSlotInfoType1>() && Player.Program.Show().Contains("Ván ID"), what: "my history");
-            Assert.Matches("txtTime: \\d+\\n  txtGate: \\d", Player.Program.Show());
+            RunUntil(() => Layer<LSlotInfoType1>() != null && Screen().Contains("Ván ID"), what: "my history");
+            Assert.Matches("txtTime: \\d+\\n  txtGate: \\d", Screen());
             Do("click LSlotInfoType1.Close");
             Do("click LGameSlot20LineType1.ButtonRankClickListener");
-            RunUntil(() => Shown<LSlotInfoType1>() && Player.Program.Show().Contains("Trúng hũ"), what: "the top jackpot");
-            Assert.Contains("txtName: demo", Player.Program.Show());
-            Assert.Contains((string[])Field(slot, "winList"), w => w.Contains("demo thắng"));
+            RunUntil(() => Layer<LSlotInfoType1>() != null && Screen().Contains("Trúng hũ"), what: "the top jackpot");
+            Assert.Contains("txtName: " + me, Screen());
+            Assert.Contains(Field<string[]>(slot, "winList"), w => w.Contains(me + " thắng"));
         }
 
         [Fact]
@@ -235,8 +219,8 @@ namespace Game.Tests
             Do("click LGameSlot20LineType1.ButtonSendClickListener");
             Do("type LGameSlot20LineType1.inputChat  xin chao ");
             Do("click LGameSlot20LineType1.ButtonSendClickListener");
-            RunUntil(() => Player.Program.Show().Contains("demo: </color>xin chao"), what: "the chat line");
-            Assert.DoesNotContain("demo: </color>\n", Player.Program.Show());
+            RunUntil(() => Screen().Contains(me + ": </color>xin chao"), what: "the chat line");
+            Assert.DoesNotContain(me + ": </color>\n", Screen());
         }
 
         [Fact]
@@ -247,7 +231,7 @@ namespace Game.Tests
             Do("click LGameSlot20LineType1.ButtonRunInBackgroundClickListener");
             Do("type LSlotRunBackground.inputMoney " + stop);
             Do("click LSlotRunBackground.BtOkClickListener");
-            RunUntil(() => Player.Program.Show().Contains("Tự động dừng"), seconds: 30, what: "the stop on the home tile");
+            RunUntil(() => Screen().Contains("Tự động dừng"), seconds: 30, what: "the stop on the home tile");
             Assert.True(ServerCoin() <= stop + 2000 * 20);
             Assert.True(RunSlotBackground.Instance.IsHaveRunBackground(22));
         }
@@ -258,10 +242,10 @@ namespace Game.Tests
             OpenSlot<LGameSlot20LineType1>(20);
             double before = ServerCoin();
             Do("click LGameSlot20LineType1.ButtonPurchaseClickListener");
-            RunUntil(() => Shown<LInAppPurchase>() && Field(UILayerController.Instance.GetLayer<LInAppPurchase>(), "controller") != null, what: "the store");
+            RunUntil(() => Layer<LInAppPurchase>() != null && Field<object>(Layer<LInAppPurchase>(), "controller") != null, what: "the store");
             Do("click LInAppPurchase.OnPurchaseClicked purchase_package_1");
             EngineLoop.Run(1);
-            Assert.DoesNotContain("== LPopup", Player.Program.Show());
+            Assert.DoesNotContain("== LPopup", Screen());
             Assert.Equal(before, ServerCoin());
         }
     }
