@@ -39,16 +39,22 @@ namespace Game.Tests
             RunUntil(() => slot.slotData.gameState == "waiting" && Field<XOButton>(slot, "btSpin").XOInteractable
                 || Layer<LSlotPopupType1>() != null, what: "the reels to stop");
 
-            var result = Field<ESSlotType1Result>(slot, "lastResult");
-            Assert.Equal(15, result.slots.Count);
+            var results = Settled(slot, before);
+            Assert.Equal(15, results[0].slots.Count);
             // The reels stop on the server's symbols (1-based ids, 0-based icons), cell = row * 5 + reel.
-            Assert.Equal(result.slots[7] - 1, slot.slotMachine.GetItemByIndex(7).iconIndex);
-            // Free spins won are played by the server at once; their results wait in the client's
-            // queue (none without a bonus). Digs wait for the player.
-            var results = Field<List<ESSlotType1Result>>(slot, "resultCaches").Prepend(result).ToList();
-            Assert.Equal(result.freeSpins > 0 && result.digging == 0, results.Count > 1);
+            Assert.Equal(results[0].slots[7] - 1, slot.slotMachine.GetItemByIndex(7).iconIndex);
+            Assert.Equal(results[0].freeSpins > 0 && results[0].digging == 0, results.Count > 1);
+        }
+
+        /// <summary>The result on the reels and the free spins' results queued after it: the server
+        /// plays free spins at once (up to one that wins digs, which wait for the player), so its
+        /// balance is the 2,000 stake less all the wins it reported, the last result's coins.</summary>
+        static List<ESSlotType1Result> Settled(LGameSlot20LineType1 slot, double before)
+        {
+            var results = Field<List<ESSlotType1Result>>(slot, "resultCaches").Prepend(Field<ESSlotType1Result>(slot, "lastResult")).ToList();
             Assert.Equal(before - 2000 + results.Sum(r => r.winCoins + r.jackpot), ServerCoin());
             Assert.Equal(results.Last().coins, ServerCoin());
+            return results;
         }
 
         [Fact]
@@ -181,13 +187,16 @@ namespace Game.Tests
         public void TestSpinGivesFreeSpinsPlayedByTheServer()
         {
             var slot = OpenSlot<LGameSlot20LineType1>(25);
+            double before = ServerCoin();
             Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 2");
             RunUntil(() => Field<object>(slot, "lastResult") != null, what: "the test spin");
-            // The paid spin and its 5 free spins are in my history, newest first.
+            var results = Settled(slot, before);
+            Assert.Equal(5, results[0].freeSpins);
+            Assert.True(results.Count > 1);
+            // The paid spin and the free spins played are in my history, newest first.
             Do("click LGameSlot20LineType1.ButtonHistoryClickListener");
             RunUntil(() => Layer<LSlotInfoType1>() != null && Screen().Contains("Ván ID"), what: "my history");
-            // (A free spin may win 5 more.)
-            Assert.Matches("txtTime: ([6-9]|\\d\\d)\n  txtGate: 100", Screen());
+            Assert.Matches("txtPage: \\d+/\\d+\n  txtTime: " + results.Count + "\n  txtGate: 100", Screen());
         }
 
         [Fact]
