@@ -103,9 +103,6 @@ public class LSlotPopupType1 : UILayer
     /// </summary>
     public void OnCountDownDone()
     {
-        // Close runs before the callback, so a callback that opens this popup again works on a
-        // hidden layer.
-        this.Close();
         SlotPopupType1Action result = SlotPopupType1Action.NextDigg;
         if (gBtSpin.gameObject.activeSelf)
         {
@@ -115,6 +112,9 @@ public class LSlotPopupType1 : UILayer
         {
             result = SlotPopupType1Action.FastDigg;
         }
+        // Close (whose HideLayer switches the buttons off) runs after they are read and before the
+        // callback, so a callback that opens this popup again works on a hidden layer.
+        this.Close();
         if (ResultAction != null)
         {
             ResultAction(result);

@@ -59,7 +59,9 @@ namespace Game.Tests
             Assert.Equal(15, result.slots.Count);
             // The reels stop on the server's symbols (1-based ids, 0-based icons), cell = row * 5 + reel.
             Assert.Equal(result.slots[7] - 1, slot.slotMachine.GetItemByIndex(7).iconIndex);
-            Assert.Equal(before - 2000 + result.winCoins + result.jackpot, ServerCoin());
+            Assert.Equal(before - 2000 + result.winCoins + result.jackpot, result.coins);
+            // Free spins the spin drew are played and paid by the server right after it.
+            Assert.True(result.freeSpins > 0 ? ServerCoin() >= result.coins : ServerCoin() == result.coins);
         }
 
         [Fact]
@@ -170,11 +172,18 @@ namespace Game.Tests
             Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 1");
             RunUntil(() => Shown<LSlotPopupType1>() && Player.Program.Show().Contains("lượt đào vàng"), what: "the bonus popup");
             Do("click LSlotPopupType1.ButtonActionClickListener 3");
-            RunUntil(() => slot.slotData.digging <= 0, what: "the digs answered");
+            // The finish popup shows the sum of the digs; the server paid it on top of the spin.
+            RunUntil(() => Shown<LSlotPopupType1>() && Player.Program.Show().Contains("Bạn thắng sau 1 lượt đào vàng"), what: "the finish popup");
+            var popup = UILayerController.Instance.GetLayer<LSlotPopupType1>();
             var result = (ESSlotType1Result)Field(slot, "lastResult");
             Assert.Equal(1, result.digging);
-            // The server paid the finds of the dig on top of the spin.
-            Assert.True(ServerCoin() >= before - 2000 + result.winCoins);
+            Assert.Equal(0, slot.slotData.digging);
+            Assert.True(popup.gFinish.activeSelf && popup.gBtSpin.activeSelf);
+            double won = Common.ConvertStringMoneyToDouble(popup.txtFinishMoney.text);
+            Assert.Equal(before - 2000 + result.winCoins + won, ServerCoin());
+            // The next spin from the popup brings the game back to spinning.
+            Do("click LSlotPopupType1.ButtonActionClickListener 1");
+            RunUntil(() => slot.slotData.gameState == "waiting" && ((XOButton)Field(slot, "btSpin")).XOInteractable, what: "back to spinning");
         }
 
         [Fact]
@@ -198,7 +207,11 @@ namespace Game.Tests
         {
             var slot = OpenSlot<LGameSlot20LineType1>(25);
             Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 2");
-            RunUntil(() => Field(slot, "lastResult") != null, what: "the test spin");
+            RunUntil(() => Shown<LSlotPopupType1>() && Player.Program.Show().Contains("Bạn nhận được 5 lượt quay miễn phí"), what: "the free spins popup");
+            Do("click LSlotPopupType1.ButtonActionClickListener 1");
+            // The client plays the free spins the server drew, then shows their total.
+            RunUntil(() => Shown<LSlotPopupType1>() && UILayerController.Instance.GetLayer<LSlotPopupType1>().gFinish.activeSelf
+                && Player.Program.Show().Contains("lượt quay miễn phí"), seconds: 40, what: "the free spins total");
             // The paid spin and its 5 free spins are in my history, newest first.
             Do("click LGameSlot20LineType1.ButtonHistoryClickListener");
             RunUntil(() => Shown<LSlotInfoType1>() && Player.Program.Show().Contains("Ván ID"), what: "my history");

@@ -6,7 +6,8 @@
 // gives 5 free spins for a 6 on reels 2, 3 and 4, played by the server right away at the same bet.
 // A dig (type 1) picks 3 values: -1 a key (multiplier + 1, from 1), 0..4 a prize, 5..8 a chest,
 // each prize paying value x multiplier x bet per line; (type 2) 1..3 bags of 2..3 pieces worth
-// 1..4 x bet per line each. Jackpot per bet level: 1% of every stake feeds the pot of its level
+// 1..4 x bet per line each. Type 1 lists the bonus symbols as a pay line of the spin (its client
+// plays the bonus only after a win shown). Jackpot per bet level: 1% of every stake feeds the pot of its level
 // (seed 5000 x the bet), won by five 5s on a selected line. Big wins (10 x the stake or more) and
 // jackpots go to the win list of the zone. A test spin ("sprin" with "sudo") is a spin whose draw
 // is forced: sudo 1 the digging bonus (one dig), 2 the free spins (type 1), 3 the jackpot on the first
@@ -247,6 +248,14 @@ namespace Server.Sfs
             int[] sevens = Enumerable.Range(0, 15).Where(c => cells[c] == 7 && c % 5 % 2 == 0).ToArray();
             int digs = new[] { 0, 2, 4 }.All(r => sevens.Any(c => c % 5 == r)) ? Math.Max(1, sevens.Length - 2) : 0;
             int free = !type2 && new[] { 1, 2, 3 }.All(r => Enumerable.Range(0, 3).Any(row => cells[row * 5 + r] == 6)) ? 5 : 0;
+            // Type 1 plays its bonus only after a win shown (a pay line), so the bonus symbols count
+            // on the selected line that crosses most of them.
+            int[] bonus = Enumerable.Range(0, 15).Where(c => digs > 0 && cells[c] == 7 && c % 5 % 2 == 0 || free > 0 && cells[c] == 6 && c % 5 % 4 != 0).ToArray();
+            if (!type2 && bonus.Length > 0)
+            {
+                int line = player.Lines.OrderByDescending(l => bonus.Count(c => Lines[l - 1][c % 5] == c / 5)).First();
+                payLines.Append(payLines.Length > 0 ? "," : "").Append("{\"line\":").Append(line).Append(",\"matched\":[").Append(string.Join(",", bonus)).Append("]}");
+            }
             long jackpotWon = 0;
             if (level >= 0 && pots != null)
             {
