@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -277,7 +278,8 @@ public class UILayerController : MonoBehaviour
     /// <summary>
     /// Gỡ layer khỏi danh sách; layer bên dưới được bật lại, ReloadLayer (và EnableLayer nếu nó
     /// thành layer trên cùng); rồi layer bị ẩn nhận BeforeHideLayer và OnLayerCloseDone (HideLayer)
-    /// đúng một lần; cuối cùng layer trượt bên dưới nhận OnLayerReOpenDone.
+    /// đúng một lần (layer không trượt nhận OnLayerCloseDone khi animation đóng xong, cuối frame);
+    /// cuối cùng layer trượt bên dưới nhận OnLayerReOpenDone.
     /// </summary>
     public void HideLayer(UILayer layer)
     {
@@ -307,11 +309,28 @@ public class UILayerController : MonoBehaviour
         }
 
         layer.BeforeHideLayer();
-        layer.OnLayerCloseDone();
+        if (layer.position == UILayer.Position.Bottom)
+        {
+            layer.OnLayerCloseDone();
+        }
+        else
+        {
+            StartCoroutine(CloseDoneAtEndOfFrame(layer));
+        }
 
         if (slideBelow != null && showingLayers.Contains(slideBelow))
         {
             slideBelow.OnLayerReOpenDone();
+        }
+    }
+
+    private IEnumerator CloseDoneAtEndOfFrame(UILayer layer)
+    {
+        yield return new WaitForEndOfFrame();
+        // Layer được hiện lại trong lúc đóng thì giữ nguyên.
+        if (layer != null && !showingLayers.Contains(layer))
+        {
+            layer.OnLayerCloseDone();
         }
     }
 

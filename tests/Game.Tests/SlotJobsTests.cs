@@ -160,11 +160,18 @@ namespace Game.Tests
             Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 1");
             RunUntil(() => Layer<LSlotPopupType1>() != null && Screen().Contains("lượt đào vàng"), what: "the bonus popup");
             Do("click LSlotPopupType1.ButtonActionClickListener 3");
-            RunUntil(() => slot.slotData.digging <= 0, what: "the digs answered");
+            // The finish popup shows the sum of the digs; the server paid it on top of the spin.
+            RunUntil(() => Layer<LSlotPopupType1>() != null && Screen().Contains("Bạn thắng sau 1 lượt đào vàng"), what: "the finish popup");
+            var popup = Layer<LSlotPopupType1>();
             var result = Field<ESSlotType1Result>(slot, "lastResult");
             Assert.Equal(1, result.digging);
-            // The server paid the finds of the dig on top of the spin.
-            Assert.True(ServerCoin() >= before - 2000 + result.winCoins);
+            Assert.Equal(0, slot.slotData.digging);
+            Assert.True(popup.gFinish.activeSelf && popup.gBtSpin.activeSelf);
+            double won = Common.ConvertStringMoneyToDouble(popup.txtFinishMoney.text);
+            Assert.Equal(before - 2000 + result.winCoins + won, ServerCoin());
+            // The next spin from the popup brings the game back to spinning.
+            Do("click LSlotPopupType1.ButtonActionClickListener 1");
+            RunUntil(() => slot.slotData.gameState == "waiting" && Field<XOButton>(slot, "btSpin").XOInteractable, what: "back to spinning");
         }
 
         [Fact]
