@@ -314,6 +314,35 @@ namespace Game.Tests
             Assert.Equal(before - 100000, ServerCoin());
         }
     
+        /// <summary>E11: last round's chips repeated as one sum, drawn back as the fewest chips, then doubled.</summary>
+        [Fact]
+        public void XocDiaRepeatsLastRoundsStakeSplitIntoChipsThenDoublesIt()
+        {
+            LGameXocDia game = Sit<LGameXocDia>("demo2", XocDia, 1000);
+            WatchResults(game);
+            int bettings = 0;
+            Sfs(game).AddEventListener(SFSEvent.EXTENSION_RESPONSE, e =>
+            {
+                if (((ISFSObject)e.Params["params"]).GetUtfString("command") == "bettingState") bettings++;
+            });
+            RunUntil(() => bettings > 0, 30, "the betting state");
+            Do("click LGameXocDia.ButtonChipClickListener 0");
+            Do("click LGameXocDia.ButtonGateClickListener 1");
+            Do("click LGameXocDia.ButtonGateClickListener 1");
+            Do("click LGameXocDia.ButtonChipClickListener 1");
+            Do("click LGameXocDia.ButtonGateClickListener 1");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 7000, what: "three chips on odd");
+            RunUntil(() => results != null && bettings > 1, 30, "the next round's betting");
+
+            double before = ServerCoin();
+            Do("click LGameXocDia.ButtonDatLaiClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 7000, what: "the repeated stake");
+            Assert.Equal(new[] { 5000, 1000, 1000 }, game.uiUser.gateChips[1].Select(c => c.value));
+            Do("click LGameXocDia.ButtonDatGapDoiClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 14000, what: "the doubled stake");
+            Assert.Equal(before - 14000, ServerCoin());
+        }
+
         [Fact]
         public void XocDiaBankerRefundsAGateAndSettlesTheRoundWithAPlayer()
         {
