@@ -145,6 +145,47 @@ namespace Game.Tests
             Assert.Contains("0/4", screen);
         }
 
+        /// <summary>E2/E3 on a fresh account (100,000 coin): a table or a new room it cannot afford, and
+        /// a locked room by number, are refused with the code's popups.</summary>
+        [Fact]
+        public void FreshAccountIsRefusedAnUnaffordableTableOrRoomAndALockedOne()
+        {
+            Boot();
+            string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                http.PostAsync(StartServer().BaseUrl + "api/SignUp", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+                    { { "Username", name }, { "Password", "123456" }, { "ConfirmPassword", "123456" } })).Result.EnsureSuccessStatusCode();
+            }
+            SignIn(name);
+            LLobby lobby = OpenLobby(Sam);
+            var host = SecondPlayer("demo", Sfs(lobby).CurrentZone);
+            int locked = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 100000).room.Id;
+            host.Send(new JoinRoomRequest(locked, "", host.LastJoinedRoom.Id));
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.Id == locked; }, what: "the host at the table");
+            host.Send(new ExtensionRequest("lockGameRoom", new SFSObject(), host.LastJoinedRoom));
+
+            JoinRow(lobby, 50000);
+            Assert.Contains("Bạn không đủ tiền để vào phòng! Cần tối thiểu 500.000 để vào phòng.", Screen());
+            Do("click LPopup.ButtonOkClickListener");
+
+            Do("click LLobby.ButtonCreateClickListener");
+            WaitLayer<LCreateLobby>();
+            Do("select LCreateLobby.dMenu 5");
+            Do("click LCreateLobby.ButtonCreateClickListener");
+            Assert.Contains("Bạn không đủ tiền để tạo phòng! Cần tối thiểu 500.000 để tạo phòng.", Screen());
+            Do("click LPopup.ButtonOkClickListener");
+            Do("click LCreateLobby.Close");
+
+            Do("click LLobby.ButtonRefressClickListener");
+            RunUntil(() => { host.ProcessEvents(); return lobby.esRoomList.rooms.Any(r => r.room.Id == locked && r.esRoomDetail.isLock); }, what: "the room listed as locked");
+            Do("click LLobby.ButtonFindClickListener");
+            Do("type LCreateLobby.inputRoomFind " + locked);
+            Do("click LCreateLobby.ButtonFindClickListener");
+            Assert.Contains("Phòng đang bị khóa. Bạn chỉ vào được phòng khi chủ phòng mời!", Screen());
+            Assert.True(UILayerController.Instance.GetLayer<LGameSam>() == null);
+        }
+
         [Fact]
         public void QuickPlaySeatsThePlayerAtAFreeTableWithABot()
         {

@@ -289,6 +289,17 @@ namespace Server.Sfs
             }
         }
 
+        private void SetLocked(SfsRoom room, bool isLock)
+        {
+            locked = isLock;
+            ISFSObject details = room.GetObjectVariable("roomDetails");
+            if (details != null && details.GetBool("isLock") != isLock)
+            {
+                details.PutBool("isLock", isLock);
+                SfsServer.SetRoomVariable(room, "roomDetails", details);
+            }
+        }
+
         public override void OnLeave(SfsRoom room, SfsUser user)
         {
             Ready.Remove(user.Name);
@@ -306,6 +317,8 @@ namespace Server.Sfs
                 Playing = false;
                 Ready.Clear();
                 Master = "";
+                // An empty table opens again for the lobby.
+                SetLocked(room, false);
                 return;
             }
             if (user.Name == Master)
@@ -343,13 +356,7 @@ namespace Server.Sfs
                 case "unlockGameRoom":
                     if (user.Name == Master)
                     {
-                        locked = cmd == "lockGameRoom";
-                        ISFSObject details = room.GetObjectVariable("roomDetails");
-                        if (details != null)
-                        {
-                            details.PutBool("isLock", locked);
-                            SfsServer.SetRoomVariable(room, "roomDetails", details);
-                        }
+                        SetLocked(room, cmd == "lockGameRoom");
                         SfsServer.SendExtensionToRoom(room, Command(cmd));
                     }
                     break;
