@@ -145,6 +145,47 @@ namespace Game.Tests
             Assert.Contains("0/4", screen);
         }
 
+        /// <summary>E2/E3 on a fresh account (100,000 coin): a table or a new room it cannot afford, and
+        /// a locked room by number, are refused with the code's popups.</summary>
+        [Fact]
+        public void FreshAccountIsRefusedAnUnaffordableTableOrRoomAndALockedOne()
+        {
+            Boot();
+            string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            using (var http = new System.Net.Http.HttpClient())
+            {
+                http.PostAsync(StartServer().BaseUrl + "api/SignUp", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
+                    { { "Username", name }, { "Password", "123456" }, { "ConfirmPassword", "123456" } })).Result.EnsureSuccessStatusCode();
+            }
+            SignIn(name);
+            LLobby lobby = OpenLobby(Sam);
+            var host = SecondPlayer("demo", Sfs(lobby).CurrentZone);
+            int locked = lobby.esRoomList.rooms.First(r => r.esRoomDetail.roomBet == 100000).room.Id;
+            host.Send(new JoinRoomRequest(locked, "", host.LastJoinedRoom.Id));
+            RunUntil(() => { host.ProcessEvents(); return host.LastJoinedRoom.Id == locked; }, what: "the host at the table");
+            host.Send(new ExtensionRequest("lockGameRoom", new SFSObject(), host.LastJoinedRoom));
+
+            JoinRow(lobby, 50000);
+            Assert.Contains("Bạn không đủ tiền để vào phòng! Cần tối thiểu 500.000 để vào phòng.", Screen());
+            Do("click LPopup.ButtonOkClickListener");
+
+            Do("click LLobby.ButtonCreateClickListener");
+            WaitLayer<LCreateLobby>();
+            Do("select LCreateLobby.dMenu 5");
+            Do("click LCreateLobby.ButtonCreateClickListener");
+            Assert.Contains("Bạn không đủ tiền để tạo phòng! Cần tối thiểu 500.000 để tạo phòng.", Screen());
+            Do("click LPopup.ButtonOkClickListener");
+            Do("click LCreateLobby.Close");
+
+            Do("click LLobby.ButtonRefressClickListener");
+            RunUntil(() => { host.ProcessEvents(); return lobby.esRoomList.rooms.Any(r => r.room.Id == locked && r.esRoomDetail.isLock); }, what: "the room listed as locked");
+            Do("click LLobby.ButtonFindClickListener");
+            Do("type LCreateLobby.inputRoomFind " + locked);
+            Do("click LCreateLobby.ButtonFindClickListener");
+            Assert.Contains("Phòng đang bị khóa. Bạn chỉ vào được phòng khi chủ phòng mời!", Screen());
+            Assert.True(UILayerController.Instance.GetLayer<LGameSam>() == null);
+        }
+
         [Fact]
         public void QuickPlaySeatsThePlayerAtAFreeTableWithABot()
         {
@@ -314,6 +355,35 @@ namespace Game.Tests
             Assert.Equal(before - 100000, ServerCoin());
         }
     
+        /// <summary>E11: last round's chips repeated as one sum, drawn back as the fewest chips, then doubled.</summary>
+        [Fact]
+        public void XocDiaRepeatsLastRoundsStakeSplitIntoChipsThenDoublesIt()
+        {
+            LGameXocDia game = Sit<LGameXocDia>("demo2", XocDia, 1000);
+            WatchResults(game);
+            int bettings = 0;
+            Sfs(game).AddEventListener(SFSEvent.EXTENSION_RESPONSE, e =>
+            {
+                if (((ISFSObject)e.Params["params"]).GetUtfString("command") == "bettingState") bettings++;
+            });
+            RunUntil(() => bettings > 0, 30, "the betting state");
+            Do("click LGameXocDia.ButtonChipClickListener 0");
+            Do("click LGameXocDia.ButtonGateClickListener 1");
+            Do("click LGameXocDia.ButtonGateClickListener 1");
+            Do("click LGameXocDia.ButtonChipClickListener 1");
+            Do("click LGameXocDia.ButtonGateClickListener 1");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 7000, what: "three chips on odd");
+            RunUntil(() => results != null && bettings > 1, 30, "the next round's betting");
+
+            double before = ServerCoin();
+            Do("click LGameXocDia.ButtonDatLaiClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 7000, what: "the repeated stake");
+            Assert.Equal(new[] { 5000, 1000, 1000 }, game.uiUser.gateChips[1].Select(c => c.value));
+            Do("click LGameXocDia.ButtonDatGapDoiClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 14000, what: "the doubled stake");
+            Assert.Equal(before - 14000, ServerCoin());
+        }
+
         [Fact]
         public void XocDiaBankerRefundsAGateAndSettlesTheRoundWithAPlayer()
         {
