@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the settings of this stand-in (address, ports, Tai Xiu round
-// lengths, the table games' phase lengths), read from settings.json beside the program or from the file named by the environment
+// lengths, the table games' phase lengths, a stacked next deal), read from settings.json beside the program or from the file named by the environment
 // variable GAME_SERVER_SETTINGS.
 using System;
 using System.IO;
@@ -25,6 +25,9 @@ namespace Server
         public double card_bot_turn_seconds { get; set; } = 1.2;
         public double card_turn_seconds { get; set; } = 20;
         public double maubinh_arrange_seconds { get; set; } = 65;
+        // Off (null) by default: the card ids (0-51) that the next Sam / Mau Binh deal puts on top
+        // of the deck (the first seat's hand first); cleared once used.
+        public int[] stack_next_deal { get; set; }
 
         public string BaseUrl => "http://" + host + ":" + http_port + "/";
 

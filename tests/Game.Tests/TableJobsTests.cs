@@ -499,6 +499,44 @@ namespace Game.Tests
             RunUntil(() => Database.Instance.UserInfo().coin == after, what: "the balance");
             Assert.Contains("txtCoin: " + Common.ConvertStringMoney(after), Screen());
         }
+
+        /// <summary>E8/E10 white win: the server's stacked deal gives the first seat a natural win; the
+        /// white-win layer shows it, the game over follows, and the winner's row is the server's money.</summary>
+        static void WhiteWin(string layer, int[] stack, string title, int bets, string me)
+        {
+            double before = ServerCoin();
+            StartServer().stack_next_deal = stack;
+            try
+            {
+                Do("click " + layer + ".ButtonStartGame");
+                RunUntil(() => UILayerController.Instance.GetLayer<LWhiteWin>()?.txtTitle.text == title, 30, "the white win");
+            }
+            finally
+            {
+                StartServer().stack_next_deal = null;
+            }
+            RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over");
+            var datas = UILayerController.Instance.GetLayer<LGameOver>().datas;
+            Assert.Contains(datas, d => d.num == bets * 1000);
+            Assert.Equal(before + datas.Single(d => d.name == me).num, ServerCoin());
+        }
+
+        [Fact]
+        public void MauBinhDragonDealtIsAWhiteWinOf24Chi()
+        {
+            LGameMauBinh game = Sit<LGameMauBinh>("demo", MauBinh, 1000);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+            // 3 to 2, one of each rank in two suits: a dragon (Sảnh rồng, 24 chi).
+            WhiteWin("LGameMauBinh", Enumerable.Range(0, 13).Select(r => r * 4 + r % 2).ToArray(), "SẢNH RỒNG", 24, game.uiUser.player.displayName);
+        }
+
+        [Fact]
+        public void SamFourTwosDealtIsAWhiteWinOf20Bets()
+        {
+            LGameSam game = Sit<LGameSam>("demo2", Sam, 1000);
+            RunUntil(() => game.uiPlayers.Any(p => p.isReady), what: "the bot ready");
+            WhiteWin("LGameSam", new[] { 48, 49, 50, 51, 0, 4, 8, 13, 17, 21 }, "TỨ QUÝ HEO", 20, game.uiUser.player.displayName);
+        }
     
         [Fact]
         public void FilterByBetListsOnlyThatBetAndClearingListsAllAgain()

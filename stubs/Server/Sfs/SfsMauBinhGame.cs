@@ -6,6 +6,9 @@
 // flush, 8 four of a kind, 7 full house, 6 flush, 5 straight, 4 three of a kind, 3 two pairs,
 // 2 pair, 1 high card (the client's MauBinhConfig ids), then the ranks by count and height. A bot
 // puts the best five of its 13 in chi 1, the best five of the rest in chi 2.
+// White win (the first seat dealt one): a dragon (13 ranks; 22 one suit, else 21) or six pairs (19)
+// is shown with whiteWin 2 s after the deal and settled 3 s later without compares: the winner takes
+// the MauBinhConfig chi of his hand (36, 24, 6) x roomBet from each other player.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -19,6 +22,8 @@ namespace Server.Sfs
         private readonly Dictionary<string, int[]> hands = new Dictionary<string, int[]>();
         private readonly HashSet<string> submitted = new HashSet<string>();
         private List<SfsUser> players = new List<SfsUser>();
+        private SfsUser whiteWinner;
+        private int whiteRank;
 
         protected override int CardCount(SfsUser user)
         {
@@ -30,8 +35,7 @@ namespace Server.Sfs
             players = seated;
             hands.Clear();
             submitted.Clear();
-            int[] deck = Enumerable.Range(0, 52).ToArray();
-            Shuffle(deck);
+            int[] deck = Deck();
             for (int i = 0; i < players.Count; i++)
             {
                 hands[players[i].Name] = deck.Skip(i * 13).Take(13).ToArray();
@@ -43,6 +47,25 @@ namespace Server.Sfs
                 deal.PutIntArray("playerCards", hands.TryGetValue(user.Name, out hand) ? hand : new int[0]);
                 deal.PutUtfString("vanId", van);
                 SfsServer.SendExtension(user, deal, room);
+            }
+            whiteWinner = players.Find(p => WhiteRank(hands[p.Name]) > 0);
+            if (whiteWinner != null)
+            {
+                whiteRank = WhiteRank(hands[whiteWinner.Name]);
+                Schedule(2, () =>
+                {
+                    if (!Playing)
+                    {
+                        return;
+                    }
+                    SFSObject white = Command("whiteWin");
+                    white.PutUtfString("userName", whiteWinner.Name);
+                    white.PutInt("groupRank", whiteRank);
+                    white.PutIntArray("cards", hands[whiteWinner.Name]);
+                    SfsServer.SendExtensionToRoom(room, white);
+                    Schedule(3, () => GameOver(room));
+                });
+                return;
             }
             foreach (SfsUser bot in players.FindAll(SfsBots.IsBot))
             {
@@ -118,6 +141,11 @@ namespace Server.Sfs
             {
                 return;
             }
+            if (whiteWinner != null)
+            {
+                WhiteGameOver(room);
+                return;
+            }
             long bet = RoomBet(room);
             Dictionary<string, long[]> keys = players.ToDictionary(p => p.Name, p => Chis(hands[p.Name]).Select(Rank).ToArray());
             Dictionary<string, bool> lung = keys.ToDictionary(k => k.Key, k => k.Value[0] < k.Value[1] || k.Value[1] < k.Value[2]);
@@ -170,6 +198,56 @@ namespace Server.Sfs
             SfsServer.SendExtensionToRoom(room, over);
             EndHand(room, 15);
             RefreshBalances(room, players);
+        }
+
+        /// <summary>
+        /// The white-win result: no compares; the entries carry scores, money and description only.
+        /// </summary>
+        private void WhiteGameOver(SfsRoom room)
+        {
+            long owed = RoomBet(room) * (whiteRank == 22 ? 36 : whiteRank == 21 ? 24 : 6);
+            Dictionary<string, long> money = players.ToDictionary(p => p.Name, p => 0L);
+            foreach (SfsUser loser in players.FindAll(p => p != whiteWinner))
+            {
+                long taken = SfsBots.Take(loser, owed);
+                SfsBots.Give(whiteWinner, taken);
+                money[loser.Name] -= taken;
+                money[whiteWinner.Name] += taken;
+            }
+            SFSArray result = new SFSArray();
+            foreach (SfsUser player in players)
+            {
+                SFSObject entry = new SFSObject();
+                entry.PutUtfString("userName", player.Name);
+                entry.PutUtfString("displayName", DisplayName(player));
+                entry.PutUtfString("score1", "0");
+                entry.PutUtfString("score2", "0");
+                entry.PutUtfString("score3", "0");
+                entry.PutUtfString("money", money[player.Name].ToString(CultureInfo.InvariantCulture));
+                entry.PutBool("isBinhLung", false);
+                entry.PutIntArray("description", player == whiteWinner ? new[] { whiteRank } : new int[0]);
+                result.AddSFSObject(entry);
+            }
+            SFSObject over = Command("gameOver");
+            over.PutSFSArray("result", result);
+            SfsServer.SendExtensionToRoom(room, over);
+            whiteWinner = null;
+            EndHand(room, 15);
+            RefreshBalances(room, players);
+        }
+
+        /// <summary>
+        /// The white-win MauBinhConfig id of 13 cards: 22 a one-suit dragon, 21 a dragon, 19 six
+        /// pairs; 0 none.
+        /// </summary>
+        public static int WhiteRank(int[] hand)
+        {
+            List<int> counts = hand.GroupBy(c => c / 4).Select(g => g.Count()).ToList();
+            if (counts.Count == 13)
+            {
+                return hand.Select(c => c % 4).Distinct().Count() == 1 ? 22 : 21;
+            }
+            return counts.Sum(n => n / 2) == 6 ? 19 : 0;
         }
 
         private static SFSObject Compare(string other, int[] chi)

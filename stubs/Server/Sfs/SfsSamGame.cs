@@ -7,6 +7,8 @@
 // pays roomBet x cards left. Sam: a declared Sam (báo sâm) that wins takes 20 x roomBet from each
 // player; one that fails pays 20 x roomBet per other player to the winner. Bots play the smallest
 // single or pair that beats the table (the smallest single when leading), else pass.
+// Sam white win (tới trắng, the first seat dealt one): four 2s (type 1) or a 10-card straight without
+// a 2 (type 2) ends the hand 1 s after the deal with whiteWin; the winner takes 20 x roomBet from each.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -49,8 +51,7 @@ namespace Server.Sfs
             table = new List<int>();
             samDeclarer = null;
             anyDiscard = false;
-            int[] deck = Enumerable.Range(0, 52).ToArray();
-            Shuffle(deck);
+            int[] deck = Deck();
             int size = tienLen ? 13 : 10;
             for (int i = 0; i < players.Count; i++)
             {
@@ -65,6 +66,12 @@ namespace Server.Sfs
                 deal.PutBool("isFirst", user == leader);
                 deal.PutUtfString("vanId", van);
                 SfsServer.SendExtension(user, deal, room);
+            }
+            SfsUser white = tienLen ? null : players.Find(p => WhiteWinType(hands[p.Name]) > 0);
+            if (white != null)
+            {
+                Schedule(1, () => WhiteWin(room, white));
+                return;
             }
             Schedule(tienLen ? 1.5 : 4, () => Turn(room, leader));
         }
@@ -267,6 +274,45 @@ namespace Server.Sfs
                     change[winner] += taken;
                 }
             }
+            SFSObject over = Command("gameOver");
+            over.PutUtfStringArray("winners", winner != null ? new[] { winner.Name } : new string[0]);
+            over.PutUtfString("winner", winner != null ? winner.Name : "");
+            over.PutSFSArray("playerList", PlayerList(winner, change, "Thắng"));
+            SfsServer.SendExtensionToRoom(room, over);
+            lastWinner = winner != null ? winner.Name : null;
+            turn = null;
+            EndHand(room, 5);
+            RefreshBalances(room, players);
+        }
+
+        private void WhiteWin(SfsRoom room, SfsUser winner)
+        {
+            if (!Playing)
+            {
+                return;
+            }
+            int type = WhiteWinType(hands[winner.Name]);
+            Dictionary<SfsUser, long> change = players.ToDictionary(p => p, p => 0L);
+            foreach (SfsUser loser in players.FindAll(p => p != winner))
+            {
+                long taken = SfsBots.Take(loser, RoomBet(room) * 20);
+                SfsBots.Give(winner, taken);
+                change[loser] -= taken;
+                change[winner] += taken;
+            }
+            SFSObject white = Command("whiteWin");
+            white.PutUtfString("winner", winner.Name);
+            white.PutInt("whiteWinType", type);
+            white.PutIntArray("cards", hands[winner.Name].ToArray());
+            white.PutSFSArray("playerList", PlayerList(winner, change, "Tới trắng"));
+            SfsServer.SendExtensionToRoom(room, white);
+            lastWinner = winner.Name;
+            EndHand(room, 5);
+            RefreshBalances(room, players);
+        }
+
+        private SFSArray PlayerList(SfsUser winner, Dictionary<SfsUser, long> change, string won)
+        {
             List<SfsUser> order = players.OrderBy(p => p == winner ? -1 : hands[p.Name].Count).ToList();
             SFSArray list = new SFSArray();
             foreach (SfsUser player in order)
@@ -275,22 +321,27 @@ namespace Server.Sfs
                 SFSObject entry = new SFSObject();
                 entry.PutUtfString("userName", player.Name);
                 entry.PutUtfString("displayName", DisplayName(player));
-                entry.PutUtfString("description", player == winner ? "Thắng" : gone.Contains(player) ? "Bỏ cuộc" : "Thua, còn " + left + " lá");
+                entry.PutUtfString("description", player == winner ? won : gone.Contains(player) ? "Bỏ cuộc" : "Thua, còn " + left + " lá");
                 entry.PutUtfString("money", change[player].ToString(CultureInfo.InvariantCulture));
                 entry.PutUtfString("moneyInHand", SfsBots.Money(player).ToString(CultureInfo.InvariantCulture));
                 entry.PutIntArray("cards", hands[player.Name].ToArray());
                 entry.PutUtfString("resultPosition", (order.IndexOf(player) + 1).ToString(CultureInfo.InvariantCulture));
                 list.AddSFSObject(entry);
             }
-            SFSObject over = Command("gameOver");
-            over.PutUtfStringArray("winners", winner != null ? new[] { winner.Name } : new string[0]);
-            over.PutUtfString("winner", winner != null ? winner.Name : "");
-            over.PutSFSArray("playerList", list);
-            SfsServer.SendExtensionToRoom(room, over);
-            lastWinner = winner != null ? winner.Name : null;
-            turn = null;
-            EndHand(room, 5);
-            RefreshBalances(room, players);
+            return list;
+        }
+
+        /// <summary>
+        /// A Sam white win of 10 cards: 1 four 2s, 2 ten consecutive ranks without a 2; 0 none.
+        /// </summary>
+        public static int WhiteWinType(List<int> hand)
+        {
+            List<int> ranks = hand.Select(c => c / 4).Distinct().OrderBy(r => r).ToList();
+            if (hand.Count(c => c / 4 == 12) == 4)
+            {
+                return 1;
+            }
+            return ranks.Count == 10 && ranks[9] < 12 && ranks[9] - ranks[0] == 9 ? 2 : 0;
         }
 
         /// <summary>

@@ -6,6 +6,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -242,6 +243,22 @@ namespace Server.Sfs
         {
             ISFSObject info = user.GetObjectVariable("userInfo");
             return info != null ? info.GetUtfString("displayName") : user.Name;
+        }
+
+        /// <summary>
+        /// A shuffled deck 0..51; the server's stack_next_deal, when set, goes on top (then cleared).
+        /// </summary>
+        protected static int[] Deck()
+        {
+            int[] deck = Enumerable.Range(0, 52).ToArray();
+            Shuffle(deck);
+            int[] stack = SfsServer.Settings.stack_next_deal;
+            if (stack == null)
+            {
+                return deck;
+            }
+            SfsServer.Settings.stack_next_deal = null;
+            return stack.Concat(deck.Except(stack)).ToArray();
         }
 
         protected static void Shuffle(int[] cards)
