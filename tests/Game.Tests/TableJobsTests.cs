@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
+using System.Text.Json;
 using Sfs2X;
 using Sfs2X.Core;
 using Sfs2X.Entities;
@@ -44,8 +44,6 @@ namespace Game.Tests
             return UILayerController.Instance.GetLayer<T>();
         }
 
-        static string Screen() => Player.Program.Show();
-
         /// <summary>The row of the lobby list showing room "p.id".</summary>
         static int Row(int roomId)
         {
@@ -55,16 +53,6 @@ namespace Game.Tests
                 if (content.GetChild(i).GetComponent<UILLobby>().data.room.Id == roomId) return i;
             }
             throw new InvalidOperationException("no row for room " + roomId);
-        }
-
-        /// <summary>The player's coin on the server (GetUserMobile with the session token).</summary>
-        static double ServerCoin(string token = null)
-        {
-            using var http = new System.Net.Http.HttpClient();
-            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token ?? WebServiceController.Instance.token);
-            string body = http.GetStringAsync(WebServiceController.urlApi + "GetUserMobile").Result;
-            var m = Regex.Match(body, "\"coin\":([0-9.]+)");
-            return double.Parse(m.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         /// <summary>Start, sign in, open the game's lobby and take the table of that bet.</summary>
@@ -86,15 +74,9 @@ namespace Game.Tests
         static SmartFox SecondPlayer(string user, string zone)
         {
             var settings = StartServer();
-            using var http = new System.Net.Http.HttpClient();
-            var form = new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
-                { { "UserName", user }, { "Password", "123456" }, { "Captcha", "" } });
-            string body = http.PostAsync(settings.BaseUrl + "api/SignIn", form).Result.Content.ReadAsStringAsync().Result;
-            string token = secondToken = Regex.Match(body, "\"data\":\"([^\"]+)\"").Groups[1].Value;
-            http.DefaultRequestHeaders.TryAddWithoutValidation("Authorization", token);
-            string info = http.GetStringAsync(settings.BaseUrl + "api/GetUserMobile").Result;
-            string uid = Regex.Match(info, "\"uid\":\"([^\"]+)\"").Groups[1].Value;
-            string session = Regex.Match(info, "\"session_id\":\"([^\"]+)\"").Groups[1].Value;
+            string token = secondToken = Api("SignIn", null, ("UserName", user), ("Password", "123456"), ("Captcha", "")).GetProperty("data").GetString();
+            JsonElement info = Api("GetUserMobile", token).GetProperty("data");
+            string uid = info.GetProperty("uid").GetString(), session = info.GetProperty("session_id").GetString();
 
             var sfs = new SmartFox();
             sfs.AddEventListener(SFSEvent.CONNECTION, e => sfs.Send(new LoginRequest(uid, session, zone)));
@@ -151,12 +133,7 @@ namespace Game.Tests
         public void FreshAccountIsRefusedAnUnaffordableTableOrRoomAndALockedOne()
         {
             Boot();
-            string name = "t" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            using (var http = new System.Net.Http.HttpClient())
-            {
-                http.PostAsync(StartServer().BaseUrl + "api/SignUp", new System.Net.Http.FormUrlEncodedContent(new Dictionary<string, string>
-                    { { "Username", name }, { "Password", "123456" }, { "ConfirmPassword", "123456" } })).Result.EnsureSuccessStatusCode();
-            }
+            string name = NewAccount().Name;
             SignIn(name);
             LLobby lobby = OpenLobby(Sam);
             var host = SecondPlayer("demo", Sfs(lobby).CurrentZone);
