@@ -2,6 +2,7 @@
 // Typed reads as in SFSObject: an index out of range throws, a value of another type throws
 // InvalidCastException. Shared with the server stand-in (compiled there with SFS_SERVER).
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 #if SFS_SERVER
@@ -137,25 +138,7 @@ namespace Sfs2X.Entities.Data
 
         internal void DumpTo(StringBuilder sb, int indent)
         {
-            sb.Append('[');
-            foreach (SFSDataWrapper wrapper in dataHolder)
-            {
-                if (indent >= 0)
-                {
-                    sb.Append('\n').Append('\t', indent);
-                }
-                sb.Append('(').Append(((SFSDataType)wrapper.Type).ToString().ToLowerInvariant()).Append(") ");
-                SFSObject.DumpValue(sb, wrapper, indent);
-                if (indent < 0)
-                {
-                    sb.Append("; ");
-                }
-            }
-            if (indent >= 0)
-            {
-                sb.Append('\n').Append('\t', indent - 1);
-            }
-            sb.Append(']');
+            SFSObject.DumpEntries(sb, indent, '[', ']', dataHolder.Select(wrapper => ("", wrapper)));
         }
 
         public bool GetBool(int index) { return GetValue<bool>(index); }

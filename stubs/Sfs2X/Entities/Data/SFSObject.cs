@@ -3,6 +3,7 @@
 // InvalidCastException (GetInt on a Long, GetUtfString on an Int, ...), as in the real library.
 // Shared with the server stand-in (compiled there with SFS_SERVER, in its own namespace).
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 
 #if SFS_SERVER
@@ -131,16 +132,22 @@ namespace Sfs2X.Entities.Data
 
         internal void DumpTo(StringBuilder sb, int indent)
         {
-            sb.Append('{');
-            foreach (KeyValuePair<string, SFSDataWrapper> pair in dataHolder)
+            DumpEntries(sb, indent, '{', '}', dataHolder.Select(pair => (pair.Key + ": ", pair.Value)));
+        }
+
+        /// <summary>The dump of an object's or an array's entries: "(type) label value", one a line
+        /// when formatted (indent >= 0), else separated by "; ".</summary>
+        internal static void DumpEntries(StringBuilder sb, int indent, char open, char close, IEnumerable<(string Label, SFSDataWrapper Value)> entries)
+        {
+            sb.Append(open);
+            foreach (var entry in entries)
             {
                 if (indent >= 0)
                 {
                     sb.Append('\n').Append('\t', indent);
                 }
-                sb.Append('(').Append(((SFSDataType)pair.Value.Type).ToString().ToLowerInvariant()).Append(") ")
-                    .Append(pair.Key).Append(": ");
-                DumpValue(sb, pair.Value, indent);
+                sb.Append('(').Append(((SFSDataType)entry.Value.Type).ToString().ToLowerInvariant()).Append(") ").Append(entry.Label);
+                DumpValue(sb, entry.Value, indent);
                 if (indent < 0)
                 {
                     sb.Append("; ");
@@ -150,7 +157,7 @@ namespace Sfs2X.Entities.Data
             {
                 sb.Append('\n').Append('\t', indent - 1);
             }
-            sb.Append('}');
+            sb.Append(close);
         }
 
         internal static void DumpValue(StringBuilder sb, SFSDataWrapper value, int indent)
