@@ -176,8 +176,6 @@ namespace Server
             otp.TwoFactor = true;
             var force = AddAccount("demoforce", "123456", 1000000);
             force.ForceChangePass = true;
-            JackpotWins.Add((4, "Mini Poker", "demo2", DateTime.Now.AddDays(-1), 500000));
-            JackpotWins.Add((3, "Cao Thấp", "daily1", DateTime.Now.AddDays(-2), 5000000));
         }
 
         void SeedGames()

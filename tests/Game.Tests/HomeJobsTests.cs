@@ -40,7 +40,7 @@ namespace Game.Tests
             Home("demo");
             string screen = Screen();
             Assert.Contains("txtName: GAME BÀI", screen);
-            Assert.Contains("Chúc mừng demo2 nổ hũ Mini Poker 500,000 GO", screen);
+            Assert.Contains("Chào mừng bạn đến với cổng game!", screen);
             Assert.Equal("game_status_2", Tiles()[Tile("Tài Xỉu")].imgStatus.sprite.name);
             RunUntil(() => Screen().Contains("txtValue: 5.000.000"), what: "the slot's jackpot overlay");
 
@@ -231,15 +231,29 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void B7_TopJackpotsOfAllGames()
+        public void B7_TopJackpotsOfAllGamesListTheSlotJackpotJustWon()
         {
-            Home("demo");
+            var slot = SlotJobsTests.OpenSlot<LGameSlot20LineType1>(21);
+            Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 3");
+            ESSlotType1Result result = null;
+            RunUntil(() => (result = Field<ESSlotType1Result>(slot, "lastResult")) != null && result.jackpot > 0, what: "the jackpot");
+            Do("click LGameSlot20LineType1.ButtonBackClickListener");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LMainGame), what: "the home layer");
+
             Do("click MenuTableTopJackpot.ButtonOpenTopJackpot");
             RunUntil(() => Layer<LTopJackpot>() != null, what: "the top jackpot layer");
-            string screen = Screen();
-            Assert.Contains("txtName: demo2", screen);
-            Assert.Contains("txtGameName: Cao Thấp", screen);
-            Assert.Contains("txtMoney: 5.000.000", screen);
+            Assert.Contains("txtStt: 1\n  txtName: " + SlotJobsTests.me + "\n  txtMoney: " + Common.ConvertStringMoney(result.jackpot) + "\n  txtGameName: Hoa Quả", Screen());
+        }
+
+        [Fact]
+        public void B7_AnEmptyJackpotListShowsTheNoDataPopupInstead()
+        {
+            Home("demo");
+            var answer = Field<WebServiceController.WebServiceResponseDelegate>(WebServiceController.Instance, "OnWebServiceResponse");
+            answer(WebServiceCode.Code.GetAllTopJackpot, WebServiceStatus.Status.OK, "[]", "{\"error\":0,\"data\":[]}");
+            Assert.True(Popup("KHÔNG CÓ DỮ LIỆU"));
+            Assert.Null(Layer<LTopJackpot>());
         }
 
         [Fact]

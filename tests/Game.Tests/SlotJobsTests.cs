@@ -9,11 +9,11 @@ namespace Game.Tests
     public class SlotJobsTests : GameWorld
     {
         /// <summary>The test's own fresh account, signed in by OpenSlot.</summary>
-        static string me;
+        internal static string me;
 
         /// <summary>Signs a fresh account in and opens the slot of that game id from its tile; waits
         /// for userDidEnter.</summary>
-        static T OpenSlot<T>(int gameId) where T : UILayer
+        internal static T OpenSlot<T>(int gameId) where T : UILayer
         {
             me = BootNewAccount();
             RunUntil(() => Tiles().Count > 0, what: "the tiles");
