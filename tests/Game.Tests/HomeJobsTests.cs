@@ -71,6 +71,13 @@ namespace Game.Tests
             Do("click LMail.Close");
             RunUntil(() => Layer<LMail>() == null, what: "the mail layer to close");
             Assert.False(Layer<LMainGame>().gNotiMail.activeSelf);
+
+            // Opened again, the mailbox shows its list, and the mail reads again.
+            Do("click LMainGame.ButtonMailClickListener");
+            RunUntil(() => Layer<LMail>() != null && Layer<LMail>().scroll.gameObject.activeSelf, what: "the mail list again");
+            Assert.False(Layer<LMail>().scrollDetail.activeSelf);
+            Do("click LMail.scroll.content.0.UILMail.ButtonViewInfoClickListener");
+            Assert.Contains("detail: Chào mừng " + user + " đến với trò chơi!", Screen());
         }
 
         [Fact]
@@ -89,6 +96,13 @@ namespace Game.Tests
             Do("click LUserInfo.tabInfo.ButtonClearCacheClickListener");
             Do("click LPopup.ButtonOkClickListener");
             Assert.True(Popup("Xóa Cache thành công!"));
+            Do("click LPopup.ButtonOkClickListener");
+
+            // Opened again, the profile shows its info tab.
+            Do("click LUserInfo.Close");
+            EngineLoop.Run(1);
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            RunUntil(() => Screen().Contains("txtLevel: Cấp độ:"), what: "the profile again");
 
             EngineLoop.Reset();
             Boot();

@@ -194,6 +194,9 @@ namespace Game.Tests
             Assert.InRange(spin.GetResultIdx(), 0, 9);
             Assert.Equal(before - 1000 + double.Parse(spin.moneyAdd), ServerCoin());
             Assert.Equal(ServerCoin(), ClientCoin);
+            Do("click LGameLuckySpin.ButtonHistoryClickListener");
+            RunUntil(() => Screen().Contains("txtMoneyBet: 1.000"), what: "the spin's history row");
+            Do("click LHistoryLuckySpin.Close");
             Do("click LGameLuckySpin.ButtonCloseClickListener");
 
             Do("click MenuMiniGame.ButtonGameDaQuy");
@@ -207,8 +210,10 @@ namespace Game.Tests
             Assert.Equal(gems.GetLines().Count, dq.gLines.Count(g => g.activeSelf));
             Assert.Equal(before - 8000 + gems.moneyAdd, ServerCoin());
 
+            // The history opened next lists only its own game's rows.
             Do("click LGameDaQuy.ButtonHistoryClickListener");
             RunUntil(() => Screen().Contains("txtMoneyBet: 8.000"), what: "the history row");
+            Assert.Single(Layer<LHistoryLuckySpin>().historyMinis.list);
         }
 
         [Fact]
