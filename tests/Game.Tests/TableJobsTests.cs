@@ -356,9 +356,15 @@ namespace Game.Tests
             Do("click LGameXocDia.ButtonDatLaiClickListener");
             RunUntil(() => game.uiUser.GetMoneyBeted() == 7000, what: "the repeated stake");
             Assert.Equal(new[] { 5000, 1000, 1000 }, game.uiUser.gateChips[1].Select(c => c.value));
+            RunUntil(() => game.xdGates[1].txtPlayerCoin.text == "7K", what: "the gate's total");
             Do("click LGameXocDia.ButtonDatGapDoiClickListener");
             RunUntil(() => game.uiUser.GetMoneyBeted() == 14000, what: "the doubled stake");
-            Assert.Equal(before - 14000, ServerCoin());
+            RunUntil(() => game.xdGates[1].txtPlayerCoin.text == "14K", what: "the gate's total");
+            // Doubled again, the gate holds more chips than its maxChip; all of them count.
+            Do("click LGameXocDia.ButtonDatGapDoiClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 28000, what: "the stake doubled again");
+            RunUntil(() => game.xdGates[1].txtPlayerCoin.text == "28K", what: "the gate's total");
+            Assert.Equal(before - 28000, ServerCoin());
         }
 
         [Fact]
@@ -413,11 +419,16 @@ namespace Game.Tests
             RunUntil(() => game.uiUser.GetMoneyBeted() == 0, what: "the bets cancelled");
             Assert.Equal(before, ServerCoin());
 
+            // More chips on one gate than its maxChip, then doubled: the gate shows their sum.
             Do("click LGameBauCua.ButtonChipClickListener 0");
-            Do("click LGameBauCua.ButtonGateClickListener 3");
+            for (int i = 0; i < 10; i++) Do("click LGameBauCua.ButtonGateClickListener 3");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 10000, what: "ten chips on one gate");
+            Do("click LGameBauCua.ButtonDatGapDoiClickListener");
+            RunUntil(() => game.uiUser.GetMoneyBeted() == 20000, what: "the doubled stake");
+            RunUntil(() => game.bcGates[3].txtPlayerCoin.text == "20K", what: "the gate's total");
             RunUntil(() => results != null, what: "the dice");
             int matches = results.Count(d => d == 3);
-            double after = before - 1000 + (matches > 0 ? 1000 * (matches + 1) : 0);
+            double after = before - 20000 + (matches > 0 ? 20000 * (matches + 1) : 0);
             Assert.Equal(after, ServerCoin());
             RunUntil(() => Screen().Contains("txtCoin: " + Common.ConvertStringMoney(after)), what: "the balance shown");
         }
