@@ -79,7 +79,7 @@ namespace Server
                         { "addmoney", (win + jackpot).ToString(CultureInfo.InvariantCulture) },
                     });
                     if (jackpot > 0)
-                        st.JackpotWins.Insert(0, (3000 + gameId, GameNames.TryGetValue(3000 + gameId, out string name) ? name : "Slot", a.UserName, DateTime.Now, jackpot));
+                        st.JackpotWins.Insert(0, (3000 + gameId, GameNames.TryGetValue(3000 + gameId, out string name) ? name : "Slot", a.UserName, DateTime.Now, jackpot, betPerLine));
                 }
             };
             web.Route("MiniPokerGame", true, MiniPoker);
@@ -112,7 +112,7 @@ namespace Server
                     CreatedDate = Util.JsonDate(new DateTimeOffset(w.Time).ToUnixTimeMilliseconds()),
                     TransactionExchangeAmount = w.Amount,
                     TransactionEffectedUserName = w.UserName,
-                    ReferenceTableName = gameId,
+                    ReferenceTableName = w.Bet,
                 }), r.Int("pageNum", 1), r.Int("pageSize", 10));
                 return AccountApi.With(WebApi.Ok(page), "Entities", page["Entities"], "Count", page["Count"]);
             });

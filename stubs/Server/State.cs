@@ -143,7 +143,7 @@ namespace Server
         public readonly Dictionary<string, long> GiftCodes = new Dictionary<string, long>(StringComparer.OrdinalIgnoreCase);
         public readonly HashSet<string> UsedCards = new HashSet<string>();
         public readonly Dictionary<(int GameType, int Bet), long> Jackpots = new Dictionary<(int, int), long>();
-        public readonly List<(int GameType, string GameName, string UserName, DateTime Time, long Amount)> JackpotWins = new List<(int, string, string, DateTime, long)>();
+        public readonly List<(int GameType, string GameName, string UserName, DateTime Time, long Amount, long Bet)> JackpotWins = new List<(int, string, string, DateTime, long, long)>();
         public readonly List<Dictionary<string, string>> UserConfigs = new List<Dictionary<string, string>>();
         int nextAccountId = 1001;
         int nextMailId = 1;
@@ -318,7 +318,7 @@ namespace Server
         {
             long amount = Jackpot(gameType, bet);
             Jackpots[(gameType, bet)] = bet * 5000L;
-            JackpotWins.Insert(0, (gameType, gameName, a.UserName, DateTime.Now, amount));
+            JackpotWins.Insert(0, (gameType, gameName, a.UserName, DateTime.Now, amount, bet));
             return amount;
         }
     }

@@ -169,6 +169,7 @@ namespace Game.Tests
             Assert.True(popup.gFinish.activeSelf && popup.gBtSpin.activeSelf);
             double won = Common.ConvertStringMoneyToDouble(popup.txtFinishMoney.text);
             Assert.Equal(before - 2000 + result.winCoins + won, ServerCoin());
+            Assert.Equal(ServerCoin(), slot.slotData.myMoney);
             // The next spin from the popup brings the game back to spinning.
             Do("click LSlotPopupType1.ButtonActionClickListener 1");
             RunUntil(() => slot.slotData.gameState == "waiting" && Field<XOButton>(slot, "btSpin").XOInteractable, what: "back to spinning");
@@ -188,6 +189,7 @@ namespace Game.Tests
             Do("click LSlotDaoVangType2.ButtonItemClickListener LSlotDaoVangType2.uiItems.0");
             RunUntil(() => Layer<LSlotPopupType2>() != null && Layer<LSlotPopupType2>().gFinish.activeSelf, seconds: 30, what: "the win");
             Assert.Contains("txtFinishMoney: " + Common.ConvertStringMoney(dig.total * 100), Screen());
+            RunUntil(() => slot.slotData.myMoney == ServerCoin(), what: "the balance with the dig's win");
         }
 
         [Fact]
@@ -222,7 +224,7 @@ namespace Game.Tests
             Do("click LSlotInfoType1.Close");
             Do("click LGameSlot20LineType1.ButtonRankClickListener");
             RunUntil(() => Layer<LSlotInfoType1>() != null && Screen().Contains("Trúng hũ"), what: "the top jackpot");
-            Assert.Contains("txtName: " + me, Screen());
+            Assert.Contains("txtGate: " + Common.ConvertStringMoney(slot.slotData.GetCurrentBet()) + "\n  txtName: " + me, Screen());
             Assert.Contains(Field<string[]>(slot, "winList"), w => w.Contains(me + " thắng"));
         }
 

@@ -536,10 +536,9 @@ namespace Game.Tests
 
             Do("click LLobby.ButtonFillterClickListener");
             LFillterLobby filter = WaitLayer<LFillterLobby>();
-            // The prefab wires the add-filter menu to its handler.
-            filter.dMenu.onValueChanged.AddListener(_ => filter.OnDropdownMenuChange(filter.dMenu));
             Assert.True(filter.gNone.activeSelf);
             Do("select LFillterLobby.dMenu 0");
+            Do("click LFillterLobby.OnDropdownMenuChange LFillterLobby.dMenu");
             Assert.True(filter.dBet.gameObject.activeSelf);
             Do("select LFillterLobby.dBet 3");
             Assert.Equal("5.000", filter.dBet.captionText.text);

@@ -367,6 +367,8 @@ namespace Server.Sfs
             {
                 over.PutUtfStringArray("result", results.ToArray());
             }
+            // The client reads the balance when diggingOver arrives: the new one goes first.
+            SfsServer.RefreshUserInfo(user);
             SfsServer.SendExtension(user, over, room);
             Continue(room, user);
         }
