@@ -278,6 +278,7 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 			waitMachineFinish = null;
 			this.StopAllCoroutines();
 			lastResult = null;
+			cacheUserInfo = null;
 			if (imgPlay != null)
 			{
 				imgPlay.sprite = sprPlays[1];

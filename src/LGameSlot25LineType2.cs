@@ -262,6 +262,7 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             waitMachineFinish = null;
             StopAllCoroutines();
             lastResult = null;
+            cacheUserInfo = null;
             if (imgPlay != null)
             {
                 imgPlay.sprite = sprPlays[1];

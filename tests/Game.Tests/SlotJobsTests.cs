@@ -136,6 +136,18 @@ namespace Game.Tests
             Assert.Equal(1000000 - 2500, slot.slotData.myMoney);
             RunUntil(() => Field<object>(slot, "lastResult") != null, what: "the demo spin");
             Assert.Equal(before, ServerCoin());
+
+            // Issue 20: after a demo spin that wins nothing, back in real play the account's balance
+            // shows, not the demo's. A winning spin shows its lines, then the spin button comes back.
+            while (Field<ESSlotType2Result>(slot, "lastResult").winCoins > 0)
+            {
+                RunUntil(() => Field<object>(slot, "waitMachineFinish") == null && Field<XOButton>(slot, "btSpin").XOInteractable, what: "the demo spin to finish");
+                Do("click LGameSlot25LineType2.ButtonSpinClickListener");
+            }
+            Do("click LGameSlot25LineType2.ButtonPlayDemoClickListener");
+            RunUntil(() => slot.slotData.bets != null && Field<XOButton>(slot, "btSpin").XOInteractable, what: "userDidEnter in real play");
+            EngineLoop.Run(2);
+            Assert.Equal(Common.ConvertStringMoney(ServerCoin()), slot.xoTxtMoney.txtValue.text);
         }
 
         [Fact]
