@@ -139,8 +139,21 @@ namespace Game.Tests
 
             // Issue 20: after a demo spin that wins nothing, back in real play the account's balance
             // shows, not the demo's. A winning spin shows its lines, then the spin button comes back.
-            while (Field<ESSlotType2Result>(slot, "lastResult").winCoins > 0)
+            // Issue 28: the shipped data's digging spin opens its bonus, and play goes on after it.
+            bool dug = false;
+            ESSlotType2Result last;
+            while ((last = Field<ESSlotType2Result>(slot, "lastResult")).winCoins > 0 || last.digging > 0 || !dug)
             {
+                if (last.digging > 0)
+                {
+                    RunUntil(() => slot._bonusGame.gameObject.activeSelf, what: "the demo bonus items");
+                    Do("click LGameSlot25LineType2._bonusGame.ButtonItemClick LGameSlot25LineType2._bonusGame.uiItems.0");
+                    RunUntil(() => Layer<LSlotPopupType2>() != null, what: "the demo bonus popup");
+                    Do("click LSlotPopupType2.ButtonActionClickListener 1");
+                    RunUntil(() => Layer<LSlotPopupType2>() != null && Layer<LSlotPopupType2>().gFinish.activeSelf, what: "the demo bonus win");
+                    Do("click LSlotPopupType2.ButtonActionClickListener 2");
+                    dug = true;
+                }
                 RunUntil(() => Field<object>(slot, "waitMachineFinish") == null && Field<XOButton>(slot, "btSpin").XOInteractable, what: "the demo spin to finish");
                 Do("click LGameSlot25LineType2.ButtonSpinClickListener");
             }
