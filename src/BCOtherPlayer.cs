@@ -166,9 +166,6 @@ public class BCOtherPlayer
             }
             gateChips.Remove(gateIndex);
         }
-        // Empties every gate, not just the refunded one, so chips on other gates stop being
-        // tracked.
-        gateChips.Clear();
     }
 
     /// <summary>

@@ -211,10 +211,6 @@ public class PlayerInGameBauCua : IPlayerInGame
             gateChips.Remove(gateIndex);
             ShowTextCoin(userInfo.coin);
         }
-
-        // Clears every gate, not just the refunded one, so chips on other gates stop being
-        // tracked.
-        gateChips.Clear();
     }
 
     public void ShowGameResult(ESBCPlayerResult result)

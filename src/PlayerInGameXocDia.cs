@@ -200,9 +200,6 @@ public class PlayerInGameXocDia : IPlayerInGame
             gateChips.Remove(gateIndex);
             ShowTextCoin(userInfo.coin);
         }
-
-        // Clears every gate, not only gateIndex.
-        gateChips.Clear();
     }
 
     public void ShowGameResult(ESXDPlayerResult result)

@@ -160,8 +160,8 @@ public class XDOtherPlayer
     }
 
     /// <summary>
-    /// Each chip is credited separately and subtracted from the running stake. The Clear afterwards
-    /// also empties every other gate, whatever gateIndex was.
+    /// Each chip is credited separately and subtracted from the running stake; the other gates keep
+    /// their chips.
     /// </summary>
     public void RefundChip(int gateIndex, Transform transMove)
     {
@@ -180,7 +180,6 @@ public class XDOtherPlayer
             }
             this.gateChips.Remove(gateIndex);
         }
-        this.gateChips.Clear();
     }
 
     /// <summary>

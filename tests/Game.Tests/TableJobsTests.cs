@@ -392,8 +392,12 @@ namespace Game.Tests
                 bet.PutInt("betValue", 1000);
                 guest.Send(new ExtensionRequest("bet", bet, guest.LastJoinedRoom));
             }
-            RunUntil(() => { guest.ProcessEvents(); return game.btRefundChan.gameObject.activeSelf; }, what: "the refund buttons");
+            PlayerInGameXocDia seat = game.uiPlayers.First(p => p.gameObject.activeSelf && p.userInfo.userName == guest.MySelf.Name);
+            RunUntil(() => { guest.ProcessEvents(); return game.btRefundChan.gameObject.activeSelf && seat.gateChips.Count == 2; }, what: "the refund buttons");
             Do("click LGameXocDia.ButtonRefundClickListener 0");
+            // The guest's seat still holds its odd chip for the result.
+            RunUntil(() => { guest.ProcessEvents(); return !seat.gateChips.ContainsKey(0); }, what: "the even stake refunded");
+            Assert.Equal(new[] { 1000 }, seat.gateChips[1].Select(c => c.value));
             RunUntil(() => { guest.ProcessEvents(); return results != null; }, what: "the result");
 
             // Even was refunded: only the odd stake is settled, between the guest and me.
