@@ -136,6 +136,7 @@ public class BCPlayerChip
             LeanTween.moveLocal(chipItem.gameObject, transMove.InverseTransformPoint(target), 0.4f).setEase(LeanTweenType.easeInSine).setOnComplete(() =>
             {
                 xoChipPool.GiveBackObject(chipItem.gameObject);
+                chipItem = null;
             });
         }
     }

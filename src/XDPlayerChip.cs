@@ -133,6 +133,7 @@ public class XDPlayerChip
             LeanTween.moveLocal(this.chipItem.gameObject, transMove.InverseTransformPoint(target), 0.4f).setEase(LeanTweenType.easeInSine).setOnComplete(() =>
             {
                 xoChipPool.GiveBackObject(this.chipItem.gameObject);
+                this.chipItem = null;
             });
         }
     }
