@@ -258,10 +258,11 @@ public class LGameMauBinh : UILayerSmartfox
         this.cardDragTo = null;
         OnCardDeSelectToEndMove(this.cardDrag);
         this.idCardSelecteds = new int[13];
-        // All thirteen slots are filled: send them in slot order and remember them so a later
-        // timeout can resend the same arrangement.
+        // All thirteen slots are filled: send them in slot order and remember them, in place of an
+        // earlier arrangement, so a later timeout can resend the same one.
         if (this.cardSelecteds.All(a => a != null))
         {
+            this.cacheCardFinishs.Clear();
             for (int i = 0; i < this.cardSelecteds.Length; i++)
             {
                 this.idCardSelecteds[i] = this.cardSelecteds[i].id;

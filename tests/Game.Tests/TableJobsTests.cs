@@ -478,10 +478,18 @@ namespace Game.Tests
             Do("click LGameMauBinh.ButtonSortClickListener");
             Do("click LGameMauBinh.ButtonFinishClickListener");
             RunUntil(() => game.gButtonXepLai.activeSelf, what: "the hand submitted");
+            // Reopened, the hand is laid in the slots last card first and submitted.
+            Do("click LGameMauBinh.ButtonXepLaiClickListener");
+            RunUntil(() => game.gButtonFinish.activeSelf, what: "the hand reopened");
+            var reversed = game.uiUser.cards.Select(c => c.id).Reverse().ToArray();
+            for (int i = 12; i >= 0; i--) Do("click LGameMauBinh.uiUser.cards." + i + ".ButtonCardClickListener");
+            Do("click LGameMauBinh.ButtonFinishClickListener");
+            RunUntil(() => game.gButtonXepLai.activeSelf, what: "the reversed hand submitted");
             // Re-arranging reopens the hand; finishing again submits the same arrangement.
             Do("click LGameMauBinh.ButtonXepLaiClickListener");
             RunUntil(() => game.gButtonFinish.activeSelf, what: "the hand reopened");
             Do("click LGameMauBinh.ButtonFinishClickListener");
+            Assert.Equal(reversed, (int[])typeof(LGameMauBinh).GetField("idCardSelecteds", Hidden).GetValue(game));
             RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over");
 
             string screen = Screen();
