@@ -60,28 +60,29 @@ public class ESRoom
 	}
 
 	/// <summary>
-	/// When this room's roomBet is 0 or less, maxBet values are compared instead; the larger value
-	/// sorts first either way.
+	/// A room whose roomBet is 0 or less is ranked by its maxBet instead, on both sides; the larger
+	/// value sorts first.
 	/// </summary>
 	public int CompareByRoomBet(ESRoom esRoom)
 	{
+		int otherBet = esRoom.esRoomDetail.roomBet <= 0 ? esRoom.esRoomDetail.maxBet : esRoom.esRoomDetail.roomBet;
 		if (esRoomDetail.roomBet <= 0)
 		{
-			if (esRoomDetail.maxBet > esRoom.esRoomDetail.maxBet)
+			if (esRoomDetail.maxBet > otherBet)
 			{
 				return -1;
 			}
-			if (esRoomDetail.maxBet == esRoom.esRoomDetail.maxBet)
+			if (esRoomDetail.maxBet == otherBet)
 			{
 				return 0;
 			}
 			return 1;
 		}
-		if (esRoomDetail.roomBet > esRoom.esRoomDetail.roomBet)
+		if (esRoomDetail.roomBet > otherBet)
 		{
 			return -1;
 		}
-		if (esRoomDetail.roomBet == esRoom.esRoomDetail.roomBet)
+		if (esRoomDetail.roomBet == otherBet)
 		{
 			return 0;
 		}

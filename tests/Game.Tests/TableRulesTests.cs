@@ -33,7 +33,9 @@ namespace Game.Tests
             var list = new ESRoomList(new List<Room>());
             list.rooms.AddRange(new[] { Room(5, 1000), Room(3, 5000), Room(2, 1000), Room(9, 500, tournament: true), Room(4, 0, maxBet: 100000) });
             list.SortListRoom();
-            // A room without a bet (Xoc Dia) ranks by its maxBet.
+            // A room without a bet (Xoc Dia) ranks by its maxBet, and sorted again the order holds.
+            Assert.Equal(new[] { 9, 4, 3, 2, 5 }, list.rooms.Select(r => r.room.Id));
+            list.SortListRoom();
             Assert.Equal(new[] { 9, 4, 3, 2, 5 }, list.rooms.Select(r => r.room.Id));
 
             Assert.Equal(4, Room(1, 1000).GetMaxPlayer());
