@@ -946,6 +946,8 @@ public class LGameSam : UILayerSmartfox
         {
             isFirst = sfo.GetBool("isFirst");
         }
+        // A new game starts on an empty table, so its first play is a lead.
+        isNewTurn = true;
 
         List<int> cardIds = new List<int>();
         if (sfo.ContainsKey("cards"))

@@ -263,6 +263,10 @@ namespace Game.Tests
             var myTurn = typeof(LGameSam).GetField("isMyTurn", Hidden);
             RunUntil(() => (bool)myTurn.GetValue(game) && Screen().Contains("txtSamStatus: Báo sâm"), what: "the Sam declared and my lead");
             Do("click LGameSam.uiUser.cards.0.ButtonCardClickListener");
+            // Clearing the selection on the opening lead keeps Finish: a lead cannot be passed.
+            Do("click LGameSam.ButtonXepLaiClickListener");
+            Assert.True(game.btFinish.gameObject.activeSelf);
+            Do("click LGameSam.uiUser.cards.0.ButtonCardClickListener");
             Do("click LGameSam.ButtonFinishClickListener");
             RunUntil(() => game.uiUser.cards.Count == 9, what: "the card played");
             Assert.DoesNotContain(ids[0], game.uiUser.cards.Select(c => c.id));
