@@ -48,10 +48,10 @@ public class ESUserPlayer {
         if (sfo.ContainsKey("lockState")) {
             this.isLock = sfo.GetBool("lockState");
         }
-        // Players are appended without clearing pList, so calling this twice on one object
-        // duplicates the players. The playerList field is never filled here.
+        // A player list replaces pList. The playerList field is never filled here.
         if (sfo.ContainsKey("playerList")) {
             ISFSArray playerArray = sfo.GetSFSArray("playerList");
+            this.pList = new List<UserPlayer>();
             for (int i = 0; i < playerArray.Count; i++) {
                 UserPlayer player = new UserPlayer();
                 player.SetUserPlayer((SFSObject) playerArray.GetSFSObject(i));
