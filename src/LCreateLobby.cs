@@ -71,9 +71,13 @@ public class LCreateLobby : UILayer
 
         Close();
         // When the dialog was opened with an id, that id is used and the text field, which shows
-        // "Phòng: " + id, is ignored. Otherwise the field must parse as an int, or int.Parse
-        // throws after the dialog has already closed.
-        int roomNumber = string.IsNullOrEmpty(idPhong) ? int.Parse(inputRoomFind.text) : int.Parse(idPhong);
+        // "Phòng: " + id, is ignored. A field that is not a room number finds no room.
+        int roomNumber;
+        if (!int.TryParse(string.IsNullOrEmpty(idPhong) ? inputRoomFind.text : idPhong, out roomNumber))
+        {
+            LPopup.OpenPopup("THÔNG BÁO", "Không tìm được phòng " + inputRoomFind.text + ".", true);
+            return;
+        }
         UILayerController.Instance.GetLayer<LLobby>().FindAndJoinRoom(roomNumber, inputPassFind.text);
     }
 

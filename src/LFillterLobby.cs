@@ -289,9 +289,10 @@ public class LFillterLobby : UILayer
             toggleFillters[index - 1].gameObject.SetActive(true);
 
         // Removes the chosen entry; the blank is still last, so resetting the value to the final
-        // index selects it.
+        // index selects it, and the caption is refreshed even when the value was already there.
         dropDown.options.RemoveAt(dropDown.value);
         gNone.SetActive(IsNone());
         dMenu.value = dMenu.options.Count - 1;
+        dMenu.RefreshShownValue();
     }
 }

@@ -1505,10 +1505,10 @@ public class LGameMauBinh : UILayerSmartfox
         }
         else
         {
-            // Dragging back over the card itself clears the target.
+            // Dragging back over the card itself clears the target and its highlight.
             if (this.cardDragTo != null)
             {
-                this.cardDragTo.SetColor(Common.HEX_GRAY_LIGHT);
+                this.cardDragTo.SetColor(Common.HEX_WHITE);
             }
             this.cardDragTo = null;
         }

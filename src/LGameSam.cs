@@ -287,6 +287,7 @@ public class LGameSam : UILayerSmartfox
         {
             btFinish.gameObject.SetActive(false);
             btNextTurn.gameObject.SetActive(true);
+            btNextTurn.XOInteractable = true;
         }
     }
 
@@ -511,6 +512,12 @@ public class LGameSam : UILayerSmartfox
 
     protected override void OnUserEnterRoomResponse(BaseEvent resData)
     {
+        // Before the playing info there is no table to seat anyone at; that info lists them.
+        if (!this.loadPlayerDone)
+        {
+            return;
+        }
+
         UserPlayingInfo newUser = new UserPlayingInfo((SFSUser)resData.Params["user"]);
 
         // Someone who joins mid-room is added as a viewer and is not counted as ready. They are

@@ -30,8 +30,7 @@ public class LInviteGame : UILayer
     {
         base.StartLayer();
 
-        // Created once in StartLayer and kept between shows, so earlier choices stay until
-        // cleared.
+        // Created once in StartLayer and emptied on each show.
         userInvitee = new List<User>();
     }
 
@@ -39,6 +38,7 @@ public class LInviteGame : UILayer
     {
         base.ShowLayer();
         toggleSelectAll.isOn = false;
+        userInvitee.Clear();
     }
 
     public override void ReloadLayer()

@@ -276,14 +276,14 @@ public class LLobby : UILayerSmartfox
             {
                 roomGame = (Room)resData.Params["room"];
                 // A game room without a roomDetails variable cannot be shown, so the join is
-                // reported as failed. isJoinGameRoom stays set, so the later exit from the lobby
-                // still opens the game.
+                // reported as failed and the later exit from the lobby opens no game.
                 if (roomGame.ContainsVariable("roomDetails"))
                 {
                     roomDetail = new ESRoomDetail((SFSObject)roomGame.GetVariable("roomDetails").GetSFSObjectValue());
                 }
                 else
                 {
+                    isJoinGameRoom = false;
                     UILayerController.Instance.HideLoading();
 
                     LPopup.OpenPopup("THÔNG BÁO", "Vào phòng chơi không thành công! Xin vui lòng thử lại!", true);

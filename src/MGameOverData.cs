@@ -58,9 +58,8 @@ public class MGameOverData
 			int length = result.description.Length;
 			for (int j = 0; j < length; j++)
 			{
-				// Only the first entry skips the separator; if it is not special, later names get
-				// a leading "; ".
-				desc = SetSpecialCardsName(result.description[j], desc, config, j == 0);
+				// A name skips the separator while nothing precedes it.
+				desc = SetSpecialCardsName(result.description[j], desc, config, string.IsNullOrEmpty(desc));
 			}
 		}
 	}

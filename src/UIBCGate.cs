@@ -51,9 +51,9 @@ public class UIBCGate : MonoBehaviour
 
     public void Bet(BCPlayerChip chip)
     {
-        // Once the count passes maxChip, an older chip's object is returned to the pool so the
+        // Once the count reaches maxChip, an older chip's object is returned to the pool so the
         // number of visible objects stays bounded, while the chip's value still counts.
-        if (countChip > maxChip)
+        if (countChip >= maxChip)
         {
             chips[countChip - maxChip].PushChipObjectComeBack();
         }

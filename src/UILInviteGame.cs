@@ -45,6 +45,8 @@ public class UILInviteGame : MonoBehaviour
         txtName.text = Common.ConvertEllipseText(info.displayName, 10);
         // At 10,000,000 coins or more the short money format is used, so the amount fits the row.
         txtCoin.text = info.coin < 10000000 ? Common.ConvertStringMoney(info.coin) : Common.ConvertSubMoneyString(info.coin, 4, true);
+        // A recycled row drops the download of the user it showed before.
+        StopAllCoroutines();
         StartCoroutine(Common.LoadImageFromURL(imgAvt, info.avatar, 0.6f));
     }
 

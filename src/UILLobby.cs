@@ -95,7 +95,7 @@ public class UILLobby : MonoBehaviour
         }
         btLobby.enabled = isActiveMaxUser;
         txtId.text = Common.FillColorString("p." + data.room.Id, isActiveMaxUser ? Common.HEX_WHITE : Common.HEX_GRAY);
-        txtRule.text = Common.FillColorString("Xóc đĩa", isActiveMaxUser ? Common.HEX_WHITE : Common.HEX_GRAY);
+        txtRule.text = Common.FillColorString(Database.Instance.IsCurrentGame(ESGameCode.BauCuaCa) ? "Bầu cua" : "Xóc đĩa", isActiveMaxUser ? Common.HEX_WHITE : Common.HEX_GRAY);
         txtPrice.text = Common.FillColorString(Common.ConvertSubMoneyString(data.esRoomDetail.minBet, 3) + " - " + Common.ConvertSubMoneyString(data.esRoomDetail.maxBet, 3), isActiveMaxUser ? Common.HEX_WHITE : Common.HEX_GRAY);
         txtName.text = Common.FillColorString(data.esRoomDetail.roomName, isActiveMaxUser ? Common.HEX_WHITE : Common.HEX_GRAY);
         txtPlayer.text = Common.FillColorString(data.room.UserCount + "/" + data.room.MaxUsers, isActiveMaxUser ? Common.HEX_WHITE : Common.HEX_GRAY);

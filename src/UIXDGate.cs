@@ -48,10 +48,10 @@ public class UIXDGate : MonoBehaviour
 
     public void Bet(XDPlayerChip chip)
     {
-        // Once the count exceeds maxChip, one older chip's object is returned to the pool so the
+        // Once the count reaches maxChip, one older chip's object is returned to the pool so the
         // visible stack stays bounded; the chip's value still counts. For example, with maxChip 10
         // and countChip 12, chips[2] is hidden.
-        if (this.countChip > this.maxChip)
+        if (this.countChip >= this.maxChip)
         {
             this.chips[this.countChip - this.maxChip].PushChipObjectComeBack();
         }
