@@ -539,6 +539,12 @@ public class LGameMauBinh : UILayerSmartfox
 
     protected override void OnUserEnterRoomResponse(BaseEvent resData)
     {
+        // Before the playing info there is no table to seat anyone at; that info lists them.
+        if (!loadPlayerDone)
+        {
+            return;
+        }
+
         User user = (SFSUser)resData.Params["user"];
         UserPlayingInfo userInfo = new UserPlayingInfo((SFSUser)user);
         UserPlayer pInfo = new UserPlayer()
