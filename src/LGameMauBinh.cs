@@ -258,10 +258,11 @@ public class LGameMauBinh : UILayerSmartfox
         this.cardDragTo = null;
         OnCardDeSelectToEndMove(this.cardDrag);
         this.idCardSelecteds = new int[13];
-        // All thirteen slots are filled: send them in slot order and remember them so a later
-        // timeout can resend the same arrangement.
+        // All thirteen slots are filled: send them in slot order and remember them, in place of an
+        // earlier arrangement, so a later timeout can resend the same one.
         if (this.cardSelecteds.All(a => a != null))
         {
+            this.cacheCardFinishs.Clear();
             for (int i = 0; i < this.cardSelecteds.Length; i++)
             {
                 this.idCardSelecteds[i] = this.cardSelecteds[i].id;
@@ -538,6 +539,12 @@ public class LGameMauBinh : UILayerSmartfox
 
     protected override void OnUserEnterRoomResponse(BaseEvent resData)
     {
+        // Before the playing info there is no table to seat anyone at; that info lists them.
+        if (!loadPlayerDone)
+        {
+            return;
+        }
+
         User user = (SFSUser)resData.Params["user"];
         UserPlayingInfo userInfo = new UserPlayingInfo((SFSUser)user);
         UserPlayer pInfo = new UserPlayer()
@@ -1504,10 +1511,10 @@ public class LGameMauBinh : UILayerSmartfox
         }
         else
         {
-            // Dragging back over the card itself clears the target.
+            // Dragging back over the card itself clears the target and its highlight.
             if (this.cardDragTo != null)
             {
-                this.cardDragTo.SetColor(Common.HEX_GRAY_LIGHT);
+                this.cardDragTo.SetColor(Common.HEX_WHITE);
             }
             this.cardDragTo = null;
         }

@@ -263,6 +263,10 @@ namespace Game.Tests
             var myTurn = typeof(LGameSam).GetField("isMyTurn", Hidden);
             RunUntil(() => (bool)myTurn.GetValue(game) && Screen().Contains("txtSamStatus: Báo sâm"), what: "the Sam declared and my lead");
             Do("click LGameSam.uiUser.cards.0.ButtonCardClickListener");
+            // Clearing the selection on the opening lead keeps Finish: a lead cannot be passed.
+            Do("click LGameSam.ButtonXepLaiClickListener");
+            Assert.True(game.btFinish.gameObject.activeSelf);
+            Do("click LGameSam.uiUser.cards.0.ButtonCardClickListener");
             Do("click LGameSam.ButtonFinishClickListener");
             RunUntil(() => game.uiUser.cards.Count == 9, what: "the card played");
             Assert.DoesNotContain(ids[0], game.uiUser.cards.Select(c => c.id));
@@ -392,8 +396,12 @@ namespace Game.Tests
                 bet.PutInt("betValue", 1000);
                 guest.Send(new ExtensionRequest("bet", bet, guest.LastJoinedRoom));
             }
-            RunUntil(() => { guest.ProcessEvents(); return game.btRefundChan.gameObject.activeSelf; }, what: "the refund buttons");
+            PlayerInGameXocDia seat = game.uiPlayers.First(p => p.gameObject.activeSelf && p.userInfo.userName == guest.MySelf.Name);
+            RunUntil(() => { guest.ProcessEvents(); return game.btRefundChan.gameObject.activeSelf && seat.gateChips.Count == 2; }, what: "the refund buttons");
             Do("click LGameXocDia.ButtonRefundClickListener 0");
+            // The guest's seat still holds its odd chip for the result.
+            RunUntil(() => { guest.ProcessEvents(); return !seat.gateChips.ContainsKey(0); }, what: "the even stake refunded");
+            Assert.Equal(new[] { 1000 }, seat.gateChips[1].Select(c => c.value));
             RunUntil(() => { guest.ProcessEvents(); return results != null; }, what: "the result");
 
             // Even was refunded: only the odd stake is settled, between the guest and me.
@@ -474,10 +482,18 @@ namespace Game.Tests
             Do("click LGameMauBinh.ButtonSortClickListener");
             Do("click LGameMauBinh.ButtonFinishClickListener");
             RunUntil(() => game.gButtonXepLai.activeSelf, what: "the hand submitted");
+            // Reopened, the hand is laid in the slots last card first and submitted.
+            Do("click LGameMauBinh.ButtonXepLaiClickListener");
+            RunUntil(() => game.gButtonFinish.activeSelf, what: "the hand reopened");
+            var reversed = game.uiUser.cards.Select(c => c.id).Reverse().ToArray();
+            for (int i = 12; i >= 0; i--) Do("click LGameMauBinh.uiUser.cards." + i + ".ButtonCardClickListener");
+            Do("click LGameMauBinh.ButtonFinishClickListener");
+            RunUntil(() => game.gButtonXepLai.activeSelf, what: "the reversed hand submitted");
             // Re-arranging reopens the hand; finishing again submits the same arrangement.
             Do("click LGameMauBinh.ButtonXepLaiClickListener");
             RunUntil(() => game.gButtonFinish.activeSelf, what: "the hand reopened");
             Do("click LGameMauBinh.ButtonFinishClickListener");
+            Assert.Equal(reversed, (int[])typeof(LGameMauBinh).GetField("idCardSelecteds", Hidden).GetValue(game));
             RunUntil(() => UILayerController.Instance.GetLayer<LGameOver>() != null, 30, "the game over");
 
             string screen = Screen();
