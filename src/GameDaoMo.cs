@@ -115,11 +115,13 @@ public class LGameDaoMo : UILayer
                 }
                 else
                 {
-                    // On a failed request in the hole, only the pending cell is made clickable
-                    // again so it can be retried. Outside the hole, the whole board resets.
+                    // On a failed request in the hole, the pending cell and the play button are
+                    // made clickable again so they can be retried. Outside the hole, the whole
+                    // board resets.
                     if (gameState == GameState.IN_HOLE)
                     {
                         isDigging = false;
+                        btPlay.interactable = true;
                         if (currentButton != null)
                         {
                             currentButton.ReLoad(true);
@@ -251,10 +253,12 @@ public class LGameDaoMo : UILayer
                 }
                 isDigging = false;
                 break;
-            // Any other result shows the message and makes the pending cell clickable again.
+            // Any other result shows the message and makes the pending cell and the play button
+            // clickable again.
             default:
                 ShowStatus(mGameData.msg);
                 isDigging = false;
+                btPlay.interactable = true;
                 if (currentButton != null)
                 {
                     currentButton.ReLoad(true);

@@ -170,6 +170,15 @@ namespace Game.Tests
             Do("click LGameDaoMo.ButtonCloseClickListener");
             Assert.Contains("Vui lòng ra hang trước khi đóng!", Screen());
 
+            // Leaving fails on a lost connection: the play button comes back, to leave later.
+            string api = WebServiceController.urlApi;
+            WebServiceController.urlApi = "http://127.0.0.1:1/";
+            Do("click LGameDaoMo.ButtonDaoMoClickListener");
+            Assert.False(dm.btPlay.interactable);
+            RunUntil(() => dm.btPlay.interactable, what: "the failed exit");
+            WebServiceController.urlApi = api;
+            Assert.Equal(LGameDaoMo.GameState.IN_HOLE, dm.gameState);
+
             for (int i = 0; i < 5; i++)
             {
                 Do("click LGameDaoMo.btItems." + (i * 5) + ".ButtonClickListener");
@@ -179,6 +188,12 @@ namespace Game.Tests
             Assert.Equal(LGameDaoMo.GameState.OUT_HOLE, dm.gameState);
             Assert.All(dm.btItems, b => Assert.True(b.isOpen));
             Assert.Equal(ServerCoin(), ClientCoin);
+
+            // Gone down again on another device: the server refuses this play, and the play button comes back.
+            Api("DaoMoGame", WebServiceController.Instance.token, ("bet", "1"), ("roomBet", "1000"));
+            Do("click LGameDaoMo.ButtonDaoMoClickListener");
+            RunUntil(() => dm.txtStatus.text == "Bạn đang ở dưới hầm!", what: "the refused play");
+            Assert.True(dm.btPlay.interactable);
             Do("click LGameDaoMo.ButtonCloseClickListener");
             RunUntil(() => Layer<LGameDaoMo>() == null, what: "the close");
         }
