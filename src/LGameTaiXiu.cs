@@ -680,8 +680,8 @@ public class LGameTaiXiu : UILayer
 
                 UpdateUserInfo();
 
-                // esResult stays null until GetTaiXiuResult answers, so the win amount is shown
-                // only if that reply came first.
+                // esResult is cleared with the round and stays null until GetTaiXiuResult answers,
+                // so the win amount is shown only if that reply came first.
                 if (esResult != null)
                 {
                     HandleUpdateMoneyGameOver();
@@ -771,6 +771,7 @@ public class LGameTaiXiu : UILayer
     {
         uiDice.Clear();
         isBeted = false;
+        esResult = null;
         gCountDownNan.SetActive(false);
         gNanContent.SetActive(false);
         gNotify.SetActive(false);

@@ -61,6 +61,10 @@ namespace Game.Tests
             Assert.InRange(result.refundBido, 0, 10000);
             Assert.Equal(es.point > 10 ? 2 * (10000 - result.refundBido) : 0, result.winAmount);
             Assert.Equal(before - 10000 + result.refundBido + result.winAmount, ServerCoin());
+
+            // The next round starts without this round's result, to wait for its own.
+            RunUntil(() => es.gameState == "betting", 30, "the next round");
+            Assert.Null(Field<ESTaiXiuWebResult>(tx, "esResult"));
         }
 
         [Fact]
