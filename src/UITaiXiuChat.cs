@@ -1,6 +1,7 @@
 using LitJson;
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
@@ -30,7 +31,7 @@ public class UITaiXiuChat : MonoBehaviour
     private string md5;
     public List<UITaiXiuChatItem> uiChatItems;
     public List<ESTaiXiuWebChatItem> chatItems;
-    public ESTaiXiuWebChatItem newChatItem;
+    private readonly ConcurrentQueue<ESTaiXiuWebChatItem> newChatItems = new ConcurrentQueue<ESTaiXiuWebChatItem>();
 
     /// <summary>
     /// Detaches the handlers after closing so nothing reaches this component from the old socket.
@@ -75,8 +76,9 @@ public class UITaiXiuChat : MonoBehaviour
     }
 
     /// <summary>
-    /// Socket callbacks only set flags. The rows are built here, on Unity's main thread. Initial
-    /// history wins: if both flags are set in the same frame, the new message waits one frame.
+    /// Socket callbacks only set flags and queue new messages. The rows are built here, on Unity's
+    /// main thread. Initial history wins: if both flags are set in the same frame, the new messages
+    /// wait one frame.
     /// </summary>
     private void Update()
     {
@@ -92,7 +94,10 @@ public class UITaiXiuChat : MonoBehaviour
         else if (this.isReloadChat)
         {
             this.isReloadChat = false;
-            this.AddItem(this.newChatItem);
+            while (this.newChatItems.TryDequeue(out ESTaiXiuWebChatItem item))
+            {
+                this.AddItem(item);
+            }
             base.StartCoroutine(this.WaitScrollToEnd(true));
         }
     }
@@ -158,6 +163,7 @@ public class UITaiXiuChat : MonoBehaviour
         this.isLoadHistory = false;
         this.isInitScroll = false;
         this.isReloadChat = false;
+        this.newChatItems.Clear();
         this.countChat = 0;
         this.uiChatItems.ForEach(delegate (UITaiXiuChatItem a) {
             a.gameObject.SetActive(false);
@@ -233,17 +239,17 @@ public class UITaiXiuChat : MonoBehaviour
                     if (text2 == "updatechat")
                     {
                         // updatechat needs at least four parts: event, username, content and
-                        // create time.
+                        // create time; the frame's closing quote and bracket are cut off the last.
                         string username = array[1];
                         string content = array[2];
-                        string create = array[3];
-                        this.newChatItem = new ESTaiXiuWebChatItem
+                        string create = array[3].Replace("\"]", string.Empty);
+                        this.newChatItems.Enqueue(new ESTaiXiuWebChatItem
                         {
                             Id = 0,
                             Username = username,
                             Content = content,
                             Create = create
-                        };
+                        });
                         this.isReloadChat = true;
                     }
                 }

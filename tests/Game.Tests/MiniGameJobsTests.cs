@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.WebSockets;
@@ -106,11 +107,18 @@ namespace Game.Tests
             Do("type LGameTaiXiu.uiChat.inputChat chao ca nha");
             Do("click LGameTaiXiu.uiChat.OnButtonSendClickListener");
             Assert.Equal("", tx.uiChat.inputChat.text);
+            // A second one at once: both come back before the next frame, and both show.
+            Do("type LGameTaiXiu.uiChat.inputChat lan hai");
+            Do("click LGameTaiXiu.uiChat.OnButtonSendClickListener");
 
-            RunUntil(() => Screen().Contains("[demo]: </color>chao ca nha"), what: "the message back in the chat");
             Assert.True(received.Wait(5000));
             string frame = Encoding.UTF8.GetString(buffer, 0, received.Result.Count);
             Assert.Equal("42[\"updatechat\",\"demo\",\"" + Database.Instance.UserInfo().vipIndex + "chao ca nha\"", frame.Substring(0, frame.LastIndexOf(',')));
+            var queued = Field<ConcurrentQueue<ESTaiXiuWebChatItem>>(tx.uiChat, "newChatItems");
+            Assert.True(SpinWait.SpinUntil(() => queued.Count == 2, 5000));
+            ESTaiXiuWebChatItem first = queued.First();
+            Assert.Equal(frame.Substring(frame.LastIndexOf(',')), ",\"" + first.Create + "\"]");
+            RunUntil(() => Screen().Contains("[demo]: </color>chao ca nha") && Screen().Contains("[demo]: </color>lan hai"), what: "both messages back in the chat");
         }
 
         [Fact]
