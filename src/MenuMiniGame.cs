@@ -80,18 +80,24 @@ public class MenuMiniGame : MonoBehaviour
     }
 
     /// <summary>
-    /// Pausing drops every pending poll and the in-progress open flag, because coroutines and
-    /// responses may be lost while in the background; on resume polling restarts only if a login
-    /// exists.
+    /// Pausing drops every pending poll and the in-progress open (with its loading view), because
+    /// coroutines and responses may be lost while in the background; on resume polling restarts
+    /// only if a login exists, and the mail loop if the menu is shown.
     /// </summary>
     private void OnApplicationPause(bool paused) {
         if (paused) {
+            if (isTaiXiuOpening) {
+                UILayerController.Instance.HideLoading();
+            }
             isTaiXiuOpening = false;
             isGetTaiXiuDataSended = false;
             StopAllCoroutines();
         } else {
             if (Database.Instance.typeLogin != Database.LoginType.None) {
                 StartCoroutine(WaitToGetData(0.5f));
+            }
+            if (mailCoroutine != null) {
+                mailCoroutine = StartCoroutine(RequestGetMail());
             }
         }
     }
@@ -242,10 +248,6 @@ public class MenuMiniGame : MonoBehaviour
                     // back to the 30 second retry.
                     if (!data.Contains("Message")) {
                         try {
-                            // Set before parsing, so a parse exception is only logged and no retry
-                            // is scheduled, which leaves polling stopped until something else
-                            // calls WaitToGetData.
-                            isError = false;
                             ESTaiXiuWebData webData = JsonUtility.FromJson<ESTaiXiuWebData>(data);
                             esTaiXiu.UpdateGameInfo(webData);
 
@@ -273,6 +275,9 @@ public class MenuMiniGame : MonoBehaviour
                             }
 
                             StartCoroutine(WaitToGetData(countDown));
+                            // Cleared once the next poll is scheduled, so a parse or update
+                            // exception falls back to the 30 second retry.
+                            isError = false;
                             if (esTaiXiu.isJustChangeState) {
                                 SendRequest.SendGetTaiXiuYourBid();
                             }
@@ -333,10 +338,14 @@ public class MenuMiniGame : MonoBehaviour
 
                         isTaiXiuOpened = true;
                         // Restarts polling at a 1 second cadence now that the window is open,
-                        // discarding any slower pending wait.
+                        // discarding any slower pending wait; the mail loop stopped with it starts
+                        // again if the menu is shown.
                         isGetTaiXiuDataSended = false;
                         StopAllCoroutines();
                         StartCoroutine(WaitToGetData(1));
+                        if (mailCoroutine != null) {
+                            mailCoroutine = StartCoroutine(RequestGetMail());
+                        }
                         UpdateStatusTaiXiu();
                     } else {
                         if (status != WebServiceStatus.Status.INTERNET_ERROR) {

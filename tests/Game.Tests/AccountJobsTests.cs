@@ -359,6 +359,15 @@ namespace Game.Tests
             string name = NewAccount().Name;
             Boot();
             SignIn(name);
+            // The mail poll that finds it goes on after the app was paused and resumed,
+            EngineLoop.Pause(true);
+            EngineLoop.Pause(false);
+            Func<int> mailPolls = Count(WebServiceCode.Code.GetMailNoti);
+            RunUntil(() => mailPolls() > 0, 30, "the mail poll after the resume");
+            // and after Tai Xiu opened.
+            RunUntil(() => Field<ESTaiXiu>(MenuMiniGame.Instance, "esTaiXiu").isLogin, what: "the first Tai Xiu poll");
+            Do("click MenuMiniGame.ButtonGameTaiXiu");
+            RunUntil(() => Layer<LGameTaiXiu>() != null, what: "the Tai Xiu layer");
             Assert.Equal(0, SignInError(name, "123456"));
 
             RunUntil(() => Screen().Contains("Phiên đăng nhập của bạn đã hết hạn"), 30, "the expiry popup");
