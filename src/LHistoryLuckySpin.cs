@@ -42,11 +42,13 @@ public class LHistoryLuckySpin : UILayer
     private int maxCount = 600;
 
     /// <summary>
-    /// Listens for responses only while shown. It unsubscribes before hiding.
+    /// Listens for responses only while shown, once even when shown again while showing. It
+    /// unsubscribes before hiding.
     /// </summary>
     public override void ShowLayer()
     {
         base.ShowLayer();
+        WebServiceController.Instance.OnWebServiceResponse -= this.OnWebServiceResponse;
         WebServiceController.Instance.OnWebServiceResponse += this.OnWebServiceResponse;
     }
 
@@ -74,7 +76,7 @@ public class LHistoryLuckySpin : UILayer
 
     /// <summary>
     /// Each history page overwrites totalCount, appends its rows to those already held, and reloads
-    /// the scroll with the full count.
+    /// the scroll with the full count. A failed request only hides the loading view.
     /// </summary>
     private void OnWebServiceResponse(WebServiceCode.Code code, WebServiceStatus.Status status, string data, string baseData)
     {
@@ -82,6 +84,11 @@ public class LHistoryLuckySpin : UILayer
         {
             case WebServiceCode.Code.GetHistoryVQMM:
                 {
+                    if (status != WebServiceStatus.Status.OK)
+                    {
+                        UILayerController.Instance.HideLoading();
+                        break;
+                    }
                     MHistoryGameMiniData historyMinis = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis.totalCount;
                     this.historyMinis.list.AddRange(historyMinis.list);
@@ -91,6 +98,11 @@ public class LHistoryLuckySpin : UILayer
                 }
             case WebServiceCode.Code.GetHistoryMiniPoker:
                 {
+                    if (status != WebServiceStatus.Status.OK)
+                    {
+                        UILayerController.Instance.HideLoading();
+                        break;
+                    }
                     MHistoryGameMiniData historyMinis2 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis2.totalCount;
                     this.historyMinis.list.AddRange(historyMinis2.list);
@@ -100,6 +112,11 @@ public class LHistoryLuckySpin : UILayer
                 }
             case WebServiceCode.Code.GetHistoryCaoThap:
                 {
+                    if (status != WebServiceStatus.Status.OK)
+                    {
+                        UILayerController.Instance.HideLoading();
+                        break;
+                    }
                     MHistoryGameMiniData historyMinis3 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis3.totalCount;
                     this.historyMinis.list.AddRange(historyMinis3.list);
@@ -109,6 +126,11 @@ public class LHistoryLuckySpin : UILayer
                 }
             case WebServiceCode.Code.GetHistoryDaQuy:
                 {
+                    if (status != WebServiceStatus.Status.OK)
+                    {
+                        UILayerController.Instance.HideLoading();
+                        break;
+                    }
                     MHistoryGameMiniData historyMinis4 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis4.totalCount;
                     this.historyMinis.list.AddRange(historyMinis4.list);
@@ -118,6 +140,11 @@ public class LHistoryLuckySpin : UILayer
                 }
             case WebServiceCode.Code.GetHistoryDaoMo:
                 {
+                    if (status != WebServiceStatus.Status.OK)
+                    {
+                        UILayerController.Instance.HideLoading();
+                        break;
+                    }
                     MHistoryGameMiniData historyMinis5 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis5.totalCount;
                     this.historyMinis.list.AddRange(historyMinis5.list);
@@ -149,13 +176,16 @@ public class LHistoryLuckySpin : UILayer
     }
 
     /// <summary>
-    /// Starts from page 1 with 30 rows per page. Games not in the switch keep the previous code.
+    /// Starts from page 1 with 30 rows per page, without the rows held before. Games not in the
+    /// switch keep the previous code.
     /// </summary>
     public void Init(ESGameCode game)
     {
         this.game = game;
+        this.historyMinis = new MHistoryGameMiniData { list = new List<MGameMiniPokerHistoryItem>() };
         this.gHistory.SetActive(true);
         this.gRank.SetActive(false);
+        this.scrollHistory.Load(0);
         this.currPage = 1;
         switch (game)
         {

@@ -241,6 +241,21 @@ namespace Game.Tests
             Do("click LGameDaQuy.ButtonHistoryClickListener");
             RunUntil(() => Screen().Contains("txtMoneyBet: 8.000"), what: "the history row");
             Assert.Single(Layer<LHistoryLuckySpin>().historyMinis.list);
+
+            // With it still open, Lucky Spin's history from the floating menu lists only its own row,
+            Do("click MenuMiniGame.ButtonGameVQMM");
+            RunUntil(() => Layer<LGameLuckySpin>() != null, what: "Lucky Spin again");
+            Do("click LGameLuckySpin.ButtonHistoryClickListener");
+            RunUntil(() => !UILayerController.Instance.IsLoading && Screen().Contains("txtMoneyBet: 1.000"), what: "Lucky Spin's history row");
+            Assert.Single(Layer<LHistoryLuckySpin>().historyMinis.list);
+            // and on a lost connection the loading view goes away at once, not on its 60 s time-out.
+            string api = WebServiceController.urlApi;
+            WebServiceController.urlApi = "http://127.0.0.1:1/";
+            float sent = Time.time;
+            Do("click LGameLuckySpin.ButtonHistoryClickListener");
+            RunUntil(() => !UILayerController.Instance.IsLoading, what: "the failed history");
+            Assert.InRange(Time.time - sent, 0, 10);
+            WebServiceController.urlApi = api;
         }
 
         [Fact]
