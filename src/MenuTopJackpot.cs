@@ -140,9 +140,9 @@ public class MenuTopJackpot : MonoBehaviour
         switch (code) {
             case WebServiceCode.Code.GetTopJackpot:
                 if (status == WebServiceStatus.Status.OK) {
-                    // Literal "null" text is replaced with -1 before parsing. This also alters any
-                    // string value containing "null".
-                    top = JsonUtility.FromJson<WSTopJackpot>(Common.ConvertJsonDatas("data", data.Replace("null", "-1")));
+                    // Null values are replaced with -1 before parsing; text that only contains
+                    // "null" is left as it is.
+                    top = JsonUtility.FromJson<WSTopJackpot>(Common.ConvertJsonDatas("data", data.Replace(":null", ":-1")));
                     // The first response selects the first tab so that currentBet is valid before
                     // LoadTop runs.
                     if (currentBet <= 0) {

@@ -292,8 +292,9 @@ public class SendRequest
 
     public static void SendRankMiniGame(ESGameCode game, WebServiceCode.Code code)
     {
-        // The date is fixed to the device's local day in month/day/year form.
-        WebServiceController.Instance.dataGame = Common.ConvertIdGame(game) + "&date=" + DateTime.Now.ToString("MM/dd/yyyy");
+        // The date is fixed to the device's local day in month/day/year form, with slashes whatever
+        // the culture.
+        WebServiceController.Instance.dataGame = Common.ConvertIdGame(game) + "&date=" + DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
         WebServiceController.Instance.SendGetRequest(code, false);
     }
 
