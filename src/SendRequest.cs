@@ -349,7 +349,8 @@ public class SendRequest
     }
 
     /// <summary>
-    /// betValue is not placed in any field or dataGame; only the code is sent.
+    /// betValue is not used here: the caller puts the amount in dataGame first, and the request
+    /// sends it after the code's path.
     /// </summary>
     public static void SendBetTaiXiuTai(double betValue)
     {
@@ -357,7 +358,7 @@ public class SendRequest
     }
 
     /// <summary>
-    /// betValue is not sent here either.
+    /// betValue is not used here either; the amount comes from dataGame.
     /// </summary>
     public static void SendBetTaiXiuXiu(double betValue)
     {
