@@ -292,8 +292,9 @@ public class SendRequest
 
     public static void SendRankMiniGame(ESGameCode game, WebServiceCode.Code code)
     {
-        // The date is fixed to the device's local day in month/day/year form.
-        WebServiceController.Instance.dataGame = Common.ConvertIdGame(game) + "&date=" + DateTime.Now.ToString("MM/dd/yyyy");
+        // The date is fixed to the device's local day in month/day/year form, with slashes whatever
+        // the culture.
+        WebServiceController.Instance.dataGame = Common.ConvertIdGame(game) + "&date=" + DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
         WebServiceController.Instance.SendGetRequest(code, false);
     }
 
@@ -348,7 +349,8 @@ public class SendRequest
     }
 
     /// <summary>
-    /// betValue is not placed in any field or dataGame; only the code is sent.
+    /// betValue is not used here: the caller puts the amount in dataGame first, and the request
+    /// sends it after the code's path.
     /// </summary>
     public static void SendBetTaiXiuTai(double betValue)
     {
@@ -356,7 +358,7 @@ public class SendRequest
     }
 
     /// <summary>
-    /// betValue is not sent here either.
+    /// betValue is not used here either; the amount comes from dataGame.
     /// </summary>
     public static void SendBetTaiXiuXiu(double betValue)
     {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.WebSockets;
@@ -61,6 +62,10 @@ namespace Game.Tests
             Assert.InRange(result.refundBido, 0, 10000);
             Assert.Equal(es.point > 10 ? 2 * (10000 - result.refundBido) : 0, result.winAmount);
             Assert.Equal(before - 10000 + result.refundBido + result.winAmount, ServerCoin());
+
+            // The next round starts without this round's result, to wait for its own.
+            RunUntil(() => es.gameState == "betting", 30, "the next round");
+            Assert.Null(Field<ESTaiXiuWebResult>(tx, "esResult"));
         }
 
         [Fact]
@@ -102,11 +107,18 @@ namespace Game.Tests
             Do("type LGameTaiXiu.uiChat.inputChat chao ca nha");
             Do("click LGameTaiXiu.uiChat.OnButtonSendClickListener");
             Assert.Equal("", tx.uiChat.inputChat.text);
+            // A second one at once: both come back before the next frame, and both show.
+            Do("type LGameTaiXiu.uiChat.inputChat lan hai");
+            Do("click LGameTaiXiu.uiChat.OnButtonSendClickListener");
 
-            RunUntil(() => Screen().Contains("[demo]: </color>chao ca nha"), what: "the message back in the chat");
             Assert.True(received.Wait(5000));
             string frame = Encoding.UTF8.GetString(buffer, 0, received.Result.Count);
             Assert.Equal("42[\"updatechat\",\"demo\",\"" + Database.Instance.UserInfo().vipIndex + "chao ca nha\"", frame.Substring(0, frame.LastIndexOf(',')));
+            var queued = Field<ConcurrentQueue<ESTaiXiuWebChatItem>>(tx.uiChat, "newChatItems");
+            Assert.True(SpinWait.SpinUntil(() => queued.Count == 2, 5000));
+            ESTaiXiuWebChatItem first = queued.First();
+            Assert.Equal(frame.Substring(frame.LastIndexOf(',')), ",\"" + first.Create + "\"]");
+            RunUntil(() => Screen().Contains("[demo]: </color>chao ca nha") && Screen().Contains("[demo]: </color>lan hai"), what: "both messages back in the chat");
         }
 
         [Fact]
@@ -170,6 +182,15 @@ namespace Game.Tests
             Do("click LGameDaoMo.ButtonCloseClickListener");
             Assert.Contains("Vui lòng ra hang trước khi đóng!", Screen());
 
+            // Leaving fails on a lost connection: the play button comes back, to leave later.
+            string api = WebServiceController.urlApi;
+            WebServiceController.urlApi = "http://127.0.0.1:1/";
+            Do("click LGameDaoMo.ButtonDaoMoClickListener");
+            Assert.False(dm.btPlay.interactable);
+            RunUntil(() => dm.btPlay.interactable, what: "the failed exit");
+            WebServiceController.urlApi = api;
+            Assert.Equal(LGameDaoMo.GameState.IN_HOLE, dm.gameState);
+
             for (int i = 0; i < 5; i++)
             {
                 Do("click LGameDaoMo.btItems." + (i * 5) + ".ButtonClickListener");
@@ -179,6 +200,12 @@ namespace Game.Tests
             Assert.Equal(LGameDaoMo.GameState.OUT_HOLE, dm.gameState);
             Assert.All(dm.btItems, b => Assert.True(b.isOpen));
             Assert.Equal(ServerCoin(), ClientCoin);
+
+            // Gone down again on another device: the server refuses this play, and the play button comes back.
+            Api("DaoMoGame", WebServiceController.Instance.token, ("bet", "1"), ("roomBet", "1000"));
+            Do("click LGameDaoMo.ButtonDaoMoClickListener");
+            RunUntil(() => dm.txtStatus.text == "Bạn đang ở dưới hầm!", what: "the refused play");
+            Assert.True(dm.btPlay.interactable);
             Do("click LGameDaoMo.ButtonCloseClickListener");
             RunUntil(() => Layer<LGameDaoMo>() == null, what: "the close");
         }
@@ -214,6 +241,21 @@ namespace Game.Tests
             Do("click LGameDaQuy.ButtonHistoryClickListener");
             RunUntil(() => Screen().Contains("txtMoneyBet: 8.000"), what: "the history row");
             Assert.Single(Layer<LHistoryLuckySpin>().historyMinis.list);
+
+            // With it still open, Lucky Spin's history from the floating menu lists only its own row,
+            Do("click MenuMiniGame.ButtonGameVQMM");
+            RunUntil(() => Layer<LGameLuckySpin>() != null, what: "Lucky Spin again");
+            Do("click LGameLuckySpin.ButtonHistoryClickListener");
+            RunUntil(() => !UILayerController.Instance.IsLoading && Screen().Contains("txtMoneyBet: 1.000"), what: "Lucky Spin's history row");
+            Assert.Single(Layer<LHistoryLuckySpin>().historyMinis.list);
+            // and on a lost connection the loading view goes away at once, not on its 60 s time-out.
+            string api = WebServiceController.urlApi;
+            WebServiceController.urlApi = "http://127.0.0.1:1/";
+            float sent = Time.time;
+            Do("click LGameLuckySpin.ButtonHistoryClickListener");
+            RunUntil(() => !UILayerController.Instance.IsLoading, what: "the failed history");
+            Assert.InRange(Time.time - sent, 0, 10);
+            WebServiceController.urlApi = api;
         }
 
         [Fact]
