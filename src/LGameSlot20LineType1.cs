@@ -135,7 +135,8 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 
 	/// <summary>
 	/// Pausing drops the connection and the UI state; resuming rebuilds both through Init, and the
-	/// server's "userDidEnter" restores any unfinished digging or free spins.
+	/// server's "userDidEnter" restores any unfinished digging or free spins. In demo play resuming
+	/// starts the demo again, with no connection.
 	/// </summary>
 	void OnApplicationPause(bool paused)
 	{
@@ -149,7 +150,14 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 		else
 		{
 			XODebug.Log("UNPAUSE " + Common.HEX_BLUE);
-			Init();
+			if (isPlayDemo)
+			{
+				InitPlayDemo();
+			}
+			else
+			{
+				Init();
+			}
 		}
 	}
 
@@ -1905,13 +1913,14 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 		// bets.
 		slotData.jackpots[slotData.indexBet] = demoConfig.jackpot;
 		slotData.gameState = "waiting";
+		// The demo plays all 20 lines (the line button is off in demo).
+		slotData.lines = new ESSlotType1Data().lines;
 		LoadBetType();
 		LoadLineSelected();
 		LoadMyMoney();
 		LoadJackpot();
 		LoadFreeSpin();
 		EnableButton();
-		// Set after LoadLineSelected, so the label shows 20 whatever slotData.lines holds.
 		txtLinePicked.text = "20";
 	}
 
@@ -1931,7 +1940,8 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 		slotData.FakeUpdateJackpot();
 		LoadJackpot();
 
-		double money = slotData.myMoney + result.winCoins;
+		// A free turn adds to the balance its spin (or dig) has just staged.
+		double money = (slotData.serverState == "freeTurn" ? cacheUserInfo.coin : slotData.myMoney) + result.winCoins;
 		if (result.isWinJackPot)
 		{
 			money += slotData.GetJackpot();

@@ -131,7 +131,8 @@ public class LGameSlot25LineType2 : UILayerSmartfox
 
     /// <summary>
     /// Going to the background drops the server connection and the running animations. Resuming
-    /// reconnects from scratch through Init, with no partial state kept.
+    /// reconnects from scratch through Init, with no partial state kept; in demo play it starts the
+    /// demo again instead.
     /// </summary>
     private void OnApplicationPause(bool paused)
     {
@@ -140,6 +141,10 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             RemoveListener();
             SFSDisconnect();
             ClearInGameUI();
+        }
+        else if (isPlayDemo)
+        {
+            InitPlayDemo();
         }
         else
         {
@@ -1722,6 +1727,8 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         slotData.indexBet = slotData.bets.IndexOf(demoConfig.bet_value);
         slotData.jackpots[slotData.indexBet] = demoConfig.jackpot;
         slotData.serverState = "spinning";
+        // The demo plays all 25 lines (the line button is off in demo).
+        slotData.lines = new ESSlotType2Data().lines;
 
         LoadBetType();
         LoadLineSelected();

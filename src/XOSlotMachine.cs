@@ -264,9 +264,10 @@ public class XOSlotMachine : MonoBehaviour
 
     /// <summary>
     /// Resets speed to 1 but leaves speedNew as it is, so the next spin still uses the last
-    /// SetSpeed value.
+    /// SetSpeed value. The running spin stops with its columns, so it can't go on into the next.
     /// </summary>
     public void ClearUI() {
+        StopAllCoroutines();
         isRunning = false;
         speed = 1f;
         HideLineWin();

@@ -16,6 +16,12 @@ namespace Game.Tests
         internal static T OpenSlot<T>(int gameId) where T : UILayer
         {
             me = BootNewAccount();
+            return OpenTile<T>(gameId);
+        }
+
+        /// <summary>Opens the slot of that game id from its home tile; waits for userDidEnter.</summary>
+        static T OpenTile<T>(int gameId) where T : UILayer
+        {
             RunUntil(() => Tiles().Count > 0, what: "the tiles");
             Do("click LMainGame.gObjTabs.3.UILMainGameTab.ButtonTabClickListener");
             RunUntil(() => Tiles().Exists(i => i.mGameInfo.Id == gameId), what: "the slot tiles");
@@ -127,13 +133,22 @@ namespace Game.Tests
         public void Type2DemoPlaysTheShippedConfigWithNoServer()
         {
             var slot = OpenSlot<LGameSlot25LineType2>(23);
+            // Issue 26: demo play entered while a real spin's reels run (a test spin: no bonus to
+            // wait for back in real play), and a pause in demo play.
+            Do("click LGameSlot25LineType2.ButtonSpinTestClickListener 2");
+            RunUntil(() => slot._machine.isRunning, what: "the real spin");
+            EngineLoop.Run(0.7f);
             double before = ServerCoin();
 
             Do("click LGameSlot25LineType2.ButtonPlayDemoClickListener");
             Assert.Contains("txtDemoPlay: CHƠI THẬT", Screen());
             Assert.Equal(1000000, slot.slotData.myMoney);
+            StaysInDemoThroughAPause(() => slot.slotData.myMoney);
             Do("click LGameSlot25LineType2.ButtonSpinClickListener");
             Assert.Equal(1000000 - 2500, slot.slotData.myMoney);
+            // The real spin's reels stopped with it: the machine is idle only once the demo's reels are.
+            RunUntil(() => !slot._machine.isRunning, what: "the demo reels");
+            Assert.All(slot._machine.columns, c => Assert.True(c.anim.GetCurrentAnimatorStateInfo(0).IsName(c.animStateIdle)));
             RunUntil(() => Field<object>(slot, "lastResult") != null, what: "the demo spin");
             Assert.Equal(before, ServerCoin());
 
@@ -161,6 +176,24 @@ namespace Game.Tests
             RunUntil(() => slot.slotData.bets != null && Field<XOButton>(slot, "btSpin").XOInteractable, what: "userDidEnter in real play");
             EngineLoop.Run(2);
             Assert.Equal(Common.ConvertStringMoney(ServerCoin()), slot.xoTxtMoney.txtValue.text);
+
+            Do("click LGameSlot25LineType2.Close");
+            var slot1 = OpenTile<LGameSlot20LineType1>(20);
+            before = ServerCoin();
+            Do("click LGameSlot20LineType1.ButtonPlayDemoClickListener");
+            StaysInDemoThroughAPause(() => slot1.slotData.myMoney);
+            Do("click LGameSlot20LineType1.ButtonSpinClickListener");
+            RunUntil(() => Field<object>(slot1, "lastResult") != null, what: "the type 1 demo spin");
+            Assert.Equal(before, ServerCoin());
+        }
+
+        /// <summary>A pause in demo play resumes the demo, with its money, not the real game.</summary>
+        static void StaysInDemoThroughAPause(System.Func<double> myMoney)
+        {
+            EngineLoop.Pause(true);
+            EngineLoop.Pause(false);
+            Assert.Contains("txtDemoPlay: CHƠI THẬT", Screen());
+            Assert.Equal(1000000, myMoney());
         }
 
         [Fact]
