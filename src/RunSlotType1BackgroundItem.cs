@@ -207,6 +207,9 @@ public class RunSlotType1BackgroundItem : UILayerSmartfox
     }
     private void ConnectServer()
     {
+        // A new connection starts its own spin loop on userDidEnter: the old loop and its displays
+        // stop here, so no second loop bets beside it.
+        StopAllCoroutines();
         // create
         resultCaches = new List<ESSlotType1Result>();
         isMachineRunning = false;

@@ -250,6 +250,9 @@ public class RunSlotType2BackgroundItem : UILayerSmartfox
 
     void ConnectServer()
     {
+        // The old connection's spin loop and displays stop, so the loop userDidEnter starts is the
+        // only one that bets.
+        StopAllCoroutines();
         result = null;
         isMachineRunning = false;
 

@@ -307,9 +307,32 @@ namespace Game.Tests
             Do("click LGameSlot20LineType1.ButtonRunInBackgroundClickListener");
             Do("type LSlotRunBackground.inputMoney " + stop);
             Do("click LSlotRunBackground.BtOkClickListener");
+            // Issue 26: a runner brought back after a pause bets from one spin loop (type 1, then 2).
+            OneSpinLoopAfterAPause(RunSlotBackground.Instance.dicSlotType1Background[22]);
             RunUntil(() => Screen().Contains("Tự động dừng"), seconds: 30, what: "the stop on the home tile");
             Assert.True(ServerCoin() <= stop + 2000 * 20);
             Assert.True(RunSlotBackground.Instance.IsHaveRunBackground(22));
+
+            OpenTile<LGameSlot25LineType2>(24);
+            Do("click LGameSlot25LineType2.ButtonRunInBackgroundClickListener");
+            Do("type LSlotRunBackground.inputMoney 0");
+            Do("click LSlotRunBackground.BtOkClickListener");
+            OneSpinLoopAfterAPause(RunSlotBackground.Instance.dicSlotType2Background[24]);
+        }
+
+        static void OneSpinLoopAfterAPause(UILayerSmartfox runner)
+        {
+            // The runner's live spin loops, as the engine holds its coroutines.
+            System.Func<int> loops = () => Field<System.Collections.IList>(runner, "m_Coroutines").Cast<object>()
+                .Count(c => Field<object>(c, "m_Root").GetType().Name.Contains("WaitToNextSpin"));
+            RunUntil(() => loops() == 1, what: "the runner's spin loop");
+            object room = Field<object>(runner, "roomGame");
+            EngineLoop.Pause(true);
+            EngineLoop.Pause(false);
+            RunUntil(() => Field<object>(runner, "roomGame") != room && loops() > 0, what: "the runner back in its room");
+            float settled = Time.time + 1;
+            RunUntil(() => Time.time >= settled, what: "the runner's userDidEnter");
+            Assert.Equal(1, loops());
         }
 
         [Fact]
