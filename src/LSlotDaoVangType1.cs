@@ -158,9 +158,9 @@ public class LSlotDaoVangType1 : UILayer
 
     public void OnCountDownDone()
     {
-        // A chest pick still open at timeout is closed and paid out as if the player had picked
-        // it.
-        if (gChets.activeSelf)
+        // A chest found and not yet opened at timeout (its pick open or about to show) is closed
+        // and paid out as if the player had picked it.
+        if (uiItemChest != null)
         {
             gChets.SetActive(false);
             if (canvasItems != null)
@@ -180,13 +180,14 @@ public class LSlotDaoVangType1 : UILayer
         }
 
         Common.Shuffle<int>(indexUnOpen);
-        // Reveals the remaining turns on random unopened items; indexUnOpen must hold more than
-        // count entries because index count is read first and index 0 is skipped.
+        // Reveals the remaining turns on random unopened items, each taking the next value as a
+        // click would; indexUnOpen must hold more than count entries because index count is read
+        // first and index 0 is skipped.
         for (int i = count; i > 0; i--)
         {
-            // Uses count rather than i, so every auto-revealed item receives the same value.
             var value2 = result.GetValue(count);
             var item = uiItems[indexUnOpen[i]];
+            count--;
 
             if (value2 > 4)
             {
@@ -284,7 +285,8 @@ public class LSlotDaoVangType1 : UILayer
             canvasItems.alpha = 1;
         }
 
-        if (count <= 0)
+        // After a timeout OnCountDownDone has already started the result.
+        if (count <= 0 && !xoCountDown.isCountDone)
         {
             uiItems.ForEach(a => a.btItem.enabled = false);
             xoCountDown.Init(0);

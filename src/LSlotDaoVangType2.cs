@@ -85,7 +85,11 @@ public class LSlotDaoVangType2 : UILayer
 
     public void OnCountDownDone()
     {
-        ButtonItemClickListener(GetRandomButton());
+        // A bag still opening (every button off) picks the next one itself once it is shown.
+        if (uiItems.Exists(a => a.btItem.enabled))
+        {
+            ButtonItemClickListener(GetRandomButton());
+        }
     }
 
     public void Init(int betValue, ESSlotType2DiggingBean result, Action callback)

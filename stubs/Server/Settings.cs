@@ -1,5 +1,5 @@
 // Stand-in for the game's servers: the settings of this stand-in (address, ports, Tai Xiu round
-// lengths, the table games' phase lengths, a stacked next deal), read from settings.json beside the program or from the file named by the environment
+// lengths, the table games' phase lengths, a stacked next deal and dig), read from settings.json beside the program or from the file named by the environment
 // variable GAME_SERVER_SETTINGS.
 using System;
 using System.IO;
@@ -28,6 +28,9 @@ namespace Server
         // Off (null) by default: the card ids (0-51) that the next Sam / Mau Binh deal puts on top
         // of the deck (the first seat's hand first); cleared once used.
         public int[] stack_next_deal { get; set; }
+        // Off (null) by default: the next slot dig's draw, cleared once used: type 1 its picks
+        // (-1 a key, 0..4 a prize, 5..8 a chest); type 2 one bag per value, of that many pieces.
+        public int[] stack_next_dig { get; set; }
 
         public string BaseUrl => "http://" + host + ":" + http_port + "/";
 

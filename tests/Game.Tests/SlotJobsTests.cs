@@ -231,12 +231,23 @@ namespace Game.Tests
             // The next spin from the popup brings the game back to spinning.
             Do("click LSlotPopupType1.ButtonActionClickListener 1");
             RunUntil(() => slot.slotData.gameState == "waiting" && Field<XOButton>(slot, "btSpin").XOInteractable, what: "back to spinning");
+
+            // Issue 26: a dig left to its timer shows each turn's own find: 2, a key, then 3 at x2.
+            StartServer().stack_next_dig = new[] { 2, -1, 3 };
+            Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 1");
+            RunUntil(() => Layer<LSlotPopupType1>() != null && Screen().Contains("lượt đào vàng"), what: "the second bonus popup");
+            Do("click LSlotPopupType1.ButtonActionClickListener 2");
+            RunUntil(() => Layer<LSlotDaoVangType1>() != null, what: "the digging");
+            var digging = Layer<LSlotDaoVangType1>();
+            RunUntil(() => digging.xoCountDown.isCountDone, seconds: 30, what: "the digging's timer");
+            Assert.Equal(new[] { "", "200", "600" }, digging.uiItems.Where(i => i.isOpen).Select(i => i.txtValue.text).OrderBy(t => t));
         }
 
         [Fact]
         public void Type2BonusBagsAreOpenedAndTheWinShown()
         {
             var slot = OpenSlot<LGameSlot25LineType2>(23);
+            StartServer().stack_next_dig = new[] { 3, 3 };
             Do("click LGameSlot25LineType2.ButtonSpinTestClickListener 1");
             RunUntil(() => slot._bonusGame.gameObject.activeSelf, what: "the bonus items");
             Do("click LGameSlot25LineType2._bonusGame.ButtonItemClick LGameSlot25LineType2._bonusGame.uiItems.0");
@@ -244,7 +255,14 @@ namespace Game.Tests
             var dig = Field<ESSlotType2DiggingBean>(slot, "diggingResult");
             Do("click LSlotPopupType2.ButtonActionClickListener 0");
             RunUntil(() => Layer<LSlotDaoVangType2>() != null, what: "the bags");
+            // Issue 26: of the two bags, the first is picked as the timer ends: the second opens
+            // only after it.
+            var bags = Layer<LSlotDaoVangType2>();
+            RunUntil(() => bags.xoCountDown.txtCountDown.text == "1", seconds: 30, what: "the bags' last second");
+            EngineLoop.Run(0.7f);
             Do("click LSlotDaoVangType2.ButtonItemClickListener LSlotDaoVangType2.uiItems.0");
+            EngineLoop.Run(0.9f);
+            Assert.Single(bags.uiItems, i => i.isOpen);
             RunUntil(() => Layer<LSlotPopupType2>() != null && Layer<LSlotPopupType2>().gFinish.activeSelf, seconds: 30, what: "the win");
             Assert.Contains("txtFinishMoney: " + Common.ConvertStringMoney(dig.total * 100), Screen());
             RunUntil(() => slot.slotData.myMoney == ServerCoin(), what: "the balance with the dig's win");

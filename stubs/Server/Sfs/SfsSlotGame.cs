@@ -11,7 +11,8 @@
 // (seed 5000 x the bet), won by five 5s on a selected line. Big wins (10 x the stake or more) and
 // jackpots go to the win list of the zone. A test spin ("sprin" with "sudo") is a spin whose draw
 // is forced: sudo 1 the digging bonus (one dig), 2 the free spins (type 1), 3 the jackpot on the first
-// line; its other cells show symbols 1..4 only.
+// line; its other cells show symbols 1..4 only. The settings' stack_next_dig, when set, is the next
+// dig's draw.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -317,13 +318,15 @@ namespace Server.Sfs
             {
                 player.Digs--;
                 long money = 0;
+                int[] stack = SfsServer.Settings.stack_next_dig;
+                SfsServer.Settings.stack_next_dig = null;
                 if (type2)
                 {
-                    int picks = random.Next(1, 4);
+                    int picks = stack != null ? stack.Length : random.Next(1, 4);
                     List<string> bags = new List<string>();
                     for (int i = 0; i < picks; i++)
                     {
-                        int[] weight = Enumerable.Range(0, random.Next(2, 4)).Select(_ => random.Next(1, 4)).ToArray();
+                        int[] weight = Enumerable.Range(0, stack != null ? stack[i] : random.Next(2, 4)).Select(_ => random.Next(1, 4)).ToArray();
                         int[] values = weight.Select(_ => random.Next(1, 5)).ToArray();
                         money += values.Sum();
                         bags.Add("{\"weight\":[" + string.Join(",", weight) + "],\"money\":[" + string.Join(",", values) + "],\"weightindex\":[" + string.Join(",", weight) + "],\"total\":" + values.Sum() + "}");
@@ -332,7 +335,7 @@ namespace Server.Sfs
                 }
                 else
                 {
-                    int[] pick = Enumerable.Range(0, 3).Select(_ => random.Next(-1, 9)).ToArray();
+                    int[] pick = stack ?? Enumerable.Range(0, 3).Select(_ => random.Next(-1, 9)).ToArray();
                     int multiplier = 1;
                     foreach (int value in pick)
                     {
