@@ -54,6 +54,8 @@ public class LSlotInfoType1 : UILayer
 
     int currentPage;
     int maxPage;
+    // The page dataJackpot holds.
+    int jackpotPage;
     #region Info Layer
     public override void StartLayer()
     {
@@ -191,6 +193,7 @@ public class LSlotInfoType1 : UILayer
         ChangeTitle(2);
         dataBigWin = new List<string>();
         dataJackpot = jackpots;
+        jackpotPage = 1;
         gStatisticContent.SetActive(true);
 
         if (gTableContent != null)
@@ -266,13 +269,13 @@ public class LSlotInfoType1 : UILayer
         else
         {
             // The current jackpot page is already held, so it is redrawn without a new request.
-            if (currentPage == newPage)
+            if (jackpotPage == newPage)
             {
                 ShowPageData();
             }
             else
             {
-                currentPage = newPage;
+                currentPage = jackpotPage = newPage;
                 UILayerController.Instance.ShowLoading();
                 SendRequest.SendGetTopJackpotSlot(Database.Instance.currentGame, newPage, 10);
             }

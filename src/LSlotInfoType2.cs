@@ -68,6 +68,8 @@ public class LSlotInfoType2 : UILayer
     /// </summary>
     private int currentPage;
     private int maxPage;
+    // The page dataJackpot holds.
+    private int jackpotPage;
 
     private int maxTutorialPage;
     private int currentTutorialPage;
@@ -305,6 +307,7 @@ public class LSlotInfoType2 : UILayer
         dataBigWin = new List<string>();
 
         dataJackpot = jackpots;
+        jackpotPage = 1;
         gStatisticContent.SetActive(true);
 
         if (gTableContent != null)
@@ -402,15 +405,15 @@ public class LSlotInfoType2 : UILayer
         }
         else
         {
-            // On the first selection of the jackpot tab, currentPage is already 1, so the data
-            // from InitRank is drawn without a new request.
-            if (currentPage == newPage)
+            // A page already held (page 1 from InitRank on the first selection of the jackpot
+            // tab) is drawn without a new request.
+            if (jackpotPage == newPage)
             {
                 ShowPageData();
             }
             else
             {
-                currentPage = newPage;
+                currentPage = jackpotPage = newPage;
                 UILayerController.Instance.ShowLoading();
                 SendRequest.SendGetTopJackpotSlot(Database.Instance.currentGame, newPage, 10);
             }

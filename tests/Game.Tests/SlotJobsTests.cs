@@ -302,6 +302,32 @@ namespace Game.Tests
             RunUntil(() => Layer<LSlotInfoType1>() != null && Screen().Contains("Trúng hũ"), what: "the top jackpot");
             Assert.Contains("txtGate: " + Common.ConvertStringMoney(slot.slotData.GetCurrentBet()) + "\n  txtName: " + me, Screen());
             Assert.Contains(Field<string[]>(slot, "winList"), w => w.Contains(me + " thắng"));
+
+            // Issue 26: back on the jackpot tab from the big wins, page 1 is asked for again, not the
+            // page 2 held redrawn as 1 (type 1, then 2).
+            Do("click LSlotInfoType1.Close");
+            JackpotPageOneAfterTheBigWins<LSlotInfoType1>("LGameSlot20LineType1", 21);
+            Do("click LGameSlot20LineType1.Close");
+            OpenTile<LGameSlot25LineType2>(24);
+            JackpotPageOneAfterTheBigWins<LSlotInfoType2>("LGameSlot25LineType2", 24);
+        }
+
+        /// <summary>Wins jackpots for a second page, shows it, goes to the big wins and back.</summary>
+        static void JackpotPageOneAfterTheBigWins<TInfo>(string game, int gameId) where TInfo : UILayer
+        {
+            string info = typeof(TInfo).Name;
+            for (int i = 0; i < 11; i++) Do("click " + game + ".ButtonSpinTestClickListener 3");
+            RunUntil(() => Api("GetTopJackpotSlot?gameId=" + gameId + "&pageNum=2&pageSize=10").GetProperty("Entities").GetArrayLength() > 0, what: "a second page of jackpots");
+            Do("click " + game + ".ButtonRankClickListener");
+            RunUntil(() => Layer<TInfo>() != null && Screen().Contains("txtPage: 1/2"), what: "the top jackpot");
+            Do("click " + info + ".ButtonNextPageClickListener");
+            RunUntil(() => Screen().Contains("txtPage: 2/2") && !UILayerController.Instance.IsLoading, what: "page 2");
+            Do("click " + info + ".ButtonTopWinSpecialClickListener");
+            System.Func<int> answers = Count(WebServiceCode.Code.GetTopJackpotSlot);
+            Do("click " + info + ".ButtonTopJackpotClickListener");
+            RunUntil(() => answers() > 0, what: "page 1 asked for again");
+            Assert.Contains("txtPage: 1/2", Screen());
+            Assert.Equal(10, Field<ESSlotType1TopJackpot>(Layer<TInfo>(), "dataJackpot").Entities.Count);
         }
 
         [Fact]
