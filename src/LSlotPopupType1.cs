@@ -158,13 +158,10 @@ public class LSlotPopupType1 : UILayer
         xoCountDown.StartCountDown();
     }
 
-    /// <summary>
-    /// Unlike the other Init methods, this one neither activates gFinish nor starts the countdown,
-    /// so nothing happens until a button is pressed.
-    /// </summary>
     public void InitFinish(double money, int number, bool isFree, Action<SlotPopupType1Action> action)
     {
         ResultAction = action;
+        gFinish.SetActive(true);
         gBtSpin.SetActive(true);
         txtFinishMoney.text = Common.ConvertStringMoney(money);
         if (isFree)
@@ -175,6 +172,10 @@ public class LSlotPopupType1 : UILayer
         {
             txtFinishContent.text = string.Format(strWinBonus, number.ToString());
         }
+        txtAutoNotify.text = strAutoNext;
+        xoCountDown.gameObject.SetActive(true);
+        xoCountDown.Init(timeAutoClose);
+        xoCountDown.StartCountDown();
     }
 
     public void InitFinishFreeSpin(double money, int number, float timeClose, Action<SlotPopupType1Action> action)

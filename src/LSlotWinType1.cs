@@ -144,9 +144,7 @@ public class LSlotWinType1 : UILayer
             audioBigWin.enabled = true;
         xoTxtBigWinMoney.SetTimeRun(audioBigWin.clip.length);
         xoTxtBigWinMoney.SetNumber(0);
-        // The money is cast to float, which keeps only about 7 significant digits. A value such as
-        // 2361236213 may show rounded while counting.
-        xoTxtBigWinMoney.UpdateNumber((float)money);
+        xoTxtBigWinMoney.UpdateNumber(money);
         gBigWin.SetActive(true);
         StartCoroutine(WaitToClose(delayBigWinClose));
     }
@@ -161,7 +159,7 @@ public class LSlotWinType1 : UILayer
             audioJackpot.enabled = true;
         xoTxtJackPotMoney.SetTimeRun(audioJackpot.clip.length);
         xoTxtJackPotMoney.SetNumber(0);
-        xoTxtJackPotMoney.UpdateNumber((float)money);
+        xoTxtJackPotMoney.UpdateNumber(money);
         gJackPot.SetActive(true);
         StartCoroutine(WaitToClose(delayJackpotClose));
     }

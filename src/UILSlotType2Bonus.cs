@@ -94,6 +94,7 @@ public class UILSlotType2Bonus : MonoBehaviour
         // The chosen item is stored before the request so OpenItem can reveal it when the digging
         // result comes back.
         uiItemSelected = item;
+        xoCountDownHide.StopCountDown();
         DisableItem();
         _layer.OnPopupActionResult(SlotType2Action.DIGGING);
     }
