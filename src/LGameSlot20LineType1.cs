@@ -1940,8 +1940,8 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 		slotData.FakeUpdateJackpot();
 		LoadJackpot();
 
-		// A free turn adds to the balance its spin (or dig) has just staged.
-		double money = (slotData.serverState == "freeTurn" ? cacheUserInfo.coin : slotData.myMoney) + result.winCoins;
+		// A free turn adds to the balance its spin (or dig) has staged and not yet applied.
+		double money = (slotData.serverState == "freeTurn" && cacheUserInfo != null ? cacheUserInfo.coin : slotData.myMoney) + result.winCoins;
 		if (result.isWinJackPot)
 		{
 			money += slotData.GetJackpot();
