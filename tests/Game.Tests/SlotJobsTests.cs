@@ -16,6 +16,12 @@ namespace Game.Tests
         internal static T OpenSlot<T>(int gameId) where T : UILayer
         {
             me = BootNewAccount();
+            return OpenTile<T>(gameId);
+        }
+
+        /// <summary>Opens the slot of that game id from its home tile; waits for userDidEnter.</summary>
+        static T OpenTile<T>(int gameId) where T : UILayer
+        {
             RunUntil(() => Tiles().Count > 0, what: "the tiles");
             Do("click LMainGame.gObjTabs.3.UILMainGameTab.ButtonTabClickListener");
             RunUntil(() => Tiles().Exists(i => i.mGameInfo.Id == gameId), what: "the slot tiles");
@@ -127,13 +133,22 @@ namespace Game.Tests
         public void Type2DemoPlaysTheShippedConfigWithNoServer()
         {
             var slot = OpenSlot<LGameSlot25LineType2>(23);
+            // Issue 26: demo play entered while a real spin's reels run (a test spin: no bonus to
+            // wait for back in real play), and a pause in demo play.
+            Do("click LGameSlot25LineType2.ButtonSpinTestClickListener 2");
+            RunUntil(() => slot._machine.isRunning, what: "the real spin");
+            EngineLoop.Run(0.7f);
             double before = ServerCoin();
 
             Do("click LGameSlot25LineType2.ButtonPlayDemoClickListener");
             Assert.Contains("txtDemoPlay: CHƠI THẬT", Screen());
             Assert.Equal(1000000, slot.slotData.myMoney);
+            StaysInDemoThroughAPause(() => slot.slotData.myMoney);
             Do("click LGameSlot25LineType2.ButtonSpinClickListener");
             Assert.Equal(1000000 - 2500, slot.slotData.myMoney);
+            // The real spin's reels stopped with it: the machine is idle only once the demo's reels are.
+            RunUntil(() => !slot._machine.isRunning, what: "the demo reels");
+            Assert.All(slot._machine.columns, c => Assert.True(c.anim.GetCurrentAnimatorStateInfo(0).IsName(c.animStateIdle)));
             RunUntil(() => Field<object>(slot, "lastResult") != null, what: "the demo spin");
             Assert.Equal(before, ServerCoin());
 
@@ -161,6 +176,24 @@ namespace Game.Tests
             RunUntil(() => slot.slotData.bets != null && Field<XOButton>(slot, "btSpin").XOInteractable, what: "userDidEnter in real play");
             EngineLoop.Run(2);
             Assert.Equal(Common.ConvertStringMoney(ServerCoin()), slot.xoTxtMoney.txtValue.text);
+
+            Do("click LGameSlot25LineType2.Close");
+            var slot1 = OpenTile<LGameSlot20LineType1>(20);
+            before = ServerCoin();
+            Do("click LGameSlot20LineType1.ButtonPlayDemoClickListener");
+            StaysInDemoThroughAPause(() => slot1.slotData.myMoney);
+            Do("click LGameSlot20LineType1.ButtonSpinClickListener");
+            RunUntil(() => Field<object>(slot1, "lastResult") != null, what: "the type 1 demo spin");
+            Assert.Equal(before, ServerCoin());
+        }
+
+        /// <summary>A pause in demo play resumes the demo, with its money, not the real game.</summary>
+        static void StaysInDemoThroughAPause(System.Func<double> myMoney)
+        {
+            EngineLoop.Pause(true);
+            EngineLoop.Pause(false);
+            Assert.Contains("txtDemoPlay: CHƠI THẬT", Screen());
+            Assert.Equal(1000000, myMoney());
         }
 
         [Fact]
@@ -198,12 +231,23 @@ namespace Game.Tests
             // The next spin from the popup brings the game back to spinning.
             Do("click LSlotPopupType1.ButtonActionClickListener 1");
             RunUntil(() => slot.slotData.gameState == "waiting" && Field<XOButton>(slot, "btSpin").XOInteractable, what: "back to spinning");
+
+            // Issue 26: a dig left to its timer shows each turn's own find: 2, a key, then 3 at x2.
+            StartServer().stack_next_dig = new[] { 2, -1, 3 };
+            Do("click LGameSlot20LineType1.ButtonSpinTestClickListener 1");
+            RunUntil(() => Layer<LSlotPopupType1>() != null && Screen().Contains("lượt đào vàng"), what: "the second bonus popup");
+            Do("click LSlotPopupType1.ButtonActionClickListener 2");
+            RunUntil(() => Layer<LSlotDaoVangType1>() != null, what: "the digging");
+            var digging = Layer<LSlotDaoVangType1>();
+            RunUntil(() => digging.xoCountDown.isCountDone, seconds: 30, what: "the digging's timer");
+            Assert.Equal(new[] { "", "200", "600" }, digging.uiItems.Where(i => i.isOpen).Select(i => i.txtValue.text).OrderBy(t => t));
         }
 
         [Fact]
         public void Type2BonusBagsAreOpenedAndTheWinShown()
         {
             var slot = OpenSlot<LGameSlot25LineType2>(23);
+            StartServer().stack_next_dig = new[] { 3, 3 };
             Do("click LGameSlot25LineType2.ButtonSpinTestClickListener 1");
             RunUntil(() => slot._bonusGame.gameObject.activeSelf, what: "the bonus items");
             Do("click LGameSlot25LineType2._bonusGame.ButtonItemClick LGameSlot25LineType2._bonusGame.uiItems.0");
@@ -211,7 +255,14 @@ namespace Game.Tests
             var dig = Field<ESSlotType2DiggingBean>(slot, "diggingResult");
             Do("click LSlotPopupType2.ButtonActionClickListener 0");
             RunUntil(() => Layer<LSlotDaoVangType2>() != null, what: "the bags");
+            // Issue 26: of the two bags, the first is picked as the timer ends: the second opens
+            // only after it.
+            var bags = Layer<LSlotDaoVangType2>();
+            RunUntil(() => bags.xoCountDown.txtCountDown.text == "1", seconds: 30, what: "the bags' last second");
+            EngineLoop.Run(0.7f);
             Do("click LSlotDaoVangType2.ButtonItemClickListener LSlotDaoVangType2.uiItems.0");
+            EngineLoop.Run(0.9f);
+            Assert.Single(bags.uiItems, i => i.isOpen);
             RunUntil(() => Layer<LSlotPopupType2>() != null && Layer<LSlotPopupType2>().gFinish.activeSelf, seconds: 30, what: "the win");
             Assert.Contains("txtFinishMoney: " + Common.ConvertStringMoney(dig.total * 100), Screen());
             RunUntil(() => slot.slotData.myMoney == ServerCoin(), what: "the balance with the dig's win");
@@ -251,6 +302,32 @@ namespace Game.Tests
             RunUntil(() => Layer<LSlotInfoType1>() != null && Screen().Contains("Trúng hũ"), what: "the top jackpot");
             Assert.Contains("txtGate: " + Common.ConvertStringMoney(slot.slotData.GetCurrentBet()) + "\n  txtName: " + me, Screen());
             Assert.Contains(Field<string[]>(slot, "winList"), w => w.Contains(me + " thắng"));
+
+            // Issue 26: back on the jackpot tab from the big wins, page 1 is asked for again, not the
+            // page 2 held redrawn as 1 (type 1, then 2).
+            Do("click LSlotInfoType1.Close");
+            JackpotPageOneAfterTheBigWins<LSlotInfoType1>("LGameSlot20LineType1", 21);
+            Do("click LGameSlot20LineType1.Close");
+            OpenTile<LGameSlot25LineType2>(24);
+            JackpotPageOneAfterTheBigWins<LSlotInfoType2>("LGameSlot25LineType2", 24);
+        }
+
+        /// <summary>Wins jackpots for a second page, shows it, goes to the big wins and back.</summary>
+        static void JackpotPageOneAfterTheBigWins<TInfo>(string game, int gameId) where TInfo : UILayer
+        {
+            string info = typeof(TInfo).Name;
+            for (int i = 0; i < 11; i++) Do("click " + game + ".ButtonSpinTestClickListener 3");
+            RunUntil(() => Api("GetTopJackpotSlot?gameId=" + gameId + "&pageNum=2&pageSize=10").GetProperty("Entities").GetArrayLength() > 0, what: "a second page of jackpots");
+            Do("click " + game + ".ButtonRankClickListener");
+            RunUntil(() => Layer<TInfo>() != null && Screen().Contains("txtPage: 1/2"), what: "the top jackpot");
+            Do("click " + info + ".ButtonNextPageClickListener");
+            RunUntil(() => Screen().Contains("txtPage: 2/2") && !UILayerController.Instance.IsLoading, what: "page 2");
+            Do("click " + info + ".ButtonTopWinSpecialClickListener");
+            System.Func<int> answers = Count(WebServiceCode.Code.GetTopJackpotSlot);
+            Do("click " + info + ".ButtonTopJackpotClickListener");
+            RunUntil(() => answers() > 0, what: "page 1 asked for again");
+            Assert.Contains("txtPage: 1/2", Screen());
+            Assert.Equal(10, Field<ESSlotType1TopJackpot>(Layer<TInfo>(), "dataJackpot").Entities.Count);
         }
 
         [Fact]
@@ -274,9 +351,32 @@ namespace Game.Tests
             Do("click LGameSlot20LineType1.ButtonRunInBackgroundClickListener");
             Do("type LSlotRunBackground.inputMoney " + stop);
             Do("click LSlotRunBackground.BtOkClickListener");
+            // Issue 26: a runner brought back after a pause bets from one spin loop (type 1, then 2).
+            OneSpinLoopAfterAPause(RunSlotBackground.Instance.dicSlotType1Background[22]);
             RunUntil(() => Screen().Contains("Tự động dừng"), seconds: 30, what: "the stop on the home tile");
             Assert.True(ServerCoin() <= stop + 2000 * 20);
             Assert.True(RunSlotBackground.Instance.IsHaveRunBackground(22));
+
+            OpenTile<LGameSlot25LineType2>(24);
+            Do("click LGameSlot25LineType2.ButtonRunInBackgroundClickListener");
+            Do("type LSlotRunBackground.inputMoney 0");
+            Do("click LSlotRunBackground.BtOkClickListener");
+            OneSpinLoopAfterAPause(RunSlotBackground.Instance.dicSlotType2Background[24]);
+        }
+
+        static void OneSpinLoopAfterAPause(UILayerSmartfox runner)
+        {
+            // The runner's live spin loops, as the engine holds its coroutines.
+            System.Func<int> loops = () => Field<System.Collections.IList>(runner, "m_Coroutines").Cast<object>()
+                .Count(c => Field<object>(c, "m_Root").GetType().Name.Contains("WaitToNextSpin"));
+            RunUntil(() => loops() == 1, what: "the runner's spin loop");
+            object room = Field<object>(runner, "roomGame");
+            EngineLoop.Pause(true);
+            EngineLoop.Pause(false);
+            RunUntil(() => Field<object>(runner, "roomGame") != room && loops() > 0, what: "the runner back in its room");
+            float settled = Time.time + 1;
+            RunUntil(() => Time.time >= settled, what: "the runner's userDidEnter");
+            Assert.Equal(1, loops());
         }
 
         [Fact]
