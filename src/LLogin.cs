@@ -48,6 +48,11 @@ public class LLogin : UILayer
     /// </summary>
     string uidLoginOtp;
     /// <summary>
+    /// How the login that asked for the second factor was made (account or Facebook); the OTP
+    /// answer signs in that way.
+    /// </summary>
+    Database.LoginType typeLoginOtp;
+    /// <summary>
     /// Kept between the GetGameListNew response and GetUserMobile, where it is handed to
     /// LMainGame.Init.
     /// </summary>
@@ -179,6 +184,7 @@ public class LLogin : UILayer
                             inputOTP.text = string.Empty;
                             UILayerController.Instance.HideLoading();
                             uidLoginOtp = mLogin.userId;
+                            typeLoginOtp = Database.LoginType.Account;
                             // The layout group is turned off and back on around the toggle so it
                             // rebuilds the layout once the captcha panel's visibility has changed.
                             layoutGroup.enabled = false;
@@ -200,10 +206,9 @@ public class LLogin : UILayer
                 }
                 else if (status == WebServiceStatus.Status.ERROR)
                 {
-                    // The ERROR body is parsed without a null check, unlike the OK branch above.
                     MLogin mLogin = JsonUtility.FromJson<MLogin>(baseData);
                     // Show layout capcha
-                    if (mLogin.error == 111)
+                    if (mLogin != null && mLogin.error == 111)
                     {
 
                         layoutGroup.enabled = false;
@@ -230,13 +235,14 @@ public class LLogin : UILayer
                 break;
             case WebServiceCode.Code.TwoFactorSignIn:
                 {
-                    // Success only saves the credentials and continues the chain; on failure the
-                    // loading overlay is left as it is.
+                    // Success signs in the way the first step was made, saves the typed name only
+                    // for an account login, and continues the chain.
                     WSBaseResponseData responseData = JsonUtility.FromJson<WSBaseResponseData>(baseData);
-                    if (responseData.error == 0)
+                    if (responseData != null && responseData.error == 0)
                     {
-                        Database.Instance.typeLogin = Database.LoginType.Account;
-                        Database.Instance.SavelLocalUser(inpName.text, inpPass.text);
+                        Database.Instance.typeLogin = typeLoginOtp;
+                        if (typeLoginOtp == Database.LoginType.Account)
+                            Database.Instance.SavelLocalUser(inpName.text, inpPass.text);
                         SendRequest.SendGetGameListRequest();
                     }
                     break;
@@ -244,7 +250,7 @@ public class LLogin : UILayer
             case WebServiceCode.Code.SignUp:
                 {
                     WSBaseResponseData responseData = JsonUtility.FromJson<WSBaseResponseData>(baseData);
-                    if (responseData.error == 0)
+                    if (responseData != null && responseData.error == 0)
                     {
                         NotifyController.Instance.Init("Đăng ký thành công.", NotifyController.TypeNotify.Success);
                         // The sign-up response carries the token directly, so no separate sign-in
@@ -295,21 +301,22 @@ public class LLogin : UILayer
                     }
                     break;
                 }
-            // The Facebook login response is parsed without a status check; empty data again means
-            // an OTP step is needed.
+            // Empty data with error 0 again means an OTP step is needed; a failed answer (no body
+            // or an error) is left to WebServiceController, which hides the loading view.
             case WebServiceCode.Code.FacebookLogin:
                 {
                     MLogin responseData = JsonUtility.FromJson<MLogin>(baseData);
-                    if (!string.IsNullOrEmpty(responseData.data))
+                    if (responseData != null && !string.IsNullOrEmpty(responseData.data))
                     {
                         Database.Instance.typeLogin = Database.LoginType.Facebook;
                         SendRequest.SendGetGameListRequest();
                     }
-                    else
+                    else if (responseData != null && responseData.error == 0)
                     {
                         inputOTP.text = string.Empty;
                         UILayerController.Instance.HideLoading();
                         uidLoginOtp = responseData.userId;
+                        typeLoginOtp = Database.LoginType.Facebook;
                         layoutGroup.enabled = false;
                         gCapcha.SetActive(false);
                         layoutGroup.enabled = true;

@@ -230,15 +230,38 @@ namespace Game.Tests
             try
             {
                 Boot();
+                // Out of reach of the server, the answer has no body: the loading view goes and the
+                // notice shows.
+                string url = WebServiceController.urlApi;
+                WebServiceController.urlApi = "http://127.0.0.1:1/api/";
                 Do("click LLogin.ButtonLoginFBClickListener");
+                WaitNotice("Kết nối không ổn định! Hãy kiểm tra lại kết nối mạng.");
+                Assert.False(UILayerController.Instance.IsLoading);
+                WebServiceController.urlApi = url;
+
+                Do("click LLogin.ButtonLoginFBClickListener");
+                RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LMainGame), what: "the home layer");
+                Assert.Contains("txtName: " + name, Screen());
+                Assert.Equal(Database.LoginType.Facebook, Database.Instance.typeLogin);
+                SignOut();
+
+                // A Facebook account with two-factor sign-in stays a Facebook login after the OTP
+                // and saves no name typed in the login form.
+                Environment.SetEnvironmentVariable("GAME_FACEBOOK_ACCOUNT", "demo2fa");
+                Do("type LLogin.inpName " + name);
+                Do("click LLogin.ButtonLoginFBClickListener");
+                RunUntil(() => Layer<LLogin>().gLoginOTP.activeSelf, what: "the OTP panel");
+                Do("type LLogin.inputOTP " + Otp("demo2fa", "login"));
+                Do("click LLogin.ButtonLoginOTPClickListener");
                 RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LMainGame), what: "the home layer");
             }
             finally
             {
                 Environment.SetEnvironmentVariable("GAME_FACEBOOK_ACCOUNT", null);
             }
-            Assert.Contains("txtName: " + name, Screen());
+            Assert.Contains("txtName: demo2fa", Screen());
             Assert.Equal(Database.LoginType.Facebook, Database.Instance.typeLogin);
+            Assert.Equal("", Database.Instance.dLocal.dLocalModel.userName);
         }
 
         // ---- A5 forgot password ----
