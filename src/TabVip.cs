@@ -32,7 +32,7 @@ public class TabVip : MonoBehaviour
         float textSlider = (float)userLogin.vipIndex / (float)mData.Count;
         // At or past the last level, the last entry's Point is used so the index stays within
         // Entities.
-        double valueCompare = userLogin.vipIndex >= mData.Count ? mData.Entities[mData.Count - 1].Point : mData.Entities[userLogin.vipIndex + 1].Point;
+        double valueCompare = userLogin.vipIndex >= mData.Count - 1 ? mData.Entities[mData.Count - 1].Point : mData.Entities[userLogin.vipIndex + 1].Point;
         slider.value = (float)(textSlider + userLogin.vipPoint / valueCompare);
 
         InitDetail(1);

@@ -5,7 +5,8 @@
 //   - the SmartFox-style game server on TCP <sfs_port> (Server.Sfs);
 //   - the Tai Xiu chat WebSocket at ws://<host>:<chat_port>/chat.
 // Every answer is computed from the request and the in-memory state (seeded accounts: demo, demo2,
-// daily1 (agent), demo2fa (two-factor), demoforce (must change password); password 123456).
+// daily1 (agent), demo2fa (two-factor), demoforce (must change password), demovip (top VIP level);
+// password 123456).
 // OTPs and captcha codes are printed as "OTP <user> <type> <code>" and "CAPTCHA <user> <code>" and
 // readable at /api/_otp?user=<name> and /api/_captcha?user=<name>. Prints "server ready" once
 // listening; runs until standard input closes, Ctrl-C or SIGTERM.

@@ -176,6 +176,7 @@ namespace Server
             otp.TwoFactor = true;
             var force = AddAccount("demoforce", "123456", 1000000);
             force.ForceChangePass = true;
+            AddAccount("demovip", "123456", 1000000).VipPoint = VipThresholds[VipThresholds.Length - 1];
         }
 
         void SeedGames()

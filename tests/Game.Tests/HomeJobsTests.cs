@@ -414,6 +414,17 @@ namespace Game.Tests
             RunUntil(() => Layer<LUserInfo>().tabVip.isLoad, what: "GetVipInfo");
             Assert.Contains("txtContent: Cấp độ hiện tại: Bạc", Screen());
             Assert.True(Layer<LUserInfo>().tabVip.slider.value > 2f / 7);
+
+            // At the top level there is no next level to measure against.
+            Do("click LUserInfo.Close");
+            Do("click LMainGame.ButtonSignOutClickListener");
+            Do("click LPopup.ButtonOkClickListener");
+            RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LLogin), what: "the login layer");
+            SignIn("demovip");
+            Do("click LMainGame.ButtonShowInfoClickListener");
+            Do("click LUserInfo.ButtonChangeTabClickListener 1");
+            RunUntil(() => Layer<LUserInfo>().tabVip.isLoad, what: "GetVipInfo");
+            Assert.Contains("txtContent: Cấp độ hiện tại: Ngọc bảo", Screen());
         }
     }
 }
