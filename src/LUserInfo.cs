@@ -74,8 +74,9 @@ public class LUserInfo : UILayer
     {
         base.HideLayer();
         WebServiceController.Instance.OnWebServiceResponse -= OnWebServiceResponse;
-        // Hides every tab so the next open starts with no tab shown.
+        // Hides every tab and forgets the current one, so the next open shows the tab it asks for.
         ReloadData();
+        currentTab = Tab.None;
     }
 
     public void ButtonChangeTabClickListener(int idx)
