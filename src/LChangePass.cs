@@ -134,7 +134,7 @@ public class LChangePass : UILayer
                     {
                         // The locally saved credentials are updated only for voluntary changes. A
                         // forced change is followed by a fresh login instead.
-                        Database.Instance.SavelLocalUser(Database.Instance.UserInfo().displayName, inputPassNew.text);
+                        Database.Instance.SavelLocalUser(Database.Instance.UserInfo().username, inputPassNew.text);
                     }
                     Close();
                     if (isForceChangePass)

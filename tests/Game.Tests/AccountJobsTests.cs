@@ -304,6 +304,11 @@ namespace Game.Tests
             Boot();
             SignIn(name);
             Do("click LMainGame.ButtonShowInfoClickListener");
+            // A new display name first: the login form keeps the account name.
+            Do("click LUserInfo.tabInfo.ButtonUpdateListener 1");
+            Do("type LUserInfo.tabSecurity.inpMail Rong Vang");
+            Do("click LUserInfo.tabSecurity.ButtonUpdateSDTListener");
+            RunUntil(() => Database.Instance.UserInfo().displayName == "Rong Vang", what: "the new name");
             Do("click LUserInfo.tabInfo.ButtonChangePasswordListener");
             Do("click LChangePass.ButtonGetOTPClickListener");
             Do("click LPopup.ButtonOkClickListener");
@@ -319,6 +324,7 @@ namespace Game.Tests
             RunUntil(() => Screen().Contains("txtMessage: Đổi mật khẩu thành công."), what: "the success popup");
             Assert.DoesNotContain("== LChangePass", Screen());
             Assert.Equal(0, SignInError(name, "changed1"));
+            Assert.Equal(name, Database.Instance.dLocal.dLocalModel.userName);
         }
 
         [Fact]
