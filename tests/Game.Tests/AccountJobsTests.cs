@@ -306,9 +306,9 @@ namespace Game.Tests
             Do("click LMainGame.ButtonShowInfoClickListener");
             // A new display name first: the login form keeps the account name.
             Do("click LUserInfo.tabInfo.ButtonUpdateListener 1");
-            Do("type LUserInfo.tabSecurity.inpMail Rong Vang");
+            Do("type LUserInfo.tabSecurity.inpMail Ten " + name);
             Do("click LUserInfo.tabSecurity.ButtonUpdateSDTListener");
-            RunUntil(() => Database.Instance.UserInfo().displayName == "Rong Vang", what: "the new name");
+            RunUntil(() => Database.Instance.UserInfo().displayName == "Ten " + name, what: "the new name");
             Do("click LUserInfo.tabInfo.ButtonChangePasswordListener");
             Do("click LChangePass.ButtonGetOTPClickListener");
             Do("click LPopup.ButtonOkClickListener");
