@@ -421,10 +421,6 @@ public class LLogin : UILayer
         }
     }
 
-    /// <summary>
-    /// countIconGame is never reset here, so counts from an earlier login carry over, and the wait
-    /// below can end before this round's icons load.
-    /// </summary>
     int countIconGame;
     int maxIconGame;
     /// <summary>
@@ -433,6 +429,7 @@ public class LLogin : UILayer
     /// </summary>
     IEnumerator WaitToLoadFirstIconGame()
     {
+        countIconGame = 0;
         maxIconGame = mMainGame.Tabs[0].ListGame.Count;
         if (countIconGame >= maxIconGame)
         {

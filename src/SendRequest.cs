@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 /// <summary>
@@ -199,7 +200,7 @@ public class SendRequest
     {
         // dataGame is shared state read by the next GET; this one starts with "?" while others
         // below omit it, so each code expects its own fragment shape.
-        WebServiceController.Instance.dataGame = "?Type=" + ((int)type) + "&Amount=" + amount;
+        WebServiceController.Instance.dataGame = "?Type=" + ((int)type) + "&Amount=" + amount.ToString(CultureInfo.InvariantCulture);
         WebServiceController.Instance.SendGetRequest(WebServiceCode.Code.GetOTP, true);
     }
 
@@ -232,10 +233,8 @@ public class SendRequest
 
     public static void SendTransferGoAgentRequest(string name, double money, string otp, string note)
     {
-        // Amount goes as a string from double.ToString, which follows the current culture's
-        // decimal separator.
         STransferGoToAgentRequest request = new STransferGoToAgentRequest {
-            Amount = money.ToString(),
+            Amount = money.ToString(CultureInfo.InvariantCulture),
             EffectedUserName = name,
             Otp = otp,
             Note = note
@@ -246,7 +245,7 @@ public class SendRequest
     public static void SendTransferGoUserRequest(string id, string name, double money, string otp, string note)
     {
         STransferGoToUserRequest request = new STransferGoToUserRequest {
-            Amount = money.ToString(),
+            Amount = money.ToString(CultureInfo.InvariantCulture),
             EffectedUserID = id,
             Otp = otp,
             EffectedUserName = name,
@@ -276,7 +275,7 @@ public class SendRequest
     public static void SendSafeMoneyRequest(double money)
     {
         SSafeMoneyRequest request = new SSafeMoneyRequest {
-            SafeAmount = money.ToString()
+            SafeAmount = money.ToString(CultureInfo.InvariantCulture)
         };
         WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.Safe, request, true);
     }
@@ -284,7 +283,7 @@ public class SendRequest
     public static void SendSafeRequest(double money, string otp)
     {
         SSafeRequest request = new SSafeRequest {
-            SafeAmount = money.ToString(),
+            SafeAmount = money.ToString(CultureInfo.InvariantCulture),
             Otp = otp
         };
         WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.Safe, request, true);
@@ -610,7 +609,7 @@ public class SendRequest
             TransactionWithdrawalAccountNumber = bankAccountNumber,
             TransactionWithdrawalAccountName = bankAccountName,
             TransactionWithdrawalBankID = bankId,
-            TransactionWithdrawalAmount = money.ToString(),
+            TransactionWithdrawalAmount = money.ToString(CultureInfo.InvariantCulture),
             StrOTP = otp
         };
         WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.WithdrawalProcess, request, false);

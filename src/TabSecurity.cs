@@ -85,7 +85,7 @@ public class TabSecurity : MonoBehaviour
                 return;
             }
 
-            UILayerController.Instance.HideLoading();
+            UILayerController.Instance.ShowLoading();
             SendRequest.SendChangeNameRequest(inpMail.text);
         }
         else

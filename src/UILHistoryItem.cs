@@ -44,7 +44,7 @@ public class UILHistoryItem : MonoBehaviour
     {
         btItem.enabled = false;
         LoadData(0, index,
-              data.GetDateTime().ToString("dd/MM/yyy hh:mm:ss"),
+              data.GetDateTime().ToString("dd/MM/yyy HH:mm:ss"),
               data.GetIDVan(),
               data.GetMoney(),
               Common.ConvertStringMoney(data.TransactionNewAmount),
@@ -55,7 +55,7 @@ public class UILHistoryItem : MonoBehaviour
     {
         btItem.enabled = false;
         LoadData(1, index,
-              data.GetDateTime().ToString("dd/MM/yyy hh:mm:ss"),
+              data.GetDateTime().ToString("dd/MM/yyy HH:mm:ss"),
               Common.ConvertStringMoney(double.Parse(data.MobileCardOriginalAmount)),
               Common.ConvertStringMoney(double.Parse(data.MobileCardAmount)),
               data.MobileCardPartnerName,
@@ -72,7 +72,7 @@ public class UILHistoryItem : MonoBehaviour
         moblieCardSeri = data.UserProductPriceProductSeriCode.Replace("-", string.Empty).Replace("_", string.Empty).Replace(".", string.Empty);
         btItem.enabled = true;
         LoadData(2, index,
-             data.GetDateTime().ToString("dd/MM/yyy hh:mm:ss"),
+             data.GetDateTime().ToString("dd/MM/yyy HH:mm:ss"),
              data.UserProductPriceProductSeriCode,
              Common.ConvertStringMoney(data.UserProductPriceProductOriginalAmount),
              data.UserProductPriceProductName,
@@ -83,7 +83,7 @@ public class UILHistoryItem : MonoBehaviour
     {
         btItem.enabled = false;
         LoadData(3, index,
-               data.GetDateTime().ToString("dd/MM/yyy hh:mm:ss"),
+               data.GetDateTime().ToString("dd/MM/yyy HH:mm:ss"),
               Common.ConvertStringMoney(data.Amount),
               Common.ConvertStringMoney(data.OriginalAmount),
               data.TransGuid,
@@ -94,7 +94,7 @@ public class UILHistoryItem : MonoBehaviour
     {
         btItem.enabled = false;
         LoadData(4, index,
-              data.GetDateTime().ToString("dd/MM/yyy hh:mm:ss"),
+              data.GetDateTime().ToString("dd/MM/yyy HH:mm:ss"),
             data.TransactionTransferFromWalletName,
             string.Empty,
             Common.ConvertStringMoney(data.TransactionTransferAmount),

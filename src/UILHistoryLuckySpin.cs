@@ -35,7 +35,7 @@ public class UILHistoryLuckySpin : MonoBehaviour
         {
             this.layer.LoadNextPage();
         }
-        this.txtTime.text = this.layer.historyMinis.list[idx].GetDateTime().ToString("dd/MM/yyyy hh:mm:ss");
+        this.txtTime.text = this.layer.historyMinis.list[idx].GetDateTime().ToString("dd/MM/yyyy HH:mm:ss");
         // DaoMo rows show GameId; other games show MiniGameBettingId.
         this.txtIDvan.text = ((this.layer.game != ESGameCode.DaoMo) ? "#" + this.layer.historyMinis.list[idx].MiniGameBettingId : "#" + this.layer.historyMinis.list[idx].GameId);
         this.txtDes.text = this.layer.historyMinis.list[idx].ResultText;
