@@ -80,15 +80,15 @@ public class LHistoryLuckySpin : UILayer
     /// </summary>
     private void OnWebServiceResponse(WebServiceCode.Code code, WebServiceStatus.Status status, string data, string baseData)
     {
+        if (code == this.code && status != WebServiceStatus.Status.OK)
+        {
+            UILayerController.Instance.HideLoading();
+            return;
+        }
         switch (code)
         {
             case WebServiceCode.Code.GetHistoryVQMM:
                 {
-                    if (status != WebServiceStatus.Status.OK)
-                    {
-                        UILayerController.Instance.HideLoading();
-                        break;
-                    }
                     MHistoryGameMiniData historyMinis = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis.totalCount;
                     this.historyMinis.list.AddRange(historyMinis.list);
@@ -98,11 +98,6 @@ public class LHistoryLuckySpin : UILayer
                 }
             case WebServiceCode.Code.GetHistoryMiniPoker:
                 {
-                    if (status != WebServiceStatus.Status.OK)
-                    {
-                        UILayerController.Instance.HideLoading();
-                        break;
-                    }
                     MHistoryGameMiniData historyMinis2 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis2.totalCount;
                     this.historyMinis.list.AddRange(historyMinis2.list);
@@ -112,11 +107,6 @@ public class LHistoryLuckySpin : UILayer
                 }
             case WebServiceCode.Code.GetHistoryCaoThap:
                 {
-                    if (status != WebServiceStatus.Status.OK)
-                    {
-                        UILayerController.Instance.HideLoading();
-                        break;
-                    }
                     MHistoryGameMiniData historyMinis3 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis3.totalCount;
                     this.historyMinis.list.AddRange(historyMinis3.list);
@@ -126,11 +116,6 @@ public class LHistoryLuckySpin : UILayer
                 }
             case WebServiceCode.Code.GetHistoryDaQuy:
                 {
-                    if (status != WebServiceStatus.Status.OK)
-                    {
-                        UILayerController.Instance.HideLoading();
-                        break;
-                    }
                     MHistoryGameMiniData historyMinis4 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis4.totalCount;
                     this.historyMinis.list.AddRange(historyMinis4.list);
@@ -140,11 +125,6 @@ public class LHistoryLuckySpin : UILayer
                 }
             case WebServiceCode.Code.GetHistoryDaoMo:
                 {
-                    if (status != WebServiceStatus.Status.OK)
-                    {
-                        UILayerController.Instance.HideLoading();
-                        break;
-                    }
                     MHistoryGameMiniData historyMinis5 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
                     this.historyMinis.totalCount = historyMinis5.totalCount;
                     this.historyMinis.list.AddRange(historyMinis5.list);

@@ -293,7 +293,7 @@ public class SendRequest
     {
         // The date is fixed to the device's local day in month/day/year form, with slashes whatever
         // the culture.
-        WebServiceController.Instance.dataGame = Common.ConvertIdGame(game) + "&date=" + DateTime.Now.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
+        WebServiceController.Instance.dataGame = Common.ConvertIdGame(game) + "&date=" + DateTime.Now.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
         WebServiceController.Instance.SendGetRequest(code, false);
     }
 

@@ -232,12 +232,12 @@ namespace Game.Tests
                 Boot();
                 // Out of reach of the server, the answer has no body: the loading view goes and the
                 // notice shows.
-                string url = WebServiceController.urlApi;
-                WebServiceController.urlApi = "http://127.0.0.1:1/api/";
-                Do("click LLogin.ButtonLoginFBClickListener");
-                WaitNotice("Kết nối không ổn định! Hãy kiểm tra lại kết nối mạng.");
-                Assert.False(UILayerController.Instance.IsLoading);
-                WebServiceController.urlApi = url;
+                WithTheApiOutOfReach(() =>
+                {
+                    Do("click LLogin.ButtonLoginFBClickListener");
+                    WaitNotice("Kết nối không ổn định! Hãy kiểm tra lại kết nối mạng.");
+                    Assert.False(UILayerController.Instance.IsLoading);
+                });
 
                 Do("click LLogin.ButtonLoginFBClickListener");
                 RunUntil(() => UILayerController.Instance.IsCurrentLayer(UILayerKey.LMainGame), what: "the home layer");

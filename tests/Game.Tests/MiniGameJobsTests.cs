@@ -183,12 +183,12 @@ namespace Game.Tests
             Assert.Contains("Vui lòng ra hang trước khi đóng!", Screen());
 
             // Leaving fails on a lost connection: the play button comes back, to leave later.
-            string api = WebServiceController.urlApi;
-            WebServiceController.urlApi = "http://127.0.0.1:1/";
-            Do("click LGameDaoMo.ButtonDaoMoClickListener");
-            Assert.False(dm.btPlay.interactable);
-            RunUntil(() => dm.btPlay.interactable, what: "the failed exit");
-            WebServiceController.urlApi = api;
+            WithTheApiOutOfReach(() =>
+            {
+                Do("click LGameDaoMo.ButtonDaoMoClickListener");
+                Assert.False(dm.btPlay.interactable);
+                RunUntil(() => dm.btPlay.interactable, what: "the failed exit");
+            });
             Assert.Equal(LGameDaoMo.GameState.IN_HOLE, dm.gameState);
 
             for (int i = 0; i < 5; i++)
@@ -249,13 +249,13 @@ namespace Game.Tests
             RunUntil(() => !UILayerController.Instance.IsLoading && Screen().Contains("txtMoneyBet: 1.000"), what: "Lucky Spin's history row");
             Assert.Single(Layer<LHistoryLuckySpin>().historyMinis.list);
             // and on a lost connection the loading view goes away at once, not on its 60 s time-out.
-            string api = WebServiceController.urlApi;
-            WebServiceController.urlApi = "http://127.0.0.1:1/";
-            float sent = Time.time;
-            Do("click LGameLuckySpin.ButtonHistoryClickListener");
-            RunUntil(() => !UILayerController.Instance.IsLoading, what: "the failed history");
-            Assert.InRange(Time.time - sent, 0, 10);
-            WebServiceController.urlApi = api;
+            WithTheApiOutOfReach(() =>
+            {
+                float sent = Time.time;
+                Do("click LGameLuckySpin.ButtonHistoryClickListener");
+                RunUntil(() => !UILayerController.Instance.IsLoading, what: "the failed history");
+                Assert.InRange(Time.time - sent, 0, 10);
+            });
         }
 
         [Fact]
