@@ -29,7 +29,7 @@ public class LHistoryLuckySpin : UILayer
     public ESGameCode game;
 
     /// <summary>
-    /// Set in Init(ESGameCode) and reused for every later page request.
+    /// Set in each history Init and reused for every later page request.
     /// </summary>
     private WebServiceCode.Code code;
 
@@ -136,12 +136,23 @@ public class LHistoryLuckySpin : UILayer
     }
 
     /// <summary>
-    /// Shows history that was fetched already. currPage and code are left unchanged.
+    /// Shows history that was fetched already, 30 rows a page: later pages follow the rows held, from
+    /// this game's history. Games not in the switch keep the previous code.
     /// </summary>
     public void Init(MHistoryGameMiniData data, ESGameCode game)
     {
         this.historyMinis = data;
         this.game = game;
+        this.currPage = (data.list.Count + 29) / 30;
+        this.code = game switch
+        {
+            ESGameCode.LuckySpin => WebServiceCode.Code.GetHistoryVQMM,
+            ESGameCode.MiniPoker => WebServiceCode.Code.GetHistoryMiniPoker,
+            ESGameCode.UpAndDown => WebServiceCode.Code.GetHistoryCaoThap,
+            ESGameCode.DaQuy => WebServiceCode.Code.GetHistoryDaQuy,
+            ESGameCode.DaoMo => WebServiceCode.Code.GetHistoryDaoMo,
+            _ => this.code
+        };
         this.gHistory.SetActive(true);
         this.gRank.SetActive(false);
         this.scrollHistory.Load(data.list.Count);
