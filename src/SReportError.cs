@@ -18,8 +18,7 @@ public class SReportError : BaseRequest
         var form = new WWWForm();
         form.AddField("gameId", gameId);
         form.AddField("id_van", id_van);
-        byte[] arr = imgData.EncodeToJPG();
-        form.AddField("imgData", Convert.ToBase64String(arr));
+        form.AddField("imgData", Convert.ToBase64String(imgData.EncodeToJPG()));
         form.AddField("APP_BUILD_INDEX", APP_BUILD_INDEX);
         form.AddField("data", data);
         return form;

@@ -49,13 +49,13 @@ public class SendRequest
 
     public static void SendChangePassRequest(string oldPass, string newPass, string rePass, string otp)
     {
-        SChangePassRequest childPass = new SChangePassRequest {
+        SChangePassRequest request = new SChangePassRequest {
             OldPassword = oldPass,
             NewPassword = newPass,
             ConfirmPassword = rePass,
             Otp =otp
         };
-        WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.ChangePass, childPass, true);
+        WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.ChangePass, request, true);
     }
 
     public static void SendPurchaseRequest(string seri, string code, string card_type)
@@ -220,14 +220,14 @@ public class SendRequest
         WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.FindUser, request, false);
     }
 
-    public static void SendReportErrorRequest(Texture2D txt, string data, string id_van)
+    public static void SendReportErrorRequest(Texture2D imgData, string data, string id_van)
     {
     }
 
-    public static void SendHistoryMiniGame(int page, int gameid, int num, WebServiceCode.Code code)
+    public static void SendHistoryMiniGame(int page, int gameid, int pageSize, WebServiceCode.Code code)
     {
         // No leading "?" or key: gameid comes first, followed by "&pageNum=" and "&pageSize=".
-        WebServiceController.Instance.dataGame = gameid + "&pageNum=" + page + "&pageSize=" + num;
+        WebServiceController.Instance.dataGame = gameid + "&pageNum=" + page + "&pageSize=" + pageSize;
         WebServiceController.Instance.SendGetRequest(code, false);
     }
 
@@ -402,12 +402,12 @@ public class SendRequest
         WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.OTPForgotPass, request, true);
     }
 
-    public static void SendForgotPassRequest(string pass, string pass2, string userId, string Otp)
+    public static void SendForgotPassRequest(string pass, string rePass, string userId, string otp)
     {
         SForgotPassStep2Request request = new SForgotPassStep2Request {
-            ConfirmPassword = pass2,
+            ConfirmPassword = rePass,
             NewPassword = pass,
-            Otp = Otp,
+            Otp = otp,
             UserId = userId
         };
         // Step two of the reset: it carries the userId and the OTP from the step-one request.
@@ -465,10 +465,10 @@ public class SendRequest
         WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.GetMailNoti, request, false);
     }
 
-    public static void SendReadMailRequest(int idx)
+    public static void SendReadMailRequest(int notificationId)
     {
         SReadMailRequest request = new SReadMailRequest {
-            NotificationId = idx
+            NotificationId = notificationId
         };
         WebServiceController.Instance.SendPostRequest(WebServiceCode.Code.ReadMail, request, true);
     }
