@@ -85,8 +85,8 @@ public class Database : MonoBehaviour
         {
             dLocal = JsonUtility.FromJson<LocalDatabase>(localDatabase);
         }
-        TextAsset tc = Common.LoadTextAsset("Data/GameClientDatas");
-        gClientNew = JsonUtility.FromJson<GameClientDatas>(tc.text);
+        TextAsset gameClientAsset = Common.LoadTextAsset("Data/GameClientDatas");
+        gClientNew = JsonUtility.FromJson<GameClientDatas>(gameClientAsset.text);
         
         Application.runInBackground = true;
         Screen.sleepTimeout = SleepTimeout.NeverSleep;
@@ -298,13 +298,13 @@ public class Database : MonoBehaviour
     /// </summary>
     public string CanBet(double money)
     {
-        string strLogs = String.Empty;
+        string message = String.Empty;
         if (money > mUserLogin.coin)
         {
-            strLogs = "Không đủ tiền";
+            message = "Không đủ tiền";
         }
 
-        return strLogs;
+        return message;
     }
 
     public bool IsCurrentGame(ESGameCode code)
@@ -333,14 +333,14 @@ public class Database : MonoBehaviour
     /// </summary>
     public void AddSettingAssetBundle(string name, int version)
     {
-        AssetBundleSettingItem aSI = dLocal.GetAssetItemByName(name);
-        if (aSI == null)
+        AssetBundleSettingItem item = dLocal.GetAssetItemByName(name);
+        if (item == null)
         {
             dLocal.assetItems.Add(new AssetBundleSettingItem() {name = name, version = version});
         }
         else
         {
-            aSI.version = version;
+            item.version = version;
         }
 
         SaveLocalData();
@@ -363,13 +363,13 @@ public class Database : MonoBehaviour
     public GameClientData GetGameClientDataById(int gameCode)
     {
         // An unknown id falls back to the first entry, so datas must hold at least one entry.
-        GameClientData dt = gClientNew.datas.FirstOrDefault(a => a.id == gameCode);
-        if (dt == null)
+        GameClientData data = gClientNew.datas.FirstOrDefault(a => a.id == gameCode);
+        if (data == null)
         {
             return gClientNew.datas[0];
         }
 
-        return dt;
+        return data;
     }
 
     #endregion
@@ -542,19 +542,19 @@ public class Database : MonoBehaviour
                 // The config lists other key names. Each listed key holds a JSON array of items,
                 // appended in listed order, and listed keys that are absent are skipped. A name
                 // listed twice adds its items twice, and the name lookups return the first match.
-                AssetBundleLoadSetting abls =
+                AssetBundleLoadSetting loadSetting =
                     JsonUtility.FromJson<AssetBundleLoadSetting>(RemoteSettings.GetString("assetbundle_config"));
                 serverSetting.asset_bundle = new AssetBundleSetting()
                 {
-                    link = abls.link,
+                    link = loadSetting.link,
                     data = new List<AssetBundleSettingItem>()
                 };
-                foreach (var it in abls.data)
+                foreach (var key in loadSetting.data)
                 {
-                    if (RemoteSettings.HasKey(it))
+                    if (RemoteSettings.HasKey(key))
                     {
                         serverSetting.asset_bundle.data.AddRange(
-                            LitJson.JsonMapper.ToObject<List<AssetBundleSettingItem>>(RemoteSettings.GetString(it)));
+                            LitJson.JsonMapper.ToObject<List<AssetBundleSettingItem>>(RemoteSettings.GetString(key)));
                     }
                 }
             }
@@ -759,79 +759,79 @@ public class LocalDatabase
     /// </summary>
     public DLobbyFillter GetLobbyFillter(int idGame)
     {
-        DLobbyFillter dtl = lobbyFillters.FirstOrDefault(a => a.idGame == idGame);
-        if (dtl == null)
+        DLobbyFillter fillter = lobbyFillters.FirstOrDefault(a => a.idGame == idGame);
+        if (fillter == null)
         {
-            dtl = new DLobbyFillter();
-            dtl.idGame = idGame;
-            lobbyFillters.Add(dtl);
+            fillter = new DLobbyFillter();
+            fillter.idGame = idGame;
+            lobbyFillters.Add(fillter);
         }
 
-        return dtl;
+        return fillter;
     }
 
     public DLocalSlotConfig GetSlotConfig(int idGame)
     {
-        DLocalSlotConfig dtl = slotConfigs.FirstOrDefault(a => a.idGame == idGame);
-        if (dtl == null)
+        DLocalSlotConfig config = slotConfigs.FirstOrDefault(a => a.idGame == idGame);
+        if (config == null)
         {
-            dtl = new DLocalSlotConfig();
-            dtl.idGame = idGame;
-            dtl.isSieuToc = false;
-            dtl.isJackpotStop = false;
-            dtl.moneyStop = 0;
-            slotConfigs.Add(dtl);
+            config = new DLocalSlotConfig();
+            config.idGame = idGame;
+            config.isSieuToc = false;
+            config.isJackpotStop = false;
+            config.moneyStop = 0;
+            slotConfigs.Add(config);
         }
 
-        return dtl;
+        return config;
     }
 
-    public MSubUserLogin GetUser(MUserLogin us)
+    public MSubUserLogin GetUser(MUserLogin user)
     {
-        MSubUserLogin dtl = users.FirstOrDefault(a => a.uid.Equals(us.uid));
-        if (dtl != null)
+        MSubUserLogin saved = users.FirstOrDefault(a => a.uid.Equals(user.uid));
+        if (saved != null)
         {
-            if (!dtl.phone.Equals(us.phone))
+            if (!saved.phone.Equals(user.phone))
             {
                 return null;
             }
 
             // A stored entry is withheld when the phone differs or vipPoint grew by more than
             // 1,000,000. Example: stored 500, current 1,000,600, growth 1,000,100, returns null.
-            if (us.vipPoint - dtl.vipPoint > 1000000)
+            if (user.vipPoint - saved.vipPoint > 1000000)
             {
                 return null;
             }
         }
 
-        return dtl;
+        return saved;
     }
 
     /// <summary>
     /// Updates the entry with the same uid in place or appends one. Saving is left to the caller.
     /// </summary>
-    public void AddUser(MUserLogin us)
+    public void AddUser(MUserLogin user)
     {
-        MSubUserLogin dtl = users.FirstOrDefault(a => a.uid.Equals(us.uid));
-        if (dtl != null)
+        MSubUserLogin saved = users.FirstOrDefault(a => a.uid.Equals(user.uid));
+        if (saved != null)
         {
-            dtl.uid = us.uid;
-            dtl.username = us.username;
-            dtl.displayName = us.displayName;
-            dtl.vipPoint = us.vipPoint;
-            dtl.vipLevel = us.vipLevel;
-            dtl.phone = us.phone;
+            saved.uid = user.uid;
+            saved.username = user.username;
+            saved.displayName = user.displayName;
+            saved.vipPoint = user.vipPoint;
+            saved.vipLevel = user.vipLevel;
+            saved.phone = user.phone;
         }
         else
         {
             users.Add(new MSubUserLogin()
             {
-                uid = us.uid,
-                username = us.username,
-                displayName = us.displayName,
-                vipPoint = us.vipPoint,
-                vipLevel = us.vipLevel,
-                phone = us.phone
+                uid = user.uid,
+                username = user.username,
+                displayName = user.displayName,
+                vipPoint = user.vipPoint,
+                vipLevel = user.vipLevel,
+                phone = user.phone
             });
         }
     }
