@@ -336,13 +336,13 @@ public static class Common
         {
             return Color.white;
         }
-        string h = hex.TrimStart('#');
+        string digits = hex.TrimStart('#');
         uint value;
-        if ((h.Length != 6 && h.Length != 8) || !uint.TryParse(h, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value))
+        if ((digits.Length != 6 && digits.Length != 8) || !uint.TryParse(digits, NumberStyles.HexNumber, CultureInfo.InvariantCulture, out value))
         {
             return Color.white;
         }
-        if (h.Length == 6)
+        if (digits.Length == 6)
         {
             value = (value << 8) | 0xFF;
         }
@@ -418,23 +418,23 @@ public static class Common
         {
             return host;
         }
-        string h = host.Trim();
-        int scheme = h.IndexOf("://");
+        string address = host.Trim();
+        int scheme = address.IndexOf("://");
         if (scheme >= 0)
         {
-            h = h.Substring(scheme + 3);
+            address = address.Substring(scheme + 3);
         }
-        int slash = h.IndexOf('/');
+        int slash = address.IndexOf('/');
         if (slash >= 0)
         {
-            h = h.Substring(0, slash);
+            address = address.Substring(0, slash);
         }
-        int colon = h.IndexOf(':');
-        if (colon >= 0 && colon == h.LastIndexOf(':'))
+        int colon = address.IndexOf(':');
+        if (colon >= 0 && colon == address.LastIndexOf(':'))
         {
-            h = h.Substring(0, colon);
+            address = address.Substring(0, colon);
         }
-        return h;
+        return address;
     }
 
     public static List<UserPlayingInfo> GetUserInCurrentRoom(Room room)

@@ -48,12 +48,12 @@ public class TestManager : MonoBehaviour
     /// </summary>
     public void CheckDanh ()
     {
-        List<CardItem> _list = new List<CardItem>();
+        List<CardItem> cards = new List<CardItem>();
         for (int i = 0; i < listPlayer.Count; i++)
         {
-            CardItem _data = new CardItem();
-            _data.id = listPlayer[i];
-            _list.Add(_data);
+            CardItem card = new CardItem();
+            card.id = listPlayer[i];
+            cards.Add(card);
         }
     }
 

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Empty component; adding it to a scene does nothing until members are written.
+/// Empty component; adding it to a scene does nothing.
 /// </summary>
 public class XOButtonKeyboardManager : MonoBehaviour
 {

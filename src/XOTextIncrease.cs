@@ -53,20 +53,20 @@ public class XOTextIncrease : MonoBehaviour
         txtNum.text = Common.ConvertStringMoney(num);
     }
 
-    IEnumerator RunIncrease(double per, double target)
+    IEnumerator RunIncrease(double step, double target)
     {
         bool isRun = true;
         while (isRun)
         {
-            numCurrent = numCurrent + per;
+            numCurrent = numCurrent + step;
             // Overshoot is clamped to the target. Equal start and target gives a step of 1 and
             // finishes in one tick.
-            if (per > 0 && numCurrent > target)
+            if (step > 0 && numCurrent > target)
             {
                 numCurrent = target;
                 isRun = false;
             }
-            else if(per < 0 && numCurrent < target)
+            else if(step < 0 && numCurrent < target)
             {
                 numCurrent = target;
                 isRun = false;

@@ -55,9 +55,9 @@ namespace SOLNOLIO
 
             ICryptoTransform transform = rijndael.CreateEncryptor();
             var plainBytes = encoder.GetBytes(jsonData);
-            var resultArrays = transform.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
+            var encryptedBytes = transform.TransformFinalBlock(plainBytes, 0, plainBytes.Length);
 
-            cryptData.data = Convert.ToBase64String(resultArrays);
+            cryptData.data = Convert.ToBase64String(encryptedBytes);
 
             string dataString = JsonMapper.ToJson(cryptData);
             // The result is Base64 of the UTF-8 JSON {"iv":..., "data":...}, whose two fields are

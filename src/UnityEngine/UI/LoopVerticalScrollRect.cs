@@ -39,12 +39,12 @@ namespace UnityEngine.UI
             base.Awake();
             // The vertical variant uses a negative direction sign.
             directionSign = -1;
-            var horizontalLayout = content.GetComponent<GridLayoutGroup>();
-            if (horizontalLayout != null)
+            var gridLayout = content.GetComponent<GridLayoutGroup>();
+            if (gridLayout != null)
             {
                 // Only a fixed column count is supported with a grid. Other constraints are logged
                 // as an error, but Awake still completes.
-                if (horizontalLayout.constraint != GridLayoutGroup.Constraint.FixedColumnCount)
+                if (gridLayout.constraint != GridLayoutGroup.Constraint.FixedColumnCount)
                 {
                     Debug.LogError("[LoopHorizontalScrollRect] unsupported GridLayoutGroup constraint");
                 }
