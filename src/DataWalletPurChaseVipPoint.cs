@@ -64,8 +64,8 @@ public class MCardProducts
     /// </summary>
     public MCardProduct GetProduct(string name, string value)
     {
-        var money = int.Parse(Common.ConvertStringMoneyToNormalString(value));
-        return datas.FirstOrDefault(a => a.ProductVendorFullName.Equals(name) && a.ProductPrice == money);
+        var price = int.Parse(Common.ConvertStringMoneyToNormalString(value));
+        return datas.FirstOrDefault(a => a.ProductVendorFullName.Equals(name) && a.ProductPrice == price);
     }
 }
 [Serializable]
@@ -257,8 +257,8 @@ public class MHistoryPlayGameGW
     /// </summary>
     public string GetIDVan()
     {
-        var temps = TransactionNote.Split(':');
-        return temps[1];
+        var parts = TransactionNote.Split(':');
+        return parts[1];
     }
 
     /// <summary>
@@ -340,11 +340,11 @@ public class MTransferMoneyData
     /// </summary>
     public List<string> GetToNameMoney(string name)
     {
-        var isFromGO = datas.FirstOrDefault(a => a.UserMoneyWalletTypeID == 2);
+        var goWallet = datas.FirstOrDefault(a => a.UserMoneyWalletTypeID == 2);
         var list = new List<string>();
-        if (isFromGO != null && !isFromGO.UserMoneyWalletTypeName.Equals(name))
+        if (goWallet != null && !goWallet.UserMoneyWalletTypeName.Equals(name))
         {
-            list.Add(isFromGO.UserMoneyWalletTypeName);
+            list.Add(goWallet.UserMoneyWalletTypeName);
         }
         else
         {

@@ -29,9 +29,9 @@ public class MHistoryDetailItem
     /// </summary>
     public String GetDateTime()
     {
-        String[] nestedText = datetime.Split(' ');
+        String[] parts = datetime.Split(' ');
 
-        return nestedText[0];
+        return parts[0];
     }
 }
 

@@ -12,8 +12,7 @@ public class SChangeAvt : BaseRequest
     {
 
         var form = new WWWForm();
-        byte[] arr = avatar.EncodeToJPG();
-        form.AddField("base64", Convert.ToBase64String(arr));
+        form.AddField("base64", Convert.ToBase64String(avatar.EncodeToJPG()));
         return form;
     }
 
