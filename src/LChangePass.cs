@@ -148,11 +148,11 @@ public class LChangePass : UILayer
                 }
                 break;
             case WebServiceCode.Code.GetOTP:
-                WSBaseResponse wsBaseOSP = JsonUtility.FromJson<WSBaseResponse>(baseData);
-                if (wsBaseOSP.error == 0)
+                WSBaseResponse wsBaseOtp = JsonUtility.FromJson<WSBaseResponse>(baseData);
+                if (wsBaseOtp.error == 0)
                 {
                     UILayerController.Instance.HideLoading();
-                    LPopup.OpenPopup("THÔNG BÁO", wsBaseOSP.message, true);
+                    LPopup.OpenPopup("THÔNG BÁO", wsBaseOtp.message, true);
                 }
                 break;
         }

@@ -27,7 +27,7 @@ public class LLogin : UILayer
     public Image imgCapcha;
     public VerticalLayoutGroup layoutGroup;
     /// <summary>
-    /// Never read or written in the code shown here.
+    /// Never read or written.
     /// </summary>
     private bool isFanpage = false;
 
@@ -353,8 +353,8 @@ public class LLogin : UILayer
                 {
                     // On a server exception, a bundled default game list is used so login can go
                     // on.
-                    string data2 = Common.LoadTextAsset("Data/ListGameDefault").text;
-                    mMainGame = JsonUtility.FromJson<MMainGame>(Common.ConvertJsonDatas("Tabs", data2)); ;
+                    string defaultGameList = Common.LoadTextAsset("Data/ListGameDefault").text;
+                    mMainGame = JsonUtility.FromJson<MMainGame>(Common.ConvertJsonDatas("Tabs", defaultGameList));
                     if (Database.Instance.LockSetting().lock_all)
                     {
                         mMainGame.Tabs.RemoveAll(a => a.Id != 0 && a.Id != 2 && a.Id != 7);
@@ -392,16 +392,16 @@ public class LLogin : UILayer
                     {
                         WebServiceApiConfig apiConfig = LitJson.JsonMapper.ToObject<WebServiceApiConfig>(baseData);
                         var apiDict = new Dictionary<int, string>();
-                        foreach(var x in apiConfig.api)
+                        foreach(var entry in apiConfig.api)
                         {
                             // Dictionary.Add throws on a duplicate key; the empty catch then
                             // leaves the config null, which triggers the retry popup.
-                            apiDict.Add(x.key, x.value);
+                            apiDict.Add(entry.key, entry.value);
                         }
                         Common.dictMessage = new Dictionary<int, string>();
-                        foreach (var x in apiConfig.message)
+                        foreach (var entry in apiConfig.message)
                         {                            
-                            Common.dictMessage.Add(x.key, x.value);
+                            Common.dictMessage.Add(entry.key, entry.value);
                         }
                         WebServiceController.Instance.apiLinkConfig = apiDict;
                         XODebug.LogWarning("apiLinkConfig.Count " + WebServiceController.Instance.apiLinkConfig.Count);

@@ -143,19 +143,19 @@ public class TabSecurity : MonoBehaviour
     public void ButtonUpdateLockGameListener()
     {
         UILayerController.Instance.ShowLoading();
-        List<WSGetListGameLockResponseItem> temps = new List<WSGetListGameLockResponseItem>();
+        List<WSGetListGameLockResponseItem> lockItems = new List<WSGetListGameLockResponseItem>();
         for (int i = 0; i < uiListGames.Count; i++)
         {
             if (uiListGames[i].gameObject.activeSelf)
             {
                 foreach (UITabSecurityGameItem item in uiListGames[i].uiGameItems)
                 {
-                    temps.Add(item.GetNewData());
+                    lockItems.Add(item.GetNewData());
                 }
             }
         }
 
-        SendRequest.SendUpdateListGameLock(temps, inpOTPLockGame.text);
+        SendRequest.SendUpdateListGameLock(lockItems, inpOTPLockGame.text);
     }
 
     /// <summary>
@@ -312,7 +312,7 @@ public class TabSecurity : MonoBehaviour
         // Guard used while toggles are set from code, to stop the change handler from running
         // again.
         toggleCache = toggleLockAll;
-        bool temokLock = true;
+        bool allOn = true;
         for (int i = 0; i < uiListGames.Count; i++)
         {
             if (i < dataGameLocks.Count)
@@ -321,7 +321,7 @@ public class TabSecurity : MonoBehaviour
                 uiListGames[i].Init(dataGameLocks[i]);
                 if(!uiListGames[i].toggleAll.isOn)
                 {
-                    temokLock = false;
+                    allOn = false;
                 }
             }
             else
@@ -329,7 +329,7 @@ public class TabSecurity : MonoBehaviour
                 uiListGames[i].gameObject.SetActive(false);
             }
         }
-        toggleLockAll.isOn = temokLock;
+        toggleLockAll.isOn = allOn;
         toggleCache = null; 
     }
 
@@ -362,7 +362,7 @@ public class TabSecurity : MonoBehaviour
         else
         {
             // The master toggle ends up on only when every visible category is fully on.
-            bool temLockAll = true;
+            bool allOn = true;
             for (int i = 0; i < uiListGames.Count; i++)
             {
                 if (uiListGames[i].gameObject.activeSelf)
@@ -370,11 +370,11 @@ public class TabSecurity : MonoBehaviour
                     uiListGames[i].OnToggleAction(toggleTemp);
                     if (!uiListGames[i].toggleAll.isOn)
                     {
-                        temLockAll = false;
+                        allOn = false;
                     }
                 }
             }
-            toggleLockAll.isOn = temLockAll;
+            toggleLockAll.isOn = allOn;
         }
         toggleCache = null;
     }

@@ -30,7 +30,7 @@ public class TabUserInfo : MonoBehaviour
     public Text txtButtonSDT;
 
     private MUserLogin mData;
-    private Sprite avataNew;
+    private Sprite newAvatar;
 
     /// <summary>
     /// Subscribes only while enabled, so a picked image reaches this tab only when it is shown, and
@@ -51,21 +51,21 @@ public class TabUserInfo : MonoBehaviour
         UILayerController.Instance.ShowLoading();
         // Keeps the converted sprite until the server confirms, so the shown avatar changes only
         // in ChangeAvatarSuccess.
-        avataNew = Common.ConvertTexture2Sprite(tex);
+        newAvatar = Common.ConvertTexture2Sprite(tex);
         SendRequest.SendChangeAvatarRequest(tex);
     }
 
     public void ChangeAvatarSuccess()
     {
-        Common.avatar = avataNew;
+        Common.avatar = newAvatar;
         imgAvt.sprite = Common.avatar;
-        LMainGame lmg = UILayerController.Instance.GetLayer<LMainGame>();
-        lmg.imgAvatar.sprite = Common.avatar;
+        LMainGame mainGame = UILayerController.Instance.GetLayer<LMainGame>();
+        mainGame.imgAvatar.sprite = Common.avatar;
         // The lobby layer may not exist, so it is checked for null. The main game layer is used
         // without a check.
-        LLobby lmg1 = UILayerController.Instance.GetLayer<LLobby>();
-        if (lmg1 != null)
-            lmg1.imgAvt.sprite = Common.avatar;
+        LLobby lobby = UILayerController.Instance.GetLayer<LLobby>();
+        if (lobby != null)
+            lobby.imgAvt.sprite = Common.avatar;
     }
 
     /// <summary>
@@ -95,7 +95,7 @@ public class TabUserInfo : MonoBehaviour
     {
         LPopup.OpenPopup("HƯỚNG DẪN", "Xóa tất cả trò chơi đã tải về máy. Ví dụ như trò chơi: " + "'Slot Võ Lâm, Slot Hoa Quả,...'. " + "Bạn có chắc chắn không?", (bool isOk) =>
           {
-              if (isOk == true)
+              if (isOk)
               {
                   UILayerController.Instance.RemoveLayerGame();
                   AssetbundlesManager.Instance.ClearCache();

@@ -29,11 +29,11 @@ public class TabVip : MonoBehaviour
         // The slider combines a level fraction with progress toward the next threshold. For
         // example, index 2 of 10 levels with 500 points against a next threshold of 1000 gives 0.2
         // + 0.5 = 0.7.
-        float textSlider = (float)userLogin.vipIndex / (float)mData.Count;
+        float levelFraction = (float)userLogin.vipIndex / (float)mData.Count;
         // At or past the last level, the last entry's Point is used so the index stays within
         // Entities.
-        double valueCompare = userLogin.vipIndex >= mData.Count - 1 ? mData.Entities[mData.Count - 1].Point : mData.Entities[userLogin.vipIndex + 1].Point;
-        slider.value = (float)(textSlider + userLogin.vipPoint / valueCompare);
+        double nextLevelPoint = userLogin.vipIndex >= mData.Count - 1 ? mData.Entities[mData.Count - 1].Point : mData.Entities[userLogin.vipIndex + 1].Point;
+        slider.value = (float)(levelFraction + userLogin.vipPoint / nextLevelPoint);
 
         InitDetail(1);
         gameObject.SetActive(true);

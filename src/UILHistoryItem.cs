@@ -18,26 +18,26 @@ public class UILHistoryItem : MonoBehaviour
 
     public void ButtonItemClickListener()
     {
-        string values = "<size=28>Mã thẻ: " + moblieCardId + ". Seri: " + moblieCardSeri + "\n\n " + "</size>" + "<size=24>- [LƯU MÃ NẠP] để sao chép cú pháp nạp tiền.\n - [LƯU THẺ] để sao chép Mã Thẻ và Seri vào máy.</size>";
-        LPopup.OpenPopup("THÔNG BÁO", values, "LƯU MÃ NẠP", "LƯU THẺ", OnPopupActionTransRewardSuccess, true);
+        string message = "<size=28>Mã thẻ: " + moblieCardId + ". Seri: " + moblieCardSeri + "\n\n " + "</size>" + "<size=24>- [LƯU MÃ NẠP] để sao chép cú pháp nạp tiền.\n - [LƯU THẺ] để sao chép Mã Thẻ và Seri vào máy.</size>";
+        LPopup.OpenPopup("THÔNG BÁO", message, "LƯU MÃ NẠP", "LƯU THẺ", OnPopupActionTransRewardSuccess, true);
     }
 
     public void OnPopupActionTransRewardSuccess(bool isOk)
     {
-        string values = string.Empty;
-        if (isOk == true)
+        string copyText = string.Empty;
+        if (isOk)
         {
             // Builds the top-up dial string from the card PIN for pasting into the phone dialer.
-            values = "*100*" + moblieCardId + "#";
+            copyText = "*100*" + moblieCardId + "#";
             NotifyController.Instance.Init("Sao chép cú pháp nạp tiền thành công! Bấm trình quay số rồi dán để nạp thẻ!", NotifyController.TypeNotify.Success);
         }
         else
         {
-            values = "Mã thẻ: " + moblieCardId + "\n" + "Seri: " + moblieCardSeri;
+            copyText = "Mã thẻ: " + moblieCardId + "\n" + "Seri: " + moblieCardSeri;
             NotifyController.Instance.Init("Sao chép thành công", NotifyController.TypeNotify.Success);
         }
 
-        Common.CopyToClipboard(values);
+        Common.CopyToClipboard(copyText);
     }
 
     public void Init(MHistoryPlayGameGW data, int index)
@@ -109,20 +109,20 @@ public class UILHistoryItem : MonoBehaviour
     private void LoadData(int setting, int index, params string[] values)
     {
         imgBg.color = (index % 2 == 0) ? colorBgs[0] : colorBgs[1];
-        float[] temps = xPosSetting[setting].xPosText;
+        float[] xPositions = xPosSetting[setting].xPosText;
         for (int i = 0; i < values.Length; i++)
         {
-            string text = values[i];
+            string value = values[i];
             Text txt = txtContents[i];
-            if (string.IsNullOrEmpty(text))
+            if (string.IsNullOrEmpty(value))
             {
                 txt.gameObject.SetActive(false);
             }
             else
             {
                 txt.gameObject.SetActive(true);
-                txt.transform.localPosition = new Vector3(temps[i], txt.transform.localPosition.y, 0f);
-                txt.text = text;
+                txt.transform.localPosition = new Vector3(xPositions[i], txt.transform.localPosition.y, 0f);
+                txt.text = value;
             }
         }
     }

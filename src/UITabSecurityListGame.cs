@@ -24,12 +24,12 @@ public class UITabSecurityListGame : MonoBehaviour
         {
             uiGameItems = new List<UITabSecurityGameItem>();
         }
-        bool temokLock = true;
+        bool allOn = true;
         foreach (WSGetListGameLockResponseItem item in data.ListGame)
         {
             if(!item.IsPlay)
             {
-                temokLock = false;
+                allOn = false;
             }
             // Rows are matched by GameName. A name not seen before gets a new prefab instance, and
             // rows for games missing from the new data stay as they are.
@@ -52,7 +52,7 @@ public class UITabSecurityListGame : MonoBehaviour
                 gItemTemp.SetActive(true);
             }
         }
-        toggleAll.isOn = temokLock;
+        toggleAll.isOn = allOn;
     }
 
     public void OnToggleAction(Toggle toggleTemp)
@@ -75,15 +75,15 @@ public class UITabSecurityListGame : MonoBehaviour
     /// </summary>
     public void ReloadToggle()
     {
-        bool temokLock = true;
+        bool allOn = true;
         foreach (UITabSecurityGameItem item in uiGameItems)
         {
             if (!item.toggle.isOn)
             {
-                temokLock = false;
+                allOn = false;
             }
         }
-        toggleAll.isOn = temokLock;
+        toggleAll.isOn = allOn;
     }
 
 
