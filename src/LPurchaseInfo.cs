@@ -203,14 +203,14 @@ public class LPurchaseInfo : UILayer
                     {
                         MPurchase moneyData = JsonUtility.FromJson<MPurchase>(data);
                         Database.Instance.UpdateUserCoin(moneyData.userMoney);
-                        MPurchaseSuccess res = JsonUtility.FromJson<MPurchaseSuccess>(data);
-                        string message = "Bạn đã đổi thành công " + res.name + "\n Seri: " + res.serial + "\n Mã thẻ: " + res.pin;
+                        MPurchaseSuccess card = JsonUtility.FromJson<MPurchaseSuccess>(data);
+                        string message = "Bạn đã đổi thành công " + card.name + "\n Seri: " + card.serial + "\n Mã thẻ: " + card.pin;
                         // Separators are stripped so the pin can go into the dial string built in
                         // OnPopupActionTransRewardSuccess, e.g. "1234-5678" becomes "12345678".
-                        moblieCardId = res.pin.Replace("-", string.Empty).Replace("_", string.Empty).Replace(".", string.Empty);
-                        moblieCardSeri = res.serial.Replace("-", string.Empty).Replace("_", string.Empty).Replace(".", string.Empty);
+                        moblieCardId = card.pin.Replace("-", string.Empty).Replace("_", string.Empty).Replace(".", string.Empty);
+                        moblieCardSeri = card.serial.Replace("-", string.Empty).Replace("_", string.Empty).Replace(".", string.Empty);
                         LPopup.OpenPopup("THÔNG BÁO", message, "LƯU MÃ NẠP", "LƯU THẺ", OnPopupActionTransRewardSuccess, true);
-                        XOAnalyticsManager.Instance.TrackTranReward(res.name);
+                        XOAnalyticsManager.Instance.TrackTranReward(card.name);
                     }
                     break;
 
@@ -236,8 +236,8 @@ public class LPurchaseInfo : UILayer
                     WSBaseResponse transferRes = JsonUtility.FromJson<WSBaseResponse>(baseData);
                     if (transferRes.error == 0)
                     {
-                        MPurchase data1 = JsonUtility.FromJson<MPurchase>(data);
-                        Database.Instance.UpdateUserCoin(data1.userMoney);
+                        MPurchase transferGoData = JsonUtility.FromJson<MPurchase>(data);
+                        Database.Instance.UpdateUserCoin(transferGoData.userMoney);
                         // Reads the amount and agent from tabSell at reply time, so those fields
                         // must not change while the request is pending.
                         XOAnalyticsManager.Instance.TrackTransferGoAgent((int)tabSell.money, tabSell.idAgent, tabSell.inputNameAgent.text);

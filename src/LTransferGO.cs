@@ -81,10 +81,10 @@ public class LTransferGO : UILayer
                 var result = JsonUtility.FromJson<WSBaseResponse>(baseData);
                 if (result.error == 0)
                 {
-                    var mdata = JsonUtility.FromJson<MPurchase>(data);
+                    var purchase = JsonUtility.FromJson<MPurchase>(data);
                     // The balance comes from the server's reply rather than subtracting locally,
                     // so the shown coin matches the server.
-                    Database.Instance.UpdateUserCoin(mdata.userMoney);
+                    Database.Instance.UpdateUserCoin(purchase.userMoney);
                     XOAnalyticsManager.Instance.TrackTransferGoUser((int)money, mCheck.data.userId, inputOld);
                     LPopup.OpenPopup("THÔNG BÁO", result.message, true);
                 }

@@ -101,11 +101,11 @@ public class LUserInfo : UILayer
                         if (result.error == 0)
                         {
                             LPopup.OpenPopup("THÔNG BÁO", result.message, true);
-                            var mdata = JsonUtility.FromJson<MSafeMoney>(data);
+                            var safeMoney = JsonUtility.FromJson<MSafeMoney>(data);
                             // Both balances are taken from the server reply, then shown in the
                             // game and lobby layers when they exist.
-                            Database.Instance.UserInfo().safeAmout = mdata.safeAmount;
-                            Database.Instance.UpdateUserCoin(mdata.userMoney);
+                            Database.Instance.UserInfo().safeAmout = safeMoney.safeAmount;
+                            Database.Instance.UpdateUserCoin(safeMoney.userMoney);
                             var lGame = UILayerController.Instance.GetLayer<LMainGame>();
                             if (lGame != null)
                             {

@@ -223,12 +223,12 @@ public class TabPurchase : MonoBehaviour
             if (mCardData == null) { UILayerController.Instance.ShowLoading(); SendRequest.SendGetAllTelCo(); return; }
             gPurchaseCard.SetActive(true);
 
-            List<string> list = new List<string>();
+            List<string> cardTypes = new List<string>();
             for (int i = 0; i < mCardData.datas.Count; i++)
             {
-                list.Add(mCardData.datas[i].Value);
+                cardTypes.Add(mCardData.datas[i].Value);
             }
-            Common.LoadDropDownMenu(list, dMenuTypeCard);
+            Common.LoadDropDownMenu(cardTypes, dMenuTypeCard);
             inputCode.text = string.Empty;
             inputSeri.text = string.Empty;
         }

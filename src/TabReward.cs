@@ -90,10 +90,10 @@ public class TabReward : MonoBehaviour
         }
         // The product is looked up by carrier name plus the caption text, so the caption must
         // match the product text loaded into that dropdown.
-        MCardProduct pro = mCardData.GetProduct(name, value);
-        LPopUpDoiThuong pop = (LPopUpDoiThuong)
+        MCardProduct product = mCardData.GetProduct(name, value);
+        LPopUpDoiThuong popup = (LPopUpDoiThuong)
         UILayerController.Instance.ShowLayer(UILayerKey.LPopUpDoiThuong);
-        pop.Init(pro);
+        popup.Init(product);
         UILayerController.Instance.HideLoading();
     }
 
@@ -139,11 +139,11 @@ public class TabReward : MonoBehaviour
             return;
         }
 
-        string value = "Bạn có chắc chắn muốn rút " + Common.FillColorString(inputMoney.text + " GO", Common.HEX_BLUE_LIGHT)
+        string message = "Bạn có chắc chắn muốn rút " + Common.FillColorString(inputMoney.text + " GO", Common.HEX_BLUE_LIGHT)
             + " tới tài khoản ngân hàng "
             + Common.FillColorString(inputCardNumber.text + " - " + inputCardName.text + " - " + dMenuBank.captionText.text, Common.HEX_BLUE_LIGHT);
 
-        LPopup.OpenPopup("THÔNG BÁO", value, OnPopupSendWithdrawalProcess, true);
+        LPopup.OpenPopup("THÔNG BÁO", message, OnPopupSendWithdrawalProcess, true);
     }
 
     /// <summary>

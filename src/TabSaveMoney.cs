@@ -71,16 +71,16 @@ public class TabSaveMoney : MonoBehaviour
             case Tab.None:
                 break;
             case Tab.SaveMoney:
-                var money = Common.GetInputFieldNumber(inputMoney.text);
+                var depositAmount = Common.GetInputFieldNumber(inputMoney.text);
                 // Adds to the typed amount, e.g. 5000 plus the 10000 button gives 15000; the
                 // change handler then clamps it.
-                money += suggestMoney[idx];
-                inputMoney.text = money.ToString("F0");
+                depositAmount += suggestMoney[idx];
+                inputMoney.text = depositAmount.ToString("F0");
                 break;
             case Tab.Withdrawal:
-                var money2 = Common.GetInputFieldNumber(inputMoney.text);
-                money2 += suggestMoney[idx];
-                inputMoney.text = money2.ToString("F0");
+                var withdrawalAmount = Common.GetInputFieldNumber(inputMoney.text);
+                withdrawalAmount += suggestMoney[idx];
+                inputMoney.text = withdrawalAmount.ToString("F0");
                 break;
             default:
                 break;

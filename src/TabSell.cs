@@ -126,7 +126,7 @@ public class TabSell : MonoBehaviour
     public void ButtonAgentClickListener()
     {
         LPurchaseInfo layer = UILayerController.Instance.GetLayer<LPurchaseInfo>();
-        layer.ButtonChangeTabClickListener(3);
+        layer.ButtonChangeTabClickListener((int)LPurchaseInfo.Tab.Agent);
     }
 
     /// <summary>
@@ -151,9 +151,9 @@ public class TabSell : MonoBehaviour
             return;
         }
 
-        double money = Database.Instance.UserInfo().coin;
+        double maxMoney = Database.Instance.UserInfo().coin;
         double curNum = Common.GetInputFieldNumber(inputMoney.text);
-        curNum = curNum > money ? Math.Truncate(money) : curNum;
+        curNum = curNum > maxMoney ? Math.Truncate(maxMoney) : curNum;
         inputMoney.text = Common.ConvertStringMoney(curNum);
         inputMoney.MoveTextEnd(false);
     }
@@ -191,13 +191,13 @@ public class TabSell : MonoBehaviour
         }
         else
         {
-            bool check = mData.CheckContain(name);
+            bool isListed = mData.CheckContain(name);
             inputOld = name;
-            if (check)
+            if (isListed)
             {
-                gCancel.SetActive(!check);
-                gCheck.SetActive(check);
-                if (check)
+                gCancel.SetActive(!isListed);
+                gCheck.SetActive(isListed);
+                if (isListed)
                 {
                     MAgentItem item = mData.GetAgentByName(name);
                     levelAgent.text = "Đ.L cấp " + item.Level;

@@ -79,8 +79,7 @@ public class TabTransfer : MonoBehaviour
         else
         {
             // FindIndex gives -1 when the target wallet is not among the allowed destinations.
-            int findIdx = dMenuto.options.FindIndex(a => a.text.Equals(item.UserMoneyWalletTypeName));
-            dMenuto.value = findIdx;
+            dMenuto.value = dMenuto.options.FindIndex(a => a.text.Equals(item.UserMoneyWalletTypeName));
             dMenuto.Select();
             dMenuto.RefreshShownValue();
         }

@@ -9,12 +9,12 @@ public class UIItemDaiLySmall : MonoBehaviour
     MAgentItem data;
 
     public Color[] colors;
-    public void Load(object[] obj)
+    public void Load(object[] rowData)
     {
-        data = (MAgentItem)obj[0];
-        // obj is expected to hold the agent item at 0 and the row index at 1; even and odd rows
+        data = (MAgentItem)rowData[0];
+        // rowData is expected to hold the agent item at 0 and the row index at 1; even and odd rows
         // alternate background colours.
-        int idx = (int)obj[1];
+        int idx = (int)rowData[1];
         bg.color = idx % 2 == 0 ? colors[0] : colors[1];
 
         txtName.text = data.userName;
@@ -43,6 +43,6 @@ public class UIItemDaiLySmall : MonoBehaviour
         LPurchaseInfo layer = UILayerController.Instance.GetLayer<LPurchaseInfo>();
         layer.dataAgentItem = data;
         // Tab index 2 is the sell tab; the chosen agent is passed to it through dataAgentItem.
-        layer.ButtonChangeTabClickListener(2);
+        layer.ButtonChangeTabClickListener((int)LPurchaseInfo.Tab.Sell);
     }
 }

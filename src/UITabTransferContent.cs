@@ -15,14 +15,14 @@ public class UITabTransferContent : MonoBehaviour
         // Each call adds another pair of listeners, so reused rows build up duplicate enter and
         // exit handlers.
         EventTrigger trigger = gHelp.GetComponent<EventTrigger>();
-        EventTrigger.Entry entry = new EventTrigger.Entry();
-        entry.eventID = EventTriggerType.PointerEnter;
-        entry.callback.AddListener((triggerData) => { OnPointerEnter((PointerEventData)triggerData); });
-        EventTrigger.Entry entry1 = new EventTrigger.Entry();
-        entry1.eventID = EventTriggerType.PointerExit;
-        entry1.callback.AddListener((triggerData) => { OnPointerExit((PointerEventData)triggerData); });
-        trigger.triggers.Add(entry);
-        trigger.triggers.Add(entry1);
+        EventTrigger.Entry enterEntry = new EventTrigger.Entry();
+        enterEntry.eventID = EventTriggerType.PointerEnter;
+        enterEntry.callback.AddListener((triggerData) => { OnPointerEnter((PointerEventData)triggerData); });
+        EventTrigger.Entry exitEntry = new EventTrigger.Entry();
+        exitEntry.eventID = EventTriggerType.PointerExit;
+        exitEntry.callback.AddListener((triggerData) => { OnPointerExit((PointerEventData)triggerData); });
+        trigger.triggers.Add(enterEntry);
+        trigger.triggers.Add(exitEntry);
         this.data = data;
         this.gHelp.SetActive(!string.IsNullOrEmpty(data.LableHint));
         txtName.text = data.UserMoneyWalletTypeName;
