@@ -49,13 +49,12 @@ public class MCardProducts
 
     public List<string> GetListProductItemByName(string name)
     {
-        var list = GetListItemByName(name);
-        var listProduct = new List<string>();
-        foreach (var item in list)
+        var prices = new List<string>();
+        foreach (var item in GetListItemByName(name))
         {
-            listProduct.Add(Common.ConvertStringMoney(item.ProductPrice));
+            prices.Add(Common.ConvertStringMoney(item.ProductPrice));
         }
-        return listProduct;
+        return prices;
     }
 
     /// <summary>

@@ -225,8 +225,7 @@ public class LTransferGO : UILayer
     /// </summary>
     public void InputFieldValueChange()
     {
-        var content = inputMoney.text;
-        if (string.IsNullOrEmpty(content))
+        if (string.IsNullOrEmpty(inputMoney.text))
         {
             // An empty field is reset to "0" rather than left blank.
             inputMoney.text = "0";

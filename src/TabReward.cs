@@ -308,8 +308,7 @@ public class TabReward : MonoBehaviour
     /// </summary>
     public void InputFieldBankMoneyValueChange()
     {
-        string val = inputMoney.text;
-        if (string.IsNullOrEmpty(val))
+        if (string.IsNullOrEmpty(inputMoney.text))
         {
             inputMoney.text = "0";
             return;

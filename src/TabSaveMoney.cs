@@ -159,8 +159,7 @@ public class TabSaveMoney : MonoBehaviour
 
     public void InputFieldValueChange()
     {
-        var content = inputMoney.text;
-        if (string.IsNullOrEmpty(content))
+        if (string.IsNullOrEmpty(inputMoney.text))
         {
             inputMoney.text = "0";
             return;

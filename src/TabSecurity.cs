@@ -337,15 +337,15 @@ public class TabSecurity : MonoBehaviour
     /// Shared handler for the master toggle and every game toggle. toggleCache blocks the nested
     /// events that its own isOn writes would raise.
     /// </summary>
-    public void OnToggleLockValueChange(Toggle toggleTemp)
+    public void OnToggleLockValueChange(Toggle changedToggle)
     {
         if (toggleCache != null)
         {
             return;
         }
-        toggleCache = toggleTemp;
+        toggleCache = changedToggle;
         // The master toggle copies its state to every game in every visible list.
-        if (toggleTemp.Equals(toggleLockAll))
+        if (changedToggle.Equals(toggleLockAll))
         {
             for (int i = 0; i < uiListGames.Count; i++)
             {
@@ -367,7 +367,7 @@ public class TabSecurity : MonoBehaviour
             {
                 if (uiListGames[i].gameObject.activeSelf)
                 {
-                    uiListGames[i].OnToggleAction(toggleTemp);
+                    uiListGames[i].OnToggleAction(changedToggle);
                     if (!uiListGames[i].toggleAll.isOn)
                     {
                         allOn = false;

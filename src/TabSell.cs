@@ -144,8 +144,7 @@ public class TabSell : MonoBehaviour
 
     public void InputFieldValueChange()
     {
-        string val = inputMoney.text;
-        if (string.IsNullOrEmpty(val))
+        if (string.IsNullOrEmpty(inputMoney.text))
         {
             inputMoney.text = "0";
             return;

@@ -100,8 +100,7 @@ public class TabTransfer : MonoBehaviour
 
     public void InputFieldValueChange()
     {
-        string val = inputAmount.text;
-        if (string.IsNullOrEmpty(val))
+        if (string.IsNullOrEmpty(inputAmount.text))
         {
             inputAmount.text = "0";
             return;

@@ -40,24 +40,24 @@ public class UITabSecurityListGame : MonoBehaviour
             }
             else
             {
-                GameObject gItemTemp = Instantiate(gItemPrefab);
-                uiData = gItemTemp.GetComponent<UITabSecurityGameItem>();
+                GameObject gItem = Instantiate(gItemPrefab);
+                uiData = gItem.GetComponent<UITabSecurityGameItem>();
                 uiData.Init(item);
                 uiGameItems.Add(uiData);
-                gItemTemp.transform.SetParent(gItemContent.transform);
+                gItem.transform.SetParent(gItemContent.transform);
                 // Resets the local position and scale after reparenting, so the parent's transform
                 // does not distort the row.
-                gItemTemp.transform.localPosition = new Vector3(0f, 0f, 0f);
-                gItemTemp.transform.localScale = new Vector3(1f, 1f, 1f);
-                gItemTemp.SetActive(true);
+                gItem.transform.localPosition = new Vector3(0f, 0f, 0f);
+                gItem.transform.localScale = new Vector3(1f, 1f, 1f);
+                gItem.SetActive(true);
             }
         }
         toggleAll.isOn = allOn;
     }
 
-    public void OnToggleAction(Toggle toggleTemp)
+    public void OnToggleAction(Toggle changedToggle)
     {
-        if (toggleTemp.Equals(toggleAll))
+        if (changedToggle.Equals(toggleAll))
         {
             foreach (UITabSecurityGameItem item in uiGameItems)
             {
