@@ -79,8 +79,7 @@ public class TabTransfer : MonoBehaviour
         else
         {
             // FindIndex gives -1 when the target wallet is not among the allowed destinations.
-            int findIdx = dMenuto.options.FindIndex(a => a.text.Equals(item.UserMoneyWalletTypeName));
-            dMenuto.value = findIdx;
+            dMenuto.value = dMenuto.options.FindIndex(a => a.text.Equals(item.UserMoneyWalletTypeName));
             dMenuto.Select();
             dMenuto.RefreshShownValue();
         }
@@ -101,8 +100,7 @@ public class TabTransfer : MonoBehaviour
 
     public void InputFieldValueChange()
     {
-        string val = inputAmount.text;
-        if (string.IsNullOrEmpty(val))
+        if (string.IsNullOrEmpty(inputAmount.text))
         {
             inputAmount.text = "0";
             return;
