@@ -13,10 +13,10 @@ public class ESBCGameResult
 	public ESBCGameResult(SFSObject sfo)
 	{
 		playerResult = new List<ESBCPlayerResult>();
-		ISFSArray sFSArray = sfo.GetSFSArray("playerResult");
-		for (int i = 0; i < sFSArray.Count; i++)
+		ISFSArray results = sfo.GetSFSArray("playerResult");
+		for (int i = 0; i < results.Count; i++)
 		{
-			playerResult.Add(new ESBCPlayerResult((SFSObject)sFSArray.GetSFSObject(i)));
+			playerResult.Add(new ESBCPlayerResult((SFSObject)results.GetSFSObject(i)));
 		}
 	}
 

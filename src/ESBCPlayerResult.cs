@@ -15,16 +15,16 @@ public class ESBCPlayerResult
 	{
 		isRoomMaster = sfo.GetBool("isRoomMaster");
 		// The outer "betInfo" is an object holding playerName and an inner "betInfo" array.
-		SFSObject sFSObject = (SFSObject)sfo.GetSFSObject("betInfo");
-		playerName = sFSObject.GetUtfString("playerName");
-		ISFSArray sFSArray = sFSObject.GetSFSArray("betInfo");
-		for (int i = 0; i < sFSArray.Count; i++)
+		SFSObject betInfo = (SFSObject)sfo.GetSFSObject("betInfo");
+		playerName = betInfo.GetUtfString("playerName");
+		ISFSArray bets = betInfo.GetSFSArray("betInfo");
+		for (int i = 0; i < bets.Count; i++)
 		{
-			SFSObject sFSObject2 = (SFSObject)sFSArray.GetSFSObject(i);
-			int @int = sFSObject2.GetInt("totalAdd");
-			if (@int > 0)
+			SFSObject bet = (SFSObject)bets.GetSFSObject(i);
+			int totalAdd = bet.GetInt("totalAdd");
+			if (totalAdd > 0)
 			{
-				moneyAdd += (double)@int;
+				moneyAdd += (double)totalAdd;
 			}
 		}
 	}

@@ -14,10 +14,10 @@ public class ESBinhGameOver
 		players = new List<ESPlayerBinhResult>();
 		if (sfo.ContainsKey("result"))
 		{
-			ISFSArray sFSArray = sfo.GetSFSArray("result");
-			for (int i = 0; i < sFSArray.Count; i++)
+			ISFSArray results = sfo.GetSFSArray("result");
+			for (int i = 0; i < results.Count; i++)
 			{
-				players.Add(new ESPlayerBinhResult((SFSObject)sFSArray.GetSFSObject(i)));
+				players.Add(new ESPlayerBinhResult((SFSObject)results.GetSFSObject(i)));
 			}
 		}
 	}

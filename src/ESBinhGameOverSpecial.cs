@@ -16,10 +16,10 @@ public class ESBinhGameOverSpecial
 		userName = sfo.GetUtfString("userName");
 		if (sfo.ContainsKey("result"))
 		{
-			ISFSArray sFSArray = sfo.GetSFSArray("result");
-			for (int i = 0; i < sFSArray.Count; i++)
+			ISFSArray results = sfo.GetSFSArray("result");
+			for (int i = 0; i < results.Count; i++)
 			{
-				result.Add(new ESSpecialBinhResult((SFSObject)sFSArray.GetSFSObject(i)));
+				result.Add(new ESSpecialBinhResult((SFSObject)results.GetSFSObject(i)));
 			}
 		}
 	}

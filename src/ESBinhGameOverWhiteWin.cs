@@ -13,10 +13,10 @@ public class ESBinhGameOverWhiteWin
 		result = new List<ESWhiteWinBinhResult>();
 		if (sfo.ContainsKey("result"))
 		{
-			ISFSArray sFSArray = sfo.GetSFSArray("result");
-			for (int i = 0; i < sFSArray.Count; i++)
+			ISFSArray results = sfo.GetSFSArray("result");
+			for (int i = 0; i < results.Count; i++)
 			{
-				result.Add(new ESWhiteWinBinhResult((SFSObject)sFSArray.GetSFSObject(i)));
+				result.Add(new ESWhiteWinBinhResult((SFSObject)results.GetSFSObject(i)));
 			}
 		}
 	}

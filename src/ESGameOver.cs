@@ -27,11 +27,11 @@ public class ESGameOver
 		}
 		if (sfo.ContainsKey("playerList"))
 		{
-			ISFSArray sFSArray = sfo.GetSFSArray("playerList");
-			for (int i = 0; i < sFSArray.Count; i++)
+			ISFSArray players = sfo.GetSFSArray("playerList");
+			for (int i = 0; i < players.Count; i++)
 			{
 				PlayerObject playerObject = new PlayerObject();
-				playerObject.SetPlayerObject((SFSObject)sFSArray.GetSFSObject(i));
+				playerObject.SetPlayerObject((SFSObject)players.GetSFSObject(i));
 				playerList.Add(playerObject);
 			}
 		}

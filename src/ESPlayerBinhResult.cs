@@ -51,10 +51,10 @@ public class ESPlayerBinhResult
 		bonusMoney = sfo.GetUtfString("bonusMoney");
 		bonusChi = sfo.GetInt("bonusChi");
 		money = sfo.GetUtfString("money");
-		ISFSArray sFSArray = sfo.GetSFSArray("compareList");
-		for (int i = 0; i < sFSArray.Count; i++)
+		ISFSArray compares = sfo.GetSFSArray("compareList");
+		for (int i = 0; i < compares.Count; i++)
 		{
-			compareList.Add(new ESPlayerCompareResult((SFSObject)sFSArray.GetSFSObject(i)));
+			compareList.Add(new ESPlayerCompareResult((SFSObject)compares.GetSFSObject(i)));
 		}
 	}
 
@@ -64,12 +64,12 @@ public class ESPlayerBinhResult
 	/// </summary>
 	public int GetTotalChi()
 	{
-		int num = bonusChi;
+		int total = bonusChi;
 		foreach (ESPlayerCompareResult compare in compareList)
 		{
-			num += compare.GetTotalChi();
+			total += compare.GetTotalChi();
 		}
-		return num;
+		return total;
 	}
 
 	/// <summary>
@@ -77,12 +77,12 @@ public class ESPlayerBinhResult
 	/// </summary>
 	public int GetNumberChi(int chi)
 	{
-		int num = 0;
+		int total = 0;
 		foreach (ESPlayerCompareResult compare in compareList)
 		{
-			num += compare.compareArrays[chi - 1];
+			total += compare.compareArrays[chi - 1];
 		}
-		return num;
+		return total;
 	}
 
 	/// <summary>

@@ -21,12 +21,11 @@ public class ESPlayerCompareResult
 		{
 			return 0;
 		}
-		int num = 0;
-		int[] array = compareArrays;
-		foreach (int num2 in array)
+		int total = 0;
+		foreach (int chi in compareArrays)
 		{
-			num += num2;
+			total += chi;
 		}
-		return num;
+		return total;
 	}
 }

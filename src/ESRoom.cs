@@ -12,7 +12,7 @@ public class ESRoom
 	{
 		this.room = room;
 		// Every room must have a "roomDetails" variable, or this line throws.
-		esRoomDetail = new ESRoomDetail((SFSObject)((Variable)room.GetVariable("roomDetails")).GetSFSObjectValue());
+		esRoomDetail = new ESRoomDetail((SFSObject)room.GetVariable("roomDetails").GetSFSObjectValue());
 	}
 
 	/// <summary>
@@ -33,17 +33,16 @@ public class ESRoom
 
 	public int CompareTo(ESRoom esRoom)
 	{
-		int num = 0;
-		num = CompareByGiaiDau(esRoom);
-		if (num == 0)
+		int result = CompareByGiaiDau(esRoom);
+		if (result == 0)
 		{
-			num = CompareByRoomBet(esRoom);
+			result = CompareByRoomBet(esRoom);
 		}
-		if (num == 0)
+		if (result == 0)
 		{
-			num = CompareByRoomId(esRoom);
+			result = CompareByRoomId(esRoom);
 		}
-		return num;
+		return result;
 	}
 
 	public int CompareByGiaiDau(ESRoom esRoom)

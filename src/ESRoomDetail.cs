@@ -114,8 +114,7 @@ public class ESRoomDetail {
         // "chipType" holds a JSON array as a string, for example ["1","5"], which is parsed into a
         // string array.
         if (sfo.ContainsKey("chipType")) {
-            string chatTypeArr = sfo.GetUtfString("chipType");
-            this.chipType = JsonMapper.ToObject<string[]>(chatTypeArr);
+            this.chipType = JsonMapper.ToObject<string[]>(sfo.GetUtfString("chipType"));
         }
     }
 

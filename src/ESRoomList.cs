@@ -12,8 +12,7 @@ public class ESRoomList
 		rooms = new List<ESRoom>();
 		for (int i = 0; i < sfsRooms.Count; i++)
 		{
-			ESRoom item = new ESRoom(sfsRooms[i]);
-			rooms.Add(item);
+			rooms.Add(new ESRoom(sfsRooms[i]));
 		}
 	}
 

@@ -41,8 +41,7 @@ public class ESUserPlayer {
             this.currentTurn = sfo.GetUtfString("currentTurn");
         }
         if (sfo.ContainsKey("currentCardGroup")) {
-            int[] carLradOb = sfo.GetIntArray("currentCardGroup");
-            this.currentCardGroup = carLradOb.ToList();
+            this.currentCardGroup = sfo.GetIntArray("currentCardGroup").ToList();
         }
 
         if (sfo.ContainsKey("lockState")) {

@@ -35,11 +35,11 @@ public class ESWhiteWin
 		}
 		if (sfo.ContainsKey("playerList"))
 		{
-			ISFSArray sFSArray = sfo.GetSFSArray("playerList");
-			for (int i = 0; i < sFSArray.Count; i++)
+			ISFSArray players = sfo.GetSFSArray("playerList");
+			for (int i = 0; i < players.Count; i++)
 			{
 				PlayerObject playerObject = new PlayerObject();
-				playerObject.SetPlayerObject((SFSObject)sFSArray.GetSFSObject(i));
+				playerObject.SetPlayerObject((SFSObject)players.GetSFSObject(i));
 				playerList.Add(playerObject);
 			}
 		}
