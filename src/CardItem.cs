@@ -42,21 +42,21 @@ using EventTrigger = UnityEngine.EventSystems.EventTrigger;
     /// </summary>
     public int CompareTo(CardItem other, SortCard.TypeSord type)
     {
-        int i = 0;
+        int result = 0;
 
         if (type == SortCard.TypeSord.Type)
         {
-            i = this.CompareByChat(other);
+            result = this.CompareByType(other);
         }
         else if (type == SortCard.TypeSord.Value)
         {
-            i = this.CompareByValue(other);
+            result = this.CompareByValue(other);
         }
-        if (i == 0)
+        if (result == 0)
         {
-            i = this.CompareById(other);
+            result = this.CompareById(other);
         }
-        return i;
+        return result;
     }
 
     private int CompareById(CardItem other)
@@ -75,7 +75,7 @@ using EventTrigger = UnityEngine.EventSystems.EventTrigger;
         }
     }
 
-    private int CompareByChat(CardItem other)
+    private int CompareByType(CardItem other)
     {
         if (this.idSortType > other.idSortType)
         {

@@ -127,9 +127,9 @@ public class LCreateLobby : UILayer
             dMenu.options.Clear();
             // Bets come only from the first game data entry. An empty bet list makes options[0]
             // throw.
-            foreach (int item in gameData.datas[0].bet)
+            foreach (int bet in gameData.datas[0].bet)
             {
-                dMenu.options.Add(new Dropdown.OptionData(Common.ConvertStringMoney((double)item)));
+                dMenu.options.Add(new Dropdown.OptionData(Common.ConvertStringMoney((double)bet)));
             }
             dMenu.captionText.text = dMenu.options[0].text;
         }

@@ -245,10 +245,10 @@ public class LFillterLobby : UILayer
     /// </summary>
     void LoadToggle(int fillter, int indexToggle)
     {
-        Toggle a = toggleFillters[indexToggle];
+        Toggle toggle = toggleFillters[indexToggle];
 
-        a.gameObject.SetActive(fillter != 2);
-        a.isOn = fillter == 0;
+        toggle.gameObject.SetActive(fillter != 2);
+        toggle.isOn = fillter == 0;
     }
 
     bool IsNone()

@@ -23,11 +23,10 @@ public class MGameOverData
 		num = double.Parse(result.money);
 		desc = string.Empty;
 		int totalChi = result.GetTotalChi();
-		string text = string.Empty;
 		// Positive totals are green with a plus sign, negatives red, zero plain, e.g. 3 becomes
 		// "(+3 chi)".
-		text = ((totalChi <= 0) ? ((totalChi >= 0) ? "(0 chi)" : Common.FillColorString("(" + totalChi + " chi)", Common.HEX_RED_LIGHT)) : Common.FillColorString("(+" + totalChi + " chi)", Common.HEX_GREEN_LIGHT));
-		name = name + " " + text;
+		string chiText = (totalChi <= 0) ? ((totalChi >= 0) ? "(0 chi)" : Common.FillColorString("(" + totalChi + " chi)", Common.HEX_RED_LIGHT)) : Common.FillColorString("(+" + totalChi + " chi)", Common.HEX_GREEN_LIGHT);
+		name = name + " " + chiText;
 		if (result.isBinhLung)
 		{
 			desc = "Binh lủng";
@@ -71,9 +70,8 @@ public class MGameOverData
 		num = int.Parse(result.money);
 		desc = string.Empty;
 		int totalChi = int.Parse(result.totalChi);
-		string text = string.Empty;
-		text = ((totalChi <= 0) ? ((totalChi >= 0) ? "(0 chi)" : Common.FillColorString("(" + totalChi + " chi)", Common.HEX_RED_LIGHT)) : Common.FillColorString("(+" + totalChi + " chi)", Common.HEX_GREEN_LIGHT));
-		name = name + " " + text;
+		string chiText = (totalChi <= 0) ? ((totalChi >= 0) ? "(0 chi)" : Common.FillColorString("(" + totalChi + " chi)", Common.HEX_RED_LIGHT)) : Common.FillColorString("(+" + totalChi + " chi)", Common.HEX_GREEN_LIGHT);
+		name = name + " " + chiText;
 	}
 
 	public MGameOverData(PlayerObject player, Sprite avt, bool isGameSam)
@@ -86,10 +84,10 @@ public class MGameOverData
 
 	public string SetSpecialCardsName(int id, string desc, ConfigMauBinh config, bool isFirst)
 	{
-		ConfigMauBinhItem specialConfigById = config.GetSpecialConfigById(id);
-		if (specialConfigById != null)
+		ConfigMauBinhItem special = config.GetSpecialConfigById(id);
+		if (special != null)
 		{
-			desc = desc + (isFirst ? string.Empty : "; ") + specialConfigById.name;
+			desc = desc + (isFirst ? string.Empty : "; ") + special.name;
 		}
 		return desc;
 	}

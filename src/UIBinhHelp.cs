@@ -89,8 +89,8 @@ public class UIBinhHelp : MonoBehaviour
 			// 9. Every index must exist in config.
 			for (int j = index * 10; j < (index + 1) * 10; j++)
 			{
-				ConfigMauBinhItem configByHelpIndex = config.GetConfigByHelpIndex(j);
-				uiItems[j % 10].Init(configByHelpIndex.name, configByHelpIndex.info);
+				ConfigMauBinhItem helpItem = config.GetConfigByHelpIndex(j);
+				uiItems[j % 10].Init(helpItem.name, helpItem.info);
 			}
 		}
 	}

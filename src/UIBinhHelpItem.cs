@@ -21,21 +21,21 @@ public class UIBinhHelpItem : MonoBehaviour
 	{
 		// Needs an EventTrigger on the same object; listeners are added here rather than in the
 		// inspector.
-		EventTrigger component = GetComponent<EventTrigger>();
-		EventTrigger.Entry entry = new EventTrigger.Entry();
-		entry.eventID = EventTriggerType.PointerEnter;
-		entry.callback.AddListener(delegate(BaseEventData data)
+		EventTrigger trigger = GetComponent<EventTrigger>();
+		EventTrigger.Entry enterEntry = new EventTrigger.Entry();
+		enterEntry.eventID = EventTriggerType.PointerEnter;
+		enterEntry.callback.AddListener(delegate(BaseEventData data)
 		{
 			OnPointerEnter((PointerEventData)data);
 		});
-		EventTrigger.Entry entry2 = new EventTrigger.Entry();
-		entry2.eventID = EventTriggerType.PointerExit;
-		entry2.callback.AddListener(delegate(BaseEventData data)
+		EventTrigger.Entry exitEntry = new EventTrigger.Entry();
+		exitEntry.eventID = EventTriggerType.PointerExit;
+		exitEntry.callback.AddListener(delegate(BaseEventData data)
 		{
 			OnPointerExit((PointerEventData)data);
 		});
-		component.triggers.Add(entry);
-		component.triggers.Add(entry2);
+		trigger.triggers.Add(enterEntry);
+		trigger.triggers.Add(exitEntry);
 	}
 
 	public void OnPointerEnter(PointerEventData data)

@@ -18,8 +18,8 @@ public class UILGameOver : MonoBehaviour
 	public void Load(object[] obj)
 	{
 		data = (MGameOverData)obj[0];
-		int num = (int)obj[1];
-		gBackground.SetActive(num % 2 == 0);
+		int index = (int)obj[1];
+		gBackground.SetActive(index % 2 == 0);
 		if (data.avatar != null)
 		{
 			avt.sprite = data.avatar;
@@ -33,7 +33,7 @@ public class UILGameOver : MonoBehaviour
 			txtGold.color = Common.ParseColor(Common.HEX_WHITE);
 			return;
 		}
-		txtGold.color = Common.ParseColor((!(data.num > 0.0)) ? Common.HEX_RED_LIGHT : Common.HEX_GREEN_LIGHT);
+		txtGold.color = Common.ParseColor(!(data.num > 0.0) ? Common.HEX_RED_LIGHT : Common.HEX_GREEN_LIGHT);
 		if (data.num > 0.0)
 		{
 			txtGold.text = "+" + txtGold.text;
