@@ -120,10 +120,10 @@ public class BCOtherPlayer
         betedValue = 0;
         foreach (var item in gateChips)
         {
-            List<BCPlayerChip> temps = item.Value.OrderBy(a => a.chipItem != null).ToList();
-            for (int i = 0; i < temps.Count; i++)
+            List<BCPlayerChip> chips = item.Value.OrderBy(a => a.chipItem != null).ToList();
+            for (int i = 0; i < chips.Count; i++)
             {
-                temps[i].UnBetWithTop(i, transMove);
+                chips[i].UnBetWithTop(i, transMove);
             }
         }
         gateChips.Clear();
@@ -141,10 +141,10 @@ public class BCOtherPlayer
         {
             if (winGates.Contains(item.Key))
             {
-                List<BCPlayerChip> temps = item.Value.OrderBy(a => a.chipItem != null).ToList();
-                for (int i = 0; i < temps.Count; i++)
+                List<BCPlayerChip> chips = item.Value.OrderBy(a => a.chipItem != null).ToList();
+                for (int i = 0; i < chips.Count; i++)
                 {
-                    temps[i].MoveGameWin(i, transMove);
+                    chips[i].MoveGameWin(i, transMove);
                 }
             }
         }
@@ -157,12 +157,12 @@ public class BCOtherPlayer
             return;
         if (gateChips.ContainsKey(gateIndex))
         {
-            var temps = gateChips[gateIndex];
-            for (int i = 0; i < temps.Count; i++)
+            var chips = gateChips[gateIndex];
+            for (int i = 0; i < chips.Count; i++)
             {
-                temps[i].MoveGameRefund(i, transMove);
-                userInfo.IncreaseMoney(temps[i].value);
-                betedValue -= temps[i].value;
+                chips[i].MoveGameRefund(i, transMove);
+                userInfo.IncreaseMoney(chips[i].value);
+                betedValue -= chips[i].value;
             }
             gateChips.Remove(gateIndex);
         }

@@ -373,17 +373,17 @@ public class LGameSam : UILayerSmartfox
 
     protected override void OnExtensionResponse(BaseEvent resData)
     {
-        var isObject = (SFSObject)resData.Params["params"];
-        string cmd = isObject.GetUtfString("command");
+        var data = (SFSObject)resData.Params["params"];
+        string cmd = data.GetUtfString("command");
 
         // A failed response is shown only if it carries a description, and is never dispatched. A
         // reply with no "success" key at all is always handled as a command.
-        if (isObject.ContainsKey("success"))
+        if (data.ContainsKey("success"))
         {
-            bool isSuccess = isObject.GetBool("success");
+            bool isSuccess = data.GetBool("success");
             if (!isSuccess)
             {
-                string mesDes = isObject.GetUtfString("description");
+                string mesDes = data.GetUtfString("description");
                 if (!string.IsNullOrEmpty(mesDes))
                 {
                     NotifyController.Instance.Init(mesDes, NotifyController.TypeNotify.Error);
@@ -395,46 +395,46 @@ public class LGameSam : UILayerSmartfox
         switch (cmd)
         {
             case "joinGameAccessDenied":
-                HandleJoinGameAccessDenied(isObject);
+                HandleJoinGameAccessDenied(data);
                 break;
             case "getPlayingInfo":
-                HandlePlayingInfo(isObject);
+                HandlePlayingInfo(data);
                 break;
             case "dealCard":
-                HandleDealCard(isObject);
+                HandleDealCard(data);
                 break;
             case "gameOver":
-                HandleGameOver(isObject);
+                HandleGameOver(data);
                 break;
             case "whiteWin":
-                HandleWhiteWin(isObject);
+                HandleWhiteWin(data);
                 break;
             case "updateCurrentTurn":
-                HandleUpdateCurrentTurn(isObject);
+                HandleUpdateCurrentTurn(data);
                 break;
             case "endRound":
-                HandleEndRound(isObject);
+                HandleEndRound(data);
                 break;
             case "updateMoney":
-                HandleUpdateMoney(isObject);
+                HandleUpdateMoney(data);
                 break;
             case "updateRoomMaster":
-                HandleUpdateRoomMaster(isObject);
+                HandleUpdateRoomMaster(data);
                 break;
             case "ready":
-                HandlePlayerReady(isObject);
+                HandlePlayerReady(data);
                 break;
             case "startGame":
                 HandleStartGame();
                 break;
             case "discard":
-                HandleDiscard(isObject);
+                HandleDiscard(data);
                 break;
             case "nextTurn":
-                HandleNextTurn(isObject);
+                HandleNextTurn(data);
                 break;
             case "sam":
-                HandleSam(isObject);
+                HandleSam(data);
                 break;
             case "unLockRoom":
             // Both spellings of each lock command are accepted because the server may send either
@@ -449,7 +449,7 @@ public class LGameSam : UILayerSmartfox
                 btLock.SetupAll(true);
                 break;
             case "roomMasterKick":
-                var reasonKickStr = isObject.GetUtfString("reason");
+                var reasonKickStr = data.GetUtfString("reason");
                 // beKicked is set before leaving so that the exit event this client gets for
                 // itself does not hide the loading indicator and leave a second time.
                 this.beKicked = true;
@@ -485,12 +485,12 @@ public class LGameSam : UILayerSmartfox
             return;
         }
 
-        var isData = (SFSObject)resData.Params["data"];
-        string cmd = isData.GetUtfString("command");
+        var data = (SFSObject)resData.Params["data"];
+        string cmd = data.GetUtfString("command");
         switch (cmd)
         {
             case "chat":
-                HandleChat(isData);
+                HandleChat(data);
                 break;
 
             default:
@@ -629,14 +629,14 @@ public class LGameSam : UILayerSmartfox
     /// This must run before any server traffic. It clears the previous room's state, sets up
     /// listeners, and then asks for playing info, which is what fills in the seats.
     /// </summary>
-    public void Init(SmartFox server, Room curRoom, GameClientData game, ESRoomDetail gDetails)
+    public void Init(SmartFox server, Room curRoom, GameClientData game, ESRoomDetail esRoomDetail)
     {
         SFSInit(server);
         AddListener();
         ClearUI();
         room = curRoom;
         gameClientData = game;
-        this.esRoomDetail = gDetails;
+        this.esRoomDetail = esRoomDetail;
 
         Common.SetButtonSoundStatus(btSound);
 
@@ -649,7 +649,7 @@ public class LGameSam : UILayerSmartfox
 
         txtSoPhong.text = "Số phòng: " + curRoom.Id;
 
-        txtGoldCuoc.text = "Mức cược: " + Common.ConvertStringMoney(gDetails.roomBet);
+        txtGoldCuoc.text = "Mức cược: " + Common.ConvertStringMoney(esRoomDetail.roomBet);
 
         txtId.gameObject.SetActive(false);
 
@@ -1142,29 +1142,29 @@ public class LGameSam : UILayerSmartfox
             }
             else
             {
-                var game = Common.GetPlayerInGame<PlayerInGameBai>(uiPlayers, userDiscard);
+                var player = Common.GetPlayerInGame<PlayerInGameBai>(uiPlayers, userDiscard);
 
-                if (sfo.ContainsKey("cardValues") && game != null)
+                if (sfo.ContainsKey("cardValues") && player != null)
                 {
                     idCardsInTabble = sfo.GetIntArray("cardValues").ToList();
                     typeCards = Common.GetTypeCardsLogic(idCardsInTabble);
-                    Common.SetCurrentTurn(false, esRoomDetail.hideCard, game, cards, idCardsInTabble, transCardAppear);
+                    Common.SetCurrentTurn(false, esRoomDetail.hideCard, player, cards, idCardsInTabble, transCardAppear);
 
                     if (idCardsInTabble != null)
                     {
-                        game.DegreeCards(idCardsInTabble.Count);
+                        player.DegreeCards(idCardsInTabble.Count);
                     }
 
-                    if (game.cards.Count == 1)
+                    if (player.cards.Count == 1)
                     {
                         int countPlaying = uiPlayers.Count(a => a.gameObject.activeSelf && a.cards != null);
                         if (countPlaying >= 2 && uiUser.cards.Count > 0)
                         {
-                            game.ShowSamStatus("Báo 1 lá");
+                            player.ShowSamStatus("Báo 1 lá");
                         }
                         else if (countPlaying >= 3)
                         {
-                            game.ShowSamStatus("Báo 1 lá");
+                            player.ShowSamStatus("Báo 1 lá");
                         }
                     }
                 }

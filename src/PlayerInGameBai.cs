@@ -14,7 +14,7 @@ public class PlayerInGameBai : IPlayerInGame
 {
     [Space(10f)] public ConfigPlayer uiConfig;
     [HideInInspector] public List<CardItem> cards;
-    private ESRoomDetail gDetails;
+    private ESRoomDetail roomDetail;
     public int position;
     public GameObject gCount;
     public Text txtCount;
@@ -56,12 +56,12 @@ public class PlayerInGameBai : IPlayerInGame
     }
 
     public void Init(UserPlayer player, ESUserPlayer esUserPlayer, UserPlayingInfo userInfo, Room room,
-        ESRoomDetail gDetails)
+        ESRoomDetail roomDetail)
     {
         this.player = player;
         this.userInfo = userInfo;
         this.room = room;
-        this.gDetails = gDetails;
+        this.roomDetail = roomDetail;
         // Marks the local user's own seat. That seat never shows a card count or a turn timer.
         isPlayer = player.userName.Equals(Database.Instance.UserInfo().uid);
         isPlaying = esUserPlayer.gameState.Equals("playing");
@@ -108,7 +108,7 @@ public class PlayerInGameBai : IPlayerInGame
 
         txtUserName.text = Common.ConvertEllipseText(player.displayName, 12);
         // In tournament rooms the seat shows cash instead of coin.
-        ShowTextCoin(gDetails.isGiaiDau ? userInfo.cash : userInfo.coin);
+        ShowTextCoin(roomDetail.isGiaiDau ? userInfo.cash : userInfo.coin);
         SetCaptain(player.userName.Equals(esUserPlayer.roomMaster));
         SetVipBorder(userInfo.vipIndex);
     }
@@ -118,7 +118,7 @@ public class PlayerInGameBai : IPlayerInGame
         // Sam Loc deals 10 cards and other games deal 13. With hideCard the true count is hidden
         // and the full deal is shown whatever count is.
         int defaultCount = Database.Instance.IsCurrentGame(ESGameCode.SamLoc) ? 10 : 13;
-        var dealDefault = gDetails.hideCard ? defaultCount : count;
+        var dealDefault = roomDetail.hideCard ? defaultCount : count;
         // Needs at least dealDefault entries in tranDealCards, one anchor per card.
         for (int i = 0; i < dealDefault; i++)
         {

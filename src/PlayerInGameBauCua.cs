@@ -141,11 +141,10 @@ public class PlayerInGameBauCua : IPlayerInGame
         {
             // OrderBy is stable, so chips with no chipItem move first and the order within each
             // group is kept.
-            List<BCPlayerChip> value = pair.Value.OrderBy(a => a.chipItem != null).ToList();
-            for (var i = 0; i < value.Count; i++)
+            List<BCPlayerChip> chips = pair.Value.OrderBy(a => a.chipItem != null).ToList();
+            for (var i = 0; i < chips.Count; i++)
             {
-                var bcPlayerChip = value[i];
-                bcPlayerChip.UnBetWithTop(i, transMove);
+                chips[i].UnBetWithTop(i, transMove);
             }
         }
 
@@ -179,11 +178,10 @@ public class PlayerInGameBauCua : IPlayerInGame
         {
             if (winGates.Contains(pair.Key))
             {
-                List<BCPlayerChip> value = pair.Value.OrderBy(a => a.chipItem != null).ToList();
-                for (var i = 0; i < value.Count; i++)
+                List<BCPlayerChip> chips = pair.Value.OrderBy(a => a.chipItem != null).ToList();
+                for (var i = 0; i < chips.Count; i++)
                 {
-                    var bcPlayerChip = value[i];
-                    bcPlayerChip.MoveGameWin(i, transMove);
+                    chips[i].MoveGameWin(i, transMove);
                 }
             }
         }

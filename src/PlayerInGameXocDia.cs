@@ -126,11 +126,10 @@ public class PlayerInGameXocDia : IPlayerInGame
         foreach (var pair in gateChips)
         {
             // The stable sort moves chips without a chipItem first.
-            List<XDPlayerChip> value = pair.Value.OrderBy(a => a.chipItem != null).ToList();
-            for (var i = 0; i < value.Count; i++)
+            List<XDPlayerChip> chips = pair.Value.OrderBy(a => a.chipItem != null).ToList();
+            for (var i = 0; i < chips.Count; i++)
             {
-                var xdPlayerChip = value[i];
-                xdPlayerChip.UnBetWithTop(i, transMove);
+                chips[i].UnBetWithTop(i, transMove);
             }
         }
 
@@ -166,11 +165,10 @@ public class PlayerInGameXocDia : IPlayerInGame
             // Chips on losing gates get no animation here and are dropped by the Clear below.
             if (winGates.Contains(pair.Key))
             {
-                List<XDPlayerChip> value = pair.Value.OrderBy(a => a.chipItem != null).ToList();
-                for (var i = 0; i < value.Count; i++)
+                List<XDPlayerChip> chips = pair.Value.OrderBy(a => a.chipItem != null).ToList();
+                for (var i = 0; i < chips.Count; i++)
                 {
-                    var xdPlayerChip = value[i];
-                    xdPlayerChip.MoveGameWin(i, transMove);
+                    chips[i].MoveGameWin(i, transMove);
                 }
             }
         }
