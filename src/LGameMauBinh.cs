@@ -219,19 +219,19 @@ public class LGameMauBinh : UILayerSmartfox
             // Groups cards by idSortValue, largest groups first (pairs and trips come before
             // singles), with higher values first inside each tie because the ordering before
             // grouping is kept.
-            var result = (from cardItem in uiUser.cards
+            var groups = (from cardItem in uiUser.cards
                           orderby cardItem.idSortValue descending
                           group cardItem by cardItem.idSortValue
                 into g
                           orderby g.Count() descending
                           select g);
 
-            List<CardItem> b = new List<CardItem>();
-            foreach (var x in result)
+            List<CardItem> sorted = new List<CardItem>();
+            foreach (var valueGroup in groups)
             {
-                b.AddRange(x.ToList());
+                sorted.AddRange(valueGroup.ToList());
             }
-            uiUser.cards = b;
+            uiUser.cards = sorted;
         }
         else
         {
@@ -317,8 +317,8 @@ public class LGameMauBinh : UILayerSmartfox
         SFSSendMauBinhSortFinishRequest(uiUser.player.userName, false, this.idCardSelecteds);
         for (int i = 0; i < cardSelecteds.Length; i++)
         {
-            int b = this.uiUser.cards.IndexOf(this.cardSelecteds[i]);
-            cardSelecteds[i].MoveSort(this.uiUser.uiConfig.tranDealCards[b]);
+            int handIndex = this.uiUser.cards.IndexOf(this.cardSelecteds[i]);
+            cardSelecteds[i].MoveSort(this.uiUser.uiConfig.tranDealCards[handIndex]);
             cardSelecteds[i].ResetCard();
         }
 
@@ -483,16 +483,16 @@ public class LGameMauBinh : UILayerSmartfox
             // beKicked is set before leaving so that the user's own exit event, which may follow,
             // does not run the leave path a second time.
             case "roomMasterKick":
-                string reson = dataRes.GetUtfString("reason");
+                string reason = dataRes.GetUtfString("reason");
                 beKicked = true;
                 LeaveRoomServerKick(true);
-                if (string.IsNullOrEmpty(reson))
+                if (string.IsNullOrEmpty(reason))
                 {
                     LPopup.OpenPopupBiDuoi();
                 }
                 else
                 {
-                    LPopup.OpenPopup("THÔNG BÁO",reson,true );
+                    LPopup.OpenPopup("THÔNG BÁO",reason,true );
                 }
                 break;
             // Both spellings of the command name are handled the same way.
@@ -849,24 +849,24 @@ public class LGameMauBinh : UILayerSmartfox
         {
             foreach (ESPlayerBinhResult result in esGameOver.players)
             {
-                PlayerInGameMauBinh playerinegame = (result.userName.Equals(uiUser.player.userName)) ? uiUser : Common.GetPlayerInGame<PlayerInGameMauBinh>(this.uiPlayers, result.userName);
-                all.Add(new MGameOverData(result, playerinegame != null ? playerinegame.imgAvatar.sprite : null, this.config));
+                PlayerInGameMauBinh player = (result.userName.Equals(uiUser.player.userName)) ? uiUser : Common.GetPlayerInGame<PlayerInGameMauBinh>(this.uiPlayers, result.userName);
+                all.Add(new MGameOverData(result, player != null ? player.imgAvatar.sprite : null, this.config));
             }
         }
         else if (esWhiteWin != null)
         {
             foreach (ESWhiteWinBinhResult result in esWhiteWin.result)
             {
-                PlayerInGameMauBinh playerinegame = (result.userName.Equals(uiUser.player.userName)) ? uiUser : Common.GetPlayerInGame<PlayerInGameMauBinh>(this.uiPlayers, result.userName);
-                all.Add(new MGameOverData(result, (playerinegame != null) ? playerinegame.imgAvatar.sprite : null, this.config));
+                PlayerInGameMauBinh player = (result.userName.Equals(uiUser.player.userName)) ? uiUser : Common.GetPlayerInGame<PlayerInGameMauBinh>(this.uiPlayers, result.userName);
+                all.Add(new MGameOverData(result, (player != null) ? player.imgAvatar.sprite : null, this.config));
             }
         }
         else if (esGameOverSpecial != null)
         {
             foreach (ESSpecialBinhResult result in esGameOverSpecial.result)
             {
-                PlayerInGameMauBinh playerinegame = (result.name.Equals(uiUser.player.userName)) ? uiUser : Common.GetPlayerInGame<PlayerInGameMauBinh>(this.uiPlayers, result.name);
-                all.Add(new MGameOverData(result, playerinegame != null ? playerinegame.imgAvatar.sprite : null));
+                PlayerInGameMauBinh player = (result.name.Equals(uiUser.player.userName)) ? uiUser : Common.GetPlayerInGame<PlayerInGameMauBinh>(this.uiPlayers, result.name);
+                all.Add(new MGameOverData(result, player != null ? player.imgAvatar.sprite : null));
             }
         }
 
@@ -1420,12 +1420,12 @@ public class LGameMauBinh : UILayerSmartfox
         else
         {
             // A card that has just become chosen goes into the first empty slot. The full check
-            // above guarantees FindIndex finds one, so id is never -1 here.
+            // above guarantees FindIndex finds one, so index is never -1 here.
             if (card.isChose)
             {
-                int id = Array.FindIndex(this.cardSelecteds, a => a == null);
-                this.cardSelecteds[id] = card;
-                card.MoveSortWithTop(transCardSorts[id], this.transCardMove);
+                int index = Array.FindIndex(this.cardSelecteds, a => a == null);
+                this.cardSelecteds[index] = card;
+                card.MoveSortWithTop(transCardSorts[index], this.transCardMove);
                 // Drag handlers are only enabled once the last slot is filled, so swaps happen
                 // only between placed cards.
                 if (this.cardSelecteds.All(a => a != null))
@@ -1441,10 +1441,10 @@ public class LGameMauBinh : UILayerSmartfox
                 // Deselecting empties the card's slot and sends it back to the deal position
                 // matching its index in uiUser.cards, which is why the order of that list must not
                 // change while cards sit in slots.
-                int id = Array.IndexOf(this.cardSelecteds, card);
-                this.cardSelecteds[id] = null;
-                id = this.uiUser.cards.IndexOf(card);
-                card.MoveSort(this.uiUser.uiConfig.tranDealCards[id]);
+                int index = Array.IndexOf(this.cardSelecteds, card);
+                this.cardSelecteds[index] = null;
+                index = this.uiUser.cards.IndexOf(card);
+                card.MoveSort(this.uiUser.uiConfig.tranDealCards[index]);
             }
         }
     }

@@ -1021,7 +1021,6 @@ public class LGameXocDia : UILayerSmartfox
         // betType indexes xdGates straight from the server data, so it must be within the gate
         // list.
         UIXDGate uiGate = xdGates[betType];
-        Transform transform = transChipMove;
 
         List<int> chipValues = new List<int>();
         if (indexChipValue >= 0)
@@ -1035,7 +1034,7 @@ public class LGameXocDia : UILayerSmartfox
 
         if (uiUser.userInfo.userName.Equals(username))
         {
-            uiUser.Bet(chipValues, xdChipItems, betType, uiGate, transform, null, true);
+            uiUser.Bet(chipValues, xdChipItems, betType, uiGate, transChipMove, null, true);
             CalculationChipCanUse();
 
             // After the user's bet lowers the coin, the selected chip may no longer be affordable;
@@ -1050,14 +1049,14 @@ public class LGameXocDia : UILayerSmartfox
             PlayerInGameXocDia player = Common.GetPlayerInGame(uiPlayers, username);
             if (player != null)
             {
-                player.Bet(chipValues, xdChipItems, betType, uiGate, transform, null, false);
+                player.Bet(chipValues, xdChipItems, betType, uiGate, transChipMove, null, false);
             }
             else
             {
                 XDOtherPlayer otherPlayer = GetOtherPlayerByUserName(username);
                 if (otherPlayer != null)
                 {
-                    otherPlayer.Bet(chipValues, xdChipItems, betType, uiGate, transform, gOtherPlayer.transform);
+                    otherPlayer.Bet(chipValues, xdChipItems, betType, uiGate, transChipMove, gOtherPlayer.transform);
                 }
             }
         }

@@ -322,13 +322,13 @@ public class LLobby : UILayerSmartfox
             // A quick-play candidate has no password, is not locked, has a free seat and a minimum
             // stake below the player's coins. Coins exactly equal to the minimum do not count,
             // unlike SelectRoom, which uses >=.
-            List<ESRoom> temp = esRoomList.rooms.FindAll(a => !a.esRoomDetail.hassPass && !a.esRoomDetail.isLock && a.room.UserCount < a.GetMaxPlayer() && a.esRoomDetail.GetMinMoney() < mUserData.coin).ToList();
-            if (temp != null && temp.Count > 0)
+            List<ESRoom> candidates = esRoomList.rooms.FindAll(a => !a.esRoomDetail.hassPass && !a.esRoomDetail.isLock && a.room.UserCount < a.GetMaxPlayer() && a.esRoomDetail.GetMinMoney() < mUserData.coin).ToList();
+            if (candidates != null && candidates.Count > 0)
             {
                 // Random.Range with int bounds excludes the upper bound, so the index is always in
                 // range.
-                ESRoom tempRoom = temp[UnityEngine.Random.Range(0, temp.Count)];
-                JoinRoom(tempRoom.room.Id, "");
+                ESRoom chosen = candidates[UnityEngine.Random.Range(0, candidates.Count)];
+                JoinRoom(chosen.room.Id, "");
             }
             else
             {
@@ -503,12 +503,12 @@ public class LLobby : UILayerSmartfox
         {
             if (CardPooling.Instance == null)
             {
-                GameObject tempCardPoolong = Instantiate(Resources.Load("Common/CardPooling", typeof(GameObject))) as GameObject;
+                GameObject cardPooling = Instantiate(Resources.Load("Common/CardPooling", typeof(GameObject))) as GameObject;
                 // Right after Instantiate the pool instance is expected to be set, so the new
                 // object is parented under the lobby before it is started.
                 CardPooling.Instance.gameObject.transform.SetParent(this.transform);
-                tempCardPoolong.transform.localPosition = Vector3.zero;
-                tempCardPoolong.transform.localScale = Vector3.one;
+                cardPooling.transform.localPosition = Vector3.zero;
+                cardPooling.transform.localScale = Vector3.one;
                 CardPooling.Instance.InitStart();
             }
         }
@@ -543,28 +543,28 @@ public class LLobby : UILayerSmartfox
         {
             case (int)ESGameCode.SamLoc:
                 {
-                    LGameSam Game = (LGameSam)UILayerController.Instance.ShowLayer(UILayerKey.LGameSam);
-                    Game.Init(_sfs, roomGame, gameClientData, roomDetail);
+                    LGameSam game = (LGameSam)UILayerController.Instance.ShowLayer(UILayerKey.LGameSam);
+                    game.Init(_sfs, roomGame, gameClientData, roomDetail);
                 }
                 break;
             case (int)ESGameCode.TienLenMienNam:
             case (int)ESGameCode.TienLen123:
                 {
-                    LGameTLMN Game = (LGameTLMN)UILayerController.Instance.ShowLayer(UILayerKey.LGameTLMN);
-                    Game.Init(_sfs, roomGame, gameClientData, roomDetail);
+                    LGameTLMN game = (LGameTLMN)UILayerController.Instance.ShowLayer(UILayerKey.LGameTLMN);
+                    game.Init(_sfs, roomGame, gameClientData, roomDetail);
                 }
                 break;
             case (int)ESGameCode.Binh:
                 {
-                    LGameMauBinh Game = (LGameMauBinh)UILayerController.Instance.ShowLayer(UILayerKey.LGameMauBinh);
-                    Game.Init(_sfs, roomGame, gameClientData, roomDetail);
+                    LGameMauBinh game = (LGameMauBinh)UILayerController.Instance.ShowLayer(UILayerKey.LGameMauBinh);
+                    game.Init(_sfs, roomGame, gameClientData, roomDetail);
                 }
                 break;
             case (int)ESGameCode.XocDiaChuong:
                 {
 
-                    LGameXocDia Game = (LGameXocDia)UILayerController.Instance.ShowLayer(UILayerKey.LGameXocDia);
-                    Game.Init(_sfs, roomGame, gameClientData, roomDetail);
+                    LGameXocDia game = (LGameXocDia)UILayerController.Instance.ShowLayer(UILayerKey.LGameXocDia);
+                    game.Init(_sfs, roomGame, gameClientData, roomDetail);
                 }
                 break;
             case (int)ESGameCode.BauCuaCa:
