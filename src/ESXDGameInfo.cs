@@ -91,10 +91,10 @@ public class ESXDPlayerResult {
         playerName = betInfo.GetUtfString("playerName");
         cash = betInfo.GetInt("cash");
 
-        ISFSArray pResult = betInfo.GetSFSArray("betInfo");
+        ISFSArray bets = betInfo.GetSFSArray("betInfo");
         totalAdd = 0;
-        for (int i = 0; i < pResult.Count; i++) {
-            totalAdd += ((SFSObject) pResult.GetSFSObject(i)).GetInt("totalAdd");
+        for (int i = 0; i < bets.Count; i++) {
+            totalAdd += ((SFSObject) bets.GetSFSObject(i)).GetInt("totalAdd");
         }
     }
 }

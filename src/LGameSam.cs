@@ -1464,18 +1464,18 @@ public class LGameSam : UILayerSmartfox
             if (!gameData.pList[i].userName.Equals(uiUser.player.userName))
             {
                 UserPlayer uPlayer = gameData.pList.FirstOrDefault(a => a.position == gameData.pList[i].position);
-                UserPlayingInfo u = uInRoom.FirstOrDefault(a => a.userName.Equals(uPlayer.userName));
+                UserPlayingInfo userInfo = uInRoom.FirstOrDefault(a => a.userName.Equals(uPlayer.userName));
                 PlayerInGameBai pGame = uiPlayers.FirstOrDefault(a => a.position == gameData.pList[i].position);
 
-                UpdatePosUser(uPlayer, u, pGame);
+                UpdatePosUser(uPlayer, userInfo, pGame);
             }
         }
     }
 
-    public void UpdatePosUser(UserPlayer player, UserPlayingInfo u, PlayerInGameBai pGame)
+    public void UpdatePosUser(UserPlayer player, UserPlayingInfo userInfo, PlayerInGameBai pGame)
     {
         pGame.gameObject.SetActive(true);
-        pGame.Init(player, gameData, u, room, esRoomDetail);
+        pGame.Init(player, gameData, userInfo, room, esRoomDetail);
     }
 
 

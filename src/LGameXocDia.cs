@@ -702,7 +702,7 @@ public class LGameXocDia : UILayerSmartfox
         }
     }
 
-    private void AddHistory(int num, Image img)
+    private void AddHistory(int whiteNumber, Image img)
     {
         if (img == null)
         {
@@ -719,7 +719,7 @@ public class LGameXocDia : UILayerSmartfox
         img.gameObject.SetActive(true);
 
         // Even numbers count as even (white), odd as odd (red).
-        bool isChan = num % 2 == 0;
+        bool isChan = whiteNumber % 2 == 0;
         if (isChan)
         {
             historyChan++;
@@ -972,8 +972,8 @@ public class LGameXocDia : UILayerSmartfox
         }
         else
         {
-            var lJug = (LJackPot)UILayerController.Instance.ShowLayer(UILayerKey.LJackPot);
-            lJug.Init(jpMoney);
+            var lJackPot = (LJackPot)UILayerController.Instance.ShowLayer(UILayerKey.LJackPot);
+            lJackPot.Init(jpMoney);
         }
     }
 

@@ -27,24 +27,24 @@ public class UIBCGate : MonoBehaviour
     /// </summary>
     int countChip;
 
-    void AddCoin(double playerCoinTemp, bool isMe)
+    void AddCoin(double coin, bool isMe)
     {
-        playerCoin += playerCoinTemp;
+        playerCoin += coin;
         txtPlayerCoin.text = Common.ConvertSubMoneyString(playerCoin, 3, false);
         if (isMe)
         {
-            userCoin += playerCoinTemp;
+            userCoin += coin;
             txtUserCoin.text = Common.ConvertSubMoneyString(userCoin, 3, false);
         }
     }
 
-    public void ReduceCoin(double playerCoinTemp, bool isMe)
+    public void ReduceCoin(double coin, bool isMe)
     {
-        playerCoin -= playerCoinTemp;
+        playerCoin -= coin;
         txtPlayerCoin.text = Common.ConvertSubMoneyString(playerCoin, 3, false);
         if (isMe)
         {
-            userCoin -= playerCoinTemp;
+            userCoin -= coin;
             txtUserCoin.text = Common.ConvertSubMoneyString(userCoin, 3, false);
         }
     }

@@ -24,24 +24,24 @@ public class UIXDGate : MonoBehaviour
     int countChip;
 
     public List<XDPlayerChip> chips = new List<XDPlayerChip>();
-    private void AddCoin(double playerCoinTemp, bool isMe)
+    private void AddCoin(double coin, bool isMe)
     {
-        this.playerCoin += playerCoinTemp;
+        this.playerCoin += coin;
         this.txtPlayerCoin.text = Common.ConvertSubMoneyString(this.playerCoin, 3, false);
         if (isMe)
         {
-            this.userCoin += playerCoinTemp;
+            this.userCoin += coin;
             this.txtUserCoin.text = Common.ConvertSubMoneyString(this.userCoin, 3, false);
         }
     }
 
-    public void ReduceCoin(double playerCoinTemp, bool isMe)
+    public void ReduceCoin(double coin, bool isMe)
     {
-        this.playerCoin -= playerCoinTemp;
+        this.playerCoin -= coin;
         this.txtPlayerCoin.text = Common.ConvertSubMoneyString(this.playerCoin, 3, false);
         if (isMe)
         {
-            this.userCoin -= playerCoinTemp;
+            this.userCoin -= coin;
             this.txtUserCoin.text = Common.ConvertSubMoneyString(this.userCoin, 3, false);
         }
     }

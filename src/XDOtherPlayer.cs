@@ -125,10 +125,10 @@ public class XDOtherPlayer
             // false sorts before true, so chips whose objects were pooled come first and get low
             // indices. Only indices below 5 are re-shown, so up to five hidden chips can still fly
             // back visibly.
-            List<XDPlayerChip> chipsTemp = kv.Value.OrderBy(a => a.chipItem != null).ToList();
-            for (int i = 0; i < chipsTemp.Count; i++)
+            List<XDPlayerChip> chips = kv.Value.OrderBy(a => a.chipItem != null).ToList();
+            for (int i = 0; i < chips.Count; i++)
             {
-                chipsTemp[i].UnBetWithTop(i, transMove);
+                chips[i].UnBetWithTop(i, transMove);
             }
         }
         this.gateChips.Clear();
@@ -149,10 +149,10 @@ public class XDOtherPlayer
         {
             if (winGates.Contains(kv.Key))
             {
-                List<XDPlayerChip> chipsTemp = kv.Value.OrderBy(a => a.chipItem != null).ToList();
-                for (int i = 0; i < chipsTemp.Count; i++)
+                List<XDPlayerChip> chips = kv.Value.OrderBy(a => a.chipItem != null).ToList();
+                for (int i = 0; i < chips.Count; i++)
                 {
-                    chipsTemp[i].MoveGameWin(i, transMove);
+                    chips[i].MoveGameWin(i, transMove);
                 }
             }
         }
