@@ -1,6 +1,5 @@
 using Sfs2X.Entities;
 using Sfs2X.Entities.Data;
-using Sfs2X.Entities.Variables;
 
 public class ESRoom
 {
