@@ -255,7 +255,7 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 
 	#region handle button
 
-	// Button 1: Button Play Demo
+	// Button Play Demo
 	public void ButtonPlayDemoClickListener()
 	{
 		// Demo mode disconnects from the server. Leaving it reconnects through Init and restores
@@ -1343,8 +1343,8 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 
 			if (lDaoVang == null)
 			{
-				LSlotDaoVangType1 lDaoVang1 = (LSlotDaoVangType1)UILayerController.Instance.ShowLayer(UILayerKey.LSlotDaoVangType1);
-				lDaoVang1.Init(slotData.GetCurrentBet(), diggingResult, OnDaoVangDone);
+				LSlotDaoVangType1 lNewDaoVang = (LSlotDaoVangType1)UILayerController.Instance.ShowLayer(UILayerKey.LSlotDaoVangType1);
+				lNewDaoVang.Init(slotData.GetCurrentBet(), diggingResult, OnDaoVangDone);
 			}
 			else
 			{
@@ -1593,16 +1593,16 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 
 		if (result.payLines != null && result.payLines.Count > 0)
 		{
-			List<int> lineTemps = new List<int>();
+			List<int> winLines = new List<int>();
 			List<int> itemWins = new List<int>();
 			foreach (ESSlotType1ResultLine item in result.payLines)
 			{
-				lineTemps.Add(item.line);
+				winLines.Add(item.line);
 				itemWins.AddRange(item.matched);
 			}
 			// A symbol shared by several pay lines would otherwise be highlighted more than once.
 			itemWins = itemWins.Distinct().ToList();
-			slotMachine.ShowLineAndItemWin(lineTemps, itemWins);
+			slotMachine.ShowLineAndItemWin(winLines, itemWins);
 
 			gEffectCoin.SetActive(true);
 
@@ -1707,14 +1707,14 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 
 				AudioController.Instance.PlayAudio(_SoundBonus);
 
-				LSlotPopupType1 lPopup2 = null;
+				LSlotPopupType1 lBonusPopup = null;
 				UILayerController.Instance.ShowLayer(UILayerKey.LSlotPopupType1, _BundleName, (layer) =>
 				{
-					lPopup2 = (LSlotPopupType1)layer;
+					lBonusPopup = (LSlotPopupType1)layer;
 				});
-				yield return new WaitUntil(() => lPopup2 != null);
+				yield return new WaitUntil(() => lBonusPopup != null);
 
-				lPopup2.InitMiniGame(result.digging, result.freeSpins, OnPopupActionResult);
+				lBonusPopup.InitMiniGame(result.digging, result.freeSpins, OnPopupActionResult);
 			}
 			else if (isFreeSpin && slotData.freeSpins <= 0)
 			{
@@ -1820,13 +1820,13 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 		while (true)
 		{
 			gWinText.SetActive(false);
-			List<int> lineTemps = new List<int>();
+			List<int> winLines = new List<int>();
 			List<int> itemWins = new List<int>();
 			foreach (ESSlotType1ResultLine item in result.payLines)
 			{
 				slotMachine.HideItemWin();
 				yield return new WaitForEndOfFrame();
-				lineTemps.Add(item.line);
+				winLines.Add(item.line);
 				itemWins.AddRange(item.matched);
 				slotMachine.ShowLineAndItemWin(new List<int> { item.line }, item.matched);
 				yield return new WaitForSeconds(2.5f);
@@ -1835,7 +1835,7 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 			{
 				gWinText.SetActive(true);
 			}
-			slotMachine.ShowLineAndItemWin(lineTemps, itemWins);
+			slotMachine.ShowLineAndItemWin(winLines, itemWins);
 			yield return new WaitForSeconds(3);
 		}
 	}

@@ -584,12 +584,12 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         {
             UILayerController.Instance.HideLoading();
             roomGame = (Room)resData.Params["room"];
-            SFSObject s = (SFSObject)roomGame.GetVariable("roomDetails").GetSFSObjectValue();
-            XODebug.LogWarning("roomDetails: " + s.GetDump());
+            SFSObject roomDetails = (SFSObject)roomGame.GetVariable("roomDetails").GetSFSObjectValue();
+            XODebug.LogWarning("roomDetails: " + roomDetails.GetDump());
             // The server sends bet values as strings. int.Parse throws on any non-numeric entry.
-            string[] lsBet = s.GetUtfStringArray("listBet");
+            string[] listBet = roomDetails.GetUtfStringArray("listBet");
             slotData.bets = new List<int>();
-            foreach (string bet in lsBet)
+            foreach (string bet in listBet)
             {
                 slotData.bets.Add(int.Parse(bet));
             }
@@ -610,13 +610,13 @@ public class LGameSlot25LineType2 : UILayerSmartfox
 
     protected override void OnRoomFindResponse(BaseEvent resData)
     {
-        bool isSFSDisconnect = true;
+        bool isError = true;
         if (resData.Params.Contains("rooms"))
         {
             List<Room> rooms = (List<Room>)resData.Params["rooms"];
             if (rooms != null && rooms.Count > 0)
             {
-                isSFSDisconnect = false;
+                isError = false;
                 isJoinLobby = false;
                 isJoinGame = true;
                 // Always joins the first room found, leaving the lobby room.
@@ -624,7 +624,7 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             }
         }
         // A missing, null or empty room list is treated as a connection failure.
-        if (isSFSDisconnect)
+        if (isError)
         {
             UILayerController.Instance.HideLoading();
             LPopup.OpenPopupConnectionError(CloseConnection);
@@ -645,9 +645,9 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             bool isSuccess = datas.GetBool("success");
             if (!isSuccess)
             {
-                string e = datas.GetUtfString("description");
-                if (!string.IsNullOrEmpty(e))
-                    NotifyController.Instance.Init(e, NotifyController.TypeNotify.Error);
+                string description = datas.GetUtfString("description");
+                if (!string.IsNullOrEmpty(description))
+                    NotifyController.Instance.Init(description, NotifyController.TypeNotify.Error);
 
                 return;
             }
@@ -721,23 +721,23 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             List<string> changedVars = (List<string>)resData.Params["changedVars"];
             if (changedVars.Contains("gameInfo") && roomGame.ContainsVariable("gameInfo"))
             {
-                SFSObject sfsRoomInfor = (SFSObject)roomGame.GetVariable("gameInfo").GetSFSObjectValue();
-                if (sfsRoomInfor.ContainsKey("jackPot"))
+                SFSObject gameInfo = (SFSObject)roomGame.GetVariable("gameInfo").GetSFSObjectValue();
+                if (gameInfo.ContainsKey("jackPot"))
                 {
-                    string[] jks = sfsRoomInfor.GetUtfStringArray("jackPot");
+                    string[] jackPots = gameInfo.GetUtfStringArray("jackPot");
                     // The jackpot list is rebuilt only when its length differs from the server's,
                     // then overwritten in place. One value per bet level is assumed.
-                    if (slotData.jackpots == null || slotData.jackpots.Count != jks.Length)
+                    if (slotData.jackpots == null || slotData.jackpots.Count != jackPots.Length)
                     {
                         slotData.jackpots = new List<double>();
-                        for (int i = 0; i < jks.Length; i++)
+                        for (int i = 0; i < jackPots.Length; i++)
                         {
                             slotData.jackpots.Add(0);
                         }
                     }
-                    for (int i = 0; i < jks.Length; i++)
+                    for (int i = 0; i < jackPots.Length; i++)
                     {
-                        slotData.jackpots[i] = double.Parse(jks[i]);
+                        slotData.jackpots[i] = double.Parse(jackPots[i]);
                     }
                     LoadJackpot();
                 }
@@ -945,7 +945,7 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         {
             // Assumes chatData has at least one newline once 20 lines exist. IndexOf returning -1
             // would keep the whole text.
-            chatData = chatData.Substring((chatData.IndexOf("\n") + 1));
+            chatData = chatData.Substring(chatData.IndexOf("\n") + 1);
         }
         // No newline before the first message, so the log never starts with an empty line.
         if (countChat > 1)
@@ -964,15 +964,15 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         WSTopJackpot top = MenuTopJackpot.Instance.top;
         if (!isPlayDemo && top != null && top.data != null)
         {
-            List<WSTopJackpotItem> WSTopJackpotItemList = top.GetDataByIdGame(3, mGameData.datas[0].gid);
-            WSTopJackpotItem WSTopJackpotItem = WSTopJackpotItemList.FirstOrDefault(a => a.RoomBet == slotData.GetCurrentBet());
-            if (WSTopJackpotItem != null && WSTopJackpotItem.Multiple > 1)
+            List<WSTopJackpotItem> jackpotItems = top.GetDataByIdGame(3, mGameData.datas[0].gid);
+            WSTopJackpotItem jackpotItem = jackpotItems.FirstOrDefault(a => a.RoomBet == slotData.GetCurrentBet());
+            if (jackpotItem != null && jackpotItem.Multiple > 1)
             {
                 // The icon sprite is swapped only when the event first appears or its multiplier
                 // changes.
-                if (!gEventXHu.activeSelf || multiXHu != WSTopJackpotItem.Multiple)
+                if (!gEventXHu.activeSelf || multiXHu != jackpotItem.Multiple)
                 {
-                    multiXHu = WSTopJackpotItem.Multiple;
+                    multiXHu = jackpotItem.Multiple;
                     gEventXHu.SetActive(true);
                     imgEventXHu.sprite = SpriteController.Instance.GetSpriteIconXHu(multiXHu);
                 }
@@ -1134,18 +1134,18 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         // Same jackpot resize-and-copy rule as OnRoomVariablesUpdateEvent.
         if (sfo.ContainsKey("jackPot"))
         {
-            string[] jks = sfo.GetUtfStringArray("jackPot");
-            if (slotData.jackpots == null || slotData.jackpots.Count != jks.Length)
+            string[] jackPots = sfo.GetUtfStringArray("jackPot");
+            if (slotData.jackpots == null || slotData.jackpots.Count != jackPots.Length)
             {
                 slotData.jackpots = new List<double>();
-                for (int i = 0; i < jks.Length; i++)
+                for (int i = 0; i < jackPots.Length; i++)
                 {
                     slotData.jackpots.Add(0);
                 }
             }
-            for (int i = 0; i < jks.Length; i++)
+            for (int i = 0; i < jackPots.Length; i++)
             {
-                slotData.jackpots[i] = double.Parse(jks[i]);
+                slotData.jackpots[i] = double.Parse(jackPots[i]);
             }
             LoadJackpot();
         }
@@ -1368,16 +1368,16 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         yield return new WaitUntil(() => !_machine.isRunning);
 
         // IsWinSpecial() is used to gate the win display, but the popup below tests the
-        // isWinSpecial field. The two can differ, so keep both checks as they are.
+        // isWinSpecial field. The two can differ.
         if (result.IsWinSpecial() || (result.payLines != null && result.payLines.Count > 0))
         {
-            List<int> lineTemps = new List<int>();
+            List<int> winLines = new List<int>();
             List<int> itemWins = new List<int>();
             // If payLines is null but the special win holds, this loop throws. The branch relies
             // on payLines being non-null whenever IsWinSpecial() is true.
             foreach (ESSlotType2ResultLine payLine in result.payLines)
             {
-                lineTemps.Add(payLine.line);
+                winLines.Add(payLine.line);
                 itemWins.AddRange(payLine.matched);
             }
             if (result.IsWinSpecial())
@@ -1387,7 +1387,7 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             // A cell can sit on several paying lines and on the special line, so duplicates are
             // removed before the cells are highlighted.
             itemWins = itemWins.Distinct().ToList();
-            _machine.ShowLineAndItemWin(lineTemps, itemWins);
+            _machine.ShowLineAndItemWin(winLines, itemWins);
             gEffectCoin.SetActive(true);
             AudioController.Instance.PlayAudio(_SoundNormalWin);
 
@@ -1474,7 +1474,6 @@ public class LGameSlot25LineType2 : UILayerSmartfox
                             lPopup = (LSlotPopupType2)layer;
                         });
                         yield return new WaitUntil(() => lPopup != null);
-                        SlotType2Action diggAction = SlotType2Action.DIGGING;
                         lPopup.InitBonusGame(diggingResult.pickme, (action) =>
                         {
                             lPopup = null;
@@ -1505,20 +1504,20 @@ public class LGameSlot25LineType2 : UILayerSmartfox
                         gWinText.SetActive(true);
                     }
 
-                    LSlotPopupType2 lPopup2 = null;
+                    LSlotPopupType2 lFinishPopup = null;
                     UILayerController.Instance.ShowLayer(UILayerKey.LSlotPopupType2, _BundleName, (layer) =>
                     {
-                        lPopup2 = (LSlotPopupType2)layer;
+                        lFinishPopup = (LSlotPopupType2)layer;
                     });
-                    yield return new WaitUntil(() => lPopup2 != null);
+                    yield return new WaitUntil(() => lFinishPopup != null);
 
                     // The payout is shown as total times the current bet, e.g. a total of 5 at a
                     // bet of 1000 shows 5000.
-                    lPopup2.InitFinish(diggingResult.total * slotData.GetCurrentBet(), (action) =>
+                    lFinishPopup.InitFinish(diggingResult.total * slotData.GetCurrentBet(), (action) =>
                     {
-                        lPopup2 = null;
+                        lFinishPopup = null;
                     });
-                    yield return new WaitUntil(() => lPopup2 == null);
+                    yield return new WaitUntil(() => lFinishPopup == null);
                     yield return new WaitForSeconds(_TimeWait0Line);
                     UpdateMyMoney();
                 }
@@ -1565,7 +1564,6 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             });
             yield return new WaitUntil(() => lPopup != null);
 
-            SlotType2Action diggAction = SlotType2Action.DIGGING;
             isDiggingFast = false;
             lPopup.InitBonusGame(diggingResult.pickme, (action) =>
             {
@@ -1591,18 +1589,18 @@ public class LGameSlot25LineType2 : UILayerSmartfox
                 yield return new WaitUntil(() => lDaoVang == null);
             }
 
-            LSlotPopupType2 lPopup2 = null;
+            LSlotPopupType2 lFinishPopup = null;
             UILayerController.Instance.ShowLayer(UILayerKey.LSlotPopupType2, _BundleName, (layer) =>
             {
-                lPopup2 = (LSlotPopupType2)layer;
+                lFinishPopup = (LSlotPopupType2)layer;
             });
-            yield return new WaitUntil(() => lPopup2 != null);
+            yield return new WaitUntil(() => lFinishPopup != null);
 
-            lPopup2.InitFinish(diggingResult.total * slotData.GetCurrentBet(), (action) =>
+            lFinishPopup.InitFinish(diggingResult.total * slotData.GetCurrentBet(), (action) =>
             {
-                lPopup2 = null;
+                lFinishPopup = null;
             });
-            yield return new WaitUntil(() => lPopup2 == null);
+            yield return new WaitUntil(() => lFinishPopup == null);
 
             yield return new WaitForSeconds(_TimeWait0Line);
             UpdateMyMoney();
@@ -1654,14 +1652,14 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         {
             gWinText.SetActive(false);
 
-            List<int> lineTemps = new List<int>();
+            List<int> winLines = new List<int>();
             List<int> itemWins = new List<int>();
             foreach (ESSlotType2ResultLine payLine in result.payLines)
             {
                 // Each yield here gives the machine a frame to clear the previous highlight before
                 // the next single line is drawn.
                 yield return new WaitForEndOfFrame();
-                lineTemps.Add(payLine.line);
+                winLines.Add(payLine.line);
                 itemWins.AddRange(payLine.matched);
                 _machine.ShowLineAndItemWin(new List<int>() { payLine.line }, payLine.matched);
                 yield return new WaitForSeconds(2.5f);
@@ -1677,7 +1675,7 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             {
                 gWinText.SetActive(true);
             }
-            _machine.ShowLineAndItemWin(lineTemps, itemWins);
+            _machine.ShowLineAndItemWin(winLines, itemWins);
             yield return new WaitForSeconds(3f);
         }
     }
