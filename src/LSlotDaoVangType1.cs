@@ -139,17 +139,17 @@ public class LSlotDaoVangType1 : UILayer
         AudioController.Instance.PlayAudio(_SoundOpenChest);
 
         item.ShowReward(GetMoney(bonusChestValue), UILSlotDaoVangType1Item.BonusItemType.OPEN_CHEST);
-        foreach (var _item in uiChests)
+        foreach (var chest in uiChests)
         {
-            _item.btItem.enabled = false;
-            if (_item != item)
+            chest.btItem.enabled = false;
+            if (chest != item)
             {
                 var reward = GetMoney(bonusChestValue);
                 
                 if (resultValueRandom.Count > 0) {
                     reward = GetMoney(resultValueRandom[UnityEngine.Random.Range(0, resultValueRandom.Count)]);
                 }
-                _item.ShowReward(reward,
+                chest.ShowReward(reward,
                     UILSlotDaoVangType1Item.BonusItemType.OPEN_CHEST_FAKE);
             }
         }
@@ -185,22 +185,22 @@ public class LSlotDaoVangType1 : UILayer
         // first and index 0 is skipped.
         for (int i = count; i > 0; i--)
         {
-            var value2 = result.GetValue(count);
+            var value = result.GetValue(count);
             var item = uiItems[indexUnOpen[i]];
             count--;
 
-            if (value2 > 4)
+            if (value > 4)
             {
-                item.ShowReward(GetMoney(value2), UILSlotDaoVangType1Item.BonusItemType.OPEN_CHEST);
+                item.ShowReward(GetMoney(value), UILSlotDaoVangType1Item.BonusItemType.OPEN_CHEST);
             }
-            else if (value2 < 0)
+            else if (value < 0)
             {
                 bonus++;
                 item.ShowReward(0, UILSlotDaoVangType1Item.BonusItemType.KEY);
             }
             else
             {
-                item.ShowReward(GetMoney(value2), UILSlotDaoVangType1Item.BonusItemType.NORNAL);
+                item.ShowReward(GetMoney(value), UILSlotDaoVangType1Item.BonusItemType.NORNAL);
             }
         }
 
@@ -212,13 +212,13 @@ public class LSlotDaoVangType1 : UILayer
 
     #region Dao Vang Logic
 
-    public void Init(int betValue, ESSlotType1DiggingBean resultTemp, Action<ESSlotType1DiggingBean> action)
+    public void Init(int betValue, ESSlotType1DiggingBean diggingResult, Action<ESSlotType1DiggingBean> action)
     {
         ClearUI();
         ResultAction = action;
-        result = resultTemp;
+        result = diggingResult;
         this.betValue = betValue;
-        count = resultTemp.pick.Count;
+        count = diggingResult.pick.Count;
         // The multiplier starts at 1 and each key adds 1: with bet 100, two keys and a value of 3
         // pay 3 × 3 × 100 = 900.
         bonus = 1;

@@ -126,13 +126,13 @@ public class LSlotDaoVangType2 : UILayer
 
         if (count == result.pickme)
         {
-            foreach (var item2 in uiItems)
+            foreach (var uiItem in uiItems)
             {
-                if (!item2.isOpen)
+                if (!uiItem.isOpen)
                 {
                     // Bags that were not opened show a random valueFakes entry times the bet, only
                     // for display. These values are not part of result.
-                    item2.FakeShowItem(valueFakes[UnityEngine.Random.Range(0, valueFakes.Length)] * betValue);
+                    uiItem.FakeShowItem(valueFakes[UnityEngine.Random.Range(0, valueFakes.Length)] * betValue);
                 }
             }
             yield return new WaitForSeconds(timeWaitEnableButton);
@@ -145,11 +145,11 @@ public class LSlotDaoVangType2 : UILayer
         else
         {
             // Only bags still closed are enabled again, so an opened bag can't be picked twice.
-            foreach (var item2 in uiItems)
+            foreach (var uiItem in uiItems)
             {
-                if (!item2.isOpen)
+                if (!uiItem.isOpen)
                 {
-                    item2.btItem.enabled = true;
+                    uiItem.btItem.enabled = true;
                 }
             }
         }

@@ -188,7 +188,7 @@ public class LSlotInfoType1 : UILayer
         txtPage.text = currentPage + "/" + maxPage;
     }
 
-    public void InitRank(ESSlotType1TopJackpot jackpots, string[] dataBigWinTemp)
+    public void InitRank(ESSlotType1TopJackpot jackpots, string[] winList)
     {
         ChangeTitle(2);
         dataBigWin = new List<string>();
@@ -204,12 +204,12 @@ public class LSlotInfoType1 : UILayer
             txtPage.transform.localPosition = new Vector3(0, posYTxtPage.y, 0);
         }
 
-        if (dataBigWinTemp != null)
+        if (winList != null)
         {
             // Big-win lines are stored in reverse of the received order.
-            for (int i = dataBigWinTemp.Length - 1; i >= 0; i--)
+            for (int i = winList.Length - 1; i >= 0; i--)
             {
-                dataBigWin.Add(dataBigWinTemp[i]);
+                dataBigWin.Add(winList[i]);
             }
         }
 
@@ -233,13 +233,13 @@ public class LSlotInfoType1 : UILayer
     {
         // The active tab is made non-interactive and the other clickable, so the buttons act as
         // tab toggles.
-        var value = currentButton.Equals(btTopWinSpecial);
-        btTopJackPot.XOInteractable = value;
-        btTopWinSpecial.XOInteractable = !value;
+        var isWinSpecial = currentButton.Equals(btTopWinSpecial);
+        btTopJackPot.XOInteractable = isWinSpecial;
+        btTopWinSpecial.XOInteractable = !isWinSpecial;
         currentPage = 1;
         // Big wins are paged locally from the stored list, while jackpot pages come from the
         // server.
-        GetMaxPage(value ? dataBigWin.Count : dataJackpot.Count);
+        GetMaxPage(isWinSpecial ? dataBigWin.Count : dataJackpot.Count);
         LoadPageData(currentPage);
     }
 
@@ -297,20 +297,20 @@ public class LSlotInfoType1 : UILayer
                     // Each big-win line is expected as "TK <name> thắng <amount> mức cược <bet>
                     // lúc yyyy-MM-dd HH:mm:ss"; it is split from the end, and a line missing any
                     // marker throws.
-                    var temp1 = Regex.Split(item, " lúc ");
-                    DateTime dt = DateTime.ParseExact(temp1[1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    var txtTime = dt.ToString("dd/MM/yyyy HH:mm");
+                    var parts = Regex.Split(item, " lúc ");
+                    DateTime dateTime = DateTime.ParseExact(parts[1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    var time = dateTime.ToString("dd/MM/yyyy HH:mm");
 
-                    temp1 = Regex.Split(temp1[0], " mức cược ");
-                    var txtCuoc = Common.ConvertStringMoney(temp1[1]);
+                    parts = Regex.Split(parts[0], " mức cược ");
+                    var bet = Common.ConvertStringMoney(parts[1]);
 
-                    temp1 = Regex.Split(temp1[0], " thắng ");
-                    var txtMoney = Common.ConvertStringMoney(temp1[1]);
+                    parts = Regex.Split(parts[0], " thắng ");
+                    var money = Common.ConvertStringMoney(parts[1]);
 
-                    temp1 = Regex.Split(temp1[0], "TK ");
-                    var txtName = temp1[1];
+                    parts = Regex.Split(parts[0], "TK ");
+                    var name = parts[1];
 
-                    uiItems[i].LoadData(txtTime, txtCuoc, txtName, txtMoney);
+                    uiItems[i].LoadData(time, bet, name, money);
                 }
                 else
                 {
@@ -328,10 +328,10 @@ public class LSlotInfoType1 : UILayer
                 {
                     var item = dataJackpot.Entities[i];
 
-                    // The bet column is taken from ReferenceTableName cast to double.
+                    // The bet column is taken from ReferenceTableName.
                     uiItems[i].LoadData(
                         item.GetDateTime().ToString("dd/MM/yyyy HH:mm"),
-                        Common.ConvertStringMoney((double)item.ReferenceTableName),
+                        Common.ConvertStringMoney(item.ReferenceTableName),
                         item.TransactionEffectedUserName,
                         Common.ConvertStringMoney(item.TransactionExchangeAmount));
                 }

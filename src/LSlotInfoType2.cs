@@ -274,14 +274,14 @@ public class LSlotInfoType2 : UILayer
     /// </summary>
     public void ShowHistoryPageData(ESSlotType1Log logData)
     {
-        int countLogIn = logData.Entities.Count;
+        int count = logData.Entities.Count;
 
         for (int i = 0; i < uiItems.Count; i++)
         {
-            if (countLogIn > i)
+            if (count > i)
             {
-                ESSlotType1LogItem tempData = logData.Entities[i];
-                uiItems[i].LoadData(tempData.vanid.Replace("slot_", string.Empty), Common.ConvertStringMoney(tempData.roombet), tempData.GetDateTime().ToString("dd/MM/yyyy HH:mm"), Common.ConvertStringMoney(tempData.addmoney));
+                ESSlotType1LogItem logItem = logData.Entities[i];
+                uiItems[i].LoadData(logItem.vanid.Replace("slot_", string.Empty), Common.ConvertStringMoney(logItem.roombet), logItem.GetDateTime().ToString("dd/MM/yyyy HH:mm"), Common.ConvertStringMoney(logItem.addmoney));
             }
             else
             {
@@ -293,7 +293,7 @@ public class LSlotInfoType2 : UILayer
     #endregion
 
     #region ---------------**** TOP JACKPOT - TOP WIN ****---------------
-    public void InitRank(ESSlotType1TopJackpot jackpots, string[] dataBigWinTemp)
+    public void InitRank(ESSlotType1TopJackpot jackpots, string[] winList)
     {
         if (txtTitle == null)
         {
@@ -318,12 +318,12 @@ public class LSlotInfoType2 : UILayer
             txtPage.transform.localPosition = new Vector3(0, posYTxtPage.y, 0);
         }
 
-        if (dataBigWinTemp != null)
+        if (winList != null)
         {
             // The big-win strings are stored in reverse of the order received.
-            for (int i = dataBigWinTemp.Length - 1; i >= 0; i--)
+            for (int i = winList.Length - 1; i >= 0; i--)
             {
-                dataBigWin.Add(dataBigWinTemp[i]);
+                dataBigWin.Add(winList[i]);
             }
         }
 
@@ -346,19 +346,19 @@ public class LSlotInfoType2 : UILayer
 
     /// <summary>
     /// The tab whose button was clicked becomes non-interactable and the other becomes clickable.
-    /// The local isJackpot flag is true on the big-win tab, so it picks dataBigWin for the page
+    /// The local isWinSpecial flag is true on the big-win tab, so it picks dataBigWin for the page
     /// count.
     /// </summary>
     public void SelectStatisticTab()
     {
-        bool isJackpot = currentButton.Equals(btTopWinSpecial);
-        btTopJackPot.XOInteractable = isJackpot;
-        btTopWinSpecial.XOInteractable = !isJackpot;
+        bool isWinSpecial = currentButton.Equals(btTopWinSpecial);
+        btTopJackPot.XOInteractable = isWinSpecial;
+        btTopWinSpecial.XOInteractable = !isWinSpecial;
 
         currentPage = 1;
         // This reads dataJackpot.Count, so InitRank or ShowJackpotPageData must have set
         // dataJackpot before the jackpot tab is selected.
-        GetMaxPage(isJackpot ? dataBigWin.Count : dataJackpot.Count);
+        GetMaxPage(isWinSpecial ? dataBigWin.Count : dataJackpot.Count);
         LoadPageData(currentPage);
     }
 
@@ -435,18 +435,18 @@ public class LSlotInfoType2 : UILayer
                     // Each big-win string is expected to read "TK <name> thắng <win> mức cược
                     // <bet> lúc yyyy-MM-dd HH:mm:ss", split from the right. A string missing any
                     // marker throws IndexOutOfRange, and a bad date throws FormatException.
-                    string[] s = Regex.Split(currentWinSpecialDatas[i], " lúc ");
-                    DateTime dateTimse = DateTime.ParseExact(s[1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
-                    string txt1 = dateTimse.ToString("dd/MM/yyyy HH:mm");
-                    s = Regex.Split(s[0], " mức cược ");
-                    string txt2 = Common.ConvertStringMoney(s[1]);
-                    s = Regex.Split(s[0], " thắng ");
-                    string txt3 = Common.ConvertStringMoney(s[1]);
-                    s = Regex.Split(s[0], "TK ");
-                    string txt4 = s[1];
+                    string[] parts = Regex.Split(currentWinSpecialDatas[i], " lúc ");
+                    DateTime dateTime = DateTime.ParseExact(parts[1], "yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
+                    string time = dateTime.ToString("dd/MM/yyyy HH:mm");
+                    parts = Regex.Split(parts[0], " mức cược ");
+                    string bet = Common.ConvertStringMoney(parts[1]);
+                    parts = Regex.Split(parts[0], " thắng ");
+                    string money = Common.ConvertStringMoney(parts[1]);
+                    parts = Regex.Split(parts[0], "TK ");
+                    string name = parts[1];
                     // The column order is time, bet, account, win, which matches the headers set
                     // in InitRank.
-                    uiItems[i].LoadData(txt1, txt2, txt4, txt3);
+                    uiItems[i].LoadData(time, bet, name, money);
                 }
                 else
                 {
@@ -463,8 +463,8 @@ public class LSlotInfoType2 : UILayer
             {
                 if (count > i)
                 {
-                    ESSlotType1TopJackpotItem jj = dataJackpot.Entities[i];
-                    uiItems[i].LoadData(jj.GetDateTime().ToString("dd/MM/yyyy HH:mm"), Common.ConvertStringMoney((double)jj.ReferenceTableName), jj.TransactionEffectedUserName, Common.ConvertStringMoney(jj.TransactionExchangeAmount));
+                    ESSlotType1TopJackpotItem item = dataJackpot.Entities[i];
+                    uiItems[i].LoadData(item.GetDateTime().ToString("dd/MM/yyyy HH:mm"), Common.ConvertStringMoney(item.ReferenceTableName), item.TransactionEffectedUserName, Common.ConvertStringMoney(item.TransactionExchangeAmount));
                 }
                 else
                 {
