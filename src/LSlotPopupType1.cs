@@ -92,7 +92,7 @@ public class LSlotPopupType1 : UILayer
         if (ResultAction != null)
         {
             ResultAction(
-                ((SlotPopupType1Action)action));
+                (SlotPopupType1Action)action);
         }
     }
 

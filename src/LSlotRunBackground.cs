@@ -67,8 +67,7 @@ public class LSlotRunBackground : UILayer
 
 	public void InputFieldValueChange ()
 	{
-		string val = inputMoney.text;
-		if (string.IsNullOrEmpty (val)) {
+		if (string.IsNullOrEmpty (inputMoney.text)) {
 			inputMoney.text = "0";
 			return;
 		}

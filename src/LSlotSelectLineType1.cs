@@ -184,7 +184,7 @@ public class LSlotSelectLineType1 : UILayer
 
         for (int i = 0; i < btTabs.Length; i++)
         {
-            btTabs[i].XOInteractable = (i == index) ? false : true;
+            btTabs[i].XOInteractable = i != index;
         }
     }
 

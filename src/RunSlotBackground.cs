@@ -67,8 +67,8 @@ public class RunSlotBackground : MonoBehaviour
         dicSlotType2Background.Add(gId, item);
 
         LMainGame mainGame = UILayerController.Instance.GetLayer<LMainGame>();
-        // Here the tile is assigned before Init, and the type 2 Init is not shown, so the order
-        // differs from the type 1 path above.
+        // Here the tile is assigned before Init; the type 2 Init leaves mainGameItem as it is,
+        // unlike the type 1 Init above.
         item.mainGameItem = mainGame.GetUIGameItemSlotByGameId(gId);
         item.Init(lLayer);
     }

@@ -136,15 +136,15 @@ public class RunSlotType1BackgroundItem : UILayerSmartfox
     }
     protected override void OnExtensionResponse(Sfs2X.Core.BaseEvent resData)
     {
-        Sfs2X.Entities.Data.SFSObject gameObject = (Sfs2X.Entities.Data.SFSObject)resData.Params["params"];
-        string cmd = gameObject.GetUtfString("command");
+        Sfs2X.Entities.Data.SFSObject sfso = (Sfs2X.Entities.Data.SFSObject)resData.Params["params"];
+        string cmd = sfso.GetUtfString("command");
         // Any reply with success false is only logged and not dispatched to its handler.
-        if (gameObject.ContainsKey("success"))
+        if (sfso.ContainsKey("success"))
         {
-            bool isSuccess = gameObject.GetBool("success");
+            bool isSuccess = sfso.GetBool("success");
             if (!isSuccess)
             {
-                string message = gameObject.GetUtfString("description");
+                string message = sfso.GetUtfString("description");
                 XODebug.Log(message, Common.HEX_RED);
                 return;
             }
@@ -152,25 +152,25 @@ public class RunSlotType1BackgroundItem : UILayerSmartfox
         switch (cmd)
         {
             case "userDidEnter":
-                HandleUserDidEnter(gameObject);
+                HandleUserDidEnter(sfso);
                 break;
             case "sprin":
-                HandleSprin(gameObject);
+                HandleSprin(sfso);
                 break;
             case "digging":
-                HandleDigging(gameObject);
+                HandleDigging(sfso);
                 break;
             case "freeTurn":
-                HandleFreeTurn(gameObject);
+                HandleFreeTurn(sfso);
                 break;
             case "diggingOver":
-                HandleDiggingOver(gameObject);
+                HandleDiggingOver(sfso);
                 break;
             case "gameOver":
-                HandleGameOver(gameObject);
+                HandleGameOver(sfso);
                 break;
             case "jackPot":
-                HandleJackPot(gameObject);
+                HandleJackPot(sfso);
                 // Command strings must match the server exactly, including the spelling "sprin";
                 // unknown commands are ignored.
                 break;
@@ -247,41 +247,41 @@ public class RunSlotType1BackgroundItem : UILayerSmartfox
     {
         if (sfo.ContainsKey("userInfo"))
         {
-            Sfs2X.Entities.Data.ISFSObject userInfoi = sfo.GetSFSObject("userInfo");
-            if (userInfoi.ContainsKey("freeTurn"))
+            Sfs2X.Entities.Data.ISFSObject userInfo = sfo.GetSFSObject("userInfo");
+            if (userInfo.ContainsKey("freeTurn"))
             {
                 // Missing counters default to zero so a stale bonus state from the foreground game
                 // is not replayed.
-                slotData.freeSpins = int.Parse(userInfoi.GetUtfString("freeTurn"));
+                slotData.freeSpins = int.Parse(userInfo.GetUtfString("freeTurn"));
             }
             else
             {
                 slotData.freeSpins = 0;
             }
-            if (userInfoi.ContainsKey("diggTurn"))
+            if (userInfo.ContainsKey("diggTurn"))
             {
-                slotData.digging = int.Parse(userInfoi.GetUtfString("diggTurn"));
+                slotData.digging = int.Parse(userInfo.GetUtfString("diggTurn"));
             }
             else
             {
                 slotData.digging = 0;
             }
-            if (userInfoi.ContainsKey("gameState"))
+            if (userInfo.ContainsKey("gameState"))
             {
-                slotData.serverState = userInfoi.GetUtfString("gameState");
+                slotData.serverState = userInfo.GetUtfString("gameState");
             }
-            if (userInfoi.ContainsKey("lastBet"))
+            if (userInfo.ContainsKey("lastBet"))
             {
-                Sfs2X.Entities.Data.ISFSObject lastBeti = userInfoi.GetSFSObject("lastBet");
-                if (lastBeti.ContainsKey("money"))
+                Sfs2X.Entities.Data.ISFSObject lastBet = userInfo.GetSFSObject("lastBet");
+                if (lastBet.ContainsKey("money"))
                 {
-                    int money = int.Parse(lastBeti.GetUtfString("money"));
+                    int money = int.Parse(lastBet.GetUtfString("money"));
                     // IndexOf yields -1 if the last bet amount is not in the room's bet list.
                     slotData.indexBet = slotData.bets.IndexOf(money);
                 }
-                if (lastBeti.ContainsKey("line"))
+                if (lastBet.ContainsKey("line"))
                 {
-                    slotData.lines = new List<int>(lastBeti.GetIntArray("line"));
+                    slotData.lines = new List<int>(lastBet.GetIntArray("line"));
                     if (slotData.lines == null)
                     {
                         slotData.lines = new List<int>();
@@ -327,8 +327,8 @@ public class RunSlotType1BackgroundItem : UILayerSmartfox
         // e.g. 100 and 250 give 350.
         foreach (var item in result)
         {
-            var sItem = JsonUtility.FromJson<ESSlotType1DiggingBean>(item);
-            moneyGet += sItem.money;
+            var diggingBean = JsonUtility.FromJson<ESSlotType1DiggingBean>(item);
+            moneyGet += diggingBean.money;
         }
 
         // show effect money

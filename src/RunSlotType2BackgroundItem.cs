@@ -111,11 +111,11 @@ public class RunSlotType2BackgroundItem : UILayerSmartfox
         {
             roomGame = (Room)resData.Params["room"];
 
-            SFSObject obj = (SFSObject)roomGame.GetVariable("roomDetails").GetSFSObjectValue();
-            XODebug.LogWarning("roomDetails: " + obj.GetDump());
+            SFSObject roomDetails = (SFSObject)roomGame.GetVariable("roomDetails").GetSFSObjectValue();
+            XODebug.LogWarning("roomDetails: " + roomDetails.GetDump());
 
             // Bets arrive as strings. int.Parse throws on any entry that is not a whole number.
-            var bets = obj.GetUtfStringArray("listBet");
+            var bets = roomDetails.GetUtfStringArray("listBet");
 
             slotData.bets = new System.Collections.Generic.List<int>();
             foreach (var bet in bets)
@@ -297,7 +297,7 @@ public class RunSlotType2BackgroundItem : UILayerSmartfox
     {
         if (sfo.ContainsKey("userInfo"))
         {
-            ISFSObject userInfo = (ISFSObject)sfo.GetSFSObject("userInfo");
+            ISFSObject userInfo = sfo.GetSFSObject("userInfo");
 
             if (userInfo.ContainsKey("diggTurn"))
             {
@@ -315,17 +315,17 @@ public class RunSlotType2BackgroundItem : UILayerSmartfox
 
             if (userInfo.ContainsKey("lastBet"))
             {
-                ISFSObject lasBet = (ISFSObject)userInfo.GetSFSObject("lastBet");
-                if (lasBet.ContainsKey("money"))
+                ISFSObject lastBet = userInfo.GetSFSObject("lastBet");
+                if (lastBet.ContainsKey("money"))
                 {
-                    var money = int.Parse(lasBet.GetUtfString("money"));
+                    var money = int.Parse(lastBet.GetUtfString("money"));
                     // IndexOf gives -1 when the last bet amount is not in the current bet list.
                     slotData.indexBet = slotData.bets.IndexOf(money);
                 }
 
-                if (lasBet.ContainsKey("line"))
+                if (lastBet.ContainsKey("line"))
                 {
-                    slotData.lines = lasBet.GetIntArray("line").ToList();
+                    slotData.lines = lastBet.GetIntArray("line").ToList();
                     if (slotData.lines == null)
                     {
                         slotData.lines = new System.Collections.Generic.List<int>();
@@ -372,16 +372,16 @@ public class RunSlotType2BackgroundItem : UILayerSmartfox
 
     void HandleGameOver(SFSObject sfo)
     {
-        string _result = string.Empty;
+        string response = string.Empty;
 
         if (sfo.ContainsKey("result"))
         {
-            _result = sfo.GetUtfString("result");
+            response = sfo.GetUtfString("result");
         }
 
         // With no result, an error text is shown and the same bet is sent again. isMachineRunning
         // stays set, so the spin loop keeps waiting.
-        if (string.IsNullOrEmpty(_result))
+        if (string.IsNullOrEmpty(response))
         {
             if (mainGameItem != null)
             {
@@ -392,7 +392,7 @@ public class RunSlotType2BackgroundItem : UILayerSmartfox
         }
         else
         {
-            this.result = JsonUtility.FromJson<ESSlotType2Result>(_result);
+            this.result = JsonUtility.FromJson<ESSlotType2Result>(response);
             StartCoroutine(WaitMachineFinish(this.result));
         }
     }
