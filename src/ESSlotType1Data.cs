@@ -52,7 +52,7 @@ public class ESSlotType1Data {
     }
 
     public float GetJackpot() {
-        return (float) (jackpots[indexBet]);
+        return (float)jackpots[indexBet];
     }
 
     /// <summary>
@@ -96,9 +96,9 @@ public class ESSlotType1DiggingBean {
         pick = new List<int>();
         // Money is read as an int and widened to double.
         money = sfo.GetInt("money");
-        ISFSArray pickObj = sfo.GetSFSArray("pick");
-        for (int i = 0; i < pickObj.Count; i++) {
-            pick.Add(pickObj.GetInt(i));
+        ISFSArray picks = sfo.GetSFSArray("pick");
+        for (int i = 0; i < picks.Count; i++) {
+            pick.Add(picks.GetInt(i));
         }
     }
 

@@ -14,7 +14,7 @@ public class ESSlotType1TopJackpotItem
     /// </summary>
     public DateTime GetDateTime()
     {
-        var n = CreatedDate.Replace("/Date(", string.Empty).Replace(")/", string.Empty);
-        return Common.ConvertLongToDateTime(long.Parse(n));
+        var milliseconds = CreatedDate.Replace("/Date(", string.Empty).Replace(")/", string.Empty);
+        return Common.ConvertLongToDateTime(long.Parse(milliseconds));
     }
 }

@@ -25,7 +25,7 @@ public class ESSlotType1LogItem
     /// </summary>
     public DateTime GetDateTime()
     {
-        var n = datetime.Replace("/Date(", string.Empty).Replace(")/", string.Empty);
-        return Common.ConvertLongToDateTime(long.Parse(n));
+        var milliseconds = datetime.Replace("/Date(", string.Empty).Replace(")/", string.Empty);
+        return Common.ConvertLongToDateTime(long.Parse(milliseconds));
     }
 }

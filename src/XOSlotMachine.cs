@@ -203,13 +203,13 @@ public class XOSlotMachine : MonoBehaviour
     }
 
     /// <summary>
-    /// Lines in lineTemps are shown and all others hidden. A time of zero or less shows them with
+    /// Lines in lineIds are shown and all others hidden. A time of zero or less shows them with
     /// no auto-hide.
     /// </summary>
-    public void ShowLineSelected(List<int> lineTemps, float time) {
+    public void ShowLineSelected(List<int> lineIds, float time) {
         if (lineWins != null) {
             foreach (var line in lineWins) {
-                if (lineTemps.Contains(line.id)) {
+                if (lineIds.Contains(line.id)) {
                     line.ShowLine(time);
                 }
                 else {
@@ -227,8 +227,8 @@ public class XOSlotMachine : MonoBehaviour
         }
     }
 
-    public void ShowLineAndItemWin(List<int> lineTemps, List<int> itemWins) {
-        ShowLineSelected(lineTemps, -1f);
+    public void ShowLineAndItemWin(List<int> lineIds, List<int> itemWins) {
+        ShowLineSelected(lineIds, -1f);
         columns.ForEach(a => {
             a.ShowItemWin(itemWins);
         });
