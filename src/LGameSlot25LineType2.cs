@@ -637,15 +637,15 @@ public class LGameSlot25LineType2 : UILayerSmartfox
     /// </summary>
     protected override void OnExtensionResponse(BaseEvent resData)
     {
-        SFSObject datas = (SFSObject)resData.Params["params"];
-        string action = datas.GetUtfString("command");
+        SFSObject sfso = (SFSObject)resData.Params["params"];
+        string command = sfso.GetUtfString("command");
 
-        if (datas.ContainsKey("success"))
+        if (sfso.ContainsKey("success"))
         {
-            bool isSuccess = datas.GetBool("success");
+            bool isSuccess = sfso.GetBool("success");
             if (!isSuccess)
             {
-                string description = datas.GetUtfString("description");
+                string description = sfso.GetUtfString("description");
                 if (!string.IsNullOrEmpty(description))
                     NotifyController.Instance.Init(description, NotifyController.TypeNotify.Error);
 
@@ -653,30 +653,30 @@ public class LGameSlot25LineType2 : UILayerSmartfox
             }
         }
 
-        switch (action)
+        switch (command)
         {
             case "userDidEnter":
-                HandleUserDidEnter(datas);
+                HandleUserDidEnter(sfso);
                 break;
             // "sprin" is the command name as the server sends it. Renaming the case breaks
             // matching.
             case "sprin":
-                HandleSprin(datas);
+                HandleSprin(sfso);
                 break;
             case "digging":
-                HandleDigging(datas);
+                HandleDigging(sfso);
                 break;
             case "diggingOver":
-                HandleDiggingOver(datas);
+                HandleDiggingOver(sfso);
                 break;
             case "gameOver":
-                HandleGameOver(datas);
+                HandleGameOver(sfso);
                 break;
             case "jackPot":
-                HandleJackPot(datas);
+                HandleJackPot(sfso);
                 break;
             case "getInfoWinList":
-                HandleGetInfoWinList(datas);
+                HandleGetInfoWinList(sfso);
                 break;
         }
     }
@@ -689,12 +689,12 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         {
             return;
         }
-        SFSObject datas = (SFSObject)resData.Params["data"];
-        string action = datas.GetUtfString("command");
-        switch (action)
+        SFSObject sfso = (SFSObject)resData.Params["data"];
+        string command = sfso.GetUtfString("command");
+        switch (command)
         {
             case "chat":
-                HandleChat(datas);
+                HandleChat(sfso);
                 break;
         }
     }
