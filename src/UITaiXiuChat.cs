@@ -130,20 +130,20 @@ public class UITaiXiuChat : MonoBehaviour
         {
             return;
         }
-        string text = this.inputChat.text.Trim();
-        if (text.Length > 0)
+        string message = this.inputChat.text.Trim();
+        if (message.Length > 0)
         {
             // Hashed once per component and cached: the lowercased display name plus a fixed
             // suffix, returned as lowercase hex.
             if (string.IsNullOrEmpty(this.md5))
             {
-                MD5 strValue = MD5.Create();
-                this.md5 = GetMd5Hash(strValue, Database.Instance.UserInfo().displayName.ToLower() + "CHAT_SALT_PLACEHOLDER").ToLower();
+                MD5 md5Hash = MD5.Create();
+                this.md5 = GetMd5Hash(md5Hash, Database.Instance.UserInfo().displayName.ToLower() + "CHAT_SALT_PLACEHOLDER").ToLower();
             }
             // The VIP index is joined to the front of the text with no separator.
             this.SendRequest("sendchat", new string[]
             {
-                Database.Instance.UserInfo().vipIndex + text,
+                Database.Instance.UserInfo().vipIndex + message,
                 this.md5
             });
             this.inputChat.text = string.Empty;
@@ -227,22 +227,22 @@ public class UITaiXiuChat : MonoBehaviour
         {
             return;
         }
-        string text = e.Data.Replace("42[\"", string.Empty);
-        string[] array = Regex.Split(text, "\",\"");
-        if (array.Length > 0)
+        string payload = e.Data.Replace("42[\"", string.Empty);
+        string[] parts = Regex.Split(payload, "\",\"");
+        if (parts.Length > 0)
         {
-            string text2 = array[0];
-            if (text2 != null)
+            string eventName = parts[0];
+            if (eventName != null)
             {
-                if (!(text2 == "updatehistory"))
+                if (eventName != "updatehistory")
                 {
-                    if (text2 == "updatechat")
+                    if (eventName == "updatechat")
                     {
                         // updatechat needs at least four parts: event, username, content and
                         // create time; the frame's closing quote and bracket are cut off the last.
-                        string username = array[1];
-                        string content = array[2];
-                        string create = array[3].Replace("\"]", string.Empty);
+                        string username = parts[1];
+                        string content = parts[2];
+                        string create = parts[3].Replace("\"]", string.Empty);
                         this.newChatItems.Enqueue(new ESTaiXiuWebChatItem
                         {
                             Id = 0,
@@ -258,15 +258,15 @@ public class UITaiXiuChat : MonoBehaviour
                     // History arrives as an escaped JSON string inside the frame. These replaces
                     // unescape the quotes around the known keys and drop the ChatFrom/Room/Bet
                     // fields, leaving a plain array LitJson can map to the item list.
-                    string text3 = text.Replace("updatehistory\",\"", string.Empty).Replace("]\"]", "]");
-                    text3 = text3.Replace(",\\\"ChatFrom\\\":\\\"gots\\\",\\\"Room\\\":null,\\\"Bet\\\":0", string.Empty);
-                    text3 = text3.Replace("\\\"Id\\\":", "\"Id\":");
-                    text3 = text3.Replace(",\\\"Username\\\":\\\"", ",\"Username\":\"");
-                    text3 = text3.Replace("\\\",\\\"Content\\\":\\\"", "\",\"Content\":\"");
-                    text3 = text3.Replace("\\\",\\\"Create\\\":\\\"", "\",\"Create\":\"");
-                    text3 = text3.Replace("\\\"}", "\"}");
-                    XODebug.Log("jsonHistory...: " + text3);
-                    this.chatItems = JsonMapper.ToObject<List<ESTaiXiuWebChatItem>>(text3);
+                    string jsonHistory = payload.Replace("updatehistory\",\"", string.Empty).Replace("]\"]", "]");
+                    jsonHistory = jsonHistory.Replace(",\\\"ChatFrom\\\":\\\"gots\\\",\\\"Room\\\":null,\\\"Bet\\\":0", string.Empty);
+                    jsonHistory = jsonHistory.Replace("\\\"Id\\\":", "\"Id\":");
+                    jsonHistory = jsonHistory.Replace(",\\\"Username\\\":\\\"", ",\"Username\":\"");
+                    jsonHistory = jsonHistory.Replace("\\\",\\\"Content\\\":\\\"", "\",\"Content\":\"");
+                    jsonHistory = jsonHistory.Replace("\\\",\\\"Create\\\":\\\"", "\",\"Create\":\"");
+                    jsonHistory = jsonHistory.Replace("\\\"}", "\"}");
+                    XODebug.Log("jsonHistory...: " + jsonHistory);
+                    this.chatItems = JsonMapper.ToObject<List<ESTaiXiuWebChatItem>>(jsonHistory);
                     // Rows are added in list order, the last one at the bottom, so after the
                     // reverse the server's first entry ends up lowest.
                     this.chatItems.Reverse();
@@ -316,15 +316,13 @@ public class UITaiXiuChat : MonoBehaviour
     {
         // Example: SendRequest("adduser", "a\"b") sends 42["adduser", "a\"b"]. Backslashes are
         // escaped before quotes so the backslashes added for quotes are not doubled.
-        string text = "42[\"" + keyMethod + "\"";
-        string[] array = data;
-        for (int i = 0; i < array.Length; i++)
+        string frame = "42[\"" + keyMethod + "\"";
+        for (int i = 0; i < data.Length; i++)
         {
-            string text2 = array[i];
-            text = text + ", \"" + text2.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+            frame = frame + ", \"" + data[i].Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
         }
-        text += "]";
-        this.ws.Send(text);
+        frame += "]";
+        this.ws.Send(frame);
     }
 
     /// <summary>
@@ -332,11 +330,11 @@ public class UITaiXiuChat : MonoBehaviour
     /// </summary>
     private static string GetMd5Hash(MD5 md5Hash, string input)
     {
-        byte[] array = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(input));
+        byte[] hashBytes = md5Hash.ComputeHash(Encoding.UTF8.GetBytes(input));
         StringBuilder stringBuilder = new StringBuilder();
-        for (int i = 0; i < array.Length; i++)
+        for (int i = 0; i < hashBytes.Length; i++)
         {
-            stringBuilder.Append(array[i].ToString("x2"));
+            stringBuilder.Append(hashBytes[i].ToString("x2"));
         }
         return stringBuilder.ToString();
     }
