@@ -89,45 +89,45 @@ public class LHistoryLuckySpin : UILayer
         {
             case WebServiceCode.Code.GetHistoryVQMM:
                 {
-                    MHistoryGameMiniData historyMinis = JsonUtility.FromJson<MHistoryGameMiniData>(data);
-                    this.historyMinis.totalCount = historyMinis.totalCount;
-                    this.historyMinis.list.AddRange(historyMinis.list);
+                    MHistoryGameMiniData page = JsonUtility.FromJson<MHistoryGameMiniData>(data);
+                    this.historyMinis.totalCount = page.totalCount;
+                    this.historyMinis.list.AddRange(page.list);
                     this.scrollHistory.Load(this.historyMinis.list.Count);
                     UILayerController.Instance.HideLoading();
                     break;
                 }
             case WebServiceCode.Code.GetHistoryMiniPoker:
                 {
-                    MHistoryGameMiniData historyMinis2 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
-                    this.historyMinis.totalCount = historyMinis2.totalCount;
-                    this.historyMinis.list.AddRange(historyMinis2.list);
+                    MHistoryGameMiniData page = JsonUtility.FromJson<MHistoryGameMiniData>(data);
+                    this.historyMinis.totalCount = page.totalCount;
+                    this.historyMinis.list.AddRange(page.list);
                     this.scrollHistory.Load(this.historyMinis.list.Count);
                     UILayerController.Instance.HideLoading();
                     break;
                 }
             case WebServiceCode.Code.GetHistoryCaoThap:
                 {
-                    MHistoryGameMiniData historyMinis3 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
-                    this.historyMinis.totalCount = historyMinis3.totalCount;
-                    this.historyMinis.list.AddRange(historyMinis3.list);
+                    MHistoryGameMiniData page = JsonUtility.FromJson<MHistoryGameMiniData>(data);
+                    this.historyMinis.totalCount = page.totalCount;
+                    this.historyMinis.list.AddRange(page.list);
                     this.scrollHistory.Load(this.historyMinis.list.Count);
                     UILayerController.Instance.HideLoading();
                     break;
                 }
             case WebServiceCode.Code.GetHistoryDaQuy:
                 {
-                    MHistoryGameMiniData historyMinis4 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
-                    this.historyMinis.totalCount = historyMinis4.totalCount;
-                    this.historyMinis.list.AddRange(historyMinis4.list);
+                    MHistoryGameMiniData page = JsonUtility.FromJson<MHistoryGameMiniData>(data);
+                    this.historyMinis.totalCount = page.totalCount;
+                    this.historyMinis.list.AddRange(page.list);
                     this.scrollHistory.Load(this.historyMinis.list.Count);
                     UILayerController.Instance.HideLoading();
                     break;
                 }
             case WebServiceCode.Code.GetHistoryDaoMo:
                 {
-                    MHistoryGameMiniData historyMinis5 = JsonUtility.FromJson<MHistoryGameMiniData>(data);
-                    this.historyMinis.totalCount = historyMinis5.totalCount;
-                    this.historyMinis.list.AddRange(historyMinis5.list);
+                    MHistoryGameMiniData page = JsonUtility.FromJson<MHistoryGameMiniData>(data);
+                    this.historyMinis.totalCount = page.totalCount;
+                    this.historyMinis.list.AddRange(page.list);
                     this.scrollHistory.Load(this.historyMinis.list.Count);
                     UILayerController.Instance.HideLoading();
                     break;
@@ -203,8 +203,8 @@ public class LHistoryLuckySpin : UILayer
     {
         // Page count is totalCount / 30 rounded up. Example: 65 gives 3 pages, so no request is
         // made once currPage reaches 3. Paging also stops once 600 rows are held.
-        int num = (this.historyMinis.totalCount % 30 == 0) ? (this.historyMinis.totalCount / 30) : (this.historyMinis.totalCount / 30 + 1);
-        if (this.currPage > num - 1 || this.historyMinis.list.Count >= this.maxCount)
+        int pageCount = (this.historyMinis.totalCount % 30 == 0) ? (this.historyMinis.totalCount / 30) : (this.historyMinis.totalCount / 30 + 1);
+        if (this.currPage > pageCount - 1 || this.historyMinis.list.Count >= this.maxCount)
         {
             return;
         }
