@@ -156,11 +156,11 @@ public class LGameDaoMo : UILayer
             {
                 bet.Add(mData.datas[i].money_bet);
             }
-            int h = bet.Count;
+            int count = bet.Count;
 
             for (int i = 0; i < txtButtonBet.Count; i++)
             {
-                if (i < h)
+                if (i < count)
                 {
                     imgButtonBet[i].gameObject.SetActive(true);
                     txtButtonBet[i].text = Common.ConvertSubMoneyString(double.Parse(bet[i].ToString()), 3);
@@ -170,7 +170,7 @@ public class LGameDaoMo : UILayer
                     imgButtonBet[i].gameObject.SetActive(false);
                 }
             }
-            idxBet = (int)(Math.Floor((double)h / 2));
+            idxBet = (int)(Math.Floor((double)count / 2));
         }
         SelectButton();
         LoadEvent();
@@ -319,10 +319,10 @@ public class LGameDaoMo : UILayer
     /// </summary>
     public void LoadEvent()
     {
-        WSTopJackpot t = MenuTopJackpot.Instance.top;
-        if (t != null && t.data != null)
+        WSTopJackpot dataTop = MenuTopJackpot.Instance.top;
+        if (dataTop != null && dataTop.data != null)
         {
-            List<WSTopJackpotItem> data = t.GetDataByIdGame(7, 6);
+            List<WSTopJackpotItem> data = dataTop.GetDataByIdGame((int)ESCategory.TableGames, 6);
             WSTopJackpotItem itemMultip = null;
             foreach (var itemData in data)
             {
@@ -403,10 +403,10 @@ public class ButtonGameDaoMo : MonoBehaviour
         imgIcon.gameObject.SetActive(true);
     }
 
-    public void ReLoad(bool hideButton)
+    public void ReLoad(bool interactable)
     {
         // true makes the cell clickable, and false disables it.
-        btItem.interactable = hideButton;
+        btItem.interactable = interactable;
         isOpen = false;
         anim.SetBool("isDone", true);
         imgIcon.gameObject.SetActive(false);

@@ -259,27 +259,27 @@ public class LGameCaoThap : UILayer
             {
                 bet.Add(mData.datas[i].money_bet);
             }
-            int h = bet.Count;
-            int c = imgButtonBet.Count - h;
-            if (c < 0)
+            int count = bet.Count;
+            int offset = imgButtonBet.Count - count;
+            if (offset < 0)
             {
-                c = 0;
+                offset = 0;
             }
             else
             {
                 // The visible buttons are centred among the slots. For example, 5 buttons and 3
-                // stakes give c = 1, so the stakes take the positions of slots 1 to 3.
-                c = (int)Math.Floor((double)c / 2);
+                // stakes give offset = 1, so the stakes take the positions of slots 1 to 3.
+                offset = (int)Math.Floor((double)offset / 2);
             }
             for (int i = 0; i < txtButtonBet.Count; i++)
             {
-                if (i < h)
+                if (i < count)
                 {
                     imgButtonBet[i].gameObject.SetActive(true);
-                    // Button i copies the position of slot c+i, which is not moved until a later
+                    // Button i copies the position of slot offset+i, which is not moved until a later
                     // iteration. The ascending order therefore reads each position before it is
                     // overwritten.
-                    imgButtonBet[i].transform.localPosition = imgButtonBet[c + i].transform.localPosition;
+                    imgButtonBet[i].transform.localPosition = imgButtonBet[offset + i].transform.localPosition;
                     txtButtonBet[i].text = Common.ConvertSubMoneyString(double.Parse(bet[i].ToString()), 3);
                 }
                 else
@@ -288,7 +288,7 @@ public class LGameCaoThap : UILayer
                 }
             }
             // The middle stake is preselected, for example index 1 of 3 or index 2 of 4.
-            idxBet = (int)(Math.Floor((double)h / 2));
+            idxBet = (int)(Math.Floor((double)count / 2));
         }
         status = StatusGame.GAMEOVER;
         LoadGameUI();
@@ -409,10 +409,10 @@ public class LGameCaoThap : UILayer
     /// </summary>
     public void LoadEvent()
     {
-        WSTopJackpot t = MenuTopJackpot.Instance.top;
-        if (t != null && t.data != null)
+        WSTopJackpot dataTop = MenuTopJackpot.Instance.top;
+        if (dataTop != null && dataTop.data != null)
         {
-            List<WSTopJackpotItem> data = t.GetDataByIdGame(7, 3);
+            List<WSTopJackpotItem> data = dataTop.GetDataByIdGame((int)ESCategory.TableGames, 3);
             WSTopJackpotItem itemMultip = null;
             foreach (var itemData in data)
             {

@@ -139,19 +139,19 @@ public class LGameMiniPoker : UILayer
 			case WebServiceCode.Code.MiniPokerGame:
 				if (status == WebServiceStatus.Status.OK)
 				{
-					MMiniPokerData mbase = JsonUtility.FromJson<MMiniPokerData>(data);
+					MMiniPokerData response = JsonUtility.FromJson<MMiniPokerData>(data);
 					// An empty item means no deal happened; auto is cancelled so it does not retry
 					// endlessly.
-					if (string.IsNullOrEmpty(mbase.item))
+					if (string.IsNullOrEmpty(response.item))
 					{
-						ShowStatus(mbase.msg);
+						ShowStatus(response.msg);
 						toggleAuto.isOn = false;
 						isAuto = false;
 						btPlay.interactable = true;
 						imgButtonBet.ForEach(a => a.enabled = true);
 						return;
 					}
-					mData = mbase;
+					mData = response;
 					lastUpdateMoney = DateTime.Now;
 					// The stake is deducted locally right away; the server balance may replace it
 					// after the reveal.
@@ -229,18 +229,18 @@ public class LGameMiniPoker : UILayer
 		{
 			// Jackpot rows are matched to stakes by RoomBet; only the selected stake's row can set
 			// the multiplier.
-			List<WSTopJackpotItem> data = dataTop.GetDataByIdGame(7, 4);
+			List<WSTopJackpotItem> data = dataTop.GetDataByIdGame((int)ESCategory.TableGames, 4);
 			WSTopJackpotItem item = null;
-			foreach (var type in data)
+			foreach (var itemData in data)
 			{
 
-				int idxFind = bet.IndexOf(type.RoomBet);
+				int idxFind = bet.IndexOf(itemData.RoomBet);
 				if (idxFind >= 0)
 				{
-					mGameData.datas[idxFind].jackpot = type.Amount;
+					mGameData.datas[idxFind].jackpot = itemData.Amount;
 					if (idxFind == idxBet)
 					{
-						item = type;
+						item = itemData;
 					}
 				}
 			}
