@@ -278,10 +278,10 @@ public class LMainGame : UILayerSmartfox
                             SFSCreateServer();
                             AddListener();
 
-                            GameClientData gameData1 = Database.Instance.GetGameClientDataById(Database.Instance.currentGame);
+                            GameClientData gameClientData = Database.Instance.GetGameClientDataById(Database.Instance.currentGame);
                             // Only the first server entry is used, so datas needs at least one
                             // element.
-                            zoneName = gameData1.prefixGameName + gameData.datas[0].grid;
+                            zoneName = gameClientData.prefixGameName + gameData.datas[0].grid;
                             SFSInit(Common.ConvertHostString(gameData.datas[0].host), gameData.datas[0].port, zoneName);
                         }
                     }
@@ -438,7 +438,7 @@ public class LMainGame : UILayerSmartfox
                             idGameWallet = uiGameItemSelected.mGameInfo.WalletId;
                             switch (uiGameItemSelected.mGameInfo.CateId)
                             {
-                                case 3:
+                                case (int)ESCategory.Slots:
                                     {
                                         // The launch URL is cut just after "&gameplay=", keeping
                                         // everything before it, so the open call can pick the play
@@ -915,7 +915,7 @@ public class LMainGame : UILayerSmartfox
         {
             foreach (UILMainGameItem item in uiGameItems)
             {
-                if (item.gameObject.activeSelf && item.mGameInfo.CateId == 3)
+                if (item.gameObject.activeSelf && item.mGameInfo.CateId == (int)ESCategory.Slots)
                     item.LoadJackpot(mTopJackpot.GetDataByIdGame(item.mGameInfo.CateId, item.mGameInfo.Id), xoJackpotPool);
             }
         }
@@ -931,12 +931,12 @@ public class LMainGame : UILayerSmartfox
 
         if (ui != null)
         {
-            UILMainGameSlot mgps = xoSlotRunPool.BorrowObject<UILMainGameSlot>();
-            mgps.Init(xoSlotRunPool, gameId);
+            UILMainGameSlot uiSlot = xoSlotRunPool.BorrowObject<UILMainGameSlot>();
+            uiSlot.Init(xoSlotRunPool, gameId);
 
-            ui.AddSlotRunbackground(mgps);
-            mgps.gameObject.SetActive(false);
-            return mgps;
+            ui.AddSlotRunbackground(uiSlot);
+            uiSlot.gameObject.SetActive(false);
+            return uiSlot;
         }
 
         return null;

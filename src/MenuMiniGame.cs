@@ -120,7 +120,7 @@ public class MenuMiniGame : MonoBehaviour
             ButtonOpenMenu();
         }
         if (!UILayerController.Instance.IsLayerExisted(UILayerKey.LGameLuckySpin)) {
-            XOAnalyticsManager.Instance.TrackPlayGame(101);
+            XOAnalyticsManager.Instance.TrackPlayGame((int)ESTableGame.VQMM);
             UILayerController.Instance.ShowLoading();
             SendRequest.SendGetGameMiniData(WebServiceCode.Code.GetInfoGameLuckySpin, ESGameCode.LuckySpin);
         }
@@ -132,7 +132,7 @@ public class MenuMiniGame : MonoBehaviour
             ButtonOpenMenu();
         }
         if (!UILayerController.Instance.IsLayerExisted(UILayerKey.LGameCaoThap)) {
-            XOAnalyticsManager.Instance.TrackPlayGame(103);
+            XOAnalyticsManager.Instance.TrackPlayGame((int)ESTableGame.Slot);
             UILayerController.Instance.ShowLoading();
             SendRequest.SendGetGameMiniData(WebServiceCode.Code.GetInfoGameCaoThap, ESGameCode.UpAndDown);
         }
@@ -144,7 +144,7 @@ public class MenuMiniGame : MonoBehaviour
             ButtonOpenMenu();
         }
         if (!UILayerController.Instance.IsLayerExisted(UILayerKey.LGameDaQuy)) {
-            XOAnalyticsManager.Instance.TrackPlayGame(105);
+            XOAnalyticsManager.Instance.TrackPlayGame((int)ESTableGame.DaQuy);
             UILayerController.Instance.ShowLoading();
             SendRequest.SendGetGameMiniData(WebServiceCode.Code.GetInfoGameDaQuy, ESGameCode.DaQuy);
         }
@@ -156,7 +156,7 @@ public class MenuMiniGame : MonoBehaviour
             ButtonOpenMenu();
         }
         if (!UILayerController.Instance.IsLayerExisted(UILayerKey.LGameDaoMo)) {
-            XOAnalyticsManager.Instance.TrackPlayGame(106);
+            XOAnalyticsManager.Instance.TrackPlayGame((int)ESTableGame.Bong);
             UILayerController.Instance.ShowLoading();
             SendRequest.SendGetGameMiniData(WebServiceCode.Code.GetInfoGameDaoMo, ESGameCode.DaoMo);
         }
@@ -168,7 +168,7 @@ public class MenuMiniGame : MonoBehaviour
             ButtonOpenMenu();
         }
         if (!UILayerController.Instance.IsLayerExisted(UILayerKey.LGameMiniPoker)) {
-            XOAnalyticsManager.Instance.TrackPlayGame(104);
+            XOAnalyticsManager.Instance.TrackPlayGame((int)ESTableGame.Poker);
             UILayerController.Instance.ShowLoading();
             SendRequest.SendGetGameMiniData(WebServiceCode.Code.GetInfoGameMiniPoker, ESGameCode.MiniPoker);
         }
@@ -331,7 +331,7 @@ public class MenuMiniGame : MonoBehaviour
                 if (isTaiXiuOpening) {
                     isTaiXiuOpening = false;
                     if (status == WebServiceStatus.Status.OK) {
-                        XOAnalyticsManager.Instance.TrackPlayGame(102);
+                        XOAnalyticsManager.Instance.TrackPlayGame((int)ESTableGame.TaiXiu);
                         ESTaiXiuWebHistory webHistory = JsonUtility.FromJson<ESTaiXiuWebHistory>(data);
                         esTaiXiu.UpdateHistory(webHistory);
                         ((LGameTaiXiu)UILayerController.Instance.ShowLayer(UILayerKey.LGameTaiXiu)).Init(esTaiXiu);
