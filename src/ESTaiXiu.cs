@@ -65,35 +65,35 @@ public class ESTaiXiu {
 			Init();
 		}
 		else {
-			string temState = "waiting";
+			string newState = "waiting";
 			// The countdown is counted from this moment; GetCountDown subtracts the time elapsed
 			// since.
 			this.lastUpdate = DateTime.Now;
 			switch (taiXiuWebData.payment)
 			{
 				case "0":
-					temState = "betting";
+					newState = "betting";
 					countdown = float.Parse(taiXiuWebData.countdown);
 					break;
 				case "1":
-					temState = "refun";
+					newState = "refun";
 					countdown = float.Parse(taiXiuWebData.scountdown_delay);
 					break;
 				case "2":
-					temState = "gameOver";
+					newState = "gameOver";
 					countdown = float.Parse(taiXiuWebData.scountdown);
 					dice = taiXiuWebData.result;
 					this.point = 0;
-					foreach (int i in dice)
+					foreach (int face in dice)
 					{
-						this.point += i;
+						this.point += face;
 					}
 					break;
 			}
 
 			// isJustChangeState is true only on the update where the phase differs from the
 			// previous one.
-			if (gameState != temState) {
+			if (gameState != newState) {
                 isJustChangeState = true;
             } else {
             	isJustChangeState = false;
@@ -101,7 +101,7 @@ public class ESTaiXiu {
 
             // On the refun-to-gameOver transition the result display time is the countdown minus
             // 2, floored at 15. For example, 12 gives 15 and 25 gives 23.
-            if (gameState == "refun" && temState == "gameOver") {
+            if (gameState == "refun" && newState == "gameOver") {
             	maxTimeForGameOver = countdown - 2;
             	if (maxTimeForGameOver < 15) {
             		maxTimeForGameOver = 15;
@@ -109,10 +109,10 @@ public class ESTaiXiu {
             }
             // Going from gameOver to betting resets the round. Init sets the state to "waiting",
             // so the next update with betting flags a change again.
-            if (gameState == "gameOver" && temState == "betting") {
+            if (gameState == "gameOver" && newState == "betting") {
             	this.Init(); 
             } else {
-				gameState = temState;
+				gameState = newState;
             }
 			vanId = taiXiuWebData.diceId.ToString();
             xiuMoneyAll = taiXiuWebData.uval.ToString("F0");
@@ -169,9 +169,9 @@ public class ESTaiXiu {
 		if (isMaintainance || !isLogin) {
 			return 30;
 		}
-		var temCountDown = (float) (DateTime.Now - lastUpdate).TotalSeconds;
-		temCountDown = countdown - temCountDown;
-		return temCountDown <= 0 ? 0 : temCountDown;
+		var seconds = (float) (DateTime.Now - lastUpdate).TotalSeconds;
+		seconds = countdown - seconds;
+		return seconds <= 0 ? 0 : seconds;
 	}
 
 	public int GateWin () {
@@ -229,9 +229,9 @@ public class ESTaiXiuWebDetailBet {
 	/// throws on any other shape.
 	/// </summary>
 	public DateTime GetDateTime() {
-		string temTime = this.BetTime.Replace("/Date(", string.Empty).Replace(")/", string.Empty);
-		long milisecord = long.Parse(temTime);
-		return Common.ConvertLongToDateTime(milisecord);
+		string digits = this.BetTime.Replace("/Date(", string.Empty).Replace(")/", string.Empty);
+		long milliseconds = long.Parse(digits);
+		return Common.ConvertLongToDateTime(milliseconds);
 	}
 }
 
@@ -313,8 +313,8 @@ public class ESTaiXiuWebStatisticItem {
 	}
 
 	public override string ToString() {
-		var tem = GetTotal();
-		return "#" + Id + " - " + (tem > 10 ? "TÀI" : "XỈU") + " " + tem + " (" + DiceNumber1 + "+" + DiceNumber2 + "+" + DiceNumber3 + ")";
+		var total = GetTotal();
+		return "#" + Id + " - " + (total > 10 ? "TÀI" : "XỈU") + " " + total + " (" + DiceNumber1 + "+" + DiceNumber2 + "+" + DiceNumber3 + ")";
 	}
 }
 
@@ -330,9 +330,9 @@ public class ESTaiXiuWebChatItem {
 	/// not be empty. VIP names get extra leading spaces.
 	/// </summary>
 	public string GetContent(int vip) {
-		string tem = "<color=" + GetColorVip(vip) + ">" + (vip > 0 ? "      [" : "["  ) + Username + "]: </color>";
-		tem += Content.Substring(1);
-		return tem;
+		string line = "<color=" + GetColorVip(vip) + ">" + (vip > 0 ? "      [" : "["  ) + Username + "]: </color>";
+		line += Content.Substring(1);
+		return line;
 	}
 
 	/// <summary>
@@ -401,9 +401,9 @@ public class ESTaiXiuWebMyHistoryItem {
 	public bool BetResult;
 
 	public DateTime GetDateTime() {
-		string temTime = this.BetTime.Replace("/Date(", string.Empty).Replace(")/", string.Empty);
-		long milisecord = long.Parse(temTime);
-		return Common.ConvertLongToDateTime(milisecord);
+		string digits = this.BetTime.Replace("/Date(", string.Empty).Replace(")/", string.Empty);
+		long milliseconds = long.Parse(digits);
+		return Common.ConvertLongToDateTime(milliseconds);
 	}
 }
 

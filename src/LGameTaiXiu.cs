@@ -88,9 +88,7 @@ public class LGameTaiXiu : UILayer
     {
         base.ShowLayer();
 
-        WebServiceController.Instance.OnWebServiceResponse += new WebServiceController.WebServiceResponseDelegate(
-            OnWebServiceResponse
-        );
+        WebServiceController.Instance.OnWebServiceResponse += OnWebServiceResponse;
     }
 
     public override void BeforeHideLayer()
@@ -102,11 +100,7 @@ public class LGameTaiXiu : UILayer
         MenuMiniGame.Instance.isTaiXiuOpened = false;
         MenuMiniGame.Instance.UpdateStatusTaiXiu();
 
-        // Removing a freshly built delegate works because delegates compare equal by target and
-        // method, so this detaches the handler added in ShowLayer.
-        WebServiceController.Instance.OnWebServiceResponse -= new WebServiceController.WebServiceResponseDelegate(
-            OnWebServiceResponse
-        );
+        WebServiceController.Instance.OnWebServiceResponse -= OnWebServiceResponse;
     }
 
     public override void HideLayer()

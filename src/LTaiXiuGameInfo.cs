@@ -140,25 +140,25 @@ public class LTaiXiuGameInfo : UILayer
 
     void LoadPhienDetail()
     {
-        int histoiresCount = esTaiXiu.histories.Count;
+        int historiesCount = esTaiXiu.histories.Count;
         indexHistory = esTaiXiu.histories.FindIndex(a => { return a.id.Equals(taiXiuDetail.data.sess_code); });
 
         // Back shows unless this is the last entry, and Next unless it is the first. When the
         // round is not found (-1), Back shows and Next hides.
-        gBackPhien.SetActive(indexHistory < histoiresCount - 1);
+        gBackPhien.SetActive(indexHistory < historiesCount - 1);
         gNextPhien.SetActive(indexHistory > 0);
 
         // A total of 25 bets gives ceil(2.5) = 3 pages.
         xoPageController.InitPage(Mathf.CeilToInt(taiXiuDetail.total / 10f), OnSelectPage);
 
-        int pTotal = taiXiuDetail.Total();
+        int point = taiXiuDetail.Total();
         txtPhien.text = taiXiuDetail.ToString();
-        txtPoint.text = "= " + pTotal;
+        txtPoint.text = "= " + point;
 
         // Three dice total 3 to 18. A total of 10 or less lights tick 0 and 11 or more lights tick
         // 1, the same split the statistics screen uses.
-        gWinTicks[0].SetActive(pTotal <= 10);
-        gWinTicks[1].SetActive(pTotal > 10);
+        gWinTicks[0].SetActive(point <= 10);
+        gWinTicks[1].SetActive(point > 10);
 
         uiDice.Show(new int[] { taiXiuDetail.data.DiceNumber1, taiXiuDetail.data.DiceNumber2, taiXiuDetail.data.DiceNumber3 });
         

@@ -349,9 +349,9 @@ public class LTaiXiuStatistic : UILayer
 			// the newest is drawn last and animated.
 			for (int j = 0; j < totalPointStt1.Count; j++)
 			{
-				int p = totalPointStt1[j];
+				int point = totalPointStt1[j];
 
-				if (lastPoint < 0 || (lastPoint > 10 && p <= 10) || (lastPoint <= 10 && p > 10))
+				if (lastPoint < 0 || (lastPoint > 10 && point <= 10) || (lastPoint <= 10 && point > 10))
 				{
 					indexCol++;
 					indexRow = 0;
@@ -369,14 +369,14 @@ public class LTaiXiuStatistic : UILayer
 
 				UITXStatisticDot dot = CreateDot(sttContent1.transform);
 				lastDot = dot;
-				dot.Init(p, true, GetDotSprite(p));
+				dot.Init(point, true, GetDotSprite(point));
 
 				float x = vDot1.x * indexCol;
 				float y = -(vDot1.y * indexRow);
 				dot.transform.localPosition = new Vector3(x, y, 0);
 				dot.gameObject.SetActive(true);
 
-				if (p > 10)
+				if (point > 10)
 				{
 					tais[0]++;
 				}
@@ -386,7 +386,7 @@ public class LTaiXiuStatistic : UILayer
 				}
 
 				uiDotStt1.Add(dot);
-				lastPoint = p;
+				lastPoint = point;
 			}
 			#endregion
 
@@ -521,16 +521,16 @@ public class LTaiXiuStatistic : UILayer
 
 	private UITXStatisticDot CreateDot(Transform transParent)
 	{
-		GameObject obj = (GameObject)GameObject.Instantiate(gDotPrefab, transParent);
+		GameObject gObj = GameObject.Instantiate(gDotPrefab, transParent);
         // uGUI draws later siblings on top. Each new dot goes first, so the earliest created, the
         // newest round, ends up on top.
-        obj.transform.SetAsFirstSibling();
-		return obj.GetComponent<UITXStatisticDot>();
+        gObj.transform.SetAsFirstSibling();
+		return gObj.GetComponent<UITXStatisticDot>();
 	}
 
-	private Sprite GetDotSprite(int num)
+	private Sprite GetDotSprite(int total)
 	{
 		// The threshold matches the counts: a total above 10 uses sprite 1.
-		return sprDots[num > 10 ? 1 : 0];
+		return sprDots[total > 10 ? 1 : 0];
 	}
 }
