@@ -6,26 +6,26 @@ using UnityEngine;
 
 public class CaptureShare : MonoBehaviour
 {
-    public void ShareScreenshotWithText(string text, Texture2D screenshot)
+    public void ShareScreenshotWithText(string shareText, Texture2D screenshot)
     {
-        string text2 = Application.persistentDataPath + "/" + this.ScreenshotName;
+        string screenShotPath = Application.persistentDataPath + "/" + this.ScreenshotName;
         // One fixed file name is reused, so each capture replaces the previous one.
-        if (File.Exists(text2))
+        if (File.Exists(screenShotPath))
         {
-            File.Delete(text2);
+            File.Delete(screenShotPath);
         }
-        File.WriteAllBytes(text2, screenshot.EncodeToPNG());
-        base.StartCoroutine(this.delayedShare(text2, text));
+        File.WriteAllBytes(screenShotPath, screenshot.EncodeToPNG());
+        base.StartCoroutine(this.delayedShare(screenShotPath, shareText));
     }
 
-    private IEnumerator delayedShare(string screenShotPath, string text)
+    private IEnumerator delayedShare(string screenShotPath, string shareText)
     {
         // Checks again every 50 ms until the file exists before sharing.
         while (!File.Exists(screenShotPath))
         {
             yield return new WaitForSeconds(0.05f);
         }
-        this.Share(text, screenShotPath, string.Empty, string.Empty);
+        this.Share(shareText, screenShotPath, string.Empty, string.Empty);
         yield break;
     }
 

@@ -23,11 +23,11 @@ public class Jackpot : MonoBehaviour
     /// </summary>
     public static Jackpot Create(Transform parent)
     {
-        GameObject g = Resources.Load("UI/Game/JackPot") as GameObject;
-        g = Instantiate(g, parent);
-        g.transform.localPosition = Vector3.zero;
-        g.transform.localScale = Vector3.one;
-        return g.GetComponent<Jackpot>();
+        GameObject gObj = Resources.Load("UI/Game/JackPot") as GameObject;
+        gObj = Instantiate(gObj, parent);
+        gObj.transform.localPosition = Vector3.zero;
+        gObj.transform.localScale = Vector3.one;
+        return gObj.GetComponent<Jackpot>();
     }
 
     /// <summary>

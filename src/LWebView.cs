@@ -112,7 +112,7 @@ public class LWebView : UILayer
 		webView.Show();
 		// Handlers are added on every call and never removed, so each Init on the same view adds
 		// another one.
-		webView.OnPageFinished += delegate(UniWebView view, int statusCode, string urla)
+		webView.OnPageFinished += delegate(UniWebView view, int statusCode, string pageUrl)
 		{
 			gLoading.SetActive(false);
 			if (isRotate)
@@ -167,7 +167,7 @@ public class LWebView : UILayer
 		gButtonChoiThat.SetActive(isGameFree);
 		gButtonChoiThu.SetActive(!isGameFree);
 		gLoading.SetActive(true);
-		webView.Load(urlSlotGame + ((!isGameFree) ? "1" : "0"));
+		webView.Load(urlSlotGame + (!isGameFree ? "1" : "0"));
 		webView.Show();
 	}
 
@@ -190,8 +190,7 @@ public class LWebView : UILayer
 	/// </summary>
 	public static void ShowGameSlot(string url, string title, bool isFree)
 	{
-		double systemVersion = Common.GetSystemVersion();
-		if (systemVersion >= 21.0)
+		if (Common.GetSystemVersion() >= 21.0)
 		{
 			((LWebView)UILayerController.Instance.ShowLayer(UILayerKey.LWebView)).InitGameSlot(url, title, isFree);
 		}
@@ -203,8 +202,7 @@ public class LWebView : UILayer
 
 	public static void ShowWebView(string url, string title, bool isRotate)
 	{
-		double systemVersion = Common.GetSystemVersion();
-		if (systemVersion >= 21.0)
+		if (Common.GetSystemVersion() >= 21.0)
 		{
 			((LWebView)UILayerController.Instance.ShowLayer(UILayerKey.LWebView)).Init(url, title, isRotate);
 		}
@@ -219,8 +217,7 @@ public class LWebView : UILayer
 	/// </summary>
 	public static void ShowHtml(string html, string title)
 	{
-		double systemVersion = Common.GetSystemVersion();
-		if (systemVersion >= 21.0)
+		if (Common.GetSystemVersion() >= 21.0)
 		{
 			((LWebView)UILayerController.Instance.ShowLayer(UILayerKey.LWebView)).InitHtml(html, title);
 		}

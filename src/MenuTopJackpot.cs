@@ -47,7 +47,7 @@ public class MenuTopJackpot : MonoBehaviour
 
         // Screens wider than 1.9:1 match the canvas by height, so the panel is not scaled
         // oversized.
-        float ratio = (float)Screen.width / (float)Screen.height;
+        float ratio = (float)Screen.width / Screen.height;
         if (ratio > 1.9f)
         {
             CanvasScaler canvasScaler = GetComponent<CanvasScaler>();
@@ -223,9 +223,9 @@ public class MenuTopJackpot : MonoBehaviour
         data = top.GetDataByBet(bet);
         for (int i = 0; i < data.Count; i++) {
             if (uiItems.Count <= i) {
-                GameObject t = Common.CreateGameObject(gItemPrefab, gItemContent);
-                t.SetActive(false);
-                uiItems.Add(t.GetComponent<UIMenuTopJackpot>());
+                GameObject gObj = Common.CreateGameObject(gItemPrefab, gItemContent);
+                gObj.SetActive(false);
+                uiItems.Add(gObj.GetComponent<UIMenuTopJackpot>());
             }
 
             WSTopJackpotItem item = data[i];

@@ -13,14 +13,14 @@ public class XOHuCommon : MonoBehaviour
         uiIncrease.OnRunComplete += OnTextRunComplete;
     }
 
-    public void UpdateHu(double num)
+    public void UpdateHu(double amount)
     {
-        number = num;
+        number = amount;
         // Turning the effect off and then on restarts it even when it is already active, so each
         // update replays it.
         effect.SetActive(false);
         effect.SetActive(true);
-        uiIncrease.AddNewNum(num);
+        uiIncrease.AddNewNum(amount);
     }
 
     public void StopHu()
