@@ -118,8 +118,7 @@ public class MMiniPokerData
 
     public double GetJackPostMoney()
     {
-        var money = Common.ConvertStringMoneyToNormalString(money_jackpot);
-        return double.Parse(money);
+        return double.Parse(Common.ConvertStringMoneyToNormalString(money_jackpot));
     }
 
     /// <summary>
@@ -165,8 +164,7 @@ public class MGameCaoThapItem
 
     public double GetMoneyJackPot()
     {
-        var money = Common.ConvertStringMoneyToNormalString(moneyJackpot);
-        return double.Parse(money);
+        return double.Parse(Common.ConvertStringMoneyToNormalString(moneyJackpot));
     }
 }
 [Serializable]
@@ -193,8 +191,7 @@ public class MGameDaoMoItem
 
     public double GetMoneyJackPot()
     {
-        var money = Common.ConvertStringMoneyToNormalString(jackpot);
-        return double.Parse(money);
+        return double.Parse(Common.ConvertStringMoneyToNormalString(jackpot));
     }
 }
 [Serializable]
@@ -254,18 +251,18 @@ public class MGameDaQuyItem
     /// </summary>
     public List<int> GetItems()
     {
-        var temps = new int[9];
+        var cells = new int[9];
         if (!string.IsNullOrEmpty(diamond_mobile))
         {
             var items = diamond_mobile.Split('-');
             for (int i = 0; i < items.Length; i++)
             {
                 var row = i % 3;
-                var colum = i / 3;
-                temps[row * 3 + colum] = int.Parse(items[i]);
+                var column = i / 3;
+                cells[row * 3 + column] = int.Parse(items[i]);
             }
         }
-        return temps.ToList<int>();
+        return cells.ToList<int>();
     }
 }
 [Serializable]

@@ -6,8 +6,8 @@ public class LineMiniPoker : MonoBehaviour {
 	private int id;
 
 	/// <summary>
-	/// Stores the id and starts the spin; the face is applied later by LoadCard(), presumably from
-	/// an animation event.
+	/// Stores the id and starts the spin; the face is applied later by LoadCard(), from an
+	/// animation event.
 	/// </summary>
 	public void Init(int id) {
 		this.id = id;

@@ -35,13 +35,13 @@ public class MMainGame
     /// </summary>
     public void SaveLock(int cateId, int gameId, bool isActive)
     {
-        foreach (var g in Tabs)
+        foreach (var tab in Tabs)
         {
-            foreach (var i in g.ListGame)
+            foreach (var game in tab.ListGame)
             {
-                if(i.CateId == cateId && i.Id == gameId)
+                if(game.CateId == cateId && game.Id == gameId)
                 {
-                    i.Lock = !isActive;
+                    game.Lock = !isActive;
                 }
             }
         }
