@@ -1034,7 +1034,7 @@ public class LGameSlot20LineType1 : UILayerSmartfox
 		WSTopJackpot top = MenuTopJackpot.Instance.top;
 		if (!isPlayDemo && top != null && top.data != null)
 		{
-			List<WSTopJackpotItem> datas = top.GetDataByIdGame(3, mGameData.datas[0].gid);
+			List<WSTopJackpotItem> datas = top.GetDataByIdGame((int)ESCategory.Slots, mGameData.datas[0].gid);
 			WSTopJackpotItem data = datas.FirstOrDefault(a =>
 			{
 				return a.RoomBet == slotData.GetCurrentBet();

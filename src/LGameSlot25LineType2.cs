@@ -964,7 +964,7 @@ public class LGameSlot25LineType2 : UILayerSmartfox
         WSTopJackpot top = MenuTopJackpot.Instance.top;
         if (!isPlayDemo && top != null && top.data != null)
         {
-            List<WSTopJackpotItem> jackpotItems = top.GetDataByIdGame(3, mGameData.datas[0].gid);
+            List<WSTopJackpotItem> jackpotItems = top.GetDataByIdGame((int)ESCategory.Slots, mGameData.datas[0].gid);
             WSTopJackpotItem jackpotItem = jackpotItems.FirstOrDefault(a => a.RoomBet == slotData.GetCurrentBet());
             if (jackpotItem != null && jackpotItem.Multiple > 1)
             {
